@@ -1,0 +1,29 @@
+using BelnoRo.BMS.EvvaVex.RegisterTypes;
+using BelnoRo.Core;
+using BelnoRo.Core.Plugins;
+using BelnoRo.Text;
+
+namespace BelnoRo.BMS.EvvaVex.RegisterSets {
+	/// <summary>
+	/// Protocol and battery mode carry every read mode, so they are read on single, custom, cached,
+	/// cyclic and extended reads alike.
+	/// </summary>
+	[System.Serializable]
+	public class BmsConfigRegisterSet : IRegisterSet {
+		internal BmsProtocolRegister Protocol;
+		internal BatteryModeRegister BatteryMode;
+
+		/// <summary>
+		/// Takes any IParentDevice, unlike the other sets, so it can be built before a EvvaVex
+		/// instance exists.
+		/// </summary>
+		public BmsConfigRegisterSet(IParentDevice dev) {
+			Protocol = new BmsProtocolRegister(dev, ReadMode.SingleCustom | ReadMode.Single | ReadMode.Cache | ReadMode.Cyclic | ReadMode.Extended, Resource.BMSProtocol);
+			BatteryMode = new BatteryModeRegister(dev, ReadMode.SingleCustom | ReadMode.Single | ReadMode.Cache | ReadMode.Cyclic | ReadMode.Extended, Resource.BatteryMode);
+		}
+
+		IRegisterSet[] IRegisterSet.GetRegisterSets {
+			get { return new[] {this}; }
+		}
+	}
+}

@@ -1,0 +1,66 @@
+namespace BelnoRo.BMS.EvvaVex
+{
+	internal static class ResourceStrings
+	{
+		/// <summary>
+		/// This is the embedded resource base name. Each constant below is a key within it, so
+		/// renaming one breaks its lookup.
+		/// </summary>
+		public const string ResourcePath = "BelnoRo.BMS.EvvaVex.Resource";
+
+		// Print settings
+		public const string CatPrintSettings = "catPrintSettings";
+		public const string NamePrintBatteryMode = "namePrintBatteryMode";
+		public const string DescPrintBatteryMode = "descPrintBatteryMode";
+		public const string NamePrintMinutesTillFull = "namePrintMinutesTillFull";
+		public const string DescPrintMinutesTillFull = "descPrintMinutesTillFull";
+		public const string NamePrintMinutesTillEmpty = "namePrintMinutesTillEmpty";
+		public const string DescPrintMinutesTillEmpty = "descPrintMinutesTillEmpty";
+		public const string NamePrintTemperature = "namePrintTemperature";
+		public const string DescPrintTemperature = "descPrintTemperature";
+		public const string NamePrintVoltage = "namePrintVoltage";
+		public const string DescPrintVoltage = "descPrintVoltage";
+		public const string NamePrintCurrent = "namePrintCurrent";
+		public const string DescPrintCurrent = "descPrintCurrent";
+		public const string NamePrintAverageCurrent = "namePrintAverageCurrent";
+		public const string DescPrintAverageCurrent = "descPrintAverageCurrent";
+		public const string NamePrintAbsoluteStateOfCharge = "namePrintAbsoluteStateOfCharge";
+		public const string DescPrintAbsoluteStateOfCharge = "descPrintAbsoluteStateOfCharge";
+		public const string NamePrintRemainingCapacity = "namePrintRemainingCapacity";
+		public const string DescPrintRemainingCapacity = "descPrintRemainingCapacity";
+		public const string NamePrintFullChargedCapacity = "namePrintFullChargedCapacity";
+		public const string DescPrintFullChargedCapacity = "descPrintFullChargedCapacity";
+		public const string NamePrintRuntimeTillEmpty = "namePrintRuntimeTillEmpty";
+		public const string DescPrintRuntimeTillEmpty = "descPrintRuntimeTillEmpty";
+		public const string NamePrintAverageRuntimeTillEmpty = "namePrintAverageRuntimeTillEmpty";
+		public const string DescPrintAverageRuntimeTillEmpty = "descPrintAverageRuntimeTillEmpty";
+		public const string NamePrintAverageTimeToFull = "namePrintAverageTimeToFull";
+		public const string DescPrintAverageTimeToFull = "descPrintAverageTimeToFull";
+		public const string NamePrintAdvicedChargeCurrent = "namePrintAdvicedChargeCurrent";
+		public const string DescPrintAdvicedChargeCurrent = "descPrintAdvicedChargeCurrent";
+		public const string NamePrintAdvicedChargeVoltage = "namePrintAdvicedChargeVoltage";
+		public const string DescPrintAdvicedChargeVoltage = "descPrintAdvicedChargeVoltage";
+		public const string NamePrintCycleCount = "namePrintCycleCount";
+		public const string DescPrintCycleCount = "descPrintCycleCount";
+		public const string NamePrintDesignedCapacity = "namePrintDesignedCapacity";
+		public const string DescPrintDesignedCapacity = "descPrintDesignedCapacity";
+		public const string NamePrintDesignedVoltage = "namePrintDesignedVoltage";
+		public const string DescPrintDesignedVoltage = "descPrintDesignedVoltage";
+		public const string NamePrintBMSVersion = "namePrintBMSVersion";
+		public const string DescPrintBMSVersion = "descPrintBMSVersion";
+		/// <summary>
+		/// The constant name says Manufacture, but the key string says Manufacturer. The resource
+		/// file must use the string value.
+		/// </summary>
+		public const string NamePrintManufactureDate = "namePrintManufacturerDate";
+		public const string DescPrintManufactureDate = "descPrintManufacturerDate";
+		public const string NamePrintManufacturerName = "namePrintManufacturerName";
+		public const string DescPrintManufacturerName = "descPrintManufacturerName";
+		public const string NamePrintDeviceName = "namePrintDeviceName";
+		public const string DescPrintDeviceName = "descPrintDeviceName";
+		public const string NamePrintStatus = "namePrintStatus";
+		public const string DescPrintStatus = "descPrintStatus";
+		public const string NamePrintSerial = "namePrintSerial";
+		public const string DescPrintSerial = "descPrintSerial";
+	}
+}

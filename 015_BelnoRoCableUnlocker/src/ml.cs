@@ -1,0 +1,43 @@
+using System.Resources;
+using System.Reflection;
+using System.Threading;
+using System.Globalization;
+using System.Text;
+namespace BelnoRo.CableUnlocker
+{
+	internal class ml
+	{
+        static string RootNamespace;
+        static System.Resources.ResourceManager ResMgr;
+
+        public static string[] SupportedCultures = new string[] {
+            "en-US", "de", "nl", "zh-CN" };
+
+        static ml()
+        {
+
+            RootNamespace = "BelnoRo.CableUnlocker";
+            if (RootNamespace.Length > 0) {
+                ResMgr = new System.Resources.ResourceManager(RootNamespace + ".MultiLang", System.Reflection.Assembly.GetExecutingAssembly());
+            }
+            else {
+                ResMgr = new System.Resources.ResourceManager("MultiLang", System.Reflection.Assembly.GetExecutingAssembly());
+            }
+        }
+
+        public static void ml_UseCulture(System.Globalization.CultureInfo ci)
+        {
+            Thread.CurrentThread.CurrentUICulture = ci;
+        }
+
+        public static string ml_string(int StringID, string Text) {
+            return ml_resource(StringID);
+        }
+        
+        public static string ml_resource(int StringID)
+        {
+            return ResMgr.GetString("_" + StringID.ToString());
+        }
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace BelnoRo.Core.Devices.Channels.BMS
+{
+
+}

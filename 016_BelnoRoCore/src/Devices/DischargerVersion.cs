@@ -1,0 +1,44 @@
+namespace BelnoRo.Core.Devices
+{
+    /// <summary>
+    /// Numbers are explicit: Error is -1, Unknown is 0 and Demo is 999, so V5 can be added without
+    /// clashing.
+    /// </summary>
+    public enum DischargerVersion
+    {
+        /// <summary>
+        /// Failed to detect version.
+        /// </summary>
+        Error = -1,
+
+        /// <summary>
+        /// Unidentified version.
+        /// </summary>
+        Unknown = 0,
+
+        /// <summary>
+        /// First version with HW version 3.2.
+        /// </summary>
+        V1 = 1,
+
+        /// <summary>
+        /// Third hardware revision, version 3.6+.
+        /// </summary>
+        V2 = 2,
+
+        /// <summary>
+        /// Version 3.7+.
+        /// </summary>
+        V3 = 3,
+
+        /// <summary>
+        /// Version 3.8.
+        /// </summary>
+        V4 = 4,
+
+        /// <summary>
+        /// Depicts a demo device.
+        /// </summary>
+        Demo = 999
+    }
+}

@@ -1,0 +1,27 @@
+#region + Imports +
+
+using BelnoRo.Core.Data;
+using BelnoRo.Core.Exceptions;
+using BelnoRo.Core.Helper;
+using System;
+
+#endregion
+
+namespace BelnoRo.Core.Devices
+{
+    /// <summary>
+    /// Version reply; SerialNumber and McuSerial are separate identifiers, and Valid marks a usable
+    /// reply.
+    /// </summary>
+    public interface IDischargerVersion : ICloneable<IDischargerVersion>, IDischargerResponse
+    {
+        Version HardwareVersion { get; }
+        Version FirmwareVersion { get; }
+        string InverterType { get; }
+        ulong SerialNumber { get; }
+        ulong McuSerial { get; }
+        uint CheckSum { get; }
+        bool Valid { get; }
+
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BelnoRo.Core.Helpers
+{
+    /// <summary>
+    /// Helpers for working with general collections.
+    /// </summary>
+    public static class BaseExtensions
+    {
+        /// <summary>
+        /// Boxes value types and copies them into a new array.
+        /// </summary>
+        public static object[] ToObjects<T>(this IEnumerable<T> objects) => objects.Cast<object>().ToArray();
+    }
+}

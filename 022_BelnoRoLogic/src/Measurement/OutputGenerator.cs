@@ -1,0 +1,9 @@
+namespace BelnoRo.Logic.Measurement
+{
+    internal class OutputGenerator
+    {
+        public OutputGenerator( )
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.IO;
+using DalteVo.Firmware.LibFiles.Data;
+
+namespace DalteVo.Firmware.LibUpdate.Providers
+{
+    class BinaryProvider : BaseProvider
+    {
+        public BinaryProvider(FileInformation fileInfo)
+            : base(fileInfo)
+        {
+
+        }
+
+        protected override Stream OnOpened(Stream stream, object[] args)
+        {
+            return stream;
+        }
+    }
+}
