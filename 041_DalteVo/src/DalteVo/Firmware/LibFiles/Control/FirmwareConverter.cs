@@ -110,7 +110,7 @@ namespace DalteVo.Firmware.LibFiles.Control
                 // The input must be 24 hex characters, split into three words. For example,
                 // "05DBFF303933574D43227705" gives 0x05DBFF30, 0x3933574D and 0x43227705. Non-hex
                 // input makes uint.Parse throw.
-                cpuID = Prompt.Show(Application.OpenForms.Cast<Form>().FirstOrDefault(), "Please enterh the CPU ID to create the production file for (eg. 05DBFF303933574D43227705)"
+                cpuID = Prompt.Show(Application.OpenForms.Cast<Form>().FirstOrDefault(), "Please enter the CPU ID to create the production file for (eg. 05DBFF303933574D43227705)"
                     , "CPU ID Required", "05DBFF303933574D43227705");
                 if (string.IsNullOrWhiteSpace(cpuID) || (cpuID.Length != 24))
                     throw new ArgumentException("CPU ID must be set and must be 24 characters long");

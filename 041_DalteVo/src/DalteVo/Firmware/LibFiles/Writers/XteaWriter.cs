@@ -82,8 +82,8 @@ namespace DalteVo.Firmware.LibFiles.Writers
 			Xtea xtea = new Xtea(keyData, installIv, 32u);
 			byte[] encrypted = (from x in Utils.SplitBlocks(data, 32).SelectMany((byte[] x) => xtea.Encode(x))
 				select x).ToArray();
-			// Writes to the stream set by Open, not to fileStream.
-			_fs.Write(encrypted, 0, encrypted.Length);
+			// Writes to fileStream, or without one to the stream set by Open.
+			(fileStream ?? _fs).Write(encrypted, 0, encrypted.Length);
 		}
 
 		public override void GenerateKey(SecureBootloaderParameters keys)

@@ -120,9 +120,7 @@ namespace DalteVo.Firmware.LibFiles.Readers.IHex
 				return false;
 			}
 			Count -= trimLength;
-			// The argument is used both as the number of bytes to keep and as the amount
-			// subtracted from Count.
-			this.Data = this.Data.Take(trimLength).ToArray();
+			this.Data = this.Data.Take(Count).ToArray();
 			return Count > 0;
 		}
 	}

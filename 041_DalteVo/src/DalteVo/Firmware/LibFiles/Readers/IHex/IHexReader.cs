@@ -92,7 +92,7 @@ namespace DalteVo.Firmware.LibFiles.Readers.IHex
 					{
 						int endTrim = Math.Max(_binData.Length - (int)relativeEnd, -iHexLine.Count);
 						section.AddIgnoredRegion(iHexLine.Address, iHexLine.Count - (endTrim + iHexLine.Count));
-						if (!iHexLine.TrimEnd(endTrim))
+						if (!iHexLine.TrimEnd(-endTrim))
 						{
 							break;
 						}
