@@ -92,7 +92,7 @@ namespace DalteVo.Firmware.LibUpdate
 
         internal void Detache(PairedTimer timer)
         {
-            AsyncObjectAttached(timer);
+            DetacheAsyncObjectDetached(timer);
         }
 
         internal virtual void DetacheAsyncObjectDetached(PairedTimer timer)
@@ -252,7 +252,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "read-config");
                 return false;
             }
         }
@@ -277,7 +277,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "read-hmac");
                 return false;
             }
         }
@@ -303,7 +303,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "read-ecdsa");
                 return false;
             }
         }
@@ -324,7 +324,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "authenticate");
                 return false;
             }
         }
@@ -345,7 +345,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "unlock");
                 return false;
             }
         }
@@ -367,7 +367,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "lock");
                 return false;
             }
         }
@@ -414,7 +414,7 @@ namespace DalteVo.Firmware.LibUpdate
             catch (Exception e)
             {
                 ReleaseChannel();
-                LogDebugException(e, "key-exchange");
+                LogDebugException(e, "write-secret");
                 return false;
             }
         }

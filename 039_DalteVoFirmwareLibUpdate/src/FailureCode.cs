@@ -9,8 +9,11 @@ namespace DalteVo.Firmware.LibUpdate {
         RegisterNak = 0x03,
         DataNak = 0x04,
         /// <summary>
-        /// Values from 0xfd up are outcomes raised on the host side rather than device NAK codes.
+        /// Values from 0xfa up are outcomes raised on the host side rather than device NAK codes.
         /// </summary>
+        CommunicationError = 0xfa,
+        DeviceConnectionLost = 0xfb,
+        UnknownError = 0xfc,
         Timeout = 0xfd,
         ForcedFailure = 0xfe,
         ForceAbort = 0xff

@@ -35,4 +35,11 @@ namespace DalteVo.Firmware.LibUpdate
 
         void ShowInternalExceptions(string msg, string title);
     }
+
+    /// <summary>
+    /// The device every register of this library talks through (Bootloader implements it).
+    /// </summary>
+    public interface IParentDevice : IParentDevice<ICommunicationResponse, IRegister>
+    {
+    }
 }

@@ -13,4 +13,11 @@ namespace DalteVo.Firmware.LibUpdate
 
         bool Write(byte[] value, Action<object, T> callback);
     }
+
+    /// <summary>
+    /// The register form the parent devices take: its responses are plain ICommunicationResponse.
+    /// </summary>
+    public interface IRegister : IRegister<ICommunicationResponse>
+    {
+    }
 }

@@ -44,7 +44,7 @@ namespace DalteVo.Firmware.LibUpdate.RegisterSets
         /// </summary>
         public Version FirmwareVersion => _registerSet.BootloaderControl.Information.FirmwareVersion == null ? new Version(0, 0) : new Version(_registerSet.BootloaderControl.Information.FirmwareVersion[0], _registerSet.BootloaderControl.Information.FirmwareVersion[1]);
 
-        public int RawFirmwareVersion => Convert.ToUInt16(_registerSet.BootloaderControl.Information.FirmwareVersion);
+        public int RawFirmwareVersion => FirmwareVersion.Major << 8 | FirmwareVersion.Minor;
 
         /// <summary>
         /// The hardware revision of this device
@@ -268,7 +268,7 @@ namespace DalteVo.Firmware.LibUpdate.RegisterSets
         {
             var info = obj as FirmwareInformation;
 
-            return info != null && info.VendorID == VendorID && info.ProductID == ProductID && (object)info.HardwareRevision == (object)HardwareRevision && info.LatestFirmware.Equals(LatestFirmware) && info.GetAvailableFiles.SequenceEqual(GetAvailableFiles);
+            return info != null && info.VendorID == VendorID && info.ProductID == ProductID && Equals(info.HardwareRevision, HardwareRevision) && info.LatestFirmware.Equals(LatestFirmware) && info.GetAvailableFiles.SequenceEqual(GetAvailableFiles);
         }
 
         public override string ToString()

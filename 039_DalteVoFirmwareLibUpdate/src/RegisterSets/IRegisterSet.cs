@@ -4,6 +4,13 @@ using DalteVo.Firmware.LibUpdate.Atomics;
 
 namespace DalteVo.Firmware.LibUpdate.RegisterSets
 {
+    /// <summary>
+    /// Marks a class whose Register fields the RegisterWalker reads one after another.
+    /// </summary>
+    public interface IRegisterSet
+    {
+    }
+
     internal interface ICustomRegisterSet : IRegisterSet
     {
         /// <summary>

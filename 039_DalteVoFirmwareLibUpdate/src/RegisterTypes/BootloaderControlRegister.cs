@@ -29,7 +29,7 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes
         {
             // Command and argument are packed into one ComplexCommand and written to the control
             // register; the device acts on that write.
-            return WriteRegister(Commands.EraseFlash, page, callback);
+            return WriteRegister(Commands.ErasePage, page, callback);
         }
         internal bool EraseChip(Action<object, ICommunicationResponse> callback)
         {
@@ -38,17 +38,17 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes
 
         internal bool WriteData(uint address, Action<object, ICommunicationResponse> callback)
         {
-            return WriteRegister(Commands.WriteFlash, address, callback);
+            return WriteRegister(Commands.WriteData, address, callback);
         }
 
         internal bool ReadData(uint address, Action<object, ICommunicationResponse> callback)
         {
-            return WriteRegister(Commands.ReadFlash, address, callback);
+            return WriteRegister(Commands.ReadData, address, callback);
         }
 
         internal bool CheckCRC(ChecksumSection section, Action<object, ICommunicationResponse> callback)
         {
-            return WriteRegister(Commands.ChecksumCalculationExtern, (uint)section, callback);
+            return WriteRegister(Commands.CheckCRC, (uint)section, callback);
         }
 
         /// <summary>
@@ -57,12 +57,12 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes
         /// </summary>
         internal bool GotoApplication(Action<object, ICommunicationResponse> inApplication)
         {
-            return WriteRegister(Commands.EnterApplicationModeCommand, inApplication);
+            return WriteRegister(Commands.GotoApplication, inApplication);
         }
 
         internal bool GotoBootloader(Action<object, ICommunicationResponse> inBootloader)
         {
-            return WriteRegister(Commands.EnterBootloaderModeCommand, inBootloader);
+            return WriteRegister(Commands.GotoBootloader, inBootloader);
         }
 
         private bool WriteRegister(Commands command, Action<object, ICommunicationResponse> callback)

@@ -69,7 +69,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
             {
                 _firmwareInformation = (FirmwareInformation) info;
 
-                if (_firmwareInformation.BootloaderState != BootloaderState.BOOTLOADER_MODE)
+                if (_firmwareInformation.BootloaderState != StateRegister.States.Bootloader)
                 {
                     _progressMonitor.StartStep("Jump to the bootloader");
                     if (!_bootloader.ControlRegister.GotoBootloader(GoneToBootloader))
@@ -112,7 +112,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 
             // Polls the state register until the device reports bootloader mode; a failed read
             // also just polls again, with no retry limit.
-            if (args.Success && _bootloader.StateRegister.State == BootloaderState.BOOTLOADER_MODE)
+            if (args.Success && _bootloader.StateRegister.State == StateRegister.States.Bootloader)
             {
                 _progressMonitor.FinishedStep();
                 // One step per data block plus five for the control steps, e.g. 65536 bytes in
@@ -243,7 +243,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
             }
 
             // Polls until the device has left bootloader mode; read failures also poll again.
-            if (!args.Success || _bootloader.StateRegister.State == BootloaderState.BOOTLOADER_MODE)
+            if (!args.Success || _bootloader.StateRegister.State == StateRegister.States.Bootloader)
             {
                 _bootloader.StateRegister.Read(CheckInApplication);
             }

@@ -44,7 +44,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
             // A caller that only wants to read versions finds the device in bootloader mode. If
             // the device must return to the application and can be auto-updated, it is sent back
             // and the registers are read again.
-            if (args != null && args.Success && _bootloaderRegisterSet.BmsState.State == BootloaderState.BOOTLOADER_MODE &&
+            if (args != null && args.Success && _bootloaderRegisterSet.BmsState.State == RegisterTypes.StateRegister.States.Bootloader &&
                 !_wantsToUpdate && _bootloader.MustReturnToApplication && _firmwareInformation.CanAutoUpdate)
             {
                 _bootloader.ControlRegister.GotoApplication(GoneToApplication);

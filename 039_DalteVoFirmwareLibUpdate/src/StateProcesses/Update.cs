@@ -153,7 +153,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 				}
 				// A device already in the bootloader skips the jump and goes straight to the state
 				// check.
-				if (_firmwareInformation.BootloaderState != BootloaderStates.Active)
+				if (_firmwareInformation.BootloaderState != StateRegister.States.Bootloader)
 				{
 					// need to go to the bootloader
 					StartTimeoutTimer(JumpToBootloaderTimeout, "Jump to the bootloader");
@@ -208,7 +208,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 				return; // this breaks all usual standards, eat me!
 			}
 			if (args.Success
-					&& _bootloader.StateRegister.State == BootloaderStates.Active)
+					&& _bootloader.StateRegister.State == StateRegister.States.Bootloader)
 			{
 				// continue to 9, erase app space
 				StopTimeoutTimer();
@@ -641,7 +641,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 			// Success here is any state other than bootloader active; a failed read or the
 			// bootloader still being active polls again until the jump timeout.
 			if (args.Success
-					&& _bootloader.StateRegister.State != BootloaderStates.Active)
+					&& _bootloader.StateRegister.State != StateRegister.States.Bootloader)
 			{
 				StopTimeoutTimer();
 				// YESSS! :D

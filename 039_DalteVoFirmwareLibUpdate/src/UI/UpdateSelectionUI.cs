@@ -31,13 +31,13 @@ namespace DalteVo.Firmware.LibUpdate.UI
         /// </summary>
         private FirmwareInformation _lastInformation;
 
-        private readonly Core.Bootloader _bootloader;
+        private readonly Bootloader _bootloader;
 
         private bool _lastCheckState;
 
         private readonly bool _disableFormCloseButton;
 
-        public UpdateSelectionUI(Core.Bootloader bootloader, bool disableFormCloseButton, Action<string, string, bool> resultNotification)
+        public UpdateSelectionUI(Bootloader bootloader, bool disableFormCloseButton, Action<string, string, bool> resultNotification)
         {
             InitializeComponent();
 
@@ -80,7 +80,7 @@ namespace DalteVo.Firmware.LibUpdate.UI
         /// the GUI thread. A null info means no device answered: fields are reset and the dialog
         /// closes.
         /// </summary>
-        private void ReceivedFirmwareInformation(object sender, Core.IFirmwareInformation info, ResultInformation resultInfo)
+        private void ReceivedFirmwareInformation(object sender, IFirmwareInformation info, ResultInformation resultInfo)
         {
             this.RunOnGuiAsync(() =>
             {
@@ -326,7 +326,7 @@ namespace DalteVo.Firmware.LibUpdate.UI
                                                 $"status:  {status}", "Authentiation Result", args.Success && status.HasCompleted && !status.Failure);
                     // Refreshes only when the device reports Authenticated, so the buttons follow
                     // its new state.
-                    if (args.Success && status.Status == StatusRegister.AuthenticationState.Authenticated)
+                    if (args.Success && status.Status == AuthStatus.Ok)
                     {
                         _bootloader.GetVersionInformation(ReceivedFirmwareInformation);
                     }
@@ -345,7 +345,7 @@ namespace DalteVo.Firmware.LibUpdate.UI
                                                 $"args:    {args}\r\n" +
                                                 $"status:  {status}", "Unlock Result", args.Success && status.HasCompleted && !status.Failure);
 
-                    if (args.Success && status.Status == StatusRegister.AuthenticationState.Authenticated)
+                    if (args.Success && status.Status == AuthStatus.Ok)
                     {
                         _bootloader.GetVersionInformation(ReceivedFirmwareInformation);
                     }
@@ -363,7 +363,7 @@ namespace DalteVo.Firmware.LibUpdate.UI
                                                 $"args:    {args}\r\n" +
                                                 $"status:  {status}", "Lock Result", args.Success && status.HasCompleted && !status.Failure);
 
-                    if (args.Success && status.Status == StatusRegister.AuthenticationState.Authenticated)
+                    if (args.Success && status.Status == AuthStatus.Ok)
                     {
                         _bootloader.GetVersionInformation(ReceivedFirmwareInformation);
                     }

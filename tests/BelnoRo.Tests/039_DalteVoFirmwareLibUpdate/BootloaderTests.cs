@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DalteVo.Firmware.LibFiles.Data;
+using DalteVo.Firmware.LibUpdate;
+using Xunit;
+
+namespace BelnoRo.Tests.LibUpdate
+{
+    public class BootloaderTests : IDisposable
+    {
+        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        private readonly byte[] _image = new byte[PlayedBootloader.ApplicationSize];
+        private readonly PlayedBootloader _device;
+
+        public BootloaderTests()
+        {
+            new Random(7).NextBytes(_image);
+            using (var writer = new BinaryWriter(File.Create(Path.Combine(_dir, "app.fwbin"))))
+            {
+                // the update file's header: version, name, VID, PID, hardware range, v1.0, no crypto header
+                writer.Write(1);
+                writer.Write("app");
+                writer.Write((ushort)0x42);
+                writer.Write((ushort)0x42);
+                writer.Write(new byte[] { 0, 0, 0, 9, 9, 9 });
+                writer.Write((ushort)0x0100);
+                writer.Write(0);
+                writer.Seek((int)FileInformation.FirmwareInfoBlockSize, SeekOrigin.Begin);
+                writer.Write(_image);
+            }
+            _device = new PlayedBootloader(_dir);
+            var read = new ManualResetEventSlim();
+            Assert.True(_device.GetVersionInformation((o, info, result) => read.Set()));
+            Assert.True(read.Wait(10000));
+        }
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        private static UpdateResult Run(Func<Action<UpdateResult, ResultInformation>, bool> start)
+        {
+            var done = new TaskCompletionSource<UpdateResult>();
+            Assert.True(start((result, info) => done.TrySetResult(result)));
+            Assert.True(done.Task.Wait(20000));
+            return done.Task.Result;
+        }
+
+        [Fact]
+        public void UpdateWritesTheWholeImage()
+        {
+            var file = _device.AvailableFirmwareFiles.Single();
+            Assert.Equal(UpdateResult.Success, Run(done => _device.Update(file, _device.CreateProgressMonitor("update"), done)));
+            Assert.Equal(_image, _device.Flash.Skip((int)PlayedBootloader.StartAddress));
+        }
+
+        [Fact]
+        public void UpdateFailsWhenTheDeviceRefusesToErase()
+        {
+            _device.RefusedCommand = 1;
+            Assert.Equal(UpdateResult.ProgrammingFailure, Run(done => _device.Update(_device.AvailableFirmwareFiles.Single(), null, done)));
+        }
+
+        [Fact]
+        public void DownloadReadsTheApplicationIntoAFile()
+        {
+            _image.CopyTo(_device.Flash, PlayedBootloader.StartAddress);
+            var target = Path.Combine(_dir, "read.bin");
+            Assert.Equal(UpdateResult.Success, Run(done => _device.Download(target, null, done)));
+            Assert.Equal(_image, File.ReadAllBytes(target + ".enc"));
+        }
+    }
+}
