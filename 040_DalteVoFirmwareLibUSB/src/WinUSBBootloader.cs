@@ -1,4 +1,3 @@
-using DalteVo.Firmware.LibFiles.Observables;
 using DalteVo.Firmware.LibFiles.WebData.Data.DeviceType.DeviceParameters;
 using DalteVo.Firmware.LibFiles.WebData.Data.DeviceType.ProgrammingParameters;
 using DalteVo.Firmware.LibUpdate;
