@@ -16,6 +16,8 @@ namespace BelnoRo.Text
       [XmlEnum(Name = "German")]
       Deutsch,
       [XmlEnum(Name = "Chinees")]
-      中国版
+      中国版,
+      [XmlEnum(Name = "Spanish")]
+      Spanish
    }
 }
