@@ -95,9 +95,8 @@ namespace BelnoRo.Core
                 // real count is treated as zero.
                 if (MustShowDemoDevices(showDemoDevices || _demoOnly, _demoOnly ? 0 : deviceCount))
                 {
-                    // demoOnly alone passes the check above, but demo devices still need
-                    // showDemoDevices to be true.
-                    if(showDemoDevices)
+                    // Demo devices show when asked for or in demo-only mode.
+                    if(showDemoDevices || _demoOnly)
                     {
                         deviceCount += ShowDemoDevices();
                     }
@@ -233,7 +232,7 @@ namespace BelnoRo.Core
         /// </summary>
         private static void DeviceInitialized(MeasurementDevice device, AuthenticationResult authenticationResult)
         {
-            if (authenticationResult == AuthenticationResult.Authenticated)
+            if (authenticationResult == AuthenticationResult.Successful)
             {
                 UninitializedDevices.TryRemove(device.DeviceInfo.DevicePath, out _);
                 _connectedDevices.AddOrUpdate(device.DeviceInfo.DevicePath, device, (key, old) => device);

@@ -198,9 +198,8 @@ namespace BelnoRo.Core
                 // Chip names are matched case-insensitively with invariant culture, and the first
                 // plugin listing the chip wins when several plugins support it.
                 var plugin = _BMSPlugins.First(p => p.SupportedChips.Any(s => string.Compare(s, chipname, true, CultureInfo.InvariantCulture) == 0));
-                // The selected plugin is switched to this chip's mode, and the same shared
-                // instance is returned, so a later lookup for a different chip changes the mode
-                // for every holder.
+                // The container creates a new plugin object on every lookup, so switching it to
+                // this chip's mode does not change the plugin of another holder.
                 plugin.UsingChipMode(chipname);
                 return plugin;
             }

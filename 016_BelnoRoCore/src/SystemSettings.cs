@@ -19,11 +19,11 @@ namespace BelnoRo.Core
         /// </summary>
         public static readonly TranslationUrl QuestionsAndAnswersUrl = new TranslationUrl("https://www.analyzer-vendor.example/{lang}/questions-and-answers/")
         {
-            Supported = new[] { Languages.English, Languages.Spanish, Languages.German },
+            Supported = new[] { Languages.English, Languages.Spanish, Languages.Deutsch },
         };
         public static readonly TranslationUrl SoftwareWelcomesPages = new TranslationUrl("http://welcome.analyzer-vendor.example/{lang}/analyzer3/")
         {
-            Supported = new[] { Languages.English, Languages.Spanish, Languages.German },
+            Supported = new[] { Languages.English, Languages.Spanish, Languages.Deutsch },
         };
 
         /// <summary>

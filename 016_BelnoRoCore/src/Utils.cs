@@ -186,7 +186,7 @@ namespace BelnoRo.Core
             return !Application.OpenForms[0].InvokeRequired;
         }
 
-        public static T Clone<T>(T source)
+        public static T Clone<T>(this T source)
         {
             // Only the static type T is checked. Members that are not serializable still throw
             // during Serialize.
@@ -407,6 +407,7 @@ namespace BelnoRo.Core
         }
 
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetAssemblyGuid()
         {
             // GetCallingAssembly refers to the assembly that calls this method, not to Utils.
@@ -427,6 +428,7 @@ namespace BelnoRo.Core
             return string.Empty;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetAssemblyVersion()
         {
             return Assembly.GetCallingAssembly().GetName().Version.ToString();
@@ -764,9 +766,9 @@ namespace BelnoRo.Core
             return thread;
         }
 
-        public static Thread StartGlobalThread(Action run, string name, bool background = true, ApartmentState apartment = ApartmentState.MTA)
+        public static Thread StartGlobalThread(Action run, string name, bool isBackground = true, ApartmentState apartment = ApartmentState.MTA)
         {
-            var thread = CreateGlobalThread(run, name, background, apartment);
+            var thread = CreateGlobalThread(run, name, isBackground, apartment);
 
             thread.Start();
 

@@ -61,7 +61,7 @@ namespace BelnoRo.Core.Atomics
         /// <summary>
         /// A volatile read means a delegate stored by another thread's Set is seen.
         /// </summary>
-        public Action Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Action);
+        public Action Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Action);
 
         #endregion Value capsulation
 
@@ -146,7 +146,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value capsulation
 
-        public Action<T, T1> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Action<T, T1>);
+        public Action<T, T1> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Action<T, T1>);
 
         #endregion Value capsulation
 
@@ -239,7 +239,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value capsulation
 
-        public Action<T, T1, T2> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Action<T, T1, T2>);
+        public Action<T, T1, T2> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Action<T, T1, T2>);
 
         #endregion Value capsulation
 
@@ -331,7 +331,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value capsulation
 
-        public Action<T, T1, T2, T3> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Action<T, T1, T2, T3>);
+        public Action<T, T1, T2, T3> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Action<T, T1, T2, T3>);
 
         #endregion Value capsulation
 

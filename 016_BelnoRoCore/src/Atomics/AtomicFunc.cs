@@ -52,7 +52,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value access
 
-        public Func<T> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Func<T>);
+        public Func<T> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Func<T>);
 
         public bool HasValue => Value != null;
 
@@ -160,7 +160,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value access
 
-        public Func<T1, T> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Func<T1, T>);
+        public Func<T1, T> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Func<T1, T>);
 
         public bool HasValue => Value != null;
 
@@ -262,7 +262,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value access
 
-        public Func<T1, T2, T> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Func<T1, T2, T>);
+        public Func<T1, T2, T> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Func<T1, T2, T>);
 
         public bool HasValue => Value != null;
 
@@ -364,7 +364,7 @@ namespace BelnoRo.Core.Atomics
 
         #region Value access
 
-        public Func<T1, T2, T3, T> Value => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as Func<T1, T2, T3, T>);
+        public Func<T1, T2, T3, T> Value => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as Func<T1, T2, T3, T>);
 
         public bool HasValue => Value != null;
 

@@ -30,7 +30,7 @@ namespace BelnoRo.Core.Atomics
         public T Value
         {
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
-            get => CpuAbstraction.BusSync(this, () => Thread.VolatileRead(ref _value) as T);
+            get => CpuAbstraction.BusSync(this, () => Volatile.Read(ref _value) as T);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

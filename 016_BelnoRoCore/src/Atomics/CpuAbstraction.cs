@@ -24,11 +24,19 @@ namespace BelnoRo.Core.Atomics
             {
                 var nr = 0;
 
-                using var win32Proc = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
-                // Sums NumberOfProcessors over every returned Win32_ComputerSystem instance;
-                // int.Parse throws if the property is missing or not numeric.
-                foreach (var item in win32Proc.Get())
-                    nr += int.Parse(item["NumberOfProcessors"].ToString());
+                try
+                {
+                    using var win32Proc = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
+                    // Sums NumberOfProcessors over every returned Win32_ComputerSystem instance;
+                    // int.Parse throws if the property is missing or not numeric.
+                    foreach (var item in win32Proc.Get())
+                        nr += int.Parse(item["NumberOfProcessors"].ToString());
+                }
+                catch (NotImplementedException)
+                {
+                    // No WMI (Mono): the processor count of the runtime.
+                    nr = Environment.ProcessorCount;
+                }
 
                 NumberOfPhysicalCpus = nr;
             }

@@ -247,7 +247,7 @@ namespace BelnoRo.Core.Communication
 
             // With no response (timeout or invalid input) the transaction counts as dropped. With
             // a NAK'ed response it is delivered and counted as failed.
-            if (response == null)
+            if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(response, default(T)))
             {
                 Statistics.DroppedItems.Increment();
                 SendFailedResponse(false);

@@ -285,10 +285,10 @@ namespace BelnoRo.Core.Data
 			// and reads back as 12.345.
 			IDictionary<string, ISQLDataDescription> tableLayout = new Dictionary<string, ISQLDataDescription>
 				{
-					{FieldID, new SQLDataDescription(typeof(int), withIndex: false, primaryKey: true, autoIncrement: true)},
-					{FieldTimeMS,new SQLDataDescription(typeof(ulong),withIndex: false)},
-					{FieldVBat,new SQLDataDescription(typeof(int),withIndex: false)},
-					{FieldChargeCurrent,new SQLDataDescription(typeof(int),withIndex: false)}
+					{FieldID, new SQLDataDescription(typeof(int), canBeNull: false, primaryKey: true, autoIncrement: true)},
+					{FieldTimeMS,new SQLDataDescription(typeof(ulong),canBeNull: false)},
+					{FieldVBat,new SQLDataDescription(typeof(int),canBeNull: false)},
+					{FieldChargeCurrent,new SQLDataDescription(typeof(int),canBeNull: false)}
 				};
 
 			return tableLayout;

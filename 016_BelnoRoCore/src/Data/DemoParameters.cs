@@ -7,7 +7,7 @@ namespace BelnoRo.Core.Data
 	public class DemoParameters
 	{
 		public DemoParameters()
-			: this(10, 42, 36, 2, 29.4, 175)
+			: this(10, 29.4, 36, 2, 42, 175)
 		{
 		}
 

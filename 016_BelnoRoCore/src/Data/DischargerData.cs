@@ -363,12 +363,12 @@ namespace BelnoRo.Core.Data
 			// temperature, steer current and the other voltages are not.
 			IDictionary<string, ISQLDataDescription> tableLayout = new Dictionary<string, ISQLDataDescription>
 				{
-					{FieldID, new SQLDataDescription(typeof(int), withIndex: false, primaryKey: true, autoIncrement: true)},
-					{FieldTimeMS,new SQLDataDescription(typeof(ulong),withIndex:false)},
-					{FieldVBatUnLoad,new SQLDataDescription(typeof(int),withIndex: false)},
-					{FieldVBatLoad,new SQLDataDescription(typeof(int),withIndex: false)},
-					{FieldDischargeCurrent,new SQLDataDescription(typeof(int),withIndex: false)},
-					{FieldImpedance,new SQLDataDescription(typeof(int),withIndex: false)}
+					{FieldID, new SQLDataDescription(typeof(int), canBeNull: false, primaryKey: true, autoIncrement: true)},
+					{FieldTimeMS,new SQLDataDescription(typeof(ulong),canBeNull: false)},
+					{FieldVBatUnLoad,new SQLDataDescription(typeof(int),canBeNull: false)},
+					{FieldVBatLoad,new SQLDataDescription(typeof(int),canBeNull: false)},
+					{FieldDischargeCurrent,new SQLDataDescription(typeof(int),canBeNull: false)},
+					{FieldImpedance,new SQLDataDescription(typeof(int),canBeNull: false)}
 				};
 
 			return tableLayout;

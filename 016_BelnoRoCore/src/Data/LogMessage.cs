@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
+using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Measurements;
 
 namespace BelnoRo.Core.Data

@@ -87,10 +87,10 @@ namespace BelnoRo.Core.Data
 		{
 			return new Dictionary<string, ISQLDataDescription>
 			{
-				{ FieldID, new SQLDataDescription(typeof(int), or:false, primary: true, autoIncrement: true) },
-				{ FieldTimeMS, new SQLDataDescription(typeof(ulong), or:false) },
-				{ FieldGUID, new SQLDataDescription(typeof(string), or: false)},
-				{ FieldData, new SQLDataDescription(typeof(string), or: false)}
+				{ FieldID, new SQLDataDescription(typeof(int), canBeNull: false, primaryKey: true, autoIncrement: true) },
+				{ FieldTimeMS, new SQLDataDescription(typeof(ulong), canBeNull: false) },
+				{ FieldGUID, new SQLDataDescription(typeof(string), canBeNull: false)},
+				{ FieldData, new SQLDataDescription(typeof(string), canBeNull: false)}
 			};
 		}
 

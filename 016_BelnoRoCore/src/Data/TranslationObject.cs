@@ -74,7 +74,6 @@ namespace BelnoRo.Core.Data
 				case TranslationFormat.lang:
 					return ietf.ToLowerInvariant();
 
-				case TranslationFormat.LangOrDefault:
 				default:
 					return ietf;
 			}
@@ -83,7 +82,7 @@ namespace BelnoRo.Core.Data
 		/// <summary>
 		/// Replace swaps every copy of the token, not only the first.
 		/// </summary>
-		public string Default => this.FormatString.Replace(this.LanguageTag, this.LanguageString(Languages.EnglishUnitedStates));
+		public string Default => this.FormatString.Replace(this.LanguageTag, this.LanguageString(Languages.English));
 
 		public string Localizable(Languages lang) => this.FormatString.Replace(this.LanguageTag, this.LanguageString(lang));
 

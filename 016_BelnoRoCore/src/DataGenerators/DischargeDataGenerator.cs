@@ -1,5 +1,4 @@
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Emulators;
 using BelnoRo.Core.Helpers;
 using BelnoRo.Core.Logging;
 using System;

@@ -69,6 +69,11 @@ namespace BelnoRo.Core.Devices
         /// All OK, but requires update.
         /// </summary>
         Updated,
+
+        /// <summary>
+        /// The device has no authentication, such as a bootloader in DFU mode.
+        /// </summary>
+        NotApplicable,
     }
 
     /// <summary>
@@ -94,6 +99,11 @@ namespace BelnoRo.Core.Devices
         /// <summary>
         /// Device is professional version without limitations.
         /// </summary>
-        ProfessionalDevice
+        ProfessionalDevice,
+
+        /// <summary>
+        /// The device has no validity, such as a bootloader in DFU mode.
+        /// </summary>
+        NotApplicable
     }
 }

@@ -7,6 +7,11 @@ namespace BelnoRo.Core.Devices
     public enum DischargerVersion
     {
         /// <summary>
+        /// No discharger attached (its supply rail is missing).
+        /// </summary>
+        None = -2,
+
+        /// <summary>
         /// Failed to detect version.
         /// </summary>
         Error = -1,
@@ -35,6 +40,16 @@ namespace BelnoRo.Core.Devices
         /// Version 3.8.
         /// </summary>
         V4 = 4,
+
+        /// <summary>
+        /// A discharger detected by its 3 V supply rail.
+        /// </summary>
+        Discharger = 100,
+
+        /// <summary>
+        /// A discharger detected by its 5 V supply rail.
+        /// </summary>
+        SuperDischarger = 101,
 
         /// <summary>
         /// Depicts a demo device.

@@ -1,7 +1,5 @@
 #region + Imports +
 
-using BelnoRo.Core.Exceptions;
-using BelnoRo.Core.Helper;
 
 #endregion
 

@@ -1,8 +1,6 @@
 #region + Imports +
 
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Exceptions;
-using BelnoRo.Core.Helper;
 using System;
 
 #endregion

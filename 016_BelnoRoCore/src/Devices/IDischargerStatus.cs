@@ -2,8 +2,6 @@
 
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices.Inverters;
-using BelnoRo.Core.Exceptions;
-using BelnoRo.Core.Helper;
 using System;
 
 #endregion

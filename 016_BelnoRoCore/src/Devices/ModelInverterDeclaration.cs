@@ -2,7 +2,6 @@
 
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Serialize;
 using System;
 
 #endregion

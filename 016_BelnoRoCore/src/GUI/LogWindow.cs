@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Windows;
-using BelnoRo.Text.Utils;
 
 namespace BelnoRo.Core.GUI
 {

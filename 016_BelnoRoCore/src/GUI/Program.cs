@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Measurements;
-using BelnoRo.Core.Measurements.Bootloader;
 
 namespace BelnoRo.Core.GUI
 {

@@ -20,5 +20,8 @@ namespace BelnoRo.Core.Logic
 		MODE_PRE_CHARGE = DO_DISCHARGE | DO_PRE_CHARGE,
 		MODE_POST_CHARGE = DO_DISCHARGE | DO_POST_CHARGE,
 		MODE_FULL = DO_DISCHARGE | DO_PRE_CHARGE | DO_POST_CHARGE,
+		EndVoltageTestingEnabled = 1 << 3,
+		ConformanceTestingEnabled = 1 << 4,
+		DieselGeneratorTestingEnabled = 1 << 5,
 	}
 }

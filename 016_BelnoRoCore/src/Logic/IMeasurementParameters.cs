@@ -1,4 +1,3 @@
-using BindToListView;
 using System.ComponentModel;
 
 namespace BelnoRo.Core.Logic

@@ -36,5 +36,10 @@ namespace BelnoRo.Core.Measurements
 		Stopped,
 
 		Disconnected,
+
+		/// <summary>
+		/// The inverter reported an error that ends the discharge.
+		/// </summary>
+		InverterError,
 	}
 }

@@ -142,7 +142,7 @@ namespace BelnoRo.Core.USB
 
                 // A missing path means the device was unplugged, so disconnected is set and an
                 // IOException is thrown instead of a HidDeviceException.
-                if (((long) error).IsErrorCode(Win32ErrorCodes.ERROR_FILE_NOT_FOUND))
+                if (error.IsErrorCode(Win32ErrorCodes.ERROR_FILE_NOT_FOUND))
                 {
                     disconnected = true;
                     throw new IOException($"Failed to create device file after retrying: Win32ErrorCode={ (Win32ErrorCodes) error}");

@@ -278,7 +278,7 @@ namespace BelnoRo.Core.USB
                     {
                         // A sharing violation on a path we already know means our own open handle
                         // blocks it. The device is kept as UsedByUs instead of being reported.
-                        if (enumerateOnly && (error == Win32ErrorCodes.ERROR_SHARING_VIOLATION) && _currentDevices.Any(d => d.DevicePath == strDevicePath))
+                        if (enumerateOnly && (error == (int)Win32ErrorCodes.ERROR_SHARING_VIOLATION) && _currentDevices.Any(d => d.DevicePath == strDevicePath))
                         {
                             deviceInfo.UsedByUs = true;
                             return true;
@@ -300,7 +300,7 @@ namespace BelnoRo.Core.USB
                     text.Append(StringifyWindowsErrorCode(error));
 
                     // File-not-found is only logged and not shown to the user.
-                    if (error != Win32ErrorCodes.ERROR_FILE_NOT_FOUND)
+                    if (error != (int)Win32ErrorCodes.ERROR_FILE_NOT_FOUND)
                     {
                         UserInteractions.TrySendMessage(MessageType.Error,
                             text.ToString(), Strings.FailedToOpenDeviceTitle, true);

@@ -63,6 +63,18 @@ namespace BelnoRo.Core.Windows
                 // returns.
                 DoExpandExceptions();
             }
+            else if (!(_thread?.IsAlive ?? false)) {
+                _thread = Utils.StartGlobalThread(ShowExceptionForms, "Exception Reporter", true, ApartmentState.STA);
+            }
+        }
+
+        private static void ShowExceptionForms()
+        {
+            // A dialog closed to take in later exceptions is shown again with the longer list.
+            do {
+                TryShowExceptionForm();
+            } while (_noClearList);
+            _reporter = null;
         }
 
         private static void DoExpandExceptions()

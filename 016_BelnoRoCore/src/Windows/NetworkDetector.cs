@@ -17,12 +17,13 @@ namespace BelnoRo.Core.Windows
         }
 
         /// <summary>
-        /// As written this always returns true, so IsComputer depends only on the machine name.
+        /// True unless the customer view is forced; no network test is made, so without the force
+        /// IsComputer depends only on the machine name.
         /// </summary>
         private static bool CheckRunningAtHome()
         {
             try {
-                return true;
+                return !ForceCustomerExperience;
             } catch (Exception ex) {
                 Logger.Log(Source.Global, ex, "failed home check");
                 return false;

@@ -224,10 +224,10 @@ namespace BelnoRo.Core.Data.Dynamics
 		{
 			return new Dictionary<string, ISQLDataDescription>
 			{
-				{ FieldID, new SQLDataDescription(typeof(int), or:false, primary: true, autoIncrement: true) },
-				{ FieldDynamicID, new SQLDataDescription(typeof(int), or:false) },
-				{ FieldXValue, new SQLDataDescription(typeof(int), or:false) },
-				{ FieldYValue, new SQLDataDescription(typeof(int), or:false) }
+				{ FieldID, new SQLDataDescription(typeof(int), canBeNull: false, primaryKey: true, autoIncrement: true) },
+				{ FieldDynamicID, new SQLDataDescription(typeof(int), canBeNull: false) },
+				{ FieldXValue, new SQLDataDescription(typeof(int), canBeNull: false) },
+				{ FieldYValue, new SQLDataDescription(typeof(int), canBeNull: false) }
 			};
 		}
 

@@ -3,11 +3,16 @@ using System;
 namespace BelnoRo.Core.Data.Dynamics
 {
     /// <summary>
-    /// Explicit numbering, 0 to 13; these values may be stored with dynamic descriptions, so keep
-    /// them fixed.
+    /// Explicit numbering; these values may be stored with dynamic descriptions, so keep them
+    /// fixed.
     /// </summary>
     public enum DynamicDataTypes: int
     {
+        /// <summary>
+        /// No unit; never stored.
+        /// </summary>
+        None = -1,
+
         /// <summary>
         /// Elapsed time, kept apart from TimeStamp, an absolute point in time.
         /// </summary>
@@ -48,6 +53,16 @@ namespace BelnoRo.Core.Data.Dynamics
         /// <summary>
         /// The dynamic data should be displayed as %.
         /// </summary>
-        Percentage = 13
+        Percentage = 13,
+
+        /// <summary>
+        /// Power in watts, the unit of a profile configured by motor power.
+        /// </summary>
+        Power = 14,
+
+        /// <summary>
+        /// The highest temperature a BMS allows while charging.
+        /// </summary>
+        ChargeModeTempLimit = 15
     }
 }

@@ -4,6 +4,11 @@ namespace BelnoRo.Core.Devices.Channels.BMS
 {
 	public class BMSChannelConfiguration
 	{
+		/// <summary>
+		/// I2C with repeated start, the Smart Battery bus read.
+		/// </summary>
+		public const BMSModeRegister DefaultModeRegister = BMSModeRegister.I2CUseRestart;
+
 		public BMSModeRegister Mode { get; set; }
 		public byte Address { get; set; }
 		/// <summary>

@@ -92,6 +92,21 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         /// </summary>
         Overrun = 17,
 
+        /// <summary>
+        /// Returned if the packet error code (PEC) of a response does not match.
+        /// </summary>
+        PecError = 18,
+
+        /// <summary>
+        /// Returned if only some of several requested registers matched.
+        /// </summary>
+        MultipleRegisterPartiallyMatched = 19,
+
+        /// <summary>
+        /// Returned if the device rejected the command.
+        /// </summary>
+        Return_CommandRejected = 20,
+
 
         /// <summary>
         /// Returned if a communication timeout has occurred.

@@ -21,4 +21,11 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         void NotifyChanged(IBmsRegister<T> reg);
         void NotifyChanged(IRegisterSet regset);
     }
+
+    /// <summary>
+    /// A device reached through Smart Battery registers.
+    /// </summary>
+    public interface IParentDevice : IParentDevice<ISBSResponse, ISbsRegister>
+    {
+    }
 }

@@ -1,0 +1,19 @@
+using System.Text;
+using BelnoRo.Core.Checksums;
+using Xunit;
+
+namespace BelnoRo.Tests.Core
+{
+    public class ChecksumTests
+    {
+        private static readonly byte[] Check = Encoding.ASCII.GetBytes("123456789");
+
+        [Fact]
+        public void CrcsGiveTheCatalogueCheckValues()
+        {
+            Assert.Equal(0xF4, new ChecksumCRC8().CalculateStd(Check));
+            Assert.Equal(0xBB3D, new ChecksumCRC16(ChecksumCRC16.PolynominalStandard).CalculateStd(Check));
+            Assert.Equal(0xCBF43926u, new ChecksumCRC32(ChecksumCRC32.PolynomialStandard).CalculateStd(Check));
+        }
+    }
+}
