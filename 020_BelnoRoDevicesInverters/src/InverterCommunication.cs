@@ -34,7 +34,7 @@ namespace BelnoRo.Devices.Inverters
 		/// <param name="retryCount">The retry count.</param>
 		/// <param name="timeoutTime">The timeout time.</param>
 		/// <param name="comm">The comm.</param>
-		public InverterCommunication(int retryCount, int timeoutTime, IInverterComm comm) : base(retryCount, timeoutTime, 10, comm, Source.Inverter) { }
+		public InverterCommunication(int retryCount, int timeoutTime, IInverterComm comm) : base(retryCount, timeoutTime, 10, comm, Source.InverterCommunication) { }
 
 		/// <summary>
 		/// Sends the command.
@@ -318,7 +318,7 @@ namespace BelnoRo.Devices.Inverters
 			bool isSanit = false;
 			if (packet.Classification == DischargerCommType.Response)
 				isSanit = (CurrentTransaction == null && nullIsValid) || (CurrentTransaction != null && CurrentTransaction.PacketID == packet.PacketID);
-			else if (packet.Classification == DischargerCommType.AsynchronousResponse)
+			else if (packet.Classification == DischargerCommType.AsyncStatus)
 				return true;
 
 			if (isSanit)
@@ -337,7 +337,7 @@ namespace BelnoRo.Devices.Inverters
 				respString = Utils.ToAsciiArray(packet.Data, ":", "X2");
 			// Dropped packets are only logged as warnings; nothing is retried or handed to a
 			// callback.
-			Iface.LogWarning(Source.Inverter, $"Dropped inverter packet {packet.PacketID} because we expected {CurrentTransaction?.PacketID.ToString() ?? "no communication"}" + "\r\n\tcommand:  " + cmdString + "\r\n\tresponse: " + respString);
+			Iface.LogWarning(Source.InverterCommunication, $"Dropped inverter packet {packet.PacketID} because we expected {CurrentTransaction?.PacketID.ToString() ?? "no communication"}" + "\r\n\tcommand:  " + cmdString + "\r\n\tresponse: " + respString);
 
 			return false;
 		}

@@ -103,12 +103,12 @@ namespace BelnoRo.Devices.Inverters
 					_callback.Invoke(this, response);
 				else
 				{
-					if (AllowedToLog) iface.Iface.LogDebug(Source.Inverter, "No callback for inverter call");
+					if (AllowedToLog) iface.Iface.LogDebug(Source.InverterCommunication, "No callback for inverter call");
 				}
 			}
 			catch (Exception ex)
 			{
-				iface.Iface.LogDebug(Source.Inverter, "Inverter Response Processing: " + ex.Message);
+				iface.Iface.LogDebug(Source.InverterCommunication, "Inverter Response Processing: " + ex.Message);
 			}
 		}
 

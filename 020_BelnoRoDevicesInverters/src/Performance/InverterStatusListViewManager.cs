@@ -75,13 +75,13 @@ namespace BelnoRo.Devices.Inverters.Performance
                         () => Device.LastInverterStatus?.TemperaturePercentage ?? -1, "{0:0}"),
                     new SynchronizedStatsListViewItem<ErrorCode>(
                         "Error Code",
-                        () => Device.LastInverterStatus?.ErrorCode ?? ErrorCode.UnknownInvalidDataReceived),
+                        () => Device.LastInverterStatus?.ErrorCode ?? ErrorCode.Offline),
                     new SynchronizedStatsListViewItem<InverterStatus>(
                         "Inverter Status",
                         () => Device.LastInverterStatus?.LastErrorStatus ?? (InverterStatus)Int32.MinValue),
                     new SynchronizedStatsListViewItem<InverterResetCause>(
                         "Reset Cause",
-                        () => Device.LastInverterStatus?.ResetCause ?? InverterResetCause.UnsupportedOnBA500)
+                        () => Device.LastInverterStatus?.ResetCause ?? InverterResetCause.Offline)
                 });
             }
             else if (version == DischargerVersion.V4)
@@ -177,7 +177,7 @@ namespace BelnoRo.Devices.Inverters.Performance
                         }),
                     new SynchronizedStatsListViewItem<ErrorCode>(
                         "Error Code",
-                        () => ((DischargeStatus)Device.LastInverterStatus)?.ErrorCode ?? ErrorCode.UnknownInvalidDataReceived),
+                        () => ((DischargeStatus)Device.LastInverterStatus)?.ErrorCode ?? ErrorCode.Offline),
                     new SynchronizedStatsListViewItem<InverterStatus>(
                         "Inverter Status",
                         () => ((DischargeStatus)Device.LastInverterStatus)?.LastErrorStatus ?? (InverterStatus)Int32.MinValue)

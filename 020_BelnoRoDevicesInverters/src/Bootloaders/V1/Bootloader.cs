@@ -179,14 +179,14 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
         internal void JumpToBootloader()
         {
             // The response is discarded.
-            _comm.SendCommand(CmdJumpToBootloader, (o, status) => { });
+            _comm.SendCommand(CmdJumpToBootloader, (object o, IDischargerStatus status) => { });
             // This short pause gives the device time to switch before the next command is sent.
             Thread.Sleep(25);
         }
 
         internal void JumpToApplication()
         {
-            _comm.SendCommand(CmdStartApplication, (o, status) => { });
+            _comm.SendCommand(CmdStartApplication, (object o, IDischargerStatus status) => { });
             Thread.Sleep(25);
         }
     }

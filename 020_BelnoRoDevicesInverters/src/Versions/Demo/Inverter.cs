@@ -2,12 +2,9 @@ using System;
 using System.Threading;
 using BelnoRo.Core;
 using BelnoRo.Core.Atomics;
-using BelnoRo.Core.Communication.Interfaces;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Logging;
-using BelnoRo.Core.Testing;
 using BelnoRo.Text;
-using BelnoRo.Core.Devices.Authentication;
 using BelnoRo.Core.Devices.Drivers;
 using BelnoRo.Core.LowLevelInterface;
 
@@ -35,7 +32,7 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
     /// <summary>
     /// Holds the claiming channel; compare-and-set makes claim and release atomic across threads.
     /// </summary>
-    private readonly AtomicEnum<Channel> _usedChannel = new AtomicEnum<Channel>( Channel.Unused );
+    private readonly AtomicEnum<Channel> _usedChannel = new AtomicEnum<Channel>( Channel.None );
 
     public DischargerVersion DischargerVersion => DischargerVersion.Demo;
 
@@ -46,8 +43,7 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
       _comm = comm;
       // A demo device starts online, so the first Offline call takes effect.
       IsOnline = true;
-      UsedChannel = Channel.Unused;
-      Logger.Debug( Source.DemoInverter, "Create new demo instance" );
+      Logger.Debug( Source.InverterCommunication, "Create new demo instance" );
       var dischargeStatus = Responses.DischargeStatus.Create();
       Temperature = dischargeStatus.Temperature;
       TemperaturePercentage = dischargeStatus.TemperaturePercentage;
@@ -93,12 +89,12 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
     #region Used / Busy / Free
 
     /// <summary>
-    /// Succeeds only while unclaimed: stores channel when the current value is Unused. A second
+    /// Succeeds only while unclaimed: stores channel when the current value is None. A second
     /// claim fails until release.
     /// </summary>
     public bool ClaimDischarger( Channel channel )
     {
-      return _usedChannel.Set( channel, Channel.Unused );
+      return _usedChannel.Set( channel, Channel.None );
     }
 
     /// <summary>
@@ -106,14 +102,13 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
     /// </summary>
     public bool ReleaseDischarger( Channel channel )
     {
-      return _usedChannel.Set( Channel.Unused, channel );
+      return _usedChannel.Set( Channel.None, channel );
     }
 
     /// <summary>
-    /// Getter-only and assigned Unused in the constructor; it never follows _usedChannel, so IsUsed
-    /// and IsFree report free even after a claim.
+    /// Follows the claim, so IsUsed and IsFree tell whether a channel holds the inverter.
     /// </summary>
-    public Channel UsedChannel { get; }
+    public Channel UsedChannel => _usedChannel.Value;
 
     #endregion
 
@@ -153,7 +148,7 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
       valid.Validate();
       _inverterValidated = valid;
       // The callback always runs on another thread, never before Authenticate returns.
-      DelayedCallCallback( () => { valid( AuthenticationResult.Authenticated ); } );
+      DelayedCallCallback( () => { valid( AuthenticationResult.Successful ); } );
     }
 
     #endregion
@@ -261,9 +256,9 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo
 
     #region State
 
-    public bool IsUsed => UsedChannel != Channel.Unused;
+    public bool IsUsed => UsedChannel != Channel.None;
 
-    public bool IsFree => UsedChannel == Channel.Unused;
+    public bool IsFree => UsedChannel == Channel.None;
 
     public bool IsOnline { get; set; }
 

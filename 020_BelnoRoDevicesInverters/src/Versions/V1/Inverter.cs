@@ -3,11 +3,8 @@ using BelnoRo.Core.Atomics;
 using BelnoRo.Core.Communication;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Drivers;
-using BelnoRo.Core.Licensing;
 using BelnoRo.Core.LowLevelInterface;
 using BelnoRo.Core.Logging;
-using BelnoRo.Core.Script;
-using BelnoRo.Core.Settings;
 using BelnoRo.Devices.Inverters.Versions.V1.Responses;
 using BelnoRo.Text;
 
@@ -111,24 +108,24 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 
 			// Reached only when no offset parsed; ex holds the last parse failure, or null if none
 			// threw.
-			_comm.Iface.LogWarning(Source.InverterControl, $"Last command ({LastCommand}) generated error ({Logger.FormatException(ex ?? new DebugException("No exception set"))})");
+			_comm.Iface.LogWarning(Source.InverterCommunication, $"Last command ({LastCommand}) generated error ({Logger.FormatException(ex ?? new DebugException("No exception set"))})");
 			_comm.InvalidResponseReceived();
 		}
 
 		private bool ParseDischargeResponse(string response, ref Exception ex) {
 			try {
-				_comm.Iface.LogDebug(Source.InverterControl, " ###### Received from Inverter: {0}", response);
+				_comm.Iface.LogDebug(Source.InverterCommunication, " ###### Received from Inverter: {0}", response);
 
 				string message;
 
 				var responseType = InverterResponse.ValidateResponse(response, out message);
 
 				switch (responseType) {
-					case InverterResponseType.Status:
+					case InverterResponseType.StatusResponse:
 						return ProcessInverterStatusResponse(message);
-					case InverterResponseType.Version:
+					case InverterResponseType.VersionResponse:
 						return ProcessInverterVersionResponse(message);
-					case InverterResponseType.BootLoader:
+					case InverterResponseType.BootloaderResponse:
 						return ProcessBootloaderVersionResponse(response, message);
 					case InverterResponseType.DebugLine:
 						return ProcessDebugLineEvent(message);
@@ -147,12 +144,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 		private bool ProcessInverterStatusResponse(string message) {
 			var status = DischargeStatus.ParseInverterResponse(_comm.Iface, Version, message);
 			if (status.Valid) {
-				_comm.Device.LogWarning(Source.InverterControl, $"inverter status received for debugging purposes: {status}");
-				if (_lastStatus == null) _comm.Device.LogWarning(Source.InverterControl, $"First inverter status received during this run: {status}");
+				_comm.Device.LogWarning(Source.InverterCommunication, $"inverter status received for debugging purposes: {status}");
+				if (_lastStatus == null) _comm.Device.LogWarning(Source.InverterCommunication, $"First inverter status received during this run: {status}");
 				if (_lastStatus != null) {
 					if (status.HasError != _lastStatus.HasError || status.ResetCause != _lastStatus.ResetCause ||
 					    status.LastErrorStatus != _lastStatus.LastErrorStatus || status.ErrorCode != _lastStatus.ErrorCode) {
-						_comm.Device.LogWarning(Source.InverterControl, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
+						_comm.Device.LogWarning(Source.InverterCommunication, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
 					}
 				}
 				_lastStatus = status;
@@ -258,14 +255,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 			// than leaving the callback waiting.
 			if (!GetVersion(gotDischargerVersion)) {
 				_comm.Iface.LogDebug(Source.Authentication, "Can't get inverter status");
-				SendValidationResult(AuthenticationResult.OK);
+				SendValidationResult(AuthenticationResult.Successful);
 				return;
 			}
 			_comm.Iface.LogDebug(Source.Authentication, "Get inverter version");
 		}
 
 		private void gotDischargerVersion(object sender, IDischargerVersion version) {
-			var result = AuthenticationResult.OK;
+			var result = AuthenticationResult.Successful;
 
 			setVersion(sender, version);
 
@@ -283,12 +280,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 				SendValidationError($"Found invalid inverter firmware, " +
 									$"required: '{_comm.Iface.DeviceTypeString}' " +
 									$"found '{version.InverterType}'");
-					result = AuthenticationResult.InvalidDeviceType;
+					result = AuthenticationResult.InvalidInverterForDevice;
 			} else if (!_comm.Iface.AllowedInverter.HardwareVersion.Any(v => v == version.HardwareVersion)) {
 					SendValidationError($"Found valid inverter hardware, " +
 										$"required: '{_comm.Iface.AllowedInverter.HardwareVersion}' " +
 										$"found '{version.HardwareVersion.Major}'");
-					result = AuthenticationResult.InvalidHardwareType;
+					result = AuthenticationResult.InvalidInverterHardwareVersion;
 			} else if (_comm.Iface.DischargerVersion == DischargerVersion.None) {
 				SendValidationError(Utils.Format(Strings.InverterPSUReadoutInvalid, _comm.Iface.ScannedSerial));
 			} else {
@@ -309,14 +306,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 		}
 
 		private bool IsValidDischargerDevice(IDischargerVersion dv, out AuthenticationResult result) {
-			result = AuthenticationResult.OK;
+			result = AuthenticationResult.Successful;
 			try {
 				// Inverter test device firmware
 				if (Version.Major == 4) return true;
 
 				// Firmware must match a listed version and one of that version's listed checksums.
 				if (!_comm.Iface.AllowedInverterVersions.Any(s => s.Version == dv.FirmwareVersion && s.Checksums.Contains(dv.CheckSum))) {
-					result = AuthenticationResult.InvalidFirmware;
+					result = AuthenticationResult.InvalidInverterVersion;
 					return false;
 				}
 			}
@@ -365,13 +362,13 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 		public bool FanControl(FanAction action, Action<object, IDischargerStatus> callback) {
 			var cmd = "f";
 			switch (action) {
-				case FanAction.On:
+				case FanAction.ForceOn:
 					cmd += "1";
 					break;
-				case FanAction.Auto:
+				case FanAction.NormalOperation:
 					// Plain "f" with no digit selects automatic fan control.
 					break;
-				case FanAction.Off:
+				case FanAction.ForceOff:
 					cmd += "0";
 					break;
 				default:
@@ -424,7 +421,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 		}
 
 		#region IDischarger extended
-		public DischargerVersion DischargerVersion => DischargerVersion.Version1;
+		public DischargerVersion DischargerVersion => DischargerVersion.V1;
 
 		public IDischargerBootloader LastBootloaderResponse { get; private set; }
 		public IDischargerStatus LastStatus { get; private set; }

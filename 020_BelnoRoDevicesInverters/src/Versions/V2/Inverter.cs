@@ -95,16 +95,16 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 		{
 			try
 			{
-				_comm.Iface.LogDebug(Source.BasicIo, " ###### Received from Inverter: {0}", response);
+				_comm.Iface.LogDebug(Source.InverterCommunication, " ###### Received from Inverter: {0}", response);
 				
 				string message;
 				switch (InverterResponse.ValidateResponse(response, out message))
 				{
-					case InverterResponseType.Status:
+					case InverterResponseType.StatusResponse:
 						ProcessInverterStatusResponse(message); break;
-					case InverterResponseType.Version:
+					case InverterResponseType.VersionResponse:
 						ProcessInverterVersionResponse(message); break;
-					case InverterResponseType.Bootloader:
+					case InverterResponseType.BootloaderResponse:
 						ProcessBootloaderVersionResponse(response, message); break;
 					case InverterResponseType.DebugLine:
 						ProcessDebugLineEvent(message); break;
@@ -114,7 +114,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 			}
 			catch(Exception ex)
 			{
-				_comm.Iface.LogWarning(Source.BasicIo, "Last command (" + _lastCommand + ") generated error (" + ex.Message + ")");
+				_comm.Iface.LogWarning(Source.InverterCommunication, "Last command (" + _lastCommand + ") generated error (" + ex.Message + ")");
 				_comm.InvalidResponseReceived();
 			}
 		}
@@ -125,12 +125,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 			if (status.Valid)
 			{
 				if (_lastStatus == null)
-					_comm.Device.LogWarning(Source.BasicIo, "First inverter status received during this run: {0}", status);
+					_comm.Device.LogWarning(Source.InverterCommunication, "First inverter status received during this run: {0}", status);
 				else if (status.HasError != _lastStatus.HasError ||
 					status.ResetCause != _lastStatus.ResetCause ||
 					status.LastErrorStatus != _lastStatus.LastErrorStatus ||
 					status.ErrorCode != _lastStatus.ErrorCode)
-					_comm.Device.LogWarning(Source.BasicIo, "Inverter has changed important status field from:\r\n..: {0}\r\nTo: {1}", _lastStatus, status);
+					_comm.Device.LogWarning(Source.InverterCommunication, "Inverter has changed important status field from:\r\n..: {0}\r\nTo: {1}", _lastStatus, status);
 
 				_lastStatus = status;
 
@@ -217,7 +217,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 		private void TryGetInverterStatus()
 		{
 			GetStatus(gotDischargerStatus);
-			_comm.Iface.LogDebug(Source.Validation, "Get inverter status");
+			_comm.Iface.LogDebug(Source.Authentication, "Get inverter status");
 		}
 
 		private void gotDischargerStatus(object sender, IDischargerStatus status)
@@ -227,7 +227,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 				_checkedInverterBootloader = true;
 				if (!LastBootloaderResponse.ValidFuses)
 				{
-					UserInteractions.TrySendMessage(MessageType.RevertSettings, "Invalid Fuse Settings on the Inverter.\n" +
+					UserInteractions.TrySendMessage(MessageType.Error, "Invalid Fuse Settings on the Inverter.\n" +
 						"Received: " + BitConverter.ToString(LastBootloaderResponse.Fuses) + 
 						"\nExpected: " + BitConverter.ToString(BootloaderVersionResponse.RequiredFuseBits), 
 						"Invalid Inverter Configuration", true);
@@ -272,12 +272,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 		{
 			if (GetVersion(gotDischargerVersion))
 			{
-				_comm.Iface.LogDebug(Source.Validation, "Get inverter version");
+				_comm.Iface.LogDebug(Source.Authentication, "Get inverter version");
 			}
 			else
 			{
-				_comm.Iface.LogDebug(Source.Validation, "Can't get inverter status, starting EEPROM test");
-				SendValidationResult(AuthenticationResult.Ok);
+				_comm.Iface.LogDebug(Source.Authentication, "Can't get inverter status, starting EEPROM test");
+				SendValidationResult(AuthenticationResult.Successful);
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 		{
 			try
 			{
-				var result = AuthenticationResult.Ok;
+				var result = AuthenticationResult.Successful;
 
 				var checksumValid = LastBootloaderResponse == null || version == null || _comm.Iface.AllowedInverterVersions.Any(s =>
 				                                                                                                                 s.Version == _comm.Iface.AllowedInverter.FirmwareVersion &&
@@ -312,12 +312,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 				else if (version.InverterType != _comm.Iface.DeviceTypeString)
 				{
 					SendValidationError("Found invalid inverter firmware, required: '" + _comm.Iface.DeviceTypeString + "' found '" + version.InverterType + "'");
-					result = AuthenticationResult.InvalidDeviceType;
+					result = AuthenticationResult.InvalidInverterForDevice;
 				}
 				else if (_comm.Iface.AllowedInverter.HardwareVersion.All(v => v != version.HardwareVersion))
 				{
 					SendValidationError($"Found valid inverter hardware, required: '{_comm.Iface.AllowedInverter.HardwareVersion}' found '{version.HardwareVersion.Major}'");
-					result = AuthenticationResult.InvalidDeviceHardware;
+					result = AuthenticationResult.InvalidInverterHardwareVersion;
 				}
 				else if (_comm.Iface.DischargerVersion == DischargerVersion.None)
 				{
@@ -325,7 +325,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 				}
 				else
 				{
-					_comm.Iface.LogDebug(Source.Validation, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
+					_comm.Iface.LogDebug(Source.Authentication, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
 				}
 
 				SendValidationResult(result);
@@ -368,7 +368,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 					}
 					catch (Exception ex)
 					{
-						Logger.Log(Source.BasicIo, ex);
+						Logger.Log(Source.InverterCommunication, ex);
 						Thread.Sleep(250);
 					}
 				} while (--attempts > 0);
@@ -392,7 +392,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 
 		private bool IsValidDischargerDevice(IDischargerVersion dv, out AuthenticationResult result)
 		{
-			result = AuthenticationResult.Ok;
+			result = AuthenticationResult.Successful;
 
 			try
 			{
@@ -404,7 +404,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 				return false;
 			}
 
-			return result == AuthenticationResult.Ok;
+			return result == AuthenticationResult.Successful;
 		}
 
 		#endregion

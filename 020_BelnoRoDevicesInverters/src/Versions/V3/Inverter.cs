@@ -8,14 +8,9 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
     using Core.Devices;
     using Core.Devices.Channels;
     using Core.Devices.Drivers;
-    using Core.Factories;
-    using Core.Factories.Manager;
     using Core.GUI;
     using Core.Logging;
     using Core.LowLevelInterface;
-
-    using Firmware.Command;
-    using Firmware.LibFiles;
 
     using Text;
 
@@ -101,7 +96,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
             this.IsOnline = true;
             this._usedChannel.Set(Channel.None);
 
-            Logger.Debug(Source.Firmware, "Create new inverter instance");
+            Logger.Debug(Source.BootloaderCommunication, "Create new inverter instance");
 
             this._bootloader = new Bootloader(this) {
                 FlashLayout = new FlashLayout {
@@ -175,7 +170,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 var forceAuth = this._inApplication;
                 this._inApplication = false;
 
-                this._comm.Device.LogWarning(Source.Firmware, $"the inverter has reset due to an unknown cause: {this._lastStatus}");
+                this._comm.Device.LogWarning(Source.BootloaderCommunication, $"the inverter has reset due to an unknown cause: {this._lastStatus}");
                 this._lastStatus = null;
 
                 if(forceAuth) {
@@ -227,26 +222,26 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                     var type = InverterResponse.ValidateResponse(message, out subMessage);
 
                     switch(type) {
-                        case InverterResponseType.Status: ProcessInverterStatusResponse(subMessage); break;
-                        case InverterResponseType.Version: ProcessInverterVersionResponse(subMessage); break;
-                        case InverterResponseType.Debug: ProcessDebugLineEvent(subMessage); break;
+                        case InverterResponseType.StatusResponse: ProcessInverterStatusResponse(subMessage); break;
+                        case InverterResponseType.VersionResponse: ProcessInverterVersionResponse(subMessage); break;
+                        case InverterResponseType.DebugLine: ProcessDebugLineEvent(subMessage); break;
                         default: throw new ArgumentOutOfRangeException($"Invalid response type: {type}");
                     }
 
                     if (facts.Length > 0) {
 
-                        this._comm.Iface.LogDebug(Source.Firmware, "Communication warning valid response for (" + this._lastCommand + ") but skipped the following data (" + facts + ")");
+                        this._comm.Iface.LogDebug(Source.BootloaderCommunication, "Communication warning valid response for (" + this._lastCommand + ") but skipped the following data (" + facts + ")");
                     }
                 }
                 else {
-                    this._comm.Iface.LogWarning(Source.Firmware, "Communication error (" + message + ") while sending command (" + this._lastCommand + ") with skipping response(" + facts + ")");
+                    this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Communication error (" + message + ") while sending command (" + this._lastCommand + ") with skipping response(" + facts + ")");
                     // Errors reported by the device and parse exceptions both count as invalid
                     // responses toward the communication layer.
                     this._comm.InvalidResponseReceived();
                 }
             }
             catch (Exception ex) {
-                this._comm.Iface.LogWarning(Source.Firmware, "Last command (" + this._lastCommand + ") generated error (" + ex.Message + ") with skipping response(" + facts + ")");
+                this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Last command (" + this._lastCommand + ") generated error (" + ex.Message + ") with skipping response(" + facts + ")");
                 this._comm.InvalidResponseReceived();
             }
         }
@@ -262,7 +257,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
             {
                 if (_lastStatus == null)
                 {
-                    _comm.Device.LogWarning(Source.Firmware, $"First inverter status received during this run: {status}");
+                    _comm.Device.LogWarning(Source.BootloaderCommunication, $"First inverter status received during this run: {status}");
                 }
 
                 // Changes in reset, error, watchdog or UART fields between consecutive valid
@@ -283,7 +278,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
 
                     if (paramsTest)
                     {
-                        _comm.Device.LogWarning(Source.Firmware, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
+                        _comm.Device.LogWarning(Source.BootloaderCommunication, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
                     }
                 }
 
@@ -446,7 +441,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                     var unknownException = !(ex is NotSupportedException || ex is TimeoutException);
                     if (unknownException)
                     {
-                        Logger.Log(Source.Firmware, ex);
+                        Logger.Log(Source.BootloaderCommunication, ex);
                     }
 
                     this._updateMonitor.Done();
@@ -531,7 +526,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                     var unknownException = !(ex is NotSupportedException || ex is TimeoutException);
                     if (unknownException)
                     {
-                        Logger.Log(Source.Firmware, ex);
+                        Logger.Log(Source.BootloaderCommunication, ex);
                     }
                     this._updateMonitor.Done();
                     this._bootloader.ProgressMonitor = null;
@@ -568,14 +563,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
             this._comm.Device.StartJalmetecThread(context => {
                 // A flashed device needs a restart before it can be validated.
                 if(updated) {
-                    this.SendValidationResult(AuthenticationResult.RestartDevice);
+                    this.SendValidationResult(AuthenticationResult.Updated);
                 }
                 // if the system has or had firmware loaded and the firmware was determined to be valid but needs to be updated ...
                 else if(canContinue) {
                     this.TryGetInverterStatus();
                 }
                 else {
-                    this.SendValidationResult(AuthenticationResult.InvalidInverterHardwareDefined);
+                    this.SendValidationResult(AuthenticationResult.InvalidInverterHardwareVersion);
                 }
             }, "Inverter version validation thread");
         }
@@ -583,7 +578,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
         private void TryGetInverterStatus() {
             this.GetStatus(this.gotDischargerStatus);
 
-            this._comm.Iface.LogDebug(Source.Inverter, "Get inverter status");
+            this._comm.Iface.LogDebug(Source.InverterCommunication, "Get inverter status");
         }
 
         /// <summary>
@@ -601,18 +596,18 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
         private void TryGetInverterVersion() {
             // When the version request cannot be sent, validation still reports success.
             if(!this.GetVersion(this.gotDischargerVersion)) {
-                this._comm.Iface.LogDebug(Source.Inverter, "Can't get inverter status");
-                this.SendValidationResult(AuthenticationResult.Success);
+                this._comm.Iface.LogDebug(Source.InverterCommunication, "Can't get inverter status");
+                this.SendValidationResult(AuthenticationResult.Successful);
             }
             else {
-                this._comm.Iface.LogDebug(Source.Inverter, "Get inverter version");
+                this._comm.Iface.LogDebug(Source.InverterCommunication, "Get inverter version");
             }
            
         }
 
         private void gotDischargerVersion(object sender, IDischargerVersion version) {
             try {
-                var result = AuthenticationResult.Success;
+                var result = AuthenticationResult.Successful;
 
                 // The check is made against the allowed firmware version, not the version the
                 // device reports. Only the checksum comes from the reply.
@@ -644,17 +639,17 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 }
                 else if(version.InverterType != this._comm.Iface.DeviceTypeString) {
                     this.SendValidationError($"Found invalid inverter firmware, required: '{this._comm.Iface.DeviceTypeString}' found '{version.InverterType}'");
-                    result = AuthenticationResult.InvalidInverterLimitsDefined;
+                    result = AuthenticationResult.InvalidInverterForDevice;
                 }
-                else if(this._comm.Iface.AllowedInverter.HardwareVersion.Any(v => v != version.HardwareVersion)) {
+                else if(this._comm.Iface.AllowedInverter.HardwareVersion.All(v => v != version.HardwareVersion)) {
                     this.SendValidationError($"Found valid inverter hardware, required: '{this._comm.Iface.AllowedInverter.HardwareVersion}' found '{version.HardwareVersion.Major}'");
-                    result = AuthenticationResult.InvalidInverterHardwareDefined;
+                    result = AuthenticationResult.InvalidInverterHardwareVersion;
                 }
                 else if(this._comm.Iface.DischargerVersion == DischargerVersion.None) {
                     this.SendValidationError(Utils.Format(Strings.InverterPSUReadoutInvalid, this._comm.Iface.ScannedSerial));
                 }
                 else {
-                    this._comm.Iface.LogDebug(Source.Inverter, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
+                    this._comm.Iface.LogDebug(Source.InverterCommunication, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
                 }
 
                 this.SendValidationResult(result);
@@ -674,11 +669,11 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
         }
 
         private bool IsValidDischargerDevice(IDischargerVersion dv, out AuthenticationResult result) {
-            result = AuthenticationResult.Success;
+            result = AuthenticationResult.Successful;
 
             try {
                 if(!this._comm.Iface.AllowedInverterVersions.Any(s => s.Version == dv.FirmwareVersion && s.Checksums.Contains(dv.CheckSum))) {
-                    result = AuthenticationResult.InvalidFirmwareDefined;
+                    result = AuthenticationResult.InvalidInverterVersion;
                 }
             }
             catch (NotImplementedException)
@@ -686,7 +681,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 return false;
             }
 
-            return result == AuthenticationResult.Success;
+            return result == AuthenticationResult.Successful;
         }
 
         public bool GetStatus(Action<object, IDischargerStatus> callback) {

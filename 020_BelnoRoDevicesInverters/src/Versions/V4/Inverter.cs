@@ -53,7 +53,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 			IsOnline = true;
 			_usedChannel.Set(Channel.None);
 
-			Logger.Debug(Source.Controller, "Create new inverter instance");
+			Logger.Debug(Source.InverterCommunication, "Create new inverter instance");
 		}
 
 		public void Offline()
@@ -108,7 +108,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				DischargerPacket resultPacket;
 				switch (p.Classification)
 				{
-					case DischargerCommType.CommandResponse:
+					case DischargerCommType.Response:
 						// A FollowID of 0 starts a new reply. A follow-up part that arrives with
 						// no reply in progress is dropped.
 						if (_responsePacket == null || p.FollowID == 0)
@@ -156,7 +156,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 					_responsePacket = null;
 				}
 
-				_comm.Iface.LogDebug(Source.Controller, " ###### Received from Inverter: {0}", resultPacket);
+				_comm.Iface.LogDebug(Source.InverterCommunication, " ###### Received from Inverter: {0}", resultPacket);
 
 				bool invalidResponse = false;
 				if (!invalidResponse)
@@ -197,7 +197,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				}
 				else // invalid response, skip to next command, because the discharger should have redone the command
 				{
-					_comm.Iface.LogWarning(Source.Controller, Format("Communication error ({0}) while sending command ({1}) with skipping response({2})", resultPacket, _lastCommand, skipReason));
+					_comm.Iface.LogWarning(Source.InverterCommunication, Format("Communication error ({0}) while sending command ({1}) with skipping response({2})", resultPacket, _lastCommand, skipReason));
 					_comm.InvalidResponseReceived();
 				}
 			}
@@ -205,7 +205,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 			{
 				// Any parse failure, including the 'U' and 'I' replies, is reported as an invalid
 				// response so the communication layer can move on from the pending command.
-				_comm.Iface.LogWarning(Source.Controller, Format("Last command ({0}) generated error ({1}) with skipping response({2})", _lastCommand, ex.Message, skipReason));
+				_comm.Iface.LogWarning(Source.InverterCommunication, Format("Last command ({0}) generated error ({1}) with skipping response({2})", _lastCommand, ex.Message, skipReason));
 				_comm.InvalidResponseReceived();
 			}
 		}
@@ -217,11 +217,11 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 			var status = DischargeStatus.ParseInverterResponse(_comm.Iface, this, Version, p);
 			if (status.Valid)
 			{
-				_comm.Device.LogWarning(Source.Controller, $"inverter status received for debugging purposes: {status}");
+				_comm.Device.LogWarning(Source.InverterCommunication, $"inverter status received for debugging purposes: {status}");
 
 				if (_lastStatus.Value == null)
 				{
-					_comm.Device.LogWarning(Source.Controller, $"First inverter status received during this run: {status}");
+					_comm.Device.LogWarning(Source.InverterCommunication, $"First inverter status received during this run: {status}");
 				}
 
 				// check for valid fields to check if we are loosing status information
@@ -232,7 +232,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 						status.LastErrorStatus != _lastStatus.Value.LastErrorStatus ||
 						status.ErrorCode != _lastStatus.Value.ErrorCode)
 					{
-						_comm.Device.LogWarning(Source.Controller, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
+						_comm.Device.LogWarning(Source.InverterCommunication, $"Inverter has changed important status field from:\r\n..: {_lastStatus}\r\nTo: {status}");
 					}
 				}
 				_lastStatus.Set(status);
@@ -308,7 +308,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 		void TryGetInverterStatus()
 		{
 			GetStatus(gotDischargerStatus);
-			_comm.Iface.LogDebug(Source.Status, "Get inverter status");
+			_comm.Iface.LogDebug(Source.Authentication, "Get inverter status");
 		}
 
 		/// <summary>
@@ -329,14 +329,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 		void TryGetInverterVersion()
 		{
 			GetVersion(gotDischargerVersion);
-			_comm.Iface.LogDebug(Source.Status, "Get inverter version");
+			_comm.Iface.LogDebug(Source.Authentication, "Get inverter version");
 		}
 
 		void gotDischargerVersion(object sender, IDischargerVersion version)
 		{
 			try
 			{
-				AuthenticationResult res = AuthenticationResult.Valid;
+				AuthenticationResult res = AuthenticationResult.Successful;
 
 				var valid = version == null
 					|| _comm.Iface.AllowedInverterVersions.Any(
@@ -356,17 +356,17 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				}
 				else if (!IsValidDischargerDevice(version, out res))
 				{
-					res = AuthenticationResult.IncorrectFirmwareVersion;
+					res = AuthenticationResult.InvalidInverterVersion;
 				}
 				else if (!version.InverterType.StartsWith(_comm.Iface.DeviceTypeString))
 				{
 					SendValidationError("Found invalid inverter firmware, required: '" + _comm.Iface.DeviceTypeString + "' found '" + version.InverterType + "'");
-					res = AuthenticationResult.IncorrectFirmwareVersion;
+					res = AuthenticationResult.InvalidInverterVersion;
 				}
-				else if (_comm.Iface.AllowedInverter.HardwareVersion.Any(v => v != version.HardwareVersion))
+				else if (_comm.Iface.AllowedInverter.HardwareVersion.All(v => v != version.HardwareVersion))
 				{
 					SendValidationError($"Found valid inverter hardware, required: '{_comm.Iface.AllowedInverter.HardwareVersion}' found '{version.HardwareVersion.Major}'");
-					res = AuthenticationResult.IncorrectHardwareVersion;
+					res = AuthenticationResult.InvalidInverterHardwareVersion;
 				}
 				else if (_comm.Iface.DischargerVersion == DischargerVersion.Unknown)
 				{
@@ -374,10 +374,10 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				}
 				else
 				{
-					_comm.Iface.LogDebug(Source.Status, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
+					_comm.Iface.LogDebug(Source.Authentication, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);
 				}
 
-				if (res == AuthenticationResult.Valid)
+				if (res == AuthenticationResult.Successful)
 				{
 					TryGetInverterHardwareInfo();
 				}
@@ -396,7 +396,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 		void TryGetInverterHardwareInfo()
 		{
 			GetHardwareInfo(gotDischargerHardwareInfo);
-			_comm.Iface.LogDebug(Source.Status, "Get inverter hardware info");
+			_comm.Iface.LogDebug(Source.Authentication, "Get inverter hardware info");
 		}
 
 		void gotDischargerHardwareInfo(object sender, IDischargerHardwareInfo info)
@@ -404,7 +404,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 			try
 			{
 				_hardwareInfo = info as DischargerHardwareInfo;
-				SendValidationResult(AuthenticationResult.Valid);
+				SendValidationResult(AuthenticationResult.Successful);
 			}
 			catch (ArgumentOutOfRangeException)
 			{
@@ -421,7 +421,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 
 		bool IsValidDischargerDevice(IDischargerVersion dv, out AuthenticationResult result)
 		{
-			result = AuthenticationResult.Valid;
+			result = AuthenticationResult.Successful;
 			try
 			{
 				// The debug firmware version skips the allowed firmware and checksum list.
@@ -430,7 +430,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 					if (!_comm.Iface.AllowedInverterVersions.Any(
 						s => s.Version == dv.FirmwareVersion && s.Checksums.Contains(dv.CheckSum)))
 					{
-						result = AuthenticationResult.FirmwareNotAllowed;
+						result = AuthenticationResult.InvalidInverterVersion;
 					}
 				}
 			}
@@ -439,7 +439,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				return false;
 			}
 
-			return result == AuthenticationResult.Valid;
+			return result == AuthenticationResult.Successful;
 		}
 
 		/// <summary>
@@ -474,6 +474,15 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 			// Every limit is sent as a signed fixed-point value with 15 fractional bits, so 1.5
 			// becomes 49152.
 			return SendCommand('L', callback.Validate(), FpConverter.ToFixedPoint(contCurrent, true, 15), FpConverter.ToFixedPoint(maxCurrent, true, 15), FpConverter.ToFixedPoint(contPower, true, 15), FpConverter.ToFixedPoint(maxPower, true, 15), FpConverter.ToFixedPoint(minDischargeVoltage, true, 15));
+		}
+
+		/// <summary>
+		/// Commands the inverter to draw the given current, in the fixed point of the limits;
+		/// a negative current is sent as 0.
+		/// </summary>
+		public bool SetCurrent(double current, DischargeOptions options, Action<object, IDischargerStatus> callback)
+		{
+			return SendCommand('P', callback.Validate(), FpConverter.ToFixedPoint(Math.Max(current, 0), true, 15));
 		}
 
 		/// <summary>

@@ -98,12 +98,12 @@ namespace BelnoRo.StorageApi
             }
             catch (UnauthorizedException e)
             {
-                Logger.Log(Source.WebDAV, e, Utils.Format("Failed to upload file ({0}) : username / password error", fileName));
+                Logger.Log(Source.CloudStorage, e, Utils.Format("Failed to upload file ({0}) : username / password error", fileName));
                 return false;
             }
             catch (NotFoundException e)
             {
-                Logger.Log(Source.WebDAV, e, Utils.Format("Failed to upload file ({0}) : server URL error", fileName));
+                Logger.Log(Source.CloudStorage, e, Utils.Format("Failed to upload file ({0}) : server URL error", fileName));
                 return false;
             }
 
@@ -150,7 +150,7 @@ namespace BelnoRo.StorageApi
             }
             catch (Exception e)
             {
-                Logger.Log(Source.WebDAV, e, Utils.Format("Failed to upload file ({0}) : server error", fileName));
+                Logger.Log(Source.CloudStorage, e, Utils.Format("Failed to upload file ({0}) : server error", fileName));
             }
 
             return false;

@@ -49,9 +49,9 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo.Responses
         Temperature = 20.0,
         TemperaturePercentage = 10,
         FanOn = false,
-        ErrorCode = ErrorCode.None,
-        LastErrorStatus = InverterStatus.Idle,
-        ResetCause = InverterResetCause.PowerOn,
+        ErrorCode = ErrorCode.ErrorNone,
+        LastErrorStatus = InverterStatus.None,
+        ResetCause = InverterResetCause.PowerOnReset,
         ResetCount = 0
       };
     }

@@ -59,12 +59,12 @@ namespace BelnoRo.Devices.Inverters.Versions.V1.Responses {
 					bv._fuseHigh = HexToByte(values[FUSE_HIGH]);
 				} catch (Exception e) {
 					bv._valid = false;
-					logger.LogError(Source.InverterControl, "Discharge parse exception: {0}", e.Message);
+					logger.LogError(Source.InverterCommunication, "Discharge parse exception: {0}", e.Message);
 				}
 				// Extra fields beyond the eight expected are logged but do not make the reply
 				// invalid.
-				if (values.Length > 8) logger.LogError(Source.InverterControl, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
-				if (!bv._valid) logger.LogError(Source.InverterControl, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
+				if (values.Length > 8) logger.LogError(Source.InverterCommunication, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
+				if (!bv._valid) logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
 			} else {
 				bv._bootloaderCommand = true;
 			}

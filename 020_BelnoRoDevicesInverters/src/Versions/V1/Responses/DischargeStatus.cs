@@ -122,16 +122,16 @@ namespace BelnoRo.Devices.Inverters.Versions.V1.Responses
             catch (Exception ex)
             {
                 response._valid = false;
-                logger.LogError(Source.Inverter, "Discharge parse exception: {0}", ex.Message);
+                logger.LogError(Source.InverterCommunication, "Discharge parse exception: {0}", ex.Message);
             }
 
             // Extra fields are only logged. The response keeps whatever validity the parse gave
             // it.
             if (values.Length > FieldCount)
-                logger.LogError(Source.Inverter, "To Much Values for status response: {0} - {1}", message, DischargeStatus.GetBytes(message));
+                logger.LogError(Source.InverterCommunication, "To Much Values for status response: {0} - {1}", message, DischargeStatus.GetBytes(message));
 
             if (response._valid == false)
-                logger.LogError(Source.Inverter, "Parsing discharger status failed: {0} - {1}", message, DischargeStatus.GetBytes(message));
+                logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, DischargeStatus.GetBytes(message));
 
             // The percentage is left at 0 when the parse failed or an AC error is reported.
             if (response._valid && response.ACErrorCode == false)
@@ -255,17 +255,17 @@ namespace BelnoRo.Devices.Inverters.Versions.V1.Responses
         /// <summary>
         /// Basic error codes from the inverter available only on V4-5.
         /// </summary>
-        public ErrorCode ErrorCode => ErrorCode.TestingStopped;
+        public ErrorCode ErrorCode => ErrorCode.ErrorNone;
 
         /// <summary>
         /// The last error status available only on V4-5.
         /// </summary>
-        public InverterStatus LastErrorStatus => InverterStatus.StartupCompleted;
+        public InverterStatus LastErrorStatus => InverterStatus.None;
 
         /// <summary>
         /// Available only on V4-5.
         /// </summary>
-        public InverterResetCause ResetCause => InverterResetCause.FwUpdate;
+        public InverterResetCause ResetCause => InverterResetCause.SoftwareReset;
         
         /// <summary>
         /// Indicates whether there was a parsing error.

@@ -62,11 +62,11 @@ namespace BelnoRo.Devices.Inverters.Versions.V2.Responses
 				catch (Exception ex)
 				{
 					result._valid = false;
-					logger.LogError(Source.BasicIo, "Discharge parse exception: {0}", ex.Message);
+					logger.LogError(Source.InverterCommunication, "Discharge parse exception: {0}", ex.Message);
 				}
 
-				if (values.Length > 8) logger.LogError(Source.BasicIo, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
-				if (!result._valid) logger.LogError(Source.BasicIo, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
+				if (values.Length > 8) logger.LogError(Source.InverterCommunication, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
+				if (!result._valid) logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
 			}
 			else
 			{

@@ -62,14 +62,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V2.Responses
 			catch (Exception ex)
 			{
 				status._valid = false;
-				logger.LogError(Source.Inverter, "Discharge parse exception: {0}", ex.Message);
+				logger.LogError(Source.InverterCommunication, "Discharge parse exception: {0}", ex.Message);
 			}
 
 			if (values.Length > FieldCount)
-				logger.LogError(Source.Inverter, "To Much Values for status response: {0} - {1}", message, DischargeStatus.GetBytes(message));
+				logger.LogError(Source.InverterCommunication, "To Much Values for status response: {0} - {1}", message, DischargeStatus.GetBytes(message));
 
 			if (!status._valid)
-				logger.LogError(Source.Inverter, "Parsing discharger status failed: {0} - {1}", message, DischargeStatus.GetBytes(message));
+				logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, DischargeStatus.GetBytes(message));
 
 			// Margin runs from 100 at TemperatureAmbient down to 0 at TemperatureCritical. A raw
 			// 370 gives 1 - (370-160)/(580-160) = 0.5, which is 50.

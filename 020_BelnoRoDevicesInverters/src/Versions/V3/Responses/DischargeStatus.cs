@@ -92,17 +92,17 @@ namespace BelnoRo.Devices.Inverters.Versions.V3.Responses
             catch (Exception ex)
             {
                 device._valid = false;
-                logger.LogError(Source.Devices, "Discharge parse exception: {0}", ex.Message);
+                logger.LogError(Source.InverterCommunication, "Discharge parse exception: {0}", ex.Message);
             }
 
             // Extra fields beyond the known 19 are logged but do not invalidate the result.
             if(s.Length > FieldCount)
-                logger.LogError(Source.Devices, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
+                logger.LogError(Source.InverterCommunication, "To Much Values for status response: {0} - {1}", message, GetBytes(message));
 
             // The raw bytes are logged as hex, so unprintable characters in a bad reply are
             // visible.
             if (!device._valid)
-                logger.LogError(Source.Devices, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
+                logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, GetBytes(message));
 
             // Maps the raw temperature count to a percentage: 0 at the ambient count (2048) and
             // 100 at the critical count (638.976). A count of about 1343.5 gives 50.

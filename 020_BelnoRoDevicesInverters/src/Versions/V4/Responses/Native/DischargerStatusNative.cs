@@ -35,7 +35,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4.Responses.Native
         /// offset of DcVoltage and every field after it.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-        public LoadInformation[] LoadInfo; // array with 1 element
+        public LoadInformationNative[] LoadInfo; // array with 1 element
         public uint DcVoltage;
         public uint DcCurrent;
         public uint DcPower;
