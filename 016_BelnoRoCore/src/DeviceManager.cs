@@ -232,7 +232,9 @@ namespace BelnoRo.Core
         /// </summary>
         private static void DeviceInitialized(MeasurementDevice device, AuthenticationResult authenticationResult)
         {
-            if (authenticationResult == AuthenticationResult.Successful)
+            // A bootloader has no firmware to authenticate and no licence: it reports NotApplicable
+            // and is connected so that it can be flashed.
+            if (authenticationResult == AuthenticationResult.Successful || authenticationResult == AuthenticationResult.NotApplicable)
             {
                 UninitializedDevices.TryRemove(device.DeviceInfo.DevicePath, out _);
                 _connectedDevices.AddOrUpdate(device.DeviceInfo.DevicePath, device, (key, old) => device);
@@ -248,7 +250,10 @@ namespace BelnoRo.Core
                 // licence is still reported connected.
                 DeviceConnected?.Invoke(device);
 
-                ValidateDeviceLicense(device);
+                if (authenticationResult == AuthenticationResult.Successful)
+                {
+                    ValidateDeviceLicense(device);
+                }
             }
             else
             {
