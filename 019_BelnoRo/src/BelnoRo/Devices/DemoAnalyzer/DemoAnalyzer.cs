@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using BelnoRo.Core;
-using BelnoRo.Core.ConnectionManager;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels;
@@ -80,7 +79,7 @@ namespace BelnoRo.Devices.DemoAnalyzer
         public override void Connect(string devicePath, Action<MeasurementDevice, AuthenticationResult> conncted)
         {
             _deviceInfo.Reset(devicePath);
-            conncted(this, AuthenticationResult.SerialNumberValid);
+            conncted(this, AuthenticationResult.Successful);
         }
 
         /// <summary>
@@ -217,7 +216,7 @@ namespace BelnoRo.Devices.DemoAnalyzer
 
         public override DeviceValidity DeviceAuthentication
         {
-            get { return DeviceValidity.SerialNumberValid; }
+            get { return DeviceValidity.BasicDevice; }
         }
 
         public override IMeasurementChannel[] MeasurmentChannels

@@ -42,7 +42,7 @@ namespace BelnoRo.Devices.DemoAnalyzer
         {
             // Product and vendor IDs are both zero and the GUID is empty, because the device has
             // no real hardware identity.
-            _drivers.Add(new DriverInfo(DemoAnalyzer.ProductID, DemoAnalyzer.VendorID, null, DemoAnalyzer.DeviceTypeString, ConnectionType.HIDClass, typeof(DemoAnalyzer), System.Guid.Empty, Version, DemoAnalyzer.HighestDeviceRatings));
+            _drivers.Add(new DriverInfo(DemoAnalyzer.ProductID, DemoAnalyzer.VendorID, null, DemoAnalyzer.DeviceTypeString, ConnectionType.DemoDevice, typeof(DemoAnalyzer), System.Guid.Empty, Version, DemoAnalyzer.HighestDeviceRatings));
         }
 
         public DriverInfo[] SupportedDevices

@@ -142,22 +142,22 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
 
         public override void NotifyConnected()
         {
-            _handler.LogMessage(MessageType.Normal, Strings.DeviceConnectedSuccessfully);            
+            _handler.LogMessage(MessageType.Info, Strings.DeviceConnectedSuccessfully);            
         }
 
         public override void NotifyDisconnected()
         {
-            _handler.LogMessage(MessageType.Normal, Strings.DeviceDisconnected);            
+            _handler.LogMessage(MessageType.Info, Strings.DeviceDisconnected);            
         }
 
         public override void NotifyReconnected()
         {
-            _handler.LogMessage(MessageType.Normal, Strings.DeviceReconnected);            
+            _handler.LogMessage(MessageType.Info, Strings.DeviceReconnected);            
         }
 
         public override void NotifyConnectionFailed(string errorMessage)
         {
-            _handler.LogMessage(MessageType.Normal, Core.Utils.Format(Strings.DeviceConnectionFailed, errorMessage));          
+            _handler.LogMessage(MessageType.Info, Core.Utils.Format(Strings.DeviceConnectionFailed, errorMessage));          
         }
 
         private void StopThread()
@@ -241,18 +241,18 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                 if (_discharger == null) return false;
 
                 _currentChangeComing = true;
-                // Requests above the device peak are clamped. SaturationOccured fires on every
-                // clamped call; SaturationEnded fires once, when a request drops below the peak.
+                // Requests above the device peak are clamped. HardwareClippingEnabled fires on every
+                // clamped call; HardwareClippingDisabled fires once, when a request drops below the peak.
                 if (current > _device.DeviceRatings.DischargeCurrentPeak)
                 {
                     _dischargeClipping = true;
                     current = _device.DeviceRatings.DischargeCurrentPeak;
-                    _handler.DischargeEvent(DischargeEvents.SaturationOccured, EventArgs.Empty);
+                    _handler.DischargeEvent(DischargeEvents.HardwareClippingEnabled, EventArgs.Empty);
                 }
                 else if (_dischargeClipping && current < _device.DeviceRatings.DischargeCurrentPeak)
                 {
                     _dischargeClipping = false;
-                    _handler.DischargeEvent(DischargeEvents.SaturationEnded, EventArgs.Empty);
+                    _handler.DischargeEvent(DischargeEvents.HardwareClippingDisabled, EventArgs.Empty);
                 }
 
                 return _discharger.SetDischargeCurrent(current);
@@ -265,7 +265,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             {
                 if (_state != DemoChannelState.Discharging) return false;
                 // The stop takes effect on the generation thread's next pass, which raises
-                // StoppedDischarging.
+                // DischargeEvents.Stopped.
                 _discharger.MustStop = true;
                 return true;
             }
@@ -283,7 +283,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
 
         public DischargerVersion DischargerVersion
         {
-            get { return DischargerVersion.Generic; }
+            get { return DischargerVersion.Demo; }
         }
 
         public bool IsDischarging
@@ -410,7 +410,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                 }
                 catch (Exception ex)
                 {
-                    LogException(Source.DataGenerator, ex);
+                    LogException(Source.MeasurementData, ex);
                 }
                 // Runs after every pass, including failed ones, so the store always has the latest
                 // voltage and state.
@@ -499,7 +499,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                 IdleData data = ObjectPool.New<IdleData>();
                 data.TimeMS = _ticksCount;
                 data.VBat = _batteryVoltage;
-                _handler.IdleEvent(IdleEvents.IdleDataAvailable, new IdleDataEventArgs(data));
+                _handler.IdleEvent(IdleEvents.IdleData, new IdleDataEventArgs(data));
                 data.Release();
             }
             catch (InvalidOperationException)
@@ -516,10 +516,10 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             // act on the live charger.
             _generator = _charger = new ChargeDataGenerator(_parameters, _generateChargeCurrentOutput);
             SendDeviceAvailability(false, false);
-            // Restore runs after the generator exists and before ChargingStarted, so the first
+            // Restore runs after the generator exists and before StartSuccess, so the first
             // data already carries the resumed counters.
             TryRestorePeviousMeasurement();
-            _handler.ChargeEvent(ChargeEvents.ChargingStarted, EventArgs.Empty);
+            _handler.ChargeEvent(ChargeEvents.StartSuccess, EventArgs.Empty);
         }
 
         private void HandleChargeState()
@@ -544,9 +544,9 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             // released.
             if (_sendChargeData)
             {
-                Debug(Source.DataGenerator, "Battery Voltage: {0}, Charge Current: {1}, Capacity: {2}, Energy: {3}",
+                Debug(Source.MeasurementData, "Battery Voltage: {0}, Charge Current: {1}, Capacity: {2}, Energy: {3}",
                     _batteryVoltage, currentData.ChargeCurrent, currentData.Capacity_Ah, currentData.Energy_Wh);
-                _handler.ChargeEvent(ChargeEvents.ChargingDataAvailable, new ChargeDataEventArgs(currentData));
+                _handler.ChargeEvent(ChargeEvents.ChargeData, new ChargeDataEventArgs(currentData));
                 currentData.Release();
             }
             else
@@ -561,7 +561,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             _state = DemoChannelState.Idle;
             _generator = _charger = null;
             Tick(MilliSecondsPerTick);
-            _handler.ChargeEvent(ChargeEvents.ChargingStopped, EventArgs.Empty);
+            _handler.ChargeEvent(ChargeEvents.Stopped, EventArgs.Empty);
         }
 
         private void StartDischarge()
@@ -572,12 +572,12 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             _generator = _discharger = new DischargeDataGenerator(_parameters, CurrentApplied);
             SendDeviceAvailability(false, false);
             TryRestorePeviousMeasurement();
-            _handler.DischargeEvent(DischargeEvents.DischargingStarted, EventArgs.Empty);
+            _handler.DischargeEvent(DischargeEvents.PrepareReady, EventArgs.Empty);
         }
 
         private void CurrentApplied()
         {
-            _handler.DischargeEvent(DischargeEvents.SetDischargeCurrentDone, EventArgs.Empty);
+            _handler.DischargeEvent(DischargeEvents.CurrentApplied, EventArgs.Empty);
         }
 
         private void HandleDischargeState()
@@ -597,7 +597,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             _state = DemoChannelState.Idle;
             _generator = _discharger = null;
             Tick(MilliSecondsPerTick);
-            _handler.DischargeEvent(DischargeEvents.StoppedDischarging, EventArgs.Empty);
+            _handler.DischargeEvent(DischargeEvents.Stopped, EventArgs.Empty);
         }
 
         private void GenerateDischargeData()
@@ -610,10 +610,10 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
 
             UpdateBatteryVoltage(dischargeData.VBatUnLoad);
 
-            Debug(Source.DataGenerator, "Battery Voltage: {0}, Discharge Current: {1}, Capacity: {2}, Energy: {3}",
+            Debug(Source.MeasurementData, "Battery Voltage: {0}, Discharge Current: {1}, Capacity: {2}, Energy: {3}",
                 _batteryVoltage, dischargeData.DischargeCurrent, dischargeData.Capacity_Ah, dischargeData.Energy_Wh);
 
-            _handler.DischargeEvent(DischargeEvents.DischargingAvailable, new DischargeDataEventArgs(dischargeData));
+            _handler.DischargeEvent(DischargeEvents.DischargeData, new DischargeDataEventArgs(dischargeData));
             dischargeData.Release();
             _discharger.Tick((ulong)timeMS);
             // Cleared after the short step, so later passes use the long step until the current
@@ -645,7 +645,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                     // of failing the run start.
                     if (!double.TryParse(textValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                     {
-                        _device.Log(Source.Channel, new FormatException("capacity " + textValue + " is not a valid double"), "failed to restore demo channel data");
+                        _device.Log(Source.DeviceManager, new FormatException("capacity " + textValue + " is not a valid double"), "failed to restore demo channel data");
                         _generator.RunningCapacity = 0;
                     }
                     else
@@ -658,7 +658,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                 {
                     if (!double.TryParse(textValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                     {
-                        _device.Log(Source.Channel, new FormatException("energy " + textValue + " is not a valid double"), "failed to restore demo channel data");
+                        _device.Log(Source.DeviceManager, new FormatException("energy " + textValue + " is not a valid double"), "failed to restore demo channel data");
                         _generator.RunningEnergy = 0;
                     }
                     else
@@ -672,7 +672,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
                     ulong timeMs;
                     if (!ulong.TryParse(textValue, out timeMs))
                     {
-                        _device.Log(Source.Channel, new FormatException("time " + textValue + " is not a valid long"), "failed to restore demo channel data");
+                        _device.Log(Source.DeviceManager, new FormatException("time " + textValue + " is not a valid long"), "failed to restore demo channel data");
                         _generator.GenerationTimeMS = 0;
                     }
                     else
