@@ -15,7 +15,6 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
 using MultiLang;
-using BatterySlotBase = BelnoRo.Core.Logic.BatterySlotBase<BelnoRo.Core.Devices.LogicModules.RevisionBMS_CounterBMS.ILogicModule, BelnoRo.Core.Devices.BMS.Bq34Z100.IBMSDevice>;
 using IBatterySlotBase = BelnoRo.Core.Logic.IBatterySlotBase;
 
 namespace BelnoRo.BMS.FirmwareUpdateLibrary
@@ -126,11 +125,11 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
         #endregion
         
         /// <summary>
-        /// The disableInternalLocking argument is not stored; internal locking always stays on.
+        /// With disableInternalLocking the caller holds the channel claim (see _disableInternalLocking).
         /// </summary>
         public Bootloader(bool disableInternalLocking)
         {
-            _disableInternalLocking = false;
+            _disableInternalLocking = disableInternalLocking;
             RegisterSet = new BootloaderRegisterSet(this);
             DataRegister = new ByteArrayRegister(
                 this, Registers.BootloaderData, 32);
@@ -539,9 +538,9 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
             set
             {
                 _channel = value;
-                // value must not be null; anything other than CANBus falls back to the I2C
+                // value must not be null; anything other than CAN falls back to the I2C
                 // configuration.
-                _currentConfig = value.Protocol == CommunicationProtocol.CANBus ? CommCanConfig : CommI2cConfig;
+                _currentConfig = value.Protocol == CommunicationProtocol.CAN ? CommCanConfig : CommI2cConfig;
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using BelnoRo.BMS.FirmwareUpdateLibrary.RegisterSets;
+using BelnoRo.Core.Devices.Channels.BMS;
 
 namespace BelnoRo.BMS.FirmwareUpdateLibrary.RegisterTypes
 {

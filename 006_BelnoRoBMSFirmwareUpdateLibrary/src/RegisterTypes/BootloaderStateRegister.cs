@@ -1,4 +1,5 @@
 using BelnoRo.BMS.FirmwareUpdateLibrary.RegisterSets;
+using BelnoRo.Core.Devices.Channels.BMS;
 
 namespace BelnoRo.BMS.FirmwareUpdateLibrary.RegisterTypes
 {

@@ -1,6 +1,7 @@
 using System;
 
 using BelnoRo.BMS.FirmwareUpdateLibrary.RegisterSets;
+using BelnoRo.Core.Devices.Channels.BMS;
 
 namespace BelnoRo.BMS.FirmwareUpdateLibrary.RegisterTypes
 {

@@ -28,7 +28,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
         internal bool Start()
         {
-            GetFirmwareVersions getFirmwareVersions = new GetFirmwareVersions(this._bootloader, receiveApplicationInformations: true, ReceivedFirmwareInformation);
+            GetFirmwareVersions getFirmwareVersions = new GetFirmwareVersions(this._bootloader, wantsToUpdate: true, ReceivedFirmwareInformation);
             return getFirmwareVersions.Start();
         }
 
@@ -40,19 +40,19 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
                 throw new NotImplementedException("No application detected, please program the latest firmware into the device");
             if (!info.HasUpdate)
             {
-                this._callback.InvokeAndClear(BMSPrepeareResult.Successful, ResultInformation.FinishedSuccessful("device is up-to-date"));
+                this._callback.InvokeAndClear(BMSPrepeareResult.Success, ResultInformation.FinishedSuccessful("device is up-to-date"));
                 return;
             }
             if (!info.CanAutoUpdate)
             {
-                this._callback.InvokeAndClear(BMSPrepeareResult.FirmwareUpdateFailed, ResultInformation.Failure("device can't be updated automatically"));
+                this._callback.InvokeAndClear(BMSPrepeareResult.ProgrammingFailure, ResultInformation.Failure("device can't be updated automatically"));
                 return;
             }
             // The cast needs the concrete FirmwareInformation type; any other IFirmwareInformation
             // implementation throws here.
             this._firmwareInfo.Set((FirmwareInformation)info);
             // This failure is reported only if the first Update attempt refuses to start.
-            this.StartUpdate(BMSPrepeareResult.FirmwareUpdateFailed, ResultInformation.Failure("device can't be updated automatically"));
+            this.StartUpdate(BMSPrepeareResult.ProgrammingFailure, ResultInformation.Failure("device can't be updated automatically"));
         }
 
         private void StartUpdate(BMSPrepeareResult result, ResultInformation info)
@@ -69,7 +69,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
             // A failed attempt is retried as long as the decremented counter stays non-negative.
             // The counter is shared by all attempts and never reset, so the retry budget covers
             // the whole update.
-            if (result != BMSPrepeareResult.Successful && this._updateRetries.Decrement() >= 0)
+            if (result != BMSPrepeareResult.Success && this._updateRetries.Decrement() >= 0)
             {
                 this.StartUpdate(result, info);
                 return;

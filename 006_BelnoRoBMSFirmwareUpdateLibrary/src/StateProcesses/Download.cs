@@ -113,7 +113,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
             // Polls the state register until it reports Bootloader. A failed read is retried the
             // same way, with no limit on attempts.
-            if (args.Success && _bootloader.StateRegister.State == BootloaderStateMachine.Bootloader)
+            if (args.Success && _bootloader.StateRegister.State == BootloaderStateRegister.States.Bootloader)
             {
                 _progressMonitor.FinishedStep();
                 // approx steps for firmware download
@@ -241,7 +241,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
             // Any state other than Bootloader counts as having left the bootloader. Read failures
             // are polled again without limit.
-            if (args.Success && _bootloader.StateRegister.State != BootloaderStateMachine.Bootloader)
+            if (args.Success && _bootloader.StateRegister.State != BootloaderStateRegister.States.Bootloader)
                 DownloadSuccessful();
             else 
                 _bootloader.StateRegister.Read(CheckInApplication); 
@@ -266,7 +266,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
             _rawFile.Close();
             _encFile.Close();
             
-            _callback.InvokeAndClear(BMSPrepeareResult.Failed, ResultInformation.Failure("Failed to download the firmware"));
+            _callback.InvokeAndClear(BMSPrepeareResult.ProgrammingFailure, ResultInformation.Failure("Failed to download the firmware"));
         }
     }
 }

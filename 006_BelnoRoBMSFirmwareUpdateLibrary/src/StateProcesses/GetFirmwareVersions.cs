@@ -39,7 +39,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
         internal bool Start()
         {
             // Resets the channel first so the register walk starts from a known channel state.
-            _bootloader.Channel.BMSChannelReset();
+            _bootloader.ResetCommChannel();
 
             var walker = new RegisterWalker(_bootloader, ReceivedRegisterSet);
             return walker.Start(_bmsRegisterSet);
@@ -51,7 +51,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
             // A unit found in its bootloader that can start its application on its own is sent
             // back to it when no update is wanted. The register set is then read again from there.
-            if (args != null && args.Success && _bmsRegisterSet.BmsState.State == BootloaderStateMachine.Bootloader
+            if (args != null && args.Success && _bmsRegisterSet.BmsState.State == RegisterTypes.BootloaderStateRegister.States.Bootloader
                       && !_wantsToUpdate && _firmwareInformation.CanAutoUpdate)
             {
                 _bootloader.ControlRegister.GotoApplication(GoneToApplication);

@@ -608,7 +608,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
                 return;
 
             Dispose();
-            _callback.InvokeAndClear(BMSPrepeareResult.Successful, ResultInformation.FinishedSuccessful($"Device updated successfully in: {_stopwatch.Elapsed}"));
+            _callback.InvokeAndClear(BMSPrepeareResult.Success, ResultInformation.FinishedSuccessful($"Device updated successfully in: {_stopwatch.Elapsed}"));
         }
 
         private void UpdateFailed(string failureMessage, IBMSResponse response = null)
@@ -619,7 +619,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
             Dispose();
             _bootloader.ShowInternalExceptions(failureMessage, "Update Failed");
             var resultInformation = ResultInformation.Failure(failureMessage + $"\r\n\r\n\r\nafter: {_stopwatch.Elapsed}\r\n" + $"response: {response?.ToString() ?? "not provided"}");
-            _callback.InvokeAndClear(BMSPrepeareResult.Failure, resultInformation);
+            _callback.InvokeAndClear(BMSPrepeareResult.ProgrammingFailure, resultInformation);
         }
 
         /// <summary>

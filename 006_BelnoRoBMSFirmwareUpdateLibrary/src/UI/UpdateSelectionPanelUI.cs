@@ -38,8 +38,8 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
         {
             _channel = batterySlot.BMSChannel;
 
-            // The balancer is reached through the base channel of the slot's BMS channel.
-            if (device == BootloadDevice.BALANCER)
+            // The cable is reached through the base channel of the slot's BMS channel.
+            if (device == BootloadDevice.Cable)
             {
                 _channel = _channel.BaseChannel;
             }
@@ -68,11 +68,11 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
                     case BootloadDevice.BMS:
                         return Strings.UpdateFirmwareSelectionBms + " (" + _channel.Name + ")";
 
-                    case BootloadDevice.BALANCER:
+                    case BootloadDevice.Cable:
                         return Strings.UpdateFirmwareSelectionCable + " (" + _channel.Name + ")";
 
                     default:
-                        // Construction fails for any device other than BMS or BALANCER, since the
+                        // Construction fails for any device other than BMS or Cable, since the
                         // constructor reads this title.
                         throw new ArgumentException("_targetChannel");
                 }
@@ -209,7 +209,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
         {
             this.RunOnGuiAsync(() =>
             {
-                var success = result == BMSPrepeareResult.SUCCESS;
+                var success = result == BMSPrepeareResult.Success;
                 var buttons = success ? MessageBoxButtons.OK : MessageBoxButtons.AbortRetryIgnore;
                 var icon = success ? MessageBoxIcon.Information : MessageBoxIcon.Error;
                 // Abort, Ignore and OK all re-enable the buttons and refresh. Only Retry reruns

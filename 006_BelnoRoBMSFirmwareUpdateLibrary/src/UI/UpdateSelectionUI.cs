@@ -61,7 +61,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
         public UpdateSelectionUI(Bootloader bootloader, IBatterySlotBase batterySlot, BootloadDevice device, bool disableFormCloseButton)
         {
             _channel = batterySlot.BMSChannel;
-            if (device == BootloadDevice.CableMonitor)
+            if (device == BootloadDevice.Cable)
             {
                 // The cable monitor is reached through the base channel of the slot's BMS channel,
                 // not the BMS channel itself.
@@ -97,9 +97,9 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
             {
                 switch (_targetChannel)
                 {
-                    case BootloadDevice.BMV: return Strings.UpdateFirmwareSelectionBms + " (" + _channel.Name+")";
-                    case BootloadDevice.CableMonitor: return Strings.UpdateFirmwareSelectionCable + " (" + _channel.Name + ")";
-                    // Only BMV and CableMonitor have a title; any other device fails when the
+                    case BootloadDevice.BMS: return Strings.UpdateFirmwareSelectionBms + " (" + _channel.Name+")";
+                    case BootloadDevice.Cable: return Strings.UpdateFirmwareSelectionCable + " (" + _channel.Name + ")";
+                    // Only BMS and Cable have a title; any other device fails when the
                     // dialog is built.
                     default: throw new ArgumentException("_targetChannel");
                 }
@@ -233,7 +233,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.UI
             // The transfer callback may arrive off the UI thread.
             this.RunOnGuiAsync(() =>
             {
-                bool noErrors = result == BMSPrepeareResult.NoErrors;
+                bool noErrors = result == BMSPrepeareResult.Success;
 
                 var buttons = noErrors ? MessageBoxButtons.OK : MessageBoxButtons.RetryCancel;
                 var icon = noErrors ? MessageBoxIcon.Information : MessageBoxIcon.Error;

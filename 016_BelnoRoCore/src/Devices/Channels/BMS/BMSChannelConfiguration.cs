@@ -36,6 +36,8 @@ namespace BelnoRo.Core.Devices.Channels.BMS
 					case BMSExtensionMode.Default:
 						return new I2CFramer(this);
 					case BMSExtensionMode.Sbs:
+					case BMSExtensionMode.Full16Bit:
+					case BMSExtensionMode.LorlarixCan:
 						return new SbsFramer(this);
 					case BMSExtensionMode.SbsWithPec:
 						return new SbsPecFramer(this);

@@ -33,7 +33,17 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         /// <summary>
         /// Custom Framer
         /// </summary>
-        Custom
+        Custom,
+
+        /// <summary>
+        /// Block transfers of the BMS firmware bootloader over I2C, framed like SBS
+        /// </summary>
+        Full16Bit,
+
+        /// <summary>
+        /// Block transfers of the BMS firmware bootloader through the CAN converter, framed like SBS
+        /// </summary>
+        LorlarixCan
     }
 
     /// <summary>

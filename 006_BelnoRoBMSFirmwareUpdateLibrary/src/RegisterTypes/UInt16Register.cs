@@ -1,0 +1,19 @@
+using System;
+using BelnoRo.BMS.FirmwareUpdateLibrary.RegisterSets;
+using BelnoRo.Core.Devices.Channels.BMS;
+
+namespace BelnoRo.BMS.FirmwareUpdateLibrary.RegisterTypes
+{
+    /// <summary>
+    /// A little-endian word: bytes {0x34, 0x12} give 0x1234.
+    /// </summary>
+    [Serializable]
+    class UInt16Register : SbsRegister<ushort>
+    {
+        public UInt16Register(IParentDevice dev, Registers reg) : base(dev, reg) { }
+        public override byte Length => 2;
+        protected override ushort Parse(byte[] data) => BitConverter.ToUInt16(data, 0);
+        protected override byte[] Compose(ushort value) => BitConverter.GetBytes(value);
+        public override string ToString() => Value.ToString("0");
+    }
+}
