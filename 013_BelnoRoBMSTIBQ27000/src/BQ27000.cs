@@ -11,7 +11,6 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
-using Resource = BelnoRo.BMS.TI_BQ27000.Properties.Resources;
 
 
 namespace BelnoRo.BMS.TI_BQ27000
@@ -33,7 +32,7 @@ namespace BelnoRo.BMS.TI_BQ27000
         internal static readonly BMSChannelConfiguration ChannelConfig = new BMSChannelConfiguration
         {
             Address = 0,
-            Mode = BMSModeRegister.GPIO
+            Mode = BMSModeRegister.HDQ
         };
 
 
@@ -153,7 +152,7 @@ namespace BelnoRo.BMS.TI_BQ27000
                         PadListTo(_result, 8);
                         _result.AddRange(data);
                         _state = TransactionState.GetRegisters_0A_0B;
-                        if (_registerReader.StartReadoutOfRegisterSet(10))
+                        if (_registerReader.StartReadoutOfRegisterSet(11))
                         {
                             goto case TransactionState.Ready;
                         }
@@ -339,7 +338,7 @@ namespace BelnoRo.BMS.TI_BQ27000
 
         public DataSource DataSource
         {
-            get { return DataSource.File; }
+            get { return DataSource.AnalysisResults; }
         }
 
         protected override bool _ReadBMS_TrackingRegs(SaveBMSTrackingData callback)

@@ -6,7 +6,6 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Text;
 
 namespace BelnoRo.BMS.TI_BQ27000 {
      /// <summary>
@@ -63,7 +62,7 @@ namespace BelnoRo.BMS.TI_BQ27000 {
                } catch (ArgumentOutOfRangeException e) {
                     // A failed parse is logged and reported as null instead of throwing, so
                     // callers must handle a null register set.
-                    bms.BatterySlot.LogWarning(Source.Bms, $"TI_BQ2700 readout failed: {e.Message}");
+                    bms.BatterySlot.LogWarning(Source.BMSCommunication, $"TI_BQ2700 readout failed: {e.Message}");
                }
 
                return null;

@@ -247,7 +247,7 @@ namespace BelnoRo.BMS.TI_BQ27000
         public const string CategoryPrintSettings = "catPrintSettings";
 
         public const string NamePrintFlagsRegister = "namePrintFlagsRegister";
-        public const string DescriptionPrintFlagsRegister = "descPrintFlagsRegister";
+        public const string DescriptionPrintFlagsRegister = "descPrintFlagsRegister1";
 
         public const string NamePrintNAC = "namePrintNAC";
         public const string DescriptionPrintNAC = "descPrintNAC";

@@ -68,7 +68,7 @@ namespace BelnoRo.BMS.TI_BQ27000
                     if (b)
                          b &= ReadRegister();
                     if (b) return;
-                    _channel.LogWarning(Source.Bms, $"TI_BQ27000 readout failed with: {response}");
+                    _channel.LogWarning(Source.BMSCommunication, $"TI_BQ27000 readout failed with: {response}");
                     // Reports failure with null data once retries run out or a retry could not be
                     // started.
                     OnResultData?.Invoke(response, _hihByteAddr, null);
@@ -93,7 +93,7 @@ namespace BelnoRo.BMS.TI_BQ27000
                          byte dauaStartAddr = _hihByteAddr;
                          if (!_increment) {
                               dauaStartAddr--;
-                              buf = buf.Reverse().ToArray();
+                              buf = Enumerable.Reverse(buf).ToArray();
                          }
                          _curState = TransactionState.Ready;
                          OnResultData?.Invoke(response, dauaStartAddr, buf);
