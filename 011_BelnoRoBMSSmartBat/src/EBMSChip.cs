@@ -1,12 +1,10 @@
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.Utilities;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.BMS.SmartBat.Callbacks;
-using BelnoRo.Core.Regulation;
 
 namespace BelnoRo.BMS.SmartBat
 {

@@ -403,7 +403,7 @@ namespace BelnoRo.BMS.SmartBat
         private void DebugLogging(string format, params object[] args)
         {
             if (_debugEnabled && _channel != null)
-                _channel.LogDebug(Source.DBGBms, format, args);
+                _channel.LogDebug(Source.BMSCommunication, format, args);
         }
         #endregion
 

@@ -31,7 +31,7 @@ namespace BelnoRo.BMS.SmartBat
         internal static readonly BMSChannelConfiguration BmsChannelConfiguration = new BMSChannelConfiguration
                                                                                        {
                                                                                            Address = 0x0B,
-                                                                                           Mode = BMSModeRegister.PEC
+                                                                                           Mode = BMSModeRegister.I2CUseRestart
                                                                                        };
 
         internal static ChecksumCRC8 CRC = new ChecksumCRC8();
@@ -42,8 +42,8 @@ namespace BelnoRo.BMS.SmartBat
         /// </summary>
         private static readonly RegDefinition[] RegList =
             {
-                new RegDefinition(0x1A, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x16, 0x03, ReadMode.All | ReadMode.Tracking | ReadMode.BatteryId),
+                new RegDefinition(0x1A, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x16, 0x03, ReadMode.All | ReadMode.Tracking | ReadMode.BatteryIdentification),
                 new RegDefinition(0x0A, 0x03, ReadMode.All | ReadMode.Tracking),
                 new RegDefinition(0x00, 0x03, ReadMode.All),
                 new RegDefinition(0x01, 0x03, ReadMode.All),
@@ -66,15 +66,15 @@ namespace BelnoRo.BMS.SmartBat
                 new RegDefinition(0x13, 0x03, ReadMode.All),
                 new RegDefinition(0x14, 0x03, ReadMode.All),
                 new RegDefinition(0x15, 0x03, ReadMode.All),
-                new RegDefinition(0x17, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x18, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x19, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x1B, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x1C, 0x03, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x20, 0x21, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x21, 0x21, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x22, 0x21, ReadMode.All | ReadMode.BatteryId),
-                new RegDefinition(0x23, 0x21, ReadMode.All | ReadMode.BatteryId)
+                new RegDefinition(0x17, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x18, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x19, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x1B, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x1C, 0x03, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x20, 0x21, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x21, 0x21, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x22, 0x21, ReadMode.All | ReadMode.BatteryIdentification),
+                new RegDefinition(0x23, 0x21, ReadMode.All | ReadMode.BatteryIdentification)
             };
 
         #region Constructors and Destructors
@@ -206,7 +206,7 @@ namespace BelnoRo.BMS.SmartBat
 
             // This must be set before ReadBMSRegs, which uses it to carry values over and to
             // filter registers.
-            this._readmode = ReadMode.BatteryId;
+            this._readmode = ReadMode.BatteryIdentification;
             return this.ReadBMSRegs(readBmsCallback);
         }
 
@@ -283,7 +283,7 @@ namespace BelnoRo.BMS.SmartBat
 
             if (DebugLogging)
             {
-                this.Channel.LogDebug(Source.Plugin, "Calling I2C register (0x{0:X2}) : ", RegList[this._regIdx].Reg);
+                this.Channel.LogDebug(Source.BMSPlugin, "Calling I2C register (0x{0:X2}) : ", RegList[this._regIdx].Reg);
             }
             // The reply is handled asynchronously in ReceivedBytes. The return value only says
             // whether the request could be issued.
@@ -293,7 +293,7 @@ namespace BelnoRo.BMS.SmartBat
                     RegList[this._regIdx].Len,
                     this.ReceivedBytes))
             {
-                this.Channel.LogDebug(Source.Plugin, "BMS: Can't read BMS");
+                this.Channel.LogDebug(Source.BMSPlugin, "BMS: Can't read BMS");
                 return false;
             }
 
@@ -328,7 +328,7 @@ namespace BelnoRo.BMS.SmartBat
             // BusData[crcPos] is indexed. Take(crcPos) has already tolerated the short buffer.
             if (response.BusData.Length <= crcPos || calculatedCRC != response.BusData[crcPos])
             {
-                this.Channel.LogWarning(Source.Plugin, $"Invalid checksum for data: {response}");
+                this.Channel.LogWarning(Source.BMSPlugin, $"Invalid checksum for data: {response}");
                 return false;
             }
 
@@ -401,7 +401,7 @@ namespace BelnoRo.BMS.SmartBat
                 readMode.DoCallback(resp, null);
             }
 
-            this.Channel.LogDebug(Source.Plugin, "Timeout reached while trying to process: {0}->{1}", this, readMode);
+            this.Channel.LogDebug(Source.BMSPlugin, "Timeout reached while trying to process: {0}->{1}", this, readMode);
         }
 
         private void InvokeCallback(IBMSResponse resp, SmartBatRegSet regset)
@@ -493,7 +493,7 @@ namespace BelnoRo.BMS.SmartBat
         {
             get
             {
-                return DataSource.DeviceRead;
+                return DataSource.BMS;
             }
         }
 
@@ -517,9 +517,9 @@ namespace BelnoRo.BMS.SmartBat
         {
             Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
             Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
-            Add(DynamicIdentifier.Temperature, DynamicDataTypes.Circulator_Temperature, "BMS");
-            Add(DynamicIdentifier.Remaining, DynamicDataTypes.Circulator_Low_DewPoint, "BMS Remainging");
-            Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.Circulator_SetPoint, "BMS");
+            Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
+            Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
+            Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.Percentage, "BMS");
 
         }
 

@@ -5,7 +5,8 @@ using BelnoRo.Core.Devices.Channels.BMS;
 namespace BelnoRo.BMS.SmartBat.Callbacks
 {
     /// <summary>
-    /// Passes the dynamic values built by CreateDynamicData to the host as tracking data.
+    /// Passes the tracked values, with the dynamic values built by CreateDynamicData, to the host as
+    /// tracking data.
     /// </summary>
     class ReadBmsTrackingCallback : ReadModeCallback
     {
@@ -15,7 +16,13 @@ namespace BelnoRo.BMS.SmartBat.Callbacks
         {
             if (regset != null)
             {
-                BMSTrackingData data = new BMSTrackingData(regset.CreateDynamicData());
+                BMSTrackingData data = new BMSTrackingData(regset.CreateDynamicData())
+                {
+                    Voltage = regset.Voltage,
+                    Current = regset.Current,
+                    Temperature = regset.Temperature,
+                    RemainingCapacity = regset.RemainingCapacity
+                };
                 this.Callback.Invoke(SettingsGUID, resp, data);
             }
             else
