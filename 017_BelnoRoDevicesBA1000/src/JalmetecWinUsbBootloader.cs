@@ -34,7 +34,7 @@ namespace BelnoRo.Devices.BA1000 {
 			}
 			line = $"boot-loader: {line}";
 			// Logged as a warning so the lines reach the log even at its default level.
-			Logger.Warning(Source.Bootloader, line);
+			Logger.Warning(Source.BootloaderCommunication, line);
 			Trace.WriteLine(line);
 		}
 	}

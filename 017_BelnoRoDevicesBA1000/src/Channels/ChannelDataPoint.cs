@@ -2,6 +2,7 @@ using System;
 using BelnoRo.Core.Atomics;
 using BelnoRo.Core;
 using BelnoRo.Core.Helpers;
+using BelnoRo.Devices.BA1000.Communication;
 
 namespace BelnoRo.Devices.BA1000.Channels
 {
@@ -88,6 +89,41 @@ namespace BelnoRo.Devices.BA1000.Channels
             _usbRxBuffered.Reset();
             _usbTxBuffered.Reset();
 		}
+
+        /// <summary>
+        /// Takes this channel's values and the shared header of a report; the results of
+        /// CalculateValues are computed again for the new values.
+        /// </summary>
+        internal void SetData(ref DateTime receivedTime, ChannelReportPacket packet, int channel)
+        {
+            _calculatedValues = false;
+            _receivedTime.Set(new DateTimeWrapper(ref receivedTime));
+            _averageChargeCurrentSum.Set(packet[channel, ChannelReportPacket.Value.AverageChargeCurrentSum]);
+            _currentCount.Set(packet[channel, ChannelReportPacket.Value.CurrentCount]);
+            _squareVoltageSum.Set(packet[channel, ChannelReportPacket.Value.SquareVoltageSum]);
+            _voltageCount.Set(packet[channel, ChannelReportPacket.Value.VoltageCount]);
+            _dischargeRMSCurrentSum.Set(packet[channel, ChannelReportPacket.Value.DischargeRMSCurrentSum]);
+            _dischargeAVGCurrentSum.Set(packet[channel, ChannelReportPacket.Value.DischargeAVGCurrentSum]);
+            _dischargeRMSCurrentCount.Set(packet[channel, ChannelReportPacket.Value.DischargeRMSCurrentCount]);
+            _dischargeAVGCurrentCount.Set(packet[channel, ChannelReportPacket.Value.DischargeAVGCurrentCount]);
+            _voltLossSquareSum.Set(packet[channel, ChannelReportPacket.Value.VoltLossSquareSum]);
+            _voltLossCount.Set(packet[channel, ChannelReportPacket.Value.VoltLossCount]);
+            _boosterVoltage.Set(packet[channel, ChannelReportPacket.Value.BoosterVoltage]);
+            _boosterMilliVoltage.Set(packet[channel, ChannelReportPacket.Value.BoosterMilliVoltage]);
+            _channelBitmask.Set((ushort)packet[channel, ChannelReportPacket.Value.ChannelBitmask]);
+            _dacOutputCounts.Set(packet[channel, ChannelReportPacket.Value.DacOutputCounts]);
+            _ledDetect.Set((int)packet[channel, ChannelReportPacket.Value.LedDetect]);
+
+            _averageVRef.Set(packet.AverageVRef);
+            _dischargerLowVoltage.Set(packet.DischargerLowVoltage);
+            _dischargerHighVoltage.Set(packet.DischargerHighVoltage);
+            _armTemperature.Set(packet.ArmTemperature);
+            _boardTemperature.Set(packet.BoardTemperature);
+            _packetCounter.Set(packet.PacketCounter);
+            _resetCounter.Set(packet.ResetCounter);
+            _usbRxBuffered.Set(packet.UsbRxFullCounter);
+            _usbTxBuffered.Set(packet.UsbTxFullCounter);
+        }
 
         public DateTime ReceivedTime
         {

@@ -11,7 +11,6 @@ using BelnoRo.Core.LowLevelInterface;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Performance;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Validation;
 using BelnoRo.Devices.BA1000.Communication;
 using BelnoRo.Devices.BA1000.Controller;
 using BelnoRo.Text;
@@ -94,10 +93,10 @@ namespace BelnoRo.Devices.BA1000.Channels
 		private readonly AtomicInt _dischargerSetSameCurrent = new AtomicInt();
 		private readonly AtomicInt _dischargeCurrentEndDebounce = new AtomicInt(NearBatteryEndDebounce);
 		private readonly AtomicInt _requestDischargerStatus = new AtomicInt();
-		private readonly CounterSyncValidator _packetCountValidator = new CounterSyncValidator(0, 8, CounterValidatorType.Strict, "Packet Counter");
-		private readonly CounterSyncValidator _resetCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.IgnoreWrapAround, "Reset Counter");
-		private readonly CounterSyncValidator _rxBufferCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.IgnoreWrapAround, "RX Buffered");
-		private readonly CounterSyncValidator _txBufferCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.IgnoreWrapAround, "TX Buffered");
+		private readonly CounterSyncValidator _packetCountValidator = new CounterSyncValidator(0, 8, CounterValidatorType.TriggerAlways, "Packet Counter");
+		private readonly CounterSyncValidator _resetCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.TriggerChanged, "Reset Counter");
+		private readonly CounterSyncValidator _rxBufferCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.TriggerChanged, "RX Buffered");
+		private readonly CounterSyncValidator _txBufferCounterValidator = new CounterSyncValidator(0, 8, CounterValidatorType.TriggerChanged, "TX Buffered");
 
 		private readonly AtomicBool _sendChargeData = new AtomicBool();
 		private readonly AtomicDouble _dischargeAh = new AtomicDouble();
@@ -181,7 +180,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 		/// </summary>
 		private void _checkResetCause(byte resetCause, byte resetCount)
 		{
-			Warning(Source.Communication, "Reset count changed, (resetCause: {0} - resetCount: {1})", resetCause, resetCount);
+			Warning(Source.DeviceManager, "Reset count changed, (resetCause: {0} - resetCount: {1})", resetCause, resetCount);
 		}
 
 		/// <summary>
@@ -197,7 +196,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			//special case, we often have a FIFO count of 1 or 2
 			if (newValue >= 5)
 			{
-				Warning(Source.Communication, "Fifo ({0}) has changed it's count from {1} to {2}",
+				Warning(Source.DeviceManager, "Fifo ({0}) has changed it's count from {1} to {2}",
 						fifoName, oldValue, newValue);
 			}
 		}
@@ -216,7 +215,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			if (_channelState == InternalSlotState.Idle || _channelState == default(InternalSlotState))
 				return;
 
-			DoLogMessage(MessageType.Idle, $"Packet's lost, expected packet ID {expected} but received {packetCount}");
+			DoLogMessage(MessageType.Info, $"Packet's lost, expected packet ID {expected} but received {packetCount}");
 		}
 
 		/// <summary>
@@ -262,7 +261,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			//changed while running?
 			if (_channelState != InternalSlotState.Idle && state != _lastIoState)
 			{
-				this.LogWarning(Source.DeviceInternal, Core.Utils.Format("IO State Changed from '{0}' to '{1}'", _lastIoState.Value, state));
+				this.LogWarning(Source.DeviceManager, Core.Utils.Format("IO State Changed from '{0}' to '{1}'", _lastIoState.Value, state));
 				_device.CheckShadowRegisters(ChannelID);
 			}
 
@@ -279,7 +278,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 		{
 			if (_buttonPushed.Update(ioState.HasFlag(ChannelBitmask.ButtonPressed)))
 			{
-				DoButtonEvent(new ChannelButtonEventArgs(ChannelButtons.All, _buttonPushed));
+				DoButtonEvent(new ChannelButtonEventArgs(ChannelButtons.StartButton, _buttonPushed));
 			}
 		}
 
@@ -288,7 +287,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			var boosterReady = !ioState.HasFlag(ChannelBitmask.BoostConverterBusy);
 			var changed = _boostConverterReady.Update(boosterReady);
 			if (!changed) return;
-			Debug(Source.Device, boosterReady ? "Boost converter ready" : "Boost converter busy");
+			Debug(Source.DeviceManager, boosterReady ? "Boost converter ready" : "Boost converter busy");
 		}
 
 		private void CheckACCableConnected(ChannelBitmask ioState)
@@ -326,9 +325,9 @@ namespace BelnoRo.Devices.BA1000.Channels
 		internal void InverterInitializeFailed(string reason)
 		{
 			DoStateTransition(InternalSlotState.DischargeError);
-			Error(Source.DeviceInternal, reason);
+			Error(Source.DeviceManager, reason);
 			DoLogMessage(MessageType.Error, reason);
-			DoDischargeEvent(DischargeEvents.Exception, new DischargeExceptionEventArgs(new DischargeException(reason)));
+			DoDischargeEvent(DischargeEvents.DischargeException, new DischargeExceptionEventArgs(new DischargeException(reason)));
 		}
 
 		internal double GetVRefVoltage()
@@ -347,9 +346,9 @@ namespace BelnoRo.Devices.BA1000.Channels
 			if (ValidateChargeValues(out message)) return true;
 
 			DoStateTransition(InternalSlotState.Idle);
-			Error(Source.DeviceInternal, message);
+			Error(Source.DeviceManager, message);
 			DoLogMessage(MessageType.Error, message);
-			DoChargeEvent(ChargeEvents.Exception, new ChargeExceptionEventArgs(new ChargeException(message)));
+			DoChargeEvent(ChargeEvents.ChargeException, new ChargeExceptionEventArgs(new ChargeException(message)));
 
 			return false;
 		}
@@ -390,9 +389,9 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			_requestedChannelState.Set(InternalSlotState.DischargeError);
 			DoStateTransition(InternalSlotState.DischargeError);
-			Error(Source.DeviceInternal, message);
+			Error(Source.DeviceManager, message);
 			DoLogMessage(MessageType.Error, message);
-			DoDischargeEvent(DischargeEvents.Exception, new DischargeExceptionEventArgs(new DischargeException(message)));
+			DoDischargeEvent(DischargeEvents.DischargeException, new DischargeExceptionEventArgs(new DischargeException(message)));
 			return false;
 		}
 
@@ -504,7 +503,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			{
 				case InternalSlotState.Idle:
 					UpdateDischargerAvailability();
-					DoIdleEvent(IdleEvents.AvailabilityStateChanged, new IdleAvailabilityEventArgs(true));
+					DoIdleEvent(IdleEvents.ChargerAvailable, new IdleAvailabilityEventArgs(true));
 					SendIdleData(queue);
 
 					break;
@@ -519,7 +518,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 					break;
 
 				case InternalSlotState.StoppingDischarge:
-					DoIdleEvent(IdleEvents.QueryDischargeChannelAvailability, new IdleAvailabilityEventArgs(false));
+					DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
 					SendIdleData(queue);
 					break;
 
@@ -549,7 +548,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			//only channel 0 sends hardware registers.
 			//Since all Channels have their own queue with data we utilize that
 			//otherwise we would have to create a new queue explicit for that for channel zero
-			if (ChannelID == Core.LowLevelInterface.Channel.Channel0)
+			if (ChannelID == Core.LowLevelInterface.Channel.A)
 			{
 				_device.SendHardwareData(queue);
 			}
@@ -559,11 +558,11 @@ namespace BelnoRo.Devices.BA1000.Channels
 		{
 			if (AllowedToDischarge(_longPeriodChannelData))
 			{
-				DoIdleEvent(IdleEvents.QueryDischargeChannelAvailability, new IdleAvailabilityEventArgs(true));
+				DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(true));
 				return;
 			}
 
-			DoIdleEvent(IdleEvents.QueryDischargeChannelAvailability, new IdleAvailabilityEventArgs(false));
+			DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
 		}
 
 
@@ -588,7 +587,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			data.FastChange = false;
 
-			DoIdleEvent(IdleEvents.DataEvent, new IdleDataEventArgs(data));
+			DoIdleEvent(IdleEvents.IdleData, new IdleDataEventArgs(data));
 			data.Release();
 		}
 
@@ -618,7 +617,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			CalculateDischargeData(data);
 
-			DoDischargeEvent(DischargeEvents.SlowData, new DischargeDataEventArgs(data));
+			DoDischargeEvent(DischargeEvents.DischargeData, new DischargeDataEventArgs(data));
 			data.Release();
 		}
 
@@ -676,7 +675,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			CalculateChargeData(data);
 
-			DoChargeEvent(ChargeEvents.Data, new ChargeDataEventArgs(data));
+			DoChargeEvent(ChargeEvents.ChargeData, new ChargeDataEventArgs(data));
 			data.Release();
 		}
 
@@ -715,11 +714,11 @@ namespace BelnoRo.Devices.BA1000.Channels
 			// (DischargerDetectTimeout seconds) and a per-state one set on each entry.
 			if (_dischargeStartingStateTimeout.Value < DateTime.UtcNow.Ticks || _stateTimeout < DateTime.UtcNow.Ticks)
 			{
-				this.LogWarning(Source.DeviceInternal, $"during discharge start the state {state} timed-out");
+				this.LogWarning(Source.DeviceManager, $"during discharge start the state {state} timed-out");
 				DoLogMessage(MessageType.Error, stateTimeoutMessage);
 				if (!StopDischarge())
 				{
-					this.LogWarning(Source.DeviceInternal, $"failed to stop discharging while timeout. state: {state}");
+					this.LogWarning(Source.DeviceManager, $"failed to stop discharging while timeout. state: {state}");
 				}
 			}
 
@@ -728,7 +727,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 				DoLogMessage(MessageType.Error, Core.Utils.Format(Strings.StartingDischargeStateInvalid, state.ToString()));
 				if (!StopDischarge())
 				{
-					this.LogWarning(Source.DeviceInternal, $"we are not the discharge owner state: {state}");
+					this.LogWarning(Source.DeviceManager, $"we are not the discharge owner state: {state}");
 				}
 			}
 
@@ -760,14 +759,14 @@ namespace BelnoRo.Devices.BA1000.Channels
 		/// <param name="destinationState">The state to transition on success or failure</param>
 		private void AbortStartingDischarge(string errorMessage, string failedToStopMessage, InternalSlotState destinationState)
 		{
-			this.LogError(Source.DeviceInternal, errorMessage);
+			this.LogError(Source.DeviceManager, errorMessage);
 			if (StopDischarge())
 			{
 				DoStateTransition(destinationState);
 				return;
 			}
 
-			this.LogWarning(Source.DeviceInternal, failedToStopMessage);
+			this.LogWarning(Source.DeviceManager, failedToStopMessage);
 		}
 
 
@@ -786,7 +785,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			if (_channelState >= InternalSlotState.Idling && _channelState <= InternalSlotState.Discharging &&
 				_channelState != InternalSlotState.Discharging)
 			{
-				this.LogWarning(Source.HardwareStatus, debug);
+				this.LogWarning(Source.DeviceManager, debug);
 			}
 
 			switch (_channelState.Value)
@@ -955,12 +954,12 @@ namespace BelnoRo.Devices.BA1000.Channels
 					switch (_requestedChannelState.Value)
 					{
 						case InternalSlotState.TargetStartingDischarge:
-							this.LogWarning(Source.DeviceInternal, "Restart discharge due to start request");
+							this.LogWarning(Source.DeviceManager, "Restart discharge due to start request");
 							DoStateTransition(InternalSlotState.StartingDischargeEnableRelay);
 							return;
 						case InternalSlotState.TargetStopDischarging:
 						case InternalSlotState.TargetAbortingStartDischarge:
-							this.LogWarning(Source.DeviceInternal, "Stopping discharge due to stop request");
+							this.LogWarning(Source.DeviceManager, "Stopping discharge due to stop request");
 							DoStateTransition(InternalSlotState.StoppingDischarge);
 							return;
 						// In Discharging the requested state is Initializing after
@@ -973,9 +972,9 @@ namespace BelnoRo.Devices.BA1000.Channels
 							{
 								var failedToSetDischargeCurrentMessage = Strings.StopDischargeDueToCommunicationError;
 
-								Debug(Source.DeviceInternal, failedToSetDischargeCurrentMessage);
-								DoLogMessage(MessageType.Information, failedToSetDischargeCurrentMessage);
-								DoDischargeEvent(DischargeEvents.Exception, new DischargeExceptionEventArgs(new DischargeException(failedToSetDischargeCurrentMessage)));
+								Debug(Source.DeviceManager, failedToSetDischargeCurrentMessage);
+								DoLogMessage(MessageType.Info, failedToSetDischargeCurrentMessage);
+								DoDischargeEvent(DischargeEvents.DischargeException, new DischargeExceptionEventArgs(new DischargeException(failedToSetDischargeCurrentMessage)));
 								// There is no break after this transition, so the same-current
 								// check below still runs in this tick.
 								DoStateTransition(InternalSlotState.StoppingDischarge);
@@ -994,17 +993,17 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 								if (temperatureAlert)
 								{
-									Error(Source.DeviceInternal, "discharge over temperature");
+									Error(Source.DeviceManager, "discharge over temperature");
 								}
 								else if (_dischargerSetSameCurrent > DischargerSameCurrentSetRetry)
 								{
-									Error(Source.DeviceInternal, "failed on set same current");
+									Error(Source.DeviceManager, "failed on set same current");
 								}
 
 								var str = Strings.StopDischargeDueToLowBatteryVoltage;
-								Debug(Source.DeviceInternal, str);
+								Debug(Source.DeviceManager, str);
 								DoDischargeEvent(
-									temperatureAlert ? DischargeEvents.OverTemperature : DischargeEvents.BatteryVoltageTooLow,
+									temperatureAlert ? DischargeEvents.OverTemperature : DischargeEvents.InverterLowVoltageError,
 									EventArgs.Empty);
 								DoStateTransition(InternalSlotState.StoppingDischarge);
 								break;
@@ -1050,7 +1049,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 					// report their availability again.
 					if (_device.Inverter?.ReleaseDischarger(ChannelID) == true)
 					{
-						Logger.Debug(Source.HardwareStatus, "Released inverter channel");
+						Logger.Debug(Source.DeviceManager, "Released inverter channel");
 						foreach (DeviceChannel channel in _device.MeasurmentChannels)
 						{
 							channel.UpdateDischargerAvailability();
@@ -1078,7 +1077,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 		/// </summary>
 		private void DoStateTransition(InternalSlotState state)
 		{
-			Debug(Source.DeviceInternal, "Leaving state: {0}", _channelState.Value);
+			Debug(Source.DeviceManager, "Leaving state: {0}", _channelState.Value);
 			if (_stateNeedsExit)
 			{
 				DoStateExit(_channelState);
@@ -1100,7 +1099,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 					break;
 			}
 
-			this.LogWarning(Source.DeviceInternal, $"Entering state: {dest} with target: {state}");
+			this.LogWarning(Source.DeviceManager, $"Entering state: {dest} with target: {state}");
 			if (DoStateEntry(dest))
 			{
 				_channelState.Set(dest);
@@ -1124,7 +1123,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 					_requestedChannelState.Set(InternalSlotState.Initializing);
 					if (state == InternalSlotState.TargetAbortingStartDischarge)
 					{
-						DoDischargeEvent(DischargeEvents.StopFailedToEnterDischarging, EventArgs.Empty);
+						DoDischargeEvent(DischargeEvents.PrepareFailed, EventArgs.Empty);
 					}
 				}
 			}
@@ -1235,8 +1234,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 			_chargeStartTime.Set(ulong.MaxValue);
 
 			var message = Strings.WaitingForChargeScheduler;
-			Debug(Source.DeviceInternal, message);
-			DoLogMessage(MessageType.Information, message);
+			Debug(Source.DeviceManager, message);
+			DoLogMessage(MessageType.Info, message);
 
 			// The charger is only switched on when the scheduler calls DoChargerEnable. Until then
 			// StartingCharge waits on _startCharger.
@@ -1248,8 +1247,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 		private bool EnterCharging()
 		{
 			var message = Strings.EnabledTheCharger;
-			Debug(Source.DeviceInternal, message);
-			DoLogMessage(MessageType.Information, message);
+			Debug(Source.DeviceManager, message);
+			DoLogMessage(MessageType.Info, message);
 
 			_device.SetRelays(ChannelID, _chargeConfiguration);
 
@@ -1257,7 +1256,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			ObjectPool.Swap(ref _lastSendChargeData, null);
 			_chargeAh.Reset();
 			_chargeWh.Reset();
-			DoChargeEvent(ChargeEvents.StartSuccessful, EventArgs.Empty);
+			DoChargeEvent(ChargeEvents.StartSuccess, EventArgs.Empty);
 			return true;
 		}
 
@@ -1274,7 +1273,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			// The relays are cleared first, then the booster and discharge relay are closed, so
 			// nothing else stays switched on from an earlier configuration.
 			bool result = _device.SetRelays(ChannelID, RelayRegister.None) &&
-						  _device.SetRelays(ChannelID, RelayRegister.DischargeBoostConverterEnabled | RelayRegister.DischargeRelayClosed);
+						  _device.SetRelays(ChannelID, RelayRegister.Discharge);
 
 			if (result)
 			{
@@ -1282,8 +1281,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 			}
 
 			var message = Strings.InitializingInverter;
-			Debug(Source.DeviceInternal, message);
-			DoLogMessage(MessageType.Information, message);
+			Debug(Source.DeviceManager, message);
+			DoLogMessage(MessageType.Info, message);
 
 			return true;
 		}
@@ -1311,23 +1310,23 @@ namespace BelnoRo.Devices.BA1000.Channels
 			IDischargerStatus result = _dischargerStatus.Value;
 			if (result == null)
 			{
-				this.LogWarning(Source.HardwareStatus, "\t- inv no response received");
+				this.LogWarning(Source.DeviceManager, "\t- inv no response received");
 				return false;
 			}
 
 			if (!result.Valid)
 			{
-				this.LogWarning(Source.HardwareStatus, $"\t- inv status invalid: {result}");
+				this.LogWarning(Source.DeviceManager, $"\t- inv status invalid: {result}");
 				return false;
 			}
 
 			if (result.HasError && !allowError)
 			{
-				this.LogWarning(Source.HardwareStatus, $"\t- inv hasError: {result}");
+				this.LogWarning(Source.DeviceManager, $"\t- inv hasError: {result}");
 				return false;
 			}
 
-			this.LogWarning(Source.HardwareStatus, $"\t- inv response successful: {result}");
+			this.LogWarning(Source.DeviceManager, $"\t- inv response successful: {result}");
 			return true;
 		}
 
@@ -1367,9 +1366,9 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			var message = Strings.SuccessfullyInitializedInverter;
 
-			Debug(Source.DeviceInternal, message);
-			DoLogMessage(MessageType.Information, message);
-			DoDischargeEvent(DischargeEvents.Started, EventArgs.Empty);
+			Debug(Source.DeviceManager, message);
+			DoLogMessage(MessageType.Info, message);
+			DoDischargeEvent(DischargeEvents.PrepareReady, EventArgs.Empty);
 
 			return true;
 		}
@@ -1383,20 +1382,20 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 		private void ExitIdling()
 		{
-			DoIdleEvent(IdleEvents.QueryDischargeChannelAvailability, new IdleAvailabilityEventArgs(false));
-			DoIdleEvent(IdleEvents.AvailabilityStateChanged, new IdleAvailabilityEventArgs(false));
+			DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
+			DoIdleEvent(IdleEvents.ChargerAvailable, new IdleAvailabilityEventArgs(false));
 		}
 
 		private void ExitCharging()
 		{
 			var message = Strings.DisabledTheCharger;
-			Debug(Source.DeviceInternal, message);
-			DoLogMessage(MessageType.Information, message);
+			Debug(Source.DeviceManager, message);
+			DoLogMessage(MessageType.Info, message);
 
 			_device.SetRelays(ChannelID, RelayRegister.None);
 			_chargeStartTime.Set(ulong.MaxValue);
 			ObjectPool.Swap(ref _lastSendChargeData, null);
-			DoChargeEvent(ChargeEvents.StopSuccessful, EventArgs.Empty);
+			DoChargeEvent(ChargeEvents.Stopped, EventArgs.Empty);
 		}
 
 		private void ExitStoppingDischarge()
@@ -1408,7 +1407,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			ObjectPool.Swap(ref _lastSendDischargeData, null);
 
-			DoIdleEvent(IdleEvents.QueryDischargeChannelAvailability, new IdleAvailabilityEventArgs(false));
+			DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
 			DoDischargeEvent(DischargeEvents.Stopped, EventArgs.Empty);
 		}
 
@@ -1436,8 +1435,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 			{
 				if (status.DCPowerClipping != _hardwareClipping)
 				{
-					Debug(Source.DeviceInternal, "Discharger set's hardware clipping: {0}", status.DCPowerClipping ? "On" : "Off");
-					DoDischargeEvent(status.DCPowerClipping ? DischargeEvents.HardwareLimitationStart : DischargeEvents.HardwareLimitationStop,
+					Debug(Source.DeviceManager, "Discharger set's hardware clipping: {0}", status.DCPowerClipping ? "On" : "Off");
+					DoDischargeEvent(status.DCPowerClipping ? DischargeEvents.HardwareClippingEnabled : DischargeEvents.HardwareClippingDisabled,
 									 EventArgs.Empty);
 					_hardwareClipping.Set(status.DCPowerClipping);
 					_dischargeLimitApplied.Set();
@@ -1445,19 +1444,19 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 				if (status.ACErrorCode != _hardwareAcError)
 				{
-					Debug(Source.DeviceInternal, "Discharger set's AC error: {0}", status.ACErrorCode ? "On" : "Off");
+					Debug(Source.DeviceManager, "Discharger set's AC error: {0}", status.ACErrorCode ? "On" : "Off");
 					_hardwareAcError.Set(status.ACErrorCode);
 				}
 
 				if (status.DCErrorCode != _hardwareDcError)
 				{
-					Debug(Source.DeviceInternal, "Discharger set's DC error: {0}", status.DCErrorCode ? "On" : "Off");
+					Debug(Source.DeviceManager, "Discharger set's DC error: {0}", status.DCErrorCode ? "On" : "Off");
 					_hardwareDcError.Set(status.DCErrorCode);
 				}
 
 				// An error code clears the limit flag, so UpdateDischargeCurrent sends the current
 				// again instead of trusting the clipped value.
-				if (status.ErrorCode != ErrorCode.None && _dischargeLimitApplied)
+				if (status.ErrorCode != ErrorCode.ErrorNone && _dischargeLimitApplied)
 				{
 					_dischargeLimitApplied.Reset();
 				}
@@ -1466,23 +1465,23 @@ namespace BelnoRo.Devices.BA1000.Channels
 				// value that hovers around the limit does not toggle it.
 				if (status.TemperaturePercentage > 100)
 				{
-					this.LogWarning(Source.DeviceInternal, "The discharger is near it's critical operating temperature");
+					this.LogWarning(Source.DeviceManager, "The discharger is near it's critical operating temperature");
 					_criticalTemperature.Set(true);
 				}
 				else if (_criticalTemperature && status.TemperaturePercentage < 90)
 				{
-					this.LogWarning(Source.DeviceInternal, "Critical discharger temperature warning cleared");
+					this.LogWarning(Source.DeviceManager, "Critical discharger temperature warning cleared");
 					_criticalTemperature.Reset();
 				}
 			}
 			else if (status == null)
 			{
-				this.LogError(Source.DeviceInternal, "Discharge status request / set current request timed out.");
+				this.LogError(Source.DeviceManager, "Discharge status request / set current request timed out.");
 			}
 
 			if (_channelState == InternalSlotState.Discharging && _dischargeCurrentChanged && status != null)
 			{
-				DoDischargeEvent(DischargeEvents.CurrentChanged, EventArgs.Empty);
+				DoDischargeEvent(DischargeEvents.CurrentApplied, EventArgs.Empty);
 				_dischargeCurrentChanged.Reset();
 			}
 
@@ -1500,7 +1499,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 		private void DischargeReadyForStart(object sender, IDischargerStatus status)
 		{
-			this.LogWarning(Source.HardwareStatus, $"received: {status}");
+			this.LogWarning(Source.DeviceManager, $"received: {status}");
 			if (status != null && status.Valid && !status.HasError && !status.DCPowerClipping)
 			{
 				DischargeStatusCatcher(sender, status);
@@ -1509,7 +1508,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			if (status?.Valid == true && status.HasError)
 			{
-				Debug(Source.Device, "status: {0}", status);
+				Debug(Source.DeviceManager, "status: {0}", status);
 			}
 		}
 
@@ -1670,7 +1669,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			//battery end.
 			_nearBatteryEnd.Set();
-			DoLogMessage(MessageType.Information, Strings.NearBatteryEmpty);
+			DoLogMessage(MessageType.Info, Strings.NearBatteryEmpty);
 		}
 
 #endregion //internal state handling
@@ -1702,7 +1701,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			_requestedChannelState.Set(InternalSlotState.TargetStartingDischarge);
 			_dischargeOptions = options ?? new DischargeOptions();
 
-			Logger.Debug(Source.HardwareStatus, "Setting inverter channel to {0}", ChannelID);
+			Logger.Debug(Source.DeviceManager, "Setting inverter channel to {0}", ChannelID);
 			foreach (DeviceChannel channel in _device.MeasurmentChannels)
 			{
 				channel.UpdateDischargerAvailability();
@@ -1710,7 +1709,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 			if (_dischargeOptions?.SampleRawData == true)
 			{
-				_device.StartRawSampleDump(AdcChannel.DcCurrent, AdcChannel.DcVoltage, $@"D:\discharge_{DateTime.UtcNow.Ticks}", null);
+				_device.StartRawSampleDump(AdcChannel.DischargeCurrent, AdcChannel.LoadHighVoltage, $@"D:\discharge_{DateTime.UtcNow.Ticks}", null);
 			}
 
 			return true;
@@ -1788,13 +1787,13 @@ namespace BelnoRo.Devices.BA1000.Channels
 				// falls through to Unknown.
 				if (_currentCalculationLoop.DischargerHighVoltage < MinInverter12V)
 				{
-					return DischargerVersion.ACCableOnly;
+					return DischargerVersion.None;
 				}
 
 				if (_currentCalculationLoop.DischargerHighVoltage > MinInverter12V &&
 					_currentCalculationLoop.DischargerLowVoltage > MinInverter5V)
 				{
-					return DischargerVersion.PhoenixDischarger;
+					return DischargerVersion.SuperDischarger;
 				}
 
 				return DischargerVersion.Unknown;
@@ -1831,7 +1830,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 			if (IsBusy)
 			{
 				const string message = "Device reconnected.";
-				DoLogMessage(MessageType.Information, message);
+				DoLogMessage(MessageType.Info, message);
 			}
 
 			if (!gotReset) return;
@@ -1852,29 +1851,29 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 		public override void NotifyConnected()
 		{
-			DoLogMessage(MessageType.Information, Strings.DeviceConnectedSuccessfully);
+			DoLogMessage(MessageType.Info, Strings.DeviceConnectedSuccessfully);
 		}
 
 		public override void NotifyDisconnected()
 		{
-			DoLogMessage(MessageType.Information, Strings.DeviceDisconnected);
+			DoLogMessage(MessageType.Info, Strings.DeviceDisconnected);
 		}
 
 		public override void NotifyReconnected()
 		{
-			DoLogMessage(MessageType.Information, Strings.DeviceReconnected);
+			DoLogMessage(MessageType.Info, Strings.DeviceReconnected);
 		}
 
 		public override void NotifyConnectionFailed(string errorMessage)
 		{
-			DoLogMessage(MessageType.Information, Core.Utils.Format(Strings.DeviceConnectionFailed, errorMessage));
+			DoLogMessage(MessageType.Info, Core.Utils.Format(Strings.DeviceConnectionFailed, errorMessage));
 		}
 
 		public override void SetLedState(LedState state, LedColor color)
 		{
 			// Off gives no LED bits at all. For every other state the color bits are combined with
 			// the pattern bits, and Steady adds no pattern bit.
-			LedRegister reg = LedRegister.None;
+			LedRegister reg = LedRegister.Off;
 			if (state != LedState.Off)
 			{
 				reg |= GetRegisterValueForLedState(state);
@@ -1890,11 +1889,11 @@ namespace BelnoRo.Devices.BA1000.Channels
 			switch (color)
 			{
 				case LedColor.Red:
-					return LedRegister.DischargeLedRed;
-				case LedColor.Blue:
-					return LedRegister.EquipmentLed;
+					return LedRegister.Red;
+				case LedColor.Orange:
+					return LedRegister.Red | LedRegister.Green;
 				case LedColor.Green:
-					return LedRegister.DischargeLedGreen;
+					return LedRegister.Green;
 				default:
 					throw new NotImplementedException("Unknown LedColor to set");
 			}
@@ -1906,13 +1905,13 @@ namespace BelnoRo.Devices.BA1000.Channels
 			switch (state)
 			{
 				case LedState.Off:
-					return LedRegister.None;
-				case LedState.Steady:
-					return LedRegister.None;
-				case LedState.Blink:
-					return LedRegister.DischargeLedResult;
+					return LedRegister.Off;
+				case LedState.Constant:
+					return LedRegister.Off;
+				case LedState.BlinkSlow:
+					return LedRegister.BlinkSlow;
 				case LedState.BlinkFast:
-					return LedRegister.DischargeLedError;
+					return LedRegister.BlinkFast;
 				default:
 					throw new NotImplementedException("Unknown LedState to set");
 			}
@@ -1958,13 +1957,13 @@ namespace BelnoRo.Devices.BA1000.Channels
 			if (!IsChargerAvailable || _requestedChannelState != InternalSlotState.Initializing)
 				return false;
 
-			RelayRegister chargeRelayState = RelayRegister.ChargeBoostConverterEnabled;
+			RelayRegister chargeRelayState = RelayRegister.Charge;
 
 			if (enableChargeCurrentRouting)
-				chargeRelayState |= RelayRegister.ChargeRelayClosed;
+				chargeRelayState |= RelayRegister.ChargerPower;
 
 			if (enableChargeSignalRouting)
-				chargeRelayState |= RelayRegister.ChargerControlSignalEnabled;
+				chargeRelayState |= RelayRegister.ChargerSignal;
 
 			_chargeConfiguration.Set(chargeRelayState);
 			_sendChargeData.Set(sendChargeData);
@@ -2076,7 +2075,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 
 		public IBMSChannel BaseChannel => this;
 
-		public CommunicationProtocol Protocol => CommunicationProtocol.Awinic;
+		public CommunicationProtocol Protocol => CommunicationProtocol.I2C;
 
 		#region Handler Call's
 
