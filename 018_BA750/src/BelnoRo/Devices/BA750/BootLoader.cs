@@ -92,7 +92,7 @@ namespace BelnoRo.Devices.BA750
 				return;
 			}
 
-			Debug(Source.BelnoRo, "Updating device: {0} with file: {1}", DeviceInfo.DevicePath, _filePath);
+			Debug(Source.Global, "Updating device: {0} with file: {1}", DeviceInfo.DevicePath, _filePath);
 			// The timer is stopped before any flashing starts, so a later tick cannot begin a
 			// second flash.
 			StopScheduleTimer();
@@ -161,7 +161,7 @@ namespace BelnoRo.Devices.BA750
 			}
 			catch (Exception ex)
 			{
-				LogException(Source.BelnoRo, ex, "Failed to reset the device");
+				LogException(Source.Global, ex, "Failed to reset the device");
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace BelnoRo.Devices.BA750
 		/// </summary>
 		private void CreateProcess(string args)
 		{
-			Debug(Source.BelnoRo, "Executing commando: {0} {1}", _exePath, args);
+			Debug(Source.Global, "Executing commando: {0} {1}", _exePath, args);
 			ClearInputBuffers();
 			CreateCompiler(args);
 			CreateProcessWatchdog();
@@ -204,7 +204,7 @@ namespace BelnoRo.Devices.BA750
 		{
 			DisposeWatchdog();
 			_compiler.Kill();
-			_progressMonitorHandler.Done();
+			_progressMonitorHandler?.Done();
 		}
 
 		private void ClearInputBuffers()
@@ -244,7 +244,7 @@ namespace BelnoRo.Devices.BA750
 		{
 			if (!_compiler.Start())
 			{
-				Error(Source.BelnoRo, Strings.FailedToStartUpdateApplication);
+				Error(Source.Global, Strings.FailedToStartUpdateApplication);
 				TrySendErrorMessage(Strings.FailedToStartUpdateApplication, Strings.UpdateFailed);
 			}
 		}
@@ -270,7 +270,7 @@ namespace BelnoRo.Devices.BA750
 			// Repeated identical lines are not counted, so progress moves once per distinct line.
 			if (_lastData != args.Data)
 			{
-				_progressMonitorHandler.Step(args.Data);
+				_progressMonitorHandler?.Step(args.Data);
 			}
 			_lastData = args.Data;
 		}
@@ -308,14 +308,14 @@ namespace BelnoRo.Devices.BA750
 
 		private void FinishedUpdate()
 		{
-			Debug(Source.BelnoRo, _stdmixed?.ToString());
+			Debug(Source.Global, _stdmixed?.ToString());
 			// Switched before the reset run so that the reset's own exit ends in FinishedExiting.
 			_state = State.Exiting;
 			try
 			{
 				// Exit codes are read only once the process has exited. A non-zero code shows
 				// stderr to the user.
-				if (_compiler?.HasExited ?? false || _compiler?.WaitForExit(Timeout.Infinite) == true)
+				if ((_compiler?.HasExited ?? false) || _compiler?.WaitForExit(Timeout.Infinite) == true)
 				{
 					if (_compiler.ExitCode != ExitSuccess)
 					{
@@ -324,13 +324,13 @@ namespace BelnoRo.Devices.BA750
 				}
 				else
 				{
-					Logger.Error(Source.Updater,"Device update did not finish in time");
+					Logger.Error(Source.BootloaderCommunication,"Device update did not finish in time");
 				}
 
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(Source.Updater, ex, "Unexpected error during device update");
+				Logger.Log(Source.BootloaderCommunication, ex, "Unexpected error during device update");
 			}
 
 			// Runs even after an error, so the device is always told to reset after a flash
@@ -340,15 +340,15 @@ namespace BelnoRo.Devices.BA750
 
 		private void FinishedExiting()
 		{
-			Debug(Source.BelnoRo, _stdmixed.ToString());
-			_progressMonitorHandler.Done();
+			Debug(Source.Global, _stdmixed.ToString());
+			_progressMonitorHandler?.Done();
 		}
 
 		private void TrySendErrorMessage(string message, string title)
 		{
 			// The message is shown on a separate thread so the process event thread is not blocked
 			// by the UI.
-			StartJalmetecThread((ctxt) => UserInteractions.TrySendMessage(MessageType.Critical, message, title, manualDetect: true), "Device update show message for " + UniqueIdentifier);
+			StartJalmetecThread((ctxt) => UserInteractions.TrySendMessage(MessageType.Error, message, title, addFooter: true), "Device update show message for " + UniqueIdentifier);
 		}
 
 		protected override void Disconnect(string source)

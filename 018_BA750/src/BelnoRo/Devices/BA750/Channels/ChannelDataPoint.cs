@@ -1,4 +1,5 @@
 using System;
+using BelnoRo.Core;
 using BelnoRo.Core.Atomics;
 using BelnoRo.Core.Helpers;
 using BelnoRo.Devices.BA750.Communication;
@@ -99,6 +100,42 @@ namespace BelnoRo.Devices.BA750.Channels
             _packetCounter.Reset();
             _usbRxBuffered.Reset();
             _usbTxBuffered.Reset();
+        }
+
+        /// <summary>
+        /// Takes this point's share of a channel report: its own voltage, charge current, LED and
+        /// IO slice, the shared reference, temperatures, rails and counters, and the discharge sums
+        /// only when the report names this channel as the one the discharger works on.
+        /// </summary>
+        internal void SetData(ref DateTime receivedTime, ChannelReportPacket packet, int index)
+        {
+            var slice = packet.Channels[index];
+            var discharging = packet.DischargeChannel == index;
+
+            _receivedTime.Set(new DateTimeWrapper(ref receivedTime));
+            _averageChargeCurrentSum.Set(slice.ChargeCurrentSum);
+            _currentCount.Set(packet.CurrentCount);
+            _squareVoltageSum.Set(slice.SquareVoltageSum);
+            _voltageCount.Set(packet.VoltageCount);
+            _dischargeRMSCurrentSum.Set(discharging ? packet.DischargeRmsSquareSum : 0u);
+            _dischargeRMSCurrentCount.Set(discharging ? packet.DischargeRmsCount : 0u);
+            _dischargeAVGCurrentSum.Set(discharging ? packet.DischargeAvgSum : 0u);
+            _dischargeAVGCurrentCount.Set(discharging ? packet.DischargeAvgCount : 0u);
+            _voltLossSquareSum.Set(discharging ? packet.VoltLossSquareSum : 0u);
+            _voltLossCount.Set(discharging ? packet.VoltLossCount : 0u);
+            _channelBitmask.Set(slice.Bitmask);
+            _ledDetect.Set(slice.LedDetect);
+            _averageVRef.Set(packet.AverageVRef);
+            _armTemperature.Set(packet.ArmTemperature);
+            _boardTemperature.Set(packet.BoardTemperature);
+            _boosterMilliVoltage.Set(packet.BoosterMilliVoltage);
+            _dacOutputCounts.Set(packet.DacOutputCounts);
+            _dischargerLowVoltage.Set(packet.DischargerLowVoltage);
+            _dischargerHighVoltage.Set(packet.DischargerHighVoltage);
+            _packetCounter.Set(packet.PacketCounter);
+            _resetCounter.Set(packet.ResetCounter);
+            _usbRxBuffered.Set(packet.UsbRxFullCounter);
+            _usbTxBuffered.Set(packet.UsbTxFullCounter);
         }
         public DateTime ReceivedTime
         {

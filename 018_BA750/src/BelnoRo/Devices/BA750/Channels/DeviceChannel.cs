@@ -17,7 +17,6 @@ using BelnoRo.Core.Performance;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.Logging;
 using BelnoRo.Devices.BA750.Communication;
-using BelnoRo.Devices.BA750.Network;
 using BelnoRo.Text;
 
 namespace BelnoRo.Devices.BA750.Channels
@@ -25,7 +24,7 @@ namespace BelnoRo.Devices.BA750.Channels
     /// <summary>
     /// Represents the BA750 specific implementation of a devices channel
     /// </summary>
-    internal class DeviceChannel : MeasurementChannel, ICombinedChannel
+    internal class DeviceChannel : MeasurementChannel, ICombinedChannel, IBMSChannel
     {
         #region data
 
@@ -339,13 +338,13 @@ namespace BelnoRo.Devices.BA750.Channels
 
         private readonly AtomicInt _requestDischargerStatus = new AtomicInt();
 
-        private readonly CounterSyncValidator _packetCountValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.LinearFlowWithWrap, "Packet Counter");
+        private readonly CounterSyncValidator _packetCountValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.TriggerAlways, "Packet Counter");
 
-        private readonly CounterSyncValidator _resetCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.SameValue, "Reset Counter");
+        private readonly CounterSyncValidator _resetCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.TriggerChanged, "Reset Counter");
 
-        private readonly CounterSyncValidator _rxBufferCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.SameValue, "RX Buffered");
+        private readonly CounterSyncValidator _rxBufferCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.TriggerChanged, "RX Buffered");
 
-        private readonly CounterSyncValidator _txBufferCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.SameValue, "TX Buffered");
+        private readonly CounterSyncValidator _txBufferCounterValidator = new CounterSyncValidator(0u, 8, CounterValidatorType.TriggerChanged, "TX Buffered");
 
         private readonly AtomicBool _sendChargeData = new AtomicBool();
 
@@ -491,7 +490,7 @@ namespace BelnoRo.Devices.BA750.Channels
             byte resetCount)
         {
             Warning(
-                Source.ProtocolError,
+                Source.DeviceManager,
                 $"Reset count changed, (resetCause: {resetCause} - resetCount: {resetCount})");
         }
 
@@ -509,7 +508,7 @@ namespace BelnoRo.Devices.BA750.Channels
             // A FIFO counter change is only warned about from a value of 5 upwards.
             if (newValue >= 5)
             {
-                Warning(Source.ProtocolError,
+                Warning(Source.DeviceManager,
                     $"Fifo ({fifoName}) has changed it's count from {oldValue} to {newValue}");
             }
         }
@@ -592,7 +591,7 @@ namespace BelnoRo.Devices.BA750.Channels
             if ((InternalSlotState)_channelState != InternalSlotState.Idle
                 && state != _lastIoState)
             {
-                this.LogWarning(Source.BA750, Utils.Format(
+                this.LogWarning(Source.DeviceManager, Utils.Format(
                     "IO State Changed from '{0}' to '{1}'", 
                     _lastIoState.Value, 
                     state));
@@ -616,7 +615,7 @@ namespace BelnoRo.Devices.BA750.Channels
                 return;
             }
 
-            DoButtonEvent(new ChannelButtonEventArgs(ChannelButtons.StartStopHold, _buttonPushed));
+            DoButtonEvent(new ChannelButtonEventArgs(ChannelButtons.StartButton, _buttonPushed));
         }
 
         private void CheckBoosterFaultChanged(
@@ -638,7 +637,7 @@ namespace BelnoRo.Devices.BA750.Channels
             }
 
             DoLogMessage(
-                MessageType.Message,
+                MessageType.Info,
                 state ? Utils.Format(Strings.BoostCircuitFailed, FullName) : Utils.Format(Strings.BoostCircuitClearedFailedFlag, FullName));
         }
 
@@ -649,7 +648,7 @@ namespace BelnoRo.Devices.BA750.Channels
             bool changed = _boostConverterReady.Update(state);
             if (changed)
             {
-                base.Debug(Source.BA750 | Source.Channel_5, state ? "Boost converter ready" : "Boost converter busy");
+                base.Debug(Source.DeviceManager, state ? "Boost converter ready" : "Boost converter busy");
             }
         }
 
@@ -673,7 +672,7 @@ namespace BelnoRo.Devices.BA750.Channels
 
                 if (_acCableConnected)
                 {
-                    DoLogMessage(MessageType.Success, Utils.Format(Strings.ACCableConnected, Name));
+                    DoLogMessage(MessageType.Info, Utils.Format(Strings.ACCableConnected, Name));
                     DoClear_LogError();
                 }
                 else
@@ -693,11 +692,11 @@ namespace BelnoRo.Devices.BA750.Channels
         {
             DoStateTransition(InternalSlotState.DischargeError);
 
-            Error(Source.BA750, reason);
+            Error(Source.DeviceManager, reason);
 
             DoLogMessage(MessageType.Warning, reason);
             DoDischargeEvent(
-                DischargeEvents.Error,
+                DischargeEvents.DischargeException,
                 new DischargeExceptionEventArgs(new DischargeException(reason)));
         }
 
@@ -716,12 +715,12 @@ namespace BelnoRo.Devices.BA750.Channels
 
             DoStateTransition(InternalSlotState.Idle);
 
-            Error(Source.BA750, message);
+            Error(Source.DeviceManager, message);
 
             DoLogMessage(MessageType.Warning, message);
 
             DoChargeEvent(
-                ChargeEvents.Error,
+                ChargeEvents.ChargeException,
                 new ChargeExceptionEventArgs(new ChargeException(message)));
             return false;
         }
@@ -768,11 +767,11 @@ namespace BelnoRo.Devices.BA750.Channels
 
             DoStateTransition(InternalSlotState.DischargeError);
 
-            Error(Source.BA750, message);
+            Error(Source.DeviceManager, message);
             DoLogMessage(MessageType.Warning, message);
 
             DoDischargeEvent(
-                DischargeEvents.Error,
+                DischargeEvents.DischargeException,
                 new DischargeExceptionEventArgs(new DischargeException(message)));
             return false;
         }
@@ -880,7 +879,7 @@ namespace BelnoRo.Devices.BA750.Channels
             {
                 case InternalSlotState.Idle:
                     UpdateDischargerAvailability();
-                    DoIdleEvent(IdleEvents.DischargeError, new IdleAvailabilityEventArgs(true));
+                    DoIdleEvent(IdleEvents.ChargerAvailable, new IdleAvailabilityEventArgs(true));
 
                     SendIdleData(queue);
                     break;
@@ -896,7 +895,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     break;
 
                 case InternalSlotState.StoppingDischarge:
-                    DoIdleEvent(IdleEvents.DischargeAvailabilityChanged, new IdleAvailabilityEventArgs(false));
+                    DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
 
                     SendIdleData(queue);
                     break;
@@ -924,7 +923,7 @@ namespace BelnoRo.Devices.BA750.Channels
         private void SendHardwareData(
             ChannelDataQueue queue)
         {
-            if (ChannelID == Channel.Channel1)
+            if (ChannelID == Channel.B)
             {
                 _device.SendHardwareData(queue);
             }
@@ -934,11 +933,11 @@ namespace BelnoRo.Devices.BA750.Channels
         {
             if (AllowedToDischarge(_longPeriodChannelData))
             {
-                DoIdleEvent(IdleEvents.DischargeAvailabilityChanged, new IdleAvailabilityEventArgs(true));
+                DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(true));
             }
             else
             {
-                DoIdleEvent(IdleEvents.DischargeAvailabilityChanged, new IdleAvailabilityEventArgs(false));
+                DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
             }
         }
 
@@ -987,7 +986,7 @@ namespace BelnoRo.Devices.BA750.Channels
             CalculateDischargeData(data);
 
             DoDischargeEvent(
-                DischargeEvents.Data,
+                DischargeEvents.DischargeData,
                 new DischargeDataEventArgs(data));
 
             data.Release();
@@ -1057,7 +1056,7 @@ namespace BelnoRo.Devices.BA750.Channels
 
             CalculateChargeData(data);
 
-            DoChargeEvent(ChargeEvents.Data, new ChargeDataEventArgs(data));
+            DoChargeEvent(ChargeEvents.ChargeData, new ChargeDataEventArgs(data));
 
             data.Release();
         }
@@ -1113,12 +1112,12 @@ namespace BelnoRo.Devices.BA750.Channels
             if (_dischargeStartingStateTimeout.Value < DateTime.UtcNow.Ticks
                 || _stateTimeout < DateTime.UtcNow.Ticks)
             {
-                this.LogWarning(Source.BA750, $"during discharge start the state {currentState} timed-out");
+                this.LogWarning(Source.DeviceManager, $"during discharge start the state {currentState} timed-out");
                 DoLogMessage(MessageType.Warning, stateTimeoutMessage);
                 // internal device timed-out
                 if (!StopDischarge())
                 {
-                    this.LogWarning(Source.BA750, $"failed to stop discharging while timeout. state: {currentState}");
+                    this.LogWarning(Source.DeviceManager, $"failed to stop discharging while timeout. state: {currentState}");
                 }
             }
 
@@ -1130,7 +1129,7 @@ namespace BelnoRo.Devices.BA750.Channels
                 // irregular termination of the channel, stop discharge
                 if (!StopDischarge())
                 {
-                    this.LogWarning(Source.BA750, $"we are not the discharge owner state: {currentState}");
+                    this.LogWarning(Source.DeviceManager, $"we are not the discharge owner state: {currentState}");
                 }
             }
 
@@ -1156,7 +1155,7 @@ namespace BelnoRo.Devices.BA750.Channels
             string failedToStopMessage,
             InternalSlotState destinationState)
         {
-            this.LogError(Source.BA750, errorMessage);
+            this.LogError(Source.DeviceManager, errorMessage);
 
             if (StopDischarge())
             {
@@ -1164,7 +1163,7 @@ namespace BelnoRo.Devices.BA750.Channels
             }
             else
             {
-                this.LogWarning(Source.BA750, failedToStopMessage);
+                this.LogWarning(Source.DeviceManager, failedToStopMessage);
             }
         }
 
@@ -1185,7 +1184,7 @@ namespace BelnoRo.Devices.BA750.Channels
                 && _channelState != InternalSlotState.Discharging)
             {
                 this.LogWarning(
-                    Source.Channel_5,
+                    Source.DeviceManager,
                     stateInfo);
             }
 
@@ -1489,13 +1488,13 @@ namespace BelnoRo.Devices.BA750.Channels
                             // if we're about to start discharging, we actually want to
                             // reset the discharge and start again.
 
-                            this.LogWarning(Source.BA750, "Restart discharge due to start request");
+                            this.LogWarning(Source.DeviceManager, "Restart discharge due to start request");
                             DoStateTransition(InternalSlotState.StartingDischargeDisableFan);
                             break;
 
                         case InternalSlotState.TargetStopDischarging:
                         case InternalSlotState.TargetAbortingStartDischarge:
-                            this.LogWarning(Source.BA750, "Stopping discharge due to stop request");
+                            this.LogWarning(Source.DeviceManager, "Stopping discharge due to stop request");
                             DoStateTransition(InternalSlotState.StoppingDischarge);
                             break;
 
@@ -1512,11 +1511,11 @@ namespace BelnoRo.Devices.BA750.Channels
                             {
                                 var message = Strings.StopDischargeDueToCommunicationError;
 
-                                base.Debug(Source.BA750, message);
+                                base.Debug(Source.DeviceManager, message);
 
-                                DoLogMessage(MessageType.Message, message);
+                                DoLogMessage(MessageType.Info, message);
                                 DoDischargeEvent(
-                                    DischargeEvents.Error,
+                                    DischargeEvents.DischargeException,
                                     new DischargeExceptionEventArgs(new DischargeException(message)));
                                 DoStateTransition(InternalSlotState.StoppingDischarge);
                             }
@@ -1538,22 +1537,22 @@ namespace BelnoRo.Devices.BA750.Channels
                                 inverterError = _device.Inverter?.HasOverTemperature ?? false;
                                 if (inverterError)
                                 {
-                                    base.Error(Source.BA750, "discharge over temperature");
+                                    base.Error(Source.DeviceManager, "discharge over temperature");
                                 }
                                 else if (_correctionFactor > MaximumCorrectionFactorAllowed)
                                 {
-                                    base.Error(Source.BA750, "failed on correction factor");
+                                    base.Error(Source.DeviceManager, "failed on correction factor");
                                 }
                                 else if (_dischargerSetSameCurrent > DischargerSameCurrentSetRetry)
                                 {
-                                    base.Error(Source.BA750, "failed on set same current");
+                                    base.Error(Source.DeviceManager, "failed on set same current");
                                 }
 
                                 var stoppingMessage = Strings.StopDischargeDueToLowBatteryVoltage;
 
-                                base.Debug(Source.BA750, stoppingMessage);
+                                base.Debug(Source.DeviceManager, stoppingMessage);
                                 DoDischargeEvent(
-                                    inverterError ? DischargeEvents.InverterError : DischargeEvents.BatteryEmpty, 
+                                    inverterError ? DischargeEvents.InverterError : DischargeEvents.InverterLowVoltageError, 
                                     EventArgs.Empty);
                                 DoStateTransition(InternalSlotState.StoppingDischarge);
                             }
@@ -1671,7 +1670,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     var wasClaimed = _device.Inverter?.ReleaseDischarger(ChannelID) ?? false;
                     if (wasClaimed)
                     {
-                        Logger.Debug(Source.Channel_5, "Released inverter channel");
+                        Logger.Debug(Source.DeviceManager, "Released inverter channel");
                         foreach (DeviceChannel channel in _device.MeasurmentChannels.Cast<DeviceChannel>())
                         {
                             channel.UpdateDischargerAvailability();
@@ -1711,7 +1710,7 @@ namespace BelnoRo.Devices.BA750.Channels
         private void DoStateTransition(
             InternalSlotState state)
         {
-            Debug(Source.BA750, "Leaving state: {0}", _channelState.Value);
+            Debug(Source.DeviceManager, "Leaving state: {0}", _channelState.Value);
 
             // The exit action runs only once per entered state. A failed entry leaves the flag
             // cleared, so no exit is called for a state that was never entered.
@@ -1738,7 +1737,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     break;
             }
 
-            this.LogWarning(Source.BA750, $"Entering state: {entryState} with target: {state}");
+            this.LogWarning(Source.DeviceManager, $"Entering state: {entryState} with target: {state}");
 
             // The state only changes if its entry action succeeded. If it failed, the old state
             // stays, but its exit has already run and will not run again on the next transition.
@@ -1758,7 +1757,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     if (idleStateRequestedDueToError)
                     {
                         DoDischargeEvent(
-                            DischargeEvents.StartError,
+                            DischargeEvents.PrepareFailed,
                             EventArgs.Empty);
                     }
                 }
@@ -1909,8 +1908,8 @@ namespace BelnoRo.Devices.BA750.Channels
             _chargeStartTime.Set(ulong.MaxValue);
 
             var logMessage = Strings.WaitingForChargeScheduler;
-            base.Debug(Source.BA750, logMessage);
-            DoLogMessage(MessageType.Message, logMessage);
+            base.Debug(Source.DeviceManager, logMessage);
+            DoLogMessage(MessageType.Info, logMessage);
             ChargeScheduler.ReqeustStartEvent(DoChargerEnable);
             return true;
         }
@@ -1922,8 +1921,8 @@ namespace BelnoRo.Devices.BA750.Channels
         private bool EnterCharging()
         {
             var logMessage = Strings.EnabledTheCharger;
-            base.Debug(Source.BA750, logMessage);
-            DoLogMessage(MessageType.Message, logMessage);
+            base.Debug(Source.DeviceManager, logMessage);
+            DoLogMessage(MessageType.Info, logMessage);
 
             // The relays are set here, and DoStateTransition writes them afterwards through
             // SendRegisters.
@@ -1935,7 +1934,7 @@ namespace BelnoRo.Devices.BA750.Channels
             _chargeWh.Reset();
 
             DoChargeEvent(
-                ChargeEvents.Starting,
+                ChargeEvents.StartSuccess,
                 EventArgs.Empty);
             return true;
         }
@@ -1958,8 +1957,8 @@ namespace BelnoRo.Devices.BA750.Channels
             SetStateTimeout(DischargeStartTimeoutAfterAllReady);
 
             var logMessage = Strings.InitializingInverter;
-            base.Debug(Source.BA750, logMessage);
-            DoLogMessage(MessageType.Message, logMessage);
+            base.Debug(Source.DeviceManager, logMessage);
+            DoLogMessage(MessageType.Info, logMessage);
 
             return true;
         }
@@ -1970,7 +1969,7 @@ namespace BelnoRo.Devices.BA750.Channels
             _dischargerStatus.Reset();
 
             return _device.Inverter?.FanControl(
-                FanAction.Disable,
+                FanAction.ForceOff,
                 DischargeStatusCatcher)
                    ?? false;
         }
@@ -1985,7 +1984,7 @@ namespace BelnoRo.Devices.BA750.Channels
             _dischargerStatus.Reset();
 
             return _device.Inverter?.FanControl(
-                FanAction.Enable,
+                FanAction.NormalOperation,
                 DischargeStatusCatcher)
                    ?? false;
         }
@@ -2024,23 +2023,23 @@ namespace BelnoRo.Devices.BA750.Channels
             var status = _dischargerStatus.Value;
             if (status == null)
             {
-                this.LogWarning(Source.Channel_5, "\t- inv no response received");
+                this.LogWarning(Source.DeviceManager, "\t- inv no response received");
                 return false;
             }
 
             if (!status.Valid)
             {
-                this.LogWarning(Source.Channel_5, $"\t- inv status invalid: {status}");
+                this.LogWarning(Source.DeviceManager, $"\t- inv status invalid: {status}");
                 return false;
             }
 
             if (status.HasError && !allowError)
             {
-                this.LogWarning(Source.Channel_5, $"\t- inv hasError: {status}");
+                this.LogWarning(Source.DeviceManager, $"\t- inv hasError: {status}");
                 return false;
             }
 
-            this.LogWarning(Source.Channel_5, $"\t- inv response successful: {status}");
+            this.LogWarning(Source.DeviceManager, $"\t- inv response successful: {status}");
 
             return true;
         }
@@ -2062,7 +2061,7 @@ namespace BelnoRo.Devices.BA750.Channels
             // first failed step.
             var success = _device.SetRelays(ChannelID, 0)
                 && _device.SendRegisters(ChannelID)
-                && _device.SetRelays(ChannelID, RelayRegister.DischargeRelay)
+                && _device.SetRelays(ChannelID, RelayRegister.Discharge)
                 && _device.SendRegisters(ChannelID);
 
             if (!success)
@@ -2127,11 +2126,11 @@ namespace BelnoRo.Devices.BA750.Channels
             _dischargeStartTime.Set(_longPeriodChannelData.MilliSecondPassed);
 
             var message = Strings.SuccessfullyInitializedInverter;
-            base.Debug(Source.BA750, message);
+            base.Debug(Source.DeviceManager, message);
 
-            DoLogMessage(MessageType.Message, message);
+            DoLogMessage(MessageType.Info, message);
             DoDischargeEvent(
-                DischargeEvents.Started,
+                DischargeEvents.PrepareReady,
                 EventArgs.Empty);
 
             return true;
@@ -2156,19 +2155,19 @@ namespace BelnoRo.Devices.BA750.Channels
 
         private void ExitIdling()
         {
-            DoIdleEvent(IdleEvents.DischargeAvailabilityChanged, new IdleAvailabilityEventArgs(false));
-            DoIdleEvent(IdleEvents.DischargeError, new IdleAvailabilityEventArgs(false));
+            DoIdleEvent(IdleEvents.DischargerAvailable, new IdleAvailabilityEventArgs(false));
+            DoIdleEvent(IdleEvents.ChargerAvailable, new IdleAvailabilityEventArgs(false));
         }
 
         private void ExitCharging()
         {
             var logMessage = Strings.DisabledTheCharger;
-            base.Debug(Source.BA750, logMessage);
-            DoLogMessage(MessageType.Message, logMessage);
+            base.Debug(Source.DeviceManager, logMessage);
+            DoLogMessage(MessageType.Info, logMessage);
 
             _device.SetRelays(
                 ChannelID,
-                RelayRegister.Off);
+                RelayRegister.None);
 
             _chargeStartTime.Set(ulong.MaxValue);
             ObjectPool.Swap(ref _lastSendChargeData, null);
@@ -2182,7 +2181,7 @@ namespace BelnoRo.Devices.BA750.Channels
         {
             _device.SetRelays(
                 ChannelID,
-                RelayRegister.Off);
+                RelayRegister.None);
             _device.SendRegisters(
                 ChannelID,
                 true);
@@ -2193,7 +2192,7 @@ namespace BelnoRo.Devices.BA750.Channels
             ObjectPool.Swap(ref _lastSendDischargeData, null);
 
             DoIdleEvent(
-                IdleEvents.DischargeAvailabilityChanged,
+                IdleEvents.DischargerAvailable,
                 new IdleAvailabilityEventArgs(false));
             DoDischargeEvent(
                 DischargeEvents.Stopped,
@@ -2223,11 +2222,11 @@ namespace BelnoRo.Devices.BA750.Channels
                 // discharge limit as applied, which stops the current from being raised further.
                 if (status.DCPowerClipping != _hardwareClipping)
                 {
-                    Debug(Source.BA750 | Source.Channel_5, "Discharger set's hardware clipping: {0}", status.DCPowerClipping ? "On" : "Off");
+                    Debug(Source.DeviceManager, "Discharger set's hardware clipping: {0}", status.DCPowerClipping ? "On" : "Off");
                     DoDischargeEvent(
                         status.DCPowerClipping
-                            ? DischargeEvents.DischargerHardwareClippingStarted
-                            : DischargeEvents.DischargerHardwareClippingStopped,
+                            ? DischargeEvents.HardwareClippingEnabled
+                            : DischargeEvents.HardwareClippingDisabled,
                         EventArgs.Empty);
                     _hardwareClipping.Set(status.DCPowerClipping);
 
@@ -2240,7 +2239,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     var status180 = status as DischargerStatus180; // version 2
                     if (status180 != null && !status180.HasBeenApplied)
                     {
-                        base.Debug(Source.BA750 | Source.Channel_5, "Discharge not applied. re-try set discharge current");
+                        base.Debug(Source.DeviceManager, "Discharge not applied. re-try set discharge current");
 
                         _device.SetDischargeCurrent(
                             _newDischargeCurrent,
@@ -2251,19 +2250,19 @@ namespace BelnoRo.Devices.BA750.Channels
 
                 if (status.ACErrorCode != _hardwareAcError)
                 {
-                    Debug(Source.BA750 | Source.Channel_5, "Discharger set's AC error: {0}", status.ACErrorCode ? "On" : "Off");
+                    Debug(Source.DeviceManager, "Discharger set's AC error: {0}", status.ACErrorCode ? "On" : "Off");
                     _hardwareAcError.Set(status.ACErrorCode);
                 }
 
                 if (status.DCErrorCode != _hardwareDcError)
                 {
-                    Debug(Source.BA750 | Source.Channel_5, "Discharger set's DC error: {0}", status.DCErrorCode ? "On" : "Off");
+                    Debug(Source.DeviceManager, "Discharger set's DC error: {0}", status.DCErrorCode ? "On" : "Off");
                     _hardwareDcError.Set(status.DCErrorCode);
                 }
 
                 // An error code in the status clears the applied limit, so the regulation may
                 // raise the current again.
-                if (status.ErrorCode != ErrorCode.None
+                if (status.ErrorCode != ErrorCode.ErrorNone
                     && _dischargeLimitApplied)
                 {
                     _dischargeLimitApplied.Reset();
@@ -2274,7 +2273,7 @@ namespace BelnoRo.Devices.BA750.Channels
                 if (status.TemperaturePercentage > 90d)
                 {
                     Warning(
-                        Source.BA750 | Source.Channel_5,
+                        Source.DeviceManager,
                         "The discharger is near it's critical operating temperature");
 
                     _criticalTemperature.Set(true);
@@ -2283,7 +2282,7 @@ namespace BelnoRo.Devices.BA750.Channels
                     && status.TemperaturePercentage < 100d - CriticalTemperatureSpacing)
                 {
                     Warning(
-                        Source.BA750 | Source.Channel_5,
+                        Source.DeviceManager,
                         "Critical discharger temperature warning cleared");
 
                     _criticalTemperature.Reset();
@@ -2292,7 +2291,7 @@ namespace BelnoRo.Devices.BA750.Channels
             else if (status == null)
             {
                 Error(
-                    Source.BA750 | Source.Channel_5,
+                    Source.DeviceManager,
                     "Discharge status request / set current request timed out.");
             }
 
@@ -2302,7 +2301,7 @@ namespace BelnoRo.Devices.BA750.Channels
                 && _dischargeCurrentChanged
                 && status != null)
             {
-                DoDischargeEvent(DischargeEvents.CurrentChanged, EventArgs.Empty);
+                DoDischargeEvent(DischargeEvents.CurrentApplied, EventArgs.Empty);
                 _dischargeCurrentChanged.Reset();
             }
 
@@ -2325,7 +2324,7 @@ namespace BelnoRo.Devices.BA750.Channels
             object sender,
             IDischargerStatus status)
         {
-            this.LogWarning(Source.Channel_5, $"received: {status}");
+            this.LogWarning(Source.DeviceManager, $"received: {status}");
 
             // A reply is handed to the normal status handling only if it is valid, has no error
             // and shows no clipping. Any other reply is dropped.
@@ -2337,7 +2336,7 @@ namespace BelnoRo.Devices.BA750.Channels
 
             if (status != null && status.Valid && status.HasError)
             {
-                Debug(Source.BA750 | Source.Channel_5, "status: {0}", status);
+                Debug(Source.DeviceManager, "status: {0}", status);
             }
         }
 
@@ -2636,7 +2635,7 @@ namespace BelnoRo.Devices.BA750.Channels
             }
 
             _nearBatteryEnd.Set();
-            DoLogMessage(MessageType.Message, Strings.NearBatteryEmpty);
+            DoLogMessage(MessageType.Info, Strings.NearBatteryEmpty);
         }
 
         #endregion
@@ -2661,7 +2660,7 @@ namespace BelnoRo.Devices.BA750.Channels
             // A null options argument is replaced by the defaults.
             _dischargeOptions = options ?? new DischargeOptions();
 
-            Logger.Debug(Source.Channel_5, "Setting inverter channel to {0}", ChannelID);
+            Logger.Debug(Source.DeviceManager, "Setting inverter channel to {0}", ChannelID);
             // Claiming the inverter changes availability for every slot, so all channels are
             // updated.
             foreach (DeviceChannel channel in _device.MeasurmentChannels.Cast<DeviceChannel>())
@@ -2672,8 +2671,8 @@ namespace BelnoRo.Devices.BA750.Channels
             if (_dischargeOptions?.SampleRawData ?? false)
             {
                 _device.StartRawSampleDump(
-                    AdcChannel.INV_DCH_Current,
-                    AdcChannel.INV_DCH_Voltage,
+                    AdcChannel.DischargeCurrent,
+                    AdcChannel.LoadHighVoltage,
                     $"D:\\discharge_{DateTime.UtcNow.Ticks}");
             }
 
@@ -2840,7 +2839,7 @@ namespace BelnoRo.Devices.BA750.Channels
         {
             if (IsBusy)
             {
-                DoLogMessage(MessageType.Message, "Device reconnected.");
+                DoLogMessage(MessageType.Info, "Device reconnected.");
             }
 
             if (!gotReset)
@@ -2864,34 +2863,34 @@ namespace BelnoRo.Devices.BA750.Channels
             string source)
         {
             DoIdleEvent(
-                IdleEvents.DeviceDisconnected,
+                IdleEvents.Disconnected,
                 EventArgs.Empty);
             DoChargeEvent(
-                ChargeEvents.DeviceDisconnected,
+                ChargeEvents.Disconnected,
                 EventArgs.Empty);
             DoDischargeEvent(
-                DischargeEvents.DeviceDisconnected,
+                DischargeEvents.Disconnected,
                 EventArgs.Empty);
         }
 
         public override void NotifyConnected()
         {
             DoLogMessage(
-                MessageType.Message,
+                MessageType.Info,
                 Strings.DeviceConnectedSuccessfully);
         }
 
         public override void NotifyDisconnected()
         {
             DoLogMessage(
-                MessageType.Message,
+                MessageType.Info,
                 Strings.DeviceDisconnected);
         }
 
         public override void NotifyReconnected()
         {
             DoLogMessage(
-                MessageType.Message,
+                MessageType.Info,
                 Strings.DeviceReconnected);
         }
 
@@ -2899,7 +2898,7 @@ namespace BelnoRo.Devices.BA750.Channels
             string errorMessage)
         {
             DoLogMessage(
-                MessageType.Message,
+                MessageType.Info,
                 Utils.Format(Strings.DeviceConnectionFailed, errorMessage));
         }
 
@@ -2910,7 +2909,7 @@ namespace BelnoRo.Devices.BA750.Channels
             var registerState = LedRegister.Off;
             if (state != LedState.Off)
             {
-                // LedState.Light adds no bits, so a lit LED only carries the color bits.
+                // LedState.Constant adds no bits, so a lit LED only carries the color bits.
                 registerState |= GetRegisterValueForLedState(state);
                 registerState |= GetRegisterValueForLedColor(color);
             }
@@ -2925,13 +2924,13 @@ namespace BelnoRo.Devices.BA750.Channels
             switch (color)
             {
                 case LedColor.Orange:
-                    return LedRegister.LedsOrange;
+                    return LedRegister.Red | LedRegister.Green;
 
-                case LedColor.Blue:
-                    return LedRegister.LedBlue;
+                case LedColor.Green:
+                    return LedRegister.Green;
 
-                case LedColor.Magenta:
-                    return LedRegister.LedMagenta;
+                case LedColor.Red:
+                    return LedRegister.Red;
 
                 default:
                     throw new NotImplementedException("Unknown LedColor to set");
@@ -2946,14 +2945,14 @@ namespace BelnoRo.Devices.BA750.Channels
                 case LedState.Off:
                     return LedRegister.Off;
 
-                case LedState.Light:
+                case LedState.Constant:
                     return LedRegister.Off;
 
-                case LedState.Blink:
-                    return LedRegister.LedsBlink;
+                case LedState.BlinkSlow:
+                    return LedRegister.BlinkSlow;
 
-                case LedState.Flash:
-                    return LedRegister.LedFlash;
+                case LedState.BlinkFast:
+                    return LedRegister.BlinkFast;
 
                 default:
                     throw new NotImplementedException("Unknown LedState to set");
@@ -3014,15 +3013,15 @@ namespace BelnoRo.Devices.BA750.Channels
                 return false;
             }
 
-            var relayRegister = RelayRegister.ChargeRelay;
+            var relayRegister = RelayRegister.Charge;
             if (enableChargeCurrentRouting)
             {
-                relayRegister |= RelayRegister.ChargeCurrentRouting;
+                relayRegister |= RelayRegister.ChargerPower;
             }
 
             if (enableChargeSignalRouting)
             {
-                relayRegister |= RelayRegister.ControlSignalRouting;
+                relayRegister |= RelayRegister.ChargerSignal;
             }
 
             // The relay configuration is stored here and written when Charging is entered.
@@ -3187,7 +3186,7 @@ namespace BelnoRo.Devices.BA750.Channels
 
         public CommunicationProtocol Protocol
         {
-            get { return CommunicationProtocol.ISP; }
+            get { return CommunicationProtocol.I2C; }
         }
 
         #endregion
