@@ -6,7 +6,7 @@ using BelnoRo.Core.Data;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Utils;
+using BelnoRo.Core;
 
 namespace BelnoRo.BMS.EvvaVex
 {
@@ -48,15 +48,15 @@ namespace BelnoRo.BMS.EvvaVex
 			}
 		}
 
-		public DataSource DataSource => DataSource.LocalTrackingData;
+		public DataSource DataSource => DataSource.BMS;
 
 		private void CreateDynamicDataDescription()
 		{
-			Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage_mV, "BMS");
-			Add(DynamicIdentifier.Current, DynamicDataTypes.Current_mA, "BMS");
-			Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature_dC, "BMS");
-		Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity_mAh, "BMS Remainging");
-		Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.StateOfCharge, "BMS SoC");
+			Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
+			Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
+			Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
+		Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
+		Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.Percentage, "BMS SoC");
 		}
 		
 		/// <summary>
@@ -64,7 +64,7 @@ namespace BelnoRo.BMS.EvvaVex
 		/// </summary>
 		private void Add(DynamicIdentifier identifier, DynamicDataTypes type, string yName = null)
 		{
-			DynamicDataDescription description = new DynamicDataDescription(type, yName) { XMustBeSetByApplication = true };
+			DynamicDataDescription description = new DynamicDataDescription(type, yName) { ID = (int)identifier, XMustBeSetByApplication = true };
 			_dynamicDataDescriptions.Add(identifier, description);
 		}
 

@@ -13,7 +13,6 @@ using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
-using BelnoRo.Core.Utils;
 using MultiLang;
 using IRegisterSet = BelnoRo.BMS.EvvaVex.RegisterSets.IRegisterSet;
 // ReSharper disable RedundantSuppressNullableWarningExpression
@@ -36,16 +35,16 @@ namespace BelnoRo.BMS.EvvaVex
 		internal static readonly BMSChannelConfiguration BmsChannelConfiguration = new BMSChannelConfiguration()
 		{
 			Address = (byte)0x0B,
-			Mode = BMSModeRegister.Mode20k,
+			Mode = BMSModeRegister.I2CUseRestart,
 			InternalNackRetryCount = 3,
-			SoftwareExtension = BMSExtensionMode.BlockExtended
+			SoftwareExtension = BMSExtensionMode.Sbs
 		};
 		#endregion Communication parameters
 
 		private readonly BmsConfigRegisterSet _bmsConfig;
 		private BmsRegisterSet? _regset;
 		private IRegisterSet? _currentRegset;
-		internal static Checksums.ChecksumCRC8 CRC = new Checksums.ChecksumCRC8();
+		internal static ChecksumCRC8 CRC = new ChecksumCRC8();
 
 		public override string GetSettingsXML()
 		{
@@ -204,18 +203,18 @@ namespace BelnoRo.BMS.EvvaVex
 			// Get the correct register set sequence
 			switch (readMode.ReadMode)
 			{
-				case ReadMode.TrackingData:
+				case ReadMode.Tracking:
 					var trackingSet = new BmsTrackingRegisterSet(this);
 					_currentRegset = trackingSet;
 					regs = _currentRegset.GetRegisterSets;
 					break;
-				case ReadMode.IdentificationData:
-				case ReadMode.DataLogging:
+				case ReadMode.BatteryIdentification:
+				case ReadMode.All:
 					_regset = new BmsRegisterSet(this);
 					_currentRegset = _regset;
 					regs = _currentRegset.GetRegisterSets;
 					break;
-				case ReadMode.EventLog:
+				case ReadMode.ReadCompleteLog:
 					// The first read after a reset must walk the config registers; the event log
 					// reader only starts once that succeeds.
 					if (!_initialized)
@@ -268,7 +267,7 @@ namespace BelnoRo.BMS.EvvaVex
 		/// </summary>
 		internal bool Enumerate(IRegisterSet[] regset)
 		{
-			RegisterWalker step = new RegisterWalker(this, _readMode.Value!.ReadMode, BmsRegisterSetFinished);
+			RegisterWalker step = new RegisterWalker(this, _readMode.Value?.ReadMode ?? ReadMode.None, BmsRegisterSetFinished);
 			return _readMode.Value != null && step.Start(regset);
 		}
 
@@ -290,8 +289,8 @@ namespace BelnoRo.BMS.EvvaVex
 				}
 				else
 				{
-					// A missing response is reported as InvalidParam.
-					_readMode.Value.DoCallback(null, args, ResultInformation.Failure(((FailureCode)(args?.FailureCode ?? FailureCode.InvalidParam)).ToString()));
+					// A missing response is reported as InvalidArgument.
+					_readMode.Value.DoCallback(null, args, ResultInformation.Failure(((FailureCode)(args?.FailureCode ?? FailureCode.InvalidArgument)).ToString()));
 				}
 			}
 			_readMode.Set((ReadModeCallback?)null);
@@ -301,8 +300,8 @@ namespace BelnoRo.BMS.EvvaVex
 		{
 			var data = new Dictionary<string, ValidatableValue>();
 			// Merge for old databases
-			if (displayMode == ReadMode.UploadData)
-				displayMode = ReadMode.UploadData | ReadMode.DataLogging;
+			if (displayMode == ReadMode.Complete)
+				displayMode = ReadMode.All;
 			var ex = new Exporter(new BmsRegisterSet(this));
 			ex.Deserialize(serializedData);
 			ex.AddToDictionary(ref data, _settings, displayMode);

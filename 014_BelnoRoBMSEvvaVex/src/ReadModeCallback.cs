@@ -2,8 +2,9 @@ using BelnoRo.BMS.EvvaVex.RegisterSets;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Plugins.BMSPlugin;
+using static BelnoRo.Core.Plugins.BMSPlugin;
 using System;
+using IRegisterSet = BelnoRo.BMS.EvvaVex.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.EvvaVex
 {
@@ -36,7 +37,7 @@ namespace BelnoRo.BMS.EvvaVex
 	{
 		public SaveBMSIdentificationData Callback;
 		public ReadBmsBatIdCallback(SaveBMSIdentificationData callback)
-			: base(ReadMode.Identification)
+			: base(ReadMode.BatteryIdentification)
 		{
 			Callback = callback;
 		}
@@ -114,7 +115,7 @@ namespace BelnoRo.BMS.EvvaVex
 	{
 		public SaveBMSData Callback;
 		public ReadBmsDataCallback(SaveBMSData callback)
-			: base(ReadMode.AllData)
+			: base(ReadMode.All)
 		{
 			Callback = callback;
 		}
@@ -140,7 +141,7 @@ namespace BelnoRo.BMS.EvvaVex
 		public SaveBMSEventLog Callback { get; }
 
 		public ReadBmsEventLogCallback(SaveBMSEventLog callback)
-			: base(ReadMode.EventLog)
+			: base(ReadMode.ReadCompleteLog)
 		{
 
 			Callback = callback;

@@ -5,6 +5,7 @@ using BelnoRo.Core.Logging;
 using BelnoRo.BMS.EvvaVex.RegisterSets;
 using BelnoRo.BMS.EvvaVex.RegisterTypes;
 using BelnoRo.Core.Plugins;
+using IRegisterSet = BelnoRo.BMS.EvvaVex.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.EvvaVex
 {
@@ -41,6 +42,7 @@ namespace BelnoRo.BMS.EvvaVex
 				throw new ArgumentNullException("callback");
 
 			this._dev = dev ?? throw new ArgumentNullException("dev");
+			_channel = (dev as BMSPlugin)?.Channel;
 			this._callback = callback;
 			_readMode = readMode;
 			_progressMonitor = progressMonitor;
@@ -111,7 +113,7 @@ namespace BelnoRo.BMS.EvvaVex
 				var err =
 					$"Failed to read register: {_registers[_index].Register} - {_registers[_index].Name}";
 
-				_channel.LogDebug(Source.TranzXBMS, err);
+				_channel.LogDebug(Source.BMSCommunication, err);
 				_callback(this, args);
 				return;
 			}

@@ -132,25 +132,25 @@ namespace BelnoRo.BMS.EvvaVex.EventLog {
 		public static string GetLogMessage(int logCode) {
 			switch(logCode) {
 				case 0x00:
-					return Text.Resource.code00;
+					return Resource.code00;
 				case 0x5A:
-					return Text.Resource.code5A;
+					return Resource.code5A;
 				case 0xA5:
-					return Text.Resource.codeA5;
+					return Resource.codeA5;
 				case 0xAA:
-					return Text.Resource.codeAA;
+					return Resource.codeAA;
 				case 0xA7:
-					return Text.Resource.codeA7;
+					return Resource.codeA7;
 				case 0xB1:
-					return Text.Resource.codeB1;
+					return Resource.codeB1;
 				case 0xB2:
-					return Text.Resource.codeB2;
+					return Resource.codeB2;
 				case 0xB3:
-					return Text.Resource.codeB3;
+					return Resource.codeB3;
 				case 0xB4:
-					return Text.Resource.codeB4;
+					return Resource.codeB4;
 				case 0xFF:
-					return Text.Resource.codeFF;
+					return Resource.codeFF;
 				default:
 					// Unlisted codes show as two hex digits, e.g. 0x3C becomes "3C".
 					return string.Format("{0:X2}", logCode);
@@ -218,7 +218,7 @@ namespace BelnoRo.BMS.EvvaVex.EventLog {
 					OfficialCurrentRecord, OfficialTotalRecords, RecDate, MessageString,
 					Voltage, Current, RemainingCapacity, FCC, BatteryTemperature, BatteryStatus);
 			} catch(System.Exception ex) {
-				Logger.Log(Source.Error, ex);
+				Logger.Log(Source.Global, ex);
 
 				return string.Format("Msg {0} / {1}: {2} {3} {4} {5} {6} {7:X2}",
 					CurrentRecord, TotalRecords, Date, Hours, Minutes, Seconds, "", MessageType);

@@ -10,8 +10,9 @@ using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Plugins.BMSPlugin;
+using static BelnoRo.Core.Plugins.BMSPlugin;
 using BelnoRo.Core.Data;
+using IRegisterSet = BelnoRo.BMS.EvvaVex.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.EvvaVex.EventLog
 {

@@ -1,12 +1,13 @@
 using BelnoRo.BMS.EvvaVex.RegisterTypes;
 using BelnoRo.Core;
+using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Text;
 
 namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 	/// <summary>
-	/// Protocol and battery mode carry every read mode, so they are read on single, custom, cached,
-	/// cyclic and extended reads alike.
+	/// Protocol and battery mode carry every read mode, so they are read on identification, event log,
+	/// tracking and full reads alike.
 	/// </summary>
 	[System.Serializable]
 	public class BmsConfigRegisterSet : IRegisterSet {
@@ -18,8 +19,8 @@ namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 		/// instance exists.
 		/// </summary>
 		public BmsConfigRegisterSet(IParentDevice dev) {
-			Protocol = new BmsProtocolRegister(dev, ReadMode.SingleCustom | ReadMode.Single | ReadMode.Cache | ReadMode.Cyclic | ReadMode.Extended, Resource.BMSProtocol);
-			BatteryMode = new BatteryModeRegister(dev, ReadMode.SingleCustom | ReadMode.Single | ReadMode.Cache | ReadMode.Cyclic | ReadMode.Extended, Resource.BatteryMode);
+			Protocol = new BmsProtocolRegister(dev, ReadMode.ReadCompleteLog | ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All, Resource.BMSProtocol);
+			BatteryMode = new BatteryModeRegister(dev, ReadMode.ReadCompleteLog | ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All, Resource.BatteryMode);
 		}
 
 		IRegisterSet[] IRegisterSet.GetRegisterSets {

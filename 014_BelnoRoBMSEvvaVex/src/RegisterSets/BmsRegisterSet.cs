@@ -68,61 +68,61 @@ namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 		public StringRegister DeviceChemistry;
 
 		public BmsRegisterSet(EvvaVex bms) {
-			ManufacturerAccess = new FlagRegister(bms, Registers.ManufacturerAccess, ReadMode.Single | ReadMode.Extended, Resource.ManufacturerAccess);
+			ManufacturerAccess = new FlagRegister(bms, Registers.ManufacturerAccess, ReadMode.BatteryIdentification | ReadMode.All, Resource.ManufacturerAccess);
 
-			RemainingCapacityAlarm = new FlagRegister(bms, Registers.RemainingCapacityAlarm, ReadMode.Single | ReadMode.Extended, Resource.RemainingCapacityAlarm);
-			RemainingTimeAlarm = new FlagRegister(bms, Registers.RemainingTimeAlarm, ReadMode.Single | ReadMode.Extended, Resource.RemainingTimeAlarm);
-			// BatteryMode, Temperature, Voltage, Current and RemainingCapacity also carry Cyclic;
-			// the remaining registers are read only on single or extended reads.
-			BatteryMode = new BatteryModeRegister(bms, ReadMode.Single | ReadMode.Cyclic | ReadMode.Extended, Resource.BatteryMode);
+			RemainingCapacityAlarm = new FlagRegister(bms, Registers.RemainingCapacityAlarm, ReadMode.BatteryIdentification | ReadMode.All, Resource.RemainingCapacityAlarm);
+			RemainingTimeAlarm = new FlagRegister(bms, Registers.RemainingTimeAlarm, ReadMode.BatteryIdentification | ReadMode.All, Resource.RemainingTimeAlarm);
+			// BatteryMode, Temperature, Voltage, Current and RemainingCapacity also carry Tracking;
+			// the remaining registers are read only on identification or full reads.
+			BatteryMode = new BatteryModeRegister(bms, ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All, Resource.BatteryMode);
 
 			// AtRate and AtRateOk pass a literal label instead of a Resource text, so their label
 			// is not localized.
-			AtRate = new UInt16Register(bms, Registers.AtRate, ReadMode.Single | ReadMode.Extended, "AtRate");
-			AtRateTimeToFull = new Int16Register(bms, Registers.AtRateTimeToFull, ReadMode.Single | ReadMode.Extended, Resource.MinutesTillFull);
-			AtRateTimeToEmpty = new Int16Register(bms, Registers.AtRateTimeToEmpty, ReadMode.Single | ReadMode.Extended, Resource.MinutesTillEmpty);
-			AtRateOk = new Int16Register(bms, Registers.AtRateOk, ReadMode.Single | ReadMode.Extended, "AtRateOk");
-			Temperature = new TemperatureRegister(bms, Registers.Temperature, ReadMode.Single | ReadMode.Cyclic | ReadMode.Extended,
+			AtRate = new UInt16Register(bms, Registers.AtRate, ReadMode.BatteryIdentification | ReadMode.All, "AtRate");
+			AtRateTimeToFull = new Int16Register(bms, Registers.AtRateTimeToFull, ReadMode.BatteryIdentification | ReadMode.All, Resource.MinutesTillFull);
+			AtRateTimeToEmpty = new Int16Register(bms, Registers.AtRateTimeToEmpty, ReadMode.BatteryIdentification | ReadMode.All, Resource.MinutesTillEmpty);
+			AtRateOk = new Int16Register(bms, Registers.AtRateOk, ReadMode.BatteryIdentification | ReadMode.All, "AtRateOk");
+			Temperature = new TemperatureRegister(bms, Registers.Temperature, ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All,
 				Resource.Temperature);
-			Voltage = new VoltageRegister(bms, Registers.Voltage, ReadMode.Single | ReadMode.Cyclic | ReadMode.Extended,
+			Voltage = new VoltageRegister(bms, Registers.Voltage, ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All,
 				Resource.Voltage);
-			Current = new AmpereRegister(bms, Registers.Current, ReadMode.Single | ReadMode.Cyclic | ReadMode.Extended, Resource.Current);
-			AverageCurrent = new AmpereRegister(bms, Registers.AverageCurrent, ReadMode.Single | ReadMode.Extended, Resource.AverageCurrent);
-			RelativeStateOfCharge = new PercentageRegister(bms, Registers.RelativeStateOfCharge, ReadMode.Single | ReadMode.Extended,
+			Current = new AmpereRegister(bms, Registers.Current, ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All, Resource.Current);
+			AverageCurrent = new AmpereRegister(bms, Registers.AverageCurrent, ReadMode.BatteryIdentification | ReadMode.All, Resource.AverageCurrent);
+			RelativeStateOfCharge = new PercentageRegister(bms, Registers.RelativeStateOfCharge, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.RelativeStateOfCharge);
-			AbsoluteStateOfCharge = new PercentageRegister(bms, Registers.AbsoluteStateOfCharge, ReadMode.Single | ReadMode.Extended,
+			AbsoluteStateOfCharge = new PercentageRegister(bms, Registers.AbsoluteStateOfCharge, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.AbsoluteStateOfCharge);
-			RemainingCapacity = new CapacityRegister(bms, Registers.RemainingCapacity, ReadMode.Single | ReadMode.Cyclic | ReadMode.Extended,
+			RemainingCapacity = new CapacityRegister(bms, Registers.RemainingCapacity, ReadMode.BatteryIdentification | ReadMode.Tracking | ReadMode.All,
 				Resource.RemainingCapacityAh, Resource.RemainingCapacityWh);
-			FullChargeCapacity = new CapacityRegister(bms, Registers.FullChargeCapacity, ReadMode.Single | ReadMode.Extended,
+			FullChargeCapacity = new CapacityRegister(bms, Registers.FullChargeCapacity, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.FullChargedCapacityAh, Resource.FullChargedCapacityWh);
-			RunTimeToEmpty = new UInt16Register(bms, Registers.RunTimeToEmpty, ReadMode.Single | ReadMode.Extended, Resource.RuntimeTillEmpty);
-			AverageTimeToEmpty = new Int16Register(bms, Registers.AverageTimeToEmpty, ReadMode.Single | ReadMode.Extended, Resource.AverageTimeToEmpty);
-			AverageTimeToFull = new Int16Register(bms, Registers.AverageTimeToFull, ReadMode.Single | ReadMode.Extended, Resource.AverageTimeToFull);
+			RunTimeToEmpty = new UInt16Register(bms, Registers.RunTimeToEmpty, ReadMode.BatteryIdentification | ReadMode.All, Resource.RuntimeTillEmpty);
+			AverageTimeToEmpty = new Int16Register(bms, Registers.AverageTimeToEmpty, ReadMode.BatteryIdentification | ReadMode.All, Resource.AverageTimeToEmpty);
+			AverageTimeToFull = new Int16Register(bms, Registers.AverageTimeToFull, ReadMode.BatteryIdentification | ReadMode.All, Resource.AverageTimeToFull);
 
-			// Registers with Cache hold values such as design data, identity strings and cycle
+			// The registers below hold values such as design data, identity strings and cycle
 			// count, which may be served from cache instead of re-read.
-			ChargingCurrent = new AmpereRegister(bms, Registers.ChargingCurrent, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			ChargingCurrent = new AmpereRegister(bms, Registers.ChargingCurrent, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.AdvicedChargeCurrent);
-			ChargingVoltage = new VoltageRegister(bms, Registers.ChargingVoltage, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			ChargingVoltage = new VoltageRegister(bms, Registers.ChargingVoltage, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.AdvicedChargeVoltage);
-			CycleCount = new UInt16Register(bms, Registers.CycleCount, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			CycleCount = new UInt16Register(bms, Registers.CycleCount, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.CycleCount);
-			DesignCapacity = new CapacityRegister(bms, Registers.DesignCapacity, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			DesignCapacity = new CapacityRegister(bms, Registers.DesignCapacity, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.DesignedCapacityAh, Resource.DesignedCapacityWh);
-			DesignVoltage = new VoltageRegister(bms, Registers.DesignVoltage, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			DesignVoltage = new VoltageRegister(bms, Registers.DesignVoltage, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.DesignedVoltage);
 			// BmsProtocolRegister takes no register address, so BmsVersion and
 			// BmsConfigRegisterSet.Protocol are built the same way apart from read modes and
 			// label.
-			BmsVersion = new BmsProtocolRegister(bms, ReadMode.Single | ReadMode.Cache | ReadMode.Extended, Resource.BMSVersion);
-			ManufactureDate = new DateRegister(bms, Registers.ManufactureDate, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			BmsVersion = new BmsProtocolRegister(bms, ReadMode.BatteryIdentification | ReadMode.All, Resource.BMSVersion);
+			ManufactureDate = new DateRegister(bms, Registers.ManufactureDate, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.ManufacturerDate);
-			SerialNumber = new FlagRegister(bms, Registers.SerialNumber, ReadMode.Single | ReadMode.Cache | ReadMode.Extended, Resource.SerialNum);
-			ManufacturerName = new StringRegister(bms, Registers.ManufacturerName, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			SerialNumber = new FlagRegister(bms, Registers.SerialNumber, ReadMode.BatteryIdentification | ReadMode.All, Resource.SerialNum);
+			ManufacturerName = new StringRegister(bms, Registers.ManufacturerName, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.ManufacturerName);
-			DeviceName = new StringRegister(bms, Registers.DeviceName, ReadMode.Single | ReadMode.Cache | ReadMode.Extended, Resource.DeviceName);
-			DeviceChemistry = new StringRegister(bms, Registers.DeviceChemistry, ReadMode.Single | ReadMode.Cache | ReadMode.Extended,
+			DeviceName = new StringRegister(bms, Registers.DeviceName, ReadMode.BatteryIdentification | ReadMode.All, Resource.DeviceName);
+			DeviceChemistry = new StringRegister(bms, Registers.DeviceChemistry, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.DeviceChemistry);
 		}
 

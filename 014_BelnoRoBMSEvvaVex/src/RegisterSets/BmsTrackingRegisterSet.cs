@@ -3,11 +3,11 @@ using BelnoRo.BMS.EvvaVex.RegisterTypes;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Text;
-using BmsDynamicDataProvider;
+using static BelnoRo.BMS.EvvaVex.BmsDynamicDataProvider;
 
 namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 	/// <summary>
-	/// Register set polled repeatedly while tracking; every register carries Cyclic so it is
+	/// Register set polled repeatedly while tracking; every register carries Tracking so it is
 	/// refreshed each cycle, not only once.
 	/// </summary>
 	[System.Serializable]
@@ -25,27 +25,27 @@ namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 		public BmsTrackingRegisterSet(EvvaVex bms) {
 			_bms = bms;
 
-			Current = new AmpereRegister(bms, Registers.Current, ReadMode.Cyclic | ReadMode.Extended, Resource.Current) {
+			Current = new AmpereRegister(bms, Registers.Current, ReadMode.Tracking | ReadMode.All, Resource.Current) {
 				Identifier = DynamicIdentifier.Current
 			};
 
-			Status = new FlagRegister(bms, Registers.BmsStatus, ReadMode.Cyclic | ReadMode.Extended, Resource.Status);
+			Status = new FlagRegister(bms, Registers.BmsStatus, ReadMode.Tracking | ReadMode.All, Resource.Status);
 
-			Temperature = new TemperatureRegister(bms, Registers.Temperature, ReadMode.Cyclic | ReadMode.Extended, Resource.Temperature) {
+			Temperature = new TemperatureRegister(bms, Registers.Temperature, ReadMode.Tracking | ReadMode.All, Resource.Temperature) {
 				Identifier = DynamicIdentifier.Temperature
 			};
 
-			Voltage = new VoltageRegister(bms, Registers.Voltage, ReadMode.Cyclic | ReadMode.Extended, Resource.Voltage) {
+			Voltage = new VoltageRegister(bms, Registers.Voltage, ReadMode.Tracking | ReadMode.All, Resource.Voltage) {
 				Identifier = DynamicIdentifier.Voltage
 			};
 
-			RemainingCapacity = new CapacityRegister(bms, Registers.RemainingCapacity, ReadMode.Cyclic | ReadMode.Extended, Resource.RemainingCapacityAh, Resource.RemainingCapacityWh) {
+			RemainingCapacity = new CapacityRegister(bms, Registers.RemainingCapacity, ReadMode.Tracking | ReadMode.All, Resource.RemainingCapacityAh, Resource.RemainingCapacityWh) {
 				Identifier = DynamicIdentifier.Remaining
 			};
 
 			// Reads Registers.RelativeStateOfCharge although the field is named
 			// AbsoluteStateOfCharge and labelled with the absolute resource text.
-			AbsoluteStateOfCharge = new PercentageRegister(bms, Registers.RelativeStateOfCharge, ReadMode.Cyclic | ReadMode.Extended, Resource.AbsoluteStateOfCharge) {
+			AbsoluteStateOfCharge = new PercentageRegister(bms, Registers.RelativeStateOfCharge, ReadMode.Tracking | ReadMode.All, Resource.AbsoluteStateOfCharge) {
 				Identifier = DynamicIdentifier.StateOfCharge
 			};
 		}
