@@ -63,8 +63,8 @@ namespace BelnoRo.BMS.FENRETO
       Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
       Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
 
-      Add(DynamicIdentifier.Remaining, DynamicDataTypes.DischargeCapacity, "BMS Remainging");
-      Add(DynamicIdentifier.AbsStateOfCharge, DynamicDataTypes.AbsStateOfCharge, "BMS |SOC|");
+      Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
+      Add(DynamicIdentifier.AbsStateOfCharge, DynamicDataTypes.Percentage, "BMS |SOC|");
 
       Add(DynamicIdentifier.CellMinOcVoltage, DynamicDataTypes.Voltage, "BMS Min Cell (OC)");
       Add(DynamicIdentifier.CellMaxOcVoltage, DynamicDataTypes.Voltage, "BMS Max Cell (OC)");
@@ -72,15 +72,15 @@ namespace BelnoRo.BMS.FENRETO
       Add(DynamicIdentifier.CellMinVoltage, DynamicDataTypes.Voltage, "BMS Min Cell");
       Add(DynamicIdentifier.CellMaxVoltage, DynamicDataTypes.Voltage, "BMS Max Cell");
 
-      Add(DynamicIdentifier.CellMinDischargeCapacity, DynamicDataTypes.DischargeCapacity, "BMS Min Cell");
-      Add(DynamicIdentifier.CellMaxDischargeCapacity, DynamicDataTypes.DischargeCapacity, "BMS Max Cell");
+      Add(DynamicIdentifier.CellMinDischargeCapacity, DynamicDataTypes.Capacity, "BMS Min Cell");
+      Add(DynamicIdentifier.CellMaxDischargeCapacity, DynamicDataTypes.Capacity, "BMS Max Cell");
     }
 
     void Add(DynamicIdentifier identifier, DynamicDataTypes type, string yName = null)
     {
       // The provider supplies only Y values; the application must stamp the X axis, e.g. elapsed
-      // time.
-      DynamicDataDescription data = new DynamicDataDescription(type, yName) { XMustBeSetByApplication = true };
+      // time. The ID is the identifier, which the tracking registers give as their DynamicDataID.
+      DynamicDataDescription data = new DynamicDataDescription(type, yName) { XMustBeSetByApplication = true, ID = (int)identifier };
       _dynamicDataDescriptions.Add(identifier, data);
     }
 

@@ -7,6 +7,7 @@ using BelnoRo.Core.Plugins;
 using BelnoRo.Text;
 using BelnoRo.BMS.FENRETO.RegisterSets;
 using BelnoRo.Core.Logging;
+using IRegisterSet = BelnoRo.BMS.FENRETO.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.FENRETO
 {
@@ -44,7 +45,7 @@ namespace BelnoRo.BMS.FENRETO
     class ReadBmsBatIdCallback : ReadModeCallback
     {
         public BMSPlugin.SaveBMSIdentificationData Callback;
-        public ReadBmsBatIdCallback(BMSPlugin.SaveBMSIdentificationData callback) : base(ReadMode.BMSData)
+        public ReadBmsBatIdCallback(BMSPlugin.SaveBMSIdentificationData callback) : base(ReadMode.All)
         {
             Callback = callback;
         }
@@ -108,7 +109,7 @@ namespace BelnoRo.BMS.FENRETO
     {
         public BMSPlugin.SaveBMSData Callback;
 
-        public ReadBmsDataCallback(BMSPlugin.SaveBMSData callback) : base(ReadMode.AllData)
+        public ReadBmsDataCallback(BMSPlugin.SaveBMSData callback) : base(ReadMode.All)
         {
             Callback = callback;
         }
@@ -143,7 +144,7 @@ namespace BelnoRo.BMS.FENRETO
 
         internal int LogVersion;
 
-        public ReadBmsEventLogCallback(BMSPlugin.SaveBMSEventLog callback) : base(ReadMode.EventLog)
+        public ReadBmsEventLogCallback(BMSPlugin.SaveBMSEventLog callback) : base(ReadMode.ReadCompleteLog)
         {
             Callback = callback;
         }

@@ -20,7 +20,6 @@ using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Devices.Channels.BMS;
-using BelnoRo.Core.Extern;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
@@ -47,7 +46,7 @@ namespace BelnoRo.BMS.FENRETO
 
         private readonly Bootloader _bootloader = new Bootloader(true);
 
-        private Settings.Settings _settings = new Settings.Settings();
+        private Settings.Settings _settings = new Settings.Settings { MasterPasswords = VendorSettingsMapping.Defaults.ToList() };
         private readonly AtomicObject<ReadModeCallback> _readMode = new AtomicObject<ReadModeCallback>();
         private readonly AtomicBool _eventLogReadoutTimedout = new AtomicBool();
         private readonly Stopwatch _stopwatch = new Stopwatch();
@@ -157,17 +156,17 @@ namespace BelnoRo.BMS.FENRETO
         internal static readonly BMSChannelConfiguration CommI2cConfig = new BMSChannelConfiguration
         {
             Address = 0xB,
-            Mode = BMSModeRegister.I2C,
+            Mode = BMSModeRegister.I2CUseStopStart,
             InternalNackRetryCount = 3,
-            SoftwareExtension = BMSExtensionMode.SBSEXTI2C
+            SoftwareExtension = BMSExtensionMode.SbsWithPec
         };
 
         internal static readonly BMSChannelConfiguration CommCanConfig = new BMSChannelConfiguration
         {
             Address = 0xB,
-            Mode = BMSModeRegister.I2C,
+            Mode = BMSModeRegister.I2CUseStopStart,
             InternalNackRetryCount = 3,
-            SoftwareExtension = BMSExtensionMode.BMSEXT
+            SoftwareExtension = BMSExtensionMode.Sbs
         };
 
         /// <summary>
@@ -236,7 +235,7 @@ namespace BelnoRo.BMS.FENRETO
             // refreshed on every readout.
             if ((BmsMode) _lastBmsMode != newBmsMode)
             {
-                ((ILogger) Channel).LogWarning(Source.Plugin, $"BMS State change from '{_lastBmsMode}' to '{newBmsMode}'");
+                ((ILogger) Channel).LogWarning(Source.BMSPlugin, $"BMS State change from '{_lastBmsMode}' to '{newBmsMode}'");
             }
 
             _lastBmsMode.Set(newBmsMode);
@@ -310,7 +309,7 @@ namespace BelnoRo.BMS.FENRETO
             // if that fails, still try to read out the registers
             return DisableChargeControl((o, response, arg3) =>
             {
-                ((ILogger) Channel).LogWarning(Source.Channel, arg3.Message);
+                ((ILogger) Channel).LogWarning(Source.BMSCommunication, arg3.Message);
                 finalizeAction();
             });
         }
@@ -401,7 +400,7 @@ namespace BelnoRo.BMS.FENRETO
             {
                 case BmsCommand.DisableChargeControl:
                     return DisableChargeControl(finished);
-                case BmsCommand.EraseLog:
+                case BmsCommand.EraseEventLog:
                     LogEraseStateProcess eraseState = new LogEraseStateProcess(this);
                     _logControlReg.Set(eraseState.LogControl);
                     return eraseState.StartErase((obj, resp, result) =>
@@ -409,10 +408,10 @@ namespace BelnoRo.BMS.FENRETO
                         _logControlReg.Reset()?.Done();
                         finished.Invoke(obj, resp, result);
                     });
-                case BmsCommand.SetTime:
+                case BmsCommand.UpdateRtcTime:
                     TimeSetStateProcess timeSetStateProcess = new TimeSetStateProcess(this);
                     return timeSetStateProcess.StartSetTime(finished);
-                case BmsCommand.GotoTransport:
+                case BmsCommand.GotoTransportMode:
                     return _commandRegister.GotoTransport(Channel, (sender, args) =>
                     {
                         finished?.Invoke(sender, args, args.Success
@@ -420,7 +419,7 @@ namespace BelnoRo.BMS.FENRETO
                             : ResultInformation.Failure(
                                 $"Goto transport mode failed: {args}"));
                     });
-                case BmsCommand.HardReset:
+                case BmsCommand.RestartFirmware:
                     return _commandRegister.DoHardwareReset(Channel, (sender, args) =>
                     {
                         finished?.Invoke(sender, args, args.Success
@@ -428,7 +427,7 @@ namespace BelnoRo.BMS.FENRETO
                             : ResultInformation.Failure(
                                 $"Hardware reset failed: {args}"));
                     });
-                case BmsCommand.StartLogReadout:
+                case BmsCommand.TestStartLogReadout:
                     var readoutProcess = new LogReadoutStartTest(this);
                     return readoutProcess.StartLogReadout((sender, args) =>
                     {
@@ -444,13 +443,31 @@ namespace BelnoRo.BMS.FENRETO
 
         public bool IsPasswordProtectedCommand(BmsCommand command, ushort vid, ushort pid)
         {
-            StrongName callingAssembly = Assembly.GetCallingAssembly().Evidence.GetHostEvidence<StrongName>();
-            StrongName thisAssembly = Assembly.GetAssembly(typeof(FENRETO)).Evidence.GetHostEvidence<StrongName>();
+            StrongName callingAssembly = HostStrongName(Assembly.GetCallingAssembly());
+            StrongName thisAssembly = HostStrongName(Assembly.GetAssembly(typeof(FENRETO)));
             
             // A command is protected only if the vendor ID has settings that list it; the product
             // ID is not used.
             return VendorSettingsMapping.GetVendorSettings(vid, out VendorSetting settings) &&
                    settings.Commands.Contains(command);
+        }
+
+        /// <summary>
+        /// The strong name among the assembly's host evidence, read through the enumerator because
+        /// Mono has no Evidence.GetHostEvidence&lt;T&gt;.
+        /// </summary>
+        private static StrongName HostStrongName(Assembly assembly)
+        {
+            var host = assembly.Evidence.GetHostEnumerator();
+            while (host.MoveNext())
+            {
+                if (host.Current is StrongName name)
+                {
+                    return name;
+                }
+            }
+
+            return null;
         }
 
         public bool HasMasterPassword(ushort vid, ushort pid, string jalmetecPassword, out string seed)
@@ -473,10 +490,16 @@ namespace BelnoRo.BMS.FENRETO
                 return false;
             }
 
-            _settings.GetVidPasswordSettings(vid, out MasterPasswordSettings masterPasswordSettings);
-            // The stored password for this vendor is checked against the vendor's validation.
-            return settings.ValidateMasterPassword(masterPasswordSettings.Password);
+            // The stored password for this vendor, if any, is checked against the vendor's validation.
+            return _settings.GetVidPasswordSettings(vid, out MasterPasswordSettings masterPasswordSettings)
+                   && settings.ValidateMasterPassword(masterPasswordSettings.Password);
         }
+
+        public BmsCommand[] SupportedCommands => new[]
+        {
+            BmsCommand.ReadBmsEventLog, BmsCommand.EraseEventLog, BmsCommand.UpdateRtcTime, BmsCommand.DisableChargeControl,
+            BmsCommand.GotoTransportMode, BmsCommand.RestartFirmware, BmsCommand.TestStartLogReadout
+        };
 
         public string[] EventLogColumnHeaders => new[] { Resource.Date, Resource.Event, Resource.ExtraInfo };
 
@@ -504,16 +527,16 @@ namespace BelnoRo.BMS.FENRETO
             isCommunicating = false;
             switch (state)
             {
-                case LogicState.Charge:
+                case LogicState.Charging:
                     _charging.Set(true);
                     break;
-                case LogicState.Balance:
+                case LogicState.PrepareForCharging:
                     break;
-                case LogicState.Discharge:
+                case LogicState.Discharging:
                     break;
-                case LogicState.Idle:
+                case LogicState.Ready:
                     break;
-                case LogicState.ReadBatteryInfo:
+                case LogicState.ReadBMS:
                     break;
                 default:
                     break;
@@ -527,19 +550,19 @@ namespace BelnoRo.BMS.FENRETO
             isCommunicating = false;
             switch (state)
             {
-                case LogicState.Balance:
-                    // Entering Balance clears the debounce and charge detection so the next charge
-                    // cycle starts from scratch.
+                case LogicState.PrepareForCharging:
+                    // Entering the charge preparation (balance) clears the debounce and charge
+                    // detection so the next charge cycle starts from scratch.
                     _fullyChargedDebounce = DateTime.MaxValue;
                     _chargeDetected.Set(false);
                     return true;
-                case LogicState.Idle:
-                case LogicState.ReadBatteryInfo:
+                case LogicState.Ready:
+                case LogicState.ReadBMS:
                     _charging.Set(false);
                     return true;
-                case LogicState.TransportModeEnter:
-                    // Transport mode may only be entered once the last tracking readout reported
-                    // Discharging. Otherwise done is called later on a short timer with the last
+                case LogicState.PrepareForDischarge:
+                    // Discharge (transport mode) may only be entered once the last tracking readout
+                    // reported Discharging. Otherwise done is called later on a short timer with the last
                     // tracking response, and false is returned.
                     bool result = _readyForDischarge;
                     if (!result)
@@ -550,7 +573,7 @@ namespace BelnoRo.BMS.FENRETO
                     }
 
                     return result;
-                case LogicState.Charge:
+                case LogicState.Charging:
                     return true;
                 default:
                     // Any other state drops discharge readiness until a new tracking readout
@@ -617,7 +640,7 @@ namespace BelnoRo.BMS.FENRETO
                 else
                 {
                     _readMode.Value.DoCallback(args, null,
-                        ResultInformation.Failure(((FailureCode?) args?.FailureCode ?? FailureCode.Failure).ToString()));
+                        ResultInformation.Failure(((FailureCode?) args?.FailureCode ?? FailureCode.GeneralFailure).ToString()));
                 }
             }
 
@@ -628,11 +651,6 @@ namespace BelnoRo.BMS.FENRETO
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)
         {
             Dictionary<string, ValidatableValue> dict = new Dictionary<string, ValidatableValue>();
-            // Debug display of FENRETO data also enables the generic Debug columns.
-            if (displayMode == ReadMode.FenretoDebug)
-            {
-                displayMode = ReadMode.Debug | ReadMode.FenretoDebug;
-            }
             Exporter exporter = new Exporter(new BmsRegisterSet(this));
             exporter.Deserialize(serializedData);
             exporter.AddToDictionary(ref dict, _settings, displayMode);
@@ -679,6 +697,10 @@ namespace BelnoRo.BMS.FENRETO
         public void NotifyChanged(IBmsRegister<ISBSResponse> reg)
         {
         }
+
+        void IParentDevice<ISBSResponse, ISbsRegister>.NotifyChanged(Core.Devices.Channels.BMS.IRegisterSet regset)
+        {
+        }
         #endregion IBmsCommunication
 
         #region Events
@@ -715,7 +737,7 @@ namespace BelnoRo.BMS.FENRETO
             device.Validated(SupportedBootloaderDevices);
             // The FENRETO device uses this channel; the other device uses the base channel beneath
             // it.
-            IBMSChannel channel = device == BootloadDevice.FENRETO ? Channel : Channel.BaseChannel;
+            IBMSChannel channel = device == BootloadDevice.BMS ? Channel : Channel.BaseChannel;
             return _bootloader.GetVersionInformation(channel, versionInfo);
         }
 
@@ -725,7 +747,7 @@ namespace BelnoRo.BMS.FENRETO
             int startWaitTimeout = -1)
         {
             device.Validated(SupportedBootloaderDevices);
-            IBMSChannel channel = device == BootloadDevice.FENRETO ? Channel : Channel.BaseChannel;
+            IBMSChannel channel = device == BootloadDevice.BMS ? Channel : Channel.BaseChannel;
             return _bootloader.Update(channel, progressMonitor, callback, startWaitTimeout);
         }
 
@@ -736,7 +758,7 @@ namespace BelnoRo.BMS.FENRETO
             int startWaitTimeout = -1)
         {
             device.Validated(SupportedBootloaderDevices);
-            IBMSChannel channel = device == BootloadDevice.FENRETO ? Channel : Channel.BaseChannel;
+            IBMSChannel channel = device == BootloadDevice.BMS ? Channel : Channel.BaseChannel;
             return _bootloader.Update(channel, firmwareFile, progressMonitor, callback, startWaitTimeout);
         }
         
@@ -747,25 +769,25 @@ namespace BelnoRo.BMS.FENRETO
             int startWaitTimeout = -1)
         {
             device.Validated(SupportedBootloaderDevices);
-            IBMSChannel channel = device == BootloadDevice.FENRETO ? Channel : Channel.BaseChannel;
+            IBMSChannel channel = device == BootloadDevice.BMS ? Channel : Channel.BaseChannel;
             return _bootloader.Download(channel, fileLocation, progressMonitor, callback, startWaitTimeout);
         }
 
         public Form GetUpdateForm(BootloadDevice device)
         {
             device = device.Validated(SupportedBootloaderDevices);
-            IBMSChannel channel = device == BootloadDevice.FENRETO ? Channel : Channel.BaseChannel;
+            IBMSChannel channel = device == BootloadDevice.BMS ? Channel : Channel.BaseChannel;
             return _bootloader.GetUpdateForm(BatterySlot, device);
         }
 
         public string[] AvailableFirmwareFiles => _bootloader.AvailableFirmwareFiles;
 
         /// <summary>
-        /// Only a non-FENRETO chip exposes the BGMS bootloader device as well.
+        /// Only a non-FENRETO chip exposes the BGMS bootloader device (Cable) as well.
         /// </summary>
         public BootloadDevice[] SupportedBootloaderDevices => _currentBmsChip == EBMSChip.FENRETO
-            ? new[] {BootloadDevice.FENRETO}
-            : new[] {BootloadDevice.FENRETO, BootloadDevice.BGMS};
+            ? new[] {BootloadDevice.BMS}
+            : new[] {BootloadDevice.BMS, BootloadDevice.Cable};
 #endregion FirmwareUpdate
 
         internal static ChecksumCRC8 CRC = new ChecksumCRC8();

@@ -7,6 +7,7 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core;
+using IRegisterSet = BelnoRo.BMS.FENRETO.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.FENRETO
 {
@@ -41,6 +42,7 @@ namespace BelnoRo.BMS.FENRETO
             }
 
             _dev = dev ?? throw new ArgumentNullException("dev");
+            _channel = (dev as BMSPlugin)?.Channel;
 
             _callback = callback;
             _readMode = readMode;
@@ -107,9 +109,8 @@ namespace BelnoRo.BMS.FENRETO
 
         private void Failed(string msg, ISBSResponse resp)
         {
-            // _channel is never assigned in the shown constructors, so this logging call depends
-            // on it being set elsewhere.
-            _channel.LogWarning(Source.SBSMisc, "Failed with error: " + msg);
+            // _channel is the parent plugin's BMS channel.
+            _channel.LogWarning(Source.BMSCommunication, "Failed with error: " + msg);
 
             if (_callback != null)
             {
@@ -149,7 +150,7 @@ namespace BelnoRo.BMS.FENRETO
             {
                 // failure on first register is an error. transferring ends here.
                 string error = string.Format("Failed to read register: {0} - {1}", _registers[_index].Register, _registers[_index].Name);
-                _channel.LogDebug(Source.SBSMisc, error);
+                _channel.LogDebug(Source.BMSCommunication, error);
                 // Unlike Failed, this path leaves _callback set, so a later completion could call
                 // it again.
                 _callback(this, args);

@@ -38,7 +38,7 @@ namespace BelnoRo.BMS.FENRETO.Settings
 
         [LocalizedCategory(@"catPrintSettings", "BelnoRo.BMS.FENRETO.Resource", false)]
         [LocalizedDisplayName(@"namePrintMinutesTillEmpty", "BelnoRo.BMS.FENRETO.Resource", false)]
-        [LocalizedDescription(@"namePrintMinutesTillEmpty", "BelnoRo.BMS.FENRETO.Resource", false)]
+        [LocalizedDescription(@"descPrintMinutesTillEmpty", "BelnoRo.BMS.FENRETO.Resource", false)]
         [Editor(typeof(BooleanCheckBox), typeof(UITypeEditor))]
         [TypeConverter(typeof(YesNoBooleanTypeConverter))]
         public bool PrintMinutesTillEmpty { get; set; } 
@@ -97,8 +97,8 @@ namespace BelnoRo.BMS.FENRETO.Settings
         #region --- manufacturing ---
 
         /// <summary>
-        /// This stays null unless it is assigned or deserialized, so lookups need a list to be
-        /// present.
+        /// Empty unless it is assigned or deserialized; the plugin fills in one entry per known
+        /// vendor.
         /// </summary>
         [LocalizedCategory(@"catManufacturingSettings", "BelnoRo.BMS.FENRETO.Resource", false)]
         [LocalizedDisplayName(@"nameManufacturingPasswords", "BelnoRo.BMS.FENRETO.Resource", false)]
@@ -108,7 +108,7 @@ namespace BelnoRo.BMS.FENRETO.Settings
             typeof(UITypeEditor))]
         [TypeConverter(
             typeof(MasterPasswordTypeConverter))]
-        public List<MasterPasswordSettings> MasterPasswords { get; set; }
+        public List<MasterPasswordSettings> MasterPasswords { get; set; } = new List<MasterPasswordSettings>();
 
         /// <summary>
         /// Returns the first entry for the vendor ID, so any duplicate entries for the same ID are
