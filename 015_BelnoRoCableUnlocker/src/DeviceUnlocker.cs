@@ -71,7 +71,7 @@ namespace BelnoRo.CableUnlocker
             }
             catch (Exception ex)
             {
-                _channel.Log(Source.Library, ex, "failed to release");
+                _channel.Log(Source.CableUnlocker, ex, "failed to release");
             }
         }
 
@@ -90,7 +90,7 @@ namespace BelnoRo.CableUnlocker
             }
             catch (Exception ex)
             {
-                _channel.Log(Source.Library, ex, "failed to claim");
+                _channel.Log(Source.CableUnlocker, ex, "failed to claim");
             }
 
             return false;
@@ -186,12 +186,12 @@ namespace BelnoRo.CableUnlocker
             var process = new CalibrateHsi(this, (resp, status) =>
             {
                 // This reports failure without unlocking only when a real register answered, the
-                // failure is not Other, and the HSI reply is usable (or the buffer was full), and
+                // failure is not GeneralFailure, and the HSI reply is usable (or the buffer overran), and
                 // then the response failed or the clock is not stable. Every other outcome goes on
                 // to the unlock attempt.
                 if (resp.Register != -1
-                    && resp.FailureCode != FailureCode.Other
-                    && (resp.FailureCode == FailureCode.BufferFull || Registers.HsiStatus.IsValidHsiResponse)
+                    && resp.FailureCode != FailureCode.GeneralFailure
+                    && (resp.FailureCode == FailureCode.Overrun || Registers.HsiStatus.IsValidHsiResponse)
                     && (!resp.Success || !status.Stable))
                 {
                     ReleaseLibrary();
@@ -272,7 +272,7 @@ namespace BelnoRo.CableUnlocker
                 {
                     if (LastCableInfo != null)
                     {
-                        Channel.LogWarning(Source.Library, "Failed to communicate with the cable adapter");
+                        Channel.LogWarning(Source.CableUnlocker, "Failed to communicate with the cable adapter");
                     }
 
                     return;
@@ -288,7 +288,7 @@ namespace BelnoRo.CableUnlocker
                 // failures while disconnected do not flood the log.
                 if (LastCableInfo != null)
                 {
-                    Channel.LogWarning(Source.Library, "Lost connection to adapter cable");
+                    Channel.LogWarning(Source.CableUnlocker, "Lost connection to adapter cable");
                 }
 
                 // This runs before LastCableInfo is cleared and drops the battery interface, so
@@ -304,7 +304,7 @@ namespace BelnoRo.CableUnlocker
             // again until it changes.
             if (CanStatus.ResetCount != _previousResetCount)
             {
-                Channel.LogWarning(Source.Library, $"Unlock reset count changed from {_previousResetCount} to {CanStatus.ResetCount} in {CanStatus}");
+                Channel.LogWarning(Source.CableUnlocker, $"Unlock reset count changed from {_previousResetCount} to {CanStatus.ResetCount} in {CanStatus}");
                 _previousResetCount = CanStatus.ResetCount;
             }
 
@@ -314,7 +314,7 @@ namespace BelnoRo.CableUnlocker
             // logged and the counter resynchronises to the reported value.
             if (CanStatus.ClearCount != _clearCounter)
             {
-                Channel.LogWarning(Source.Library, $"CAN unexpected clear counter (got: {CanStatus.ClearCount} expect: {_clearCounter})");
+                Channel.LogWarning(Source.CableUnlocker, $"CAN unexpected clear counter (got: {CanStatus.ClearCount} expect: {_clearCounter})");
                 _clearCounter = CanStatus.ClearCount;
             }
 
@@ -570,11 +570,11 @@ namespace BelnoRo.CableUnlocker
         {
             if (reg is CanStatusRegister crs)
             {
-                Channel?.LogWarning(Source.Library, crs.CanStatus.ToString());
+                Channel?.LogWarning(Source.CableUnlocker, crs.CanStatus.ToString());
             }
             else if (reg is HsiStatusRegister hsr)
             {
-                Channel?.LogWarning(Source.Library, hsr.HsiStatus.ToString());
+                Channel?.LogWarning(Source.CableUnlocker, hsr.HsiStatus.ToString());
             }
         }
 
@@ -591,7 +591,7 @@ namespace BelnoRo.CableUnlocker
 
         public IDevice Parent => Channel?.Parent;
 
-        public Channel ID => Channel?.ID ?? Core.LowLevelInterface.Channel.BmsCable;
+        public Channel ID => Channel?.ID ?? Core.LowLevelInterface.Channel.None;
         /// <summary>
         /// Shows the first four bytes of the device ID as hexadecimal. The ID part is empty when no
         /// cable information has been received.

@@ -1,5 +1,6 @@
 using System;
 using BelnoRo.CableUnlocker.ChannelWrappers.CAN.ConverterDevice;
+using BelnoRo.CableUnlocker.RegisterTypes.CableRegisters;
 using BelnoRo.Core.Logic;
 using BelnoRo.CableUnlocker.BatteryInterfaces;
 
@@ -8,18 +9,18 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
     internal static class LogicStateExtensions
     {
         /// <summary>
-        /// Maps each workflow state to the cable command with the same meaning; Disconnected maps
+        /// Maps each workflow state to the cable command with the same meaning; NoAnalyzer maps
         /// to None.
         /// </summary>
         internal static Commands ToCableCommand(this LogicState state)
         {
             switch (state)
             {
-                case LogicState.Disconnected:
+                case LogicState.NoAnalyzer:
                     return Commands.None;
                 case LogicState.NoBattery:
                     return Commands.LogicState_NoBattery;
-                case LogicState.ReadyForAnalysis:
+                case LogicState.Ready:
                     return Commands.LogicState_ReadyForAnalysis;
                 case LogicState.Busy:
                     return Commands.LogicState_Busy;
@@ -31,19 +32,19 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
                     return Commands.LogicState_ReadBMS;
                 case LogicState.ReadEventLog:
                     return Commands.LogicState_ReadEventLog;
-                case LogicState.BatterySlotIsOccupiedWaiting:
+                case LogicState.Waiting:
                     return Commands.LogicState_BatterySlotWaiting;
-                case LogicState.StartingCharge:
+                case LogicState.PrepareForCharging:
                     return Commands.LogicState_StartingCharge;
-                case LogicState.StartedCharge:
+                case LogicState.StartedCharging:
                     return Commands.LogicState_StartedCharge;
                 case LogicState.Charging:
                     return Commands.LogicState_Charging;
-                case LogicState.StoppingCharge:
+                case LogicState.StoppingCharging:
                     return Commands.LogicState_StoppingCharge;
-                case LogicState.StoppedCharge:
+                case LogicState.StoppedCharging:
                     return Commands.LogicState_StoppedCharge;
-                case LogicState.StartingDischarge:
+                case LogicState.PrepareForDischarge:
                     return Commands.LogicState_StartingDischarge;
                 case LogicState.StartedDischarge:
                     return Commands.LogicState_StartedDischarge;
@@ -67,7 +68,7 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
 
         /// <summary>
         /// The reverse of ToCableCommand; any command without a state, None included, maps to
-        /// Disconnected, so round trips hold for every state.
+        /// NoAnalyzer, so round trips hold for every state.
         /// </summary>
         internal static LogicState ToLogicState(this Commands state)
         {
@@ -76,7 +77,7 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
                 case Commands.LogicState_NoBattery:
                     return LogicState.NoBattery;
                 case Commands.LogicState_ReadyForAnalysis:
-                    return LogicState.ReadyForAnalysis;
+                    return LogicState.Ready;
                 case Commands.LogicState_Busy:
                     return LogicState.Busy;
                 case Commands.LogicState_StartingAnalysis:
@@ -88,19 +89,19 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
                 case Commands.LogicState_ReadEventLog:
                     return LogicState.ReadEventLog;
                 case Commands.LogicState_BatterySlotWaiting:
-                    return LogicState.BatterySlotIsOccupiedWaiting;
+                    return LogicState.Waiting;
                 case Commands.LogicState_StartingCharge:
-                    return LogicState.StartingCharge;
+                    return LogicState.PrepareForCharging;
                 case Commands.LogicState_StartedCharge:
-                    return LogicState.StartedCharge;
+                    return LogicState.StartedCharging;
                 case Commands.LogicState_Charging:
                     return LogicState.Charging;
                 case Commands.LogicState_StoppingCharge:
-                    return LogicState.StoppingCharge;
+                    return LogicState.StoppingCharging;
                 case Commands.LogicState_StoppedCharge:
-                    return LogicState.StoppedCharge;
+                    return LogicState.StoppedCharging;
                 case Commands.LogicState_StartingDischarge:
-                    return LogicState.StartingDischarge;
+                    return LogicState.PrepareForDischarge;
                 case Commands.LogicState_StartedDischarge:
                     return LogicState.StartedDischarge;
                 case Commands.LogicState_Discharging:
@@ -117,7 +118,7 @@ namespace BelnoRo.CableUnlocker.BatteryInterfaces
                     return LogicState.AnalysisClosed;
             }
 
-            return LogicState.Disconnected;
+            return LogicState.NoAnalyzer;
         }
     }
 }

@@ -87,7 +87,7 @@ namespace BelnoRo.CableUnlocker.StateProcesses
                 // Cast assumes GetFirmwareVersions always delivers a FirmwareInformation; any
                 // other type throws here.
                 _firmwareInformation = (FirmwareInformation)info;
-                if (_firmwareInformation.DeviceIDEncoded == null)
+                if (_firmwareInformation.DeviceIDEncoded == null || _firmwareInformation.TeabKey == null)
                 {
                     Finish(true);
                     return;

@@ -63,5 +63,15 @@ namespace BelnoRo.Core.Devices
         /// Up until 300us must not communicate with the battery.
         /// </summary>
         BMSSerialSendBreak  =    1 << 6,
+
+        /// <summary>
+        /// Transfers framed by the CAN converter's hardware (bit value chosen: not in the code)
+        /// </summary>
+        Hardware            =    1 << 3,
+
+        /// <summary>
+        /// Bus clock of 53 kbit/s for the cable adapter (bit value chosen: not in the code)
+        /// </summary>
+        Mode_53Kbit         =    1 << 7,
     }
 }

@@ -13,6 +13,7 @@ using BelnoRo.Core.LowLevelInterface;
 using BelnoRo.Core.Performance;
 using BelnoRo.Core.Plugins;
 using BelnoRo.CableUnlocker.ChannelWrappers.CAN.ConverterDevice;
+using BelnoRo.CableUnlocker.RegisterTypes.CableRegisters;
 
 namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 {
@@ -151,7 +152,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
         internal bool DoResetFifo(Action<object, IBMSResponse> callback)
         {
-            return this._parent.DataChannel.Settings.SendCommand(Commands.ResetFIFO, response =>
+            return this._parent.DataChannel.Settings.SendCommand(Commands.ResetFifo, response =>
                                                                                      {
                                                                                          callback?.Invoke(this, response);
                                                                                      });
@@ -200,7 +201,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
             var isstarted = this.BaseChannel.BMSRead(CanBmsChannelConfiguration, 0x10, 18, this.BMSRead_ReceivedBytes_ReadCanMessage);
             if (isstarted) { return; }
 
-            this.BaseChannel.LogDebug(Source.BMS, "BMS: Can't read BMS");
+            this.BaseChannel.LogDebug(Source.BMSCommunication, "BMS: Can't read BMS");
             this.SendErrorCallback("failed to start BMSread", this._readMerge, data);
         }
 
@@ -378,7 +379,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
             if (isstarted) { return; }
 
-            this.BaseChannel.LogDebug(Source.BMS, "BMS: Can't read BMS");
+            this.BaseChannel.LogDebug(Source.BMSCommunication, "BMS: Can't read BMS");
             this.SendErrorCallback("bms read StartReadCanMessage failed", this._writeSplitter, data);
         }
 
@@ -510,14 +511,14 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
         private void SendErrorCallback(string source, BMSBufferAction action, IBMSResponse resp)
         {
-            this.BaseChannel.LogWarning(Source.BMS, $"FENRETO:CanRegisterReaderChannel - Sending error callback: (source: {source})");
+            this.BaseChannel.LogWarning(Source.BMSCommunication, $"FENRETO:CanRegisterReaderChannel - Sending error callback: (source: {source})");
 
             // A null action is not a merger, so it is reported as a write with register 0 unless
             // the response gives an action of its own.
             var actionType = action is BMSBufferMerger ? BMSAction.Read : BMSAction.Write;
             // Fields taken from the base response win; without one the failure is reported as
             // InvalidCommand on Channel.None.
-            var response = new CANBMSResponse { Register = action?.Address??0, Action = resp?.Action ?? actionType, FailureCode = resp?.FailureCode ?? FailureCode.InvalidCommand, Channel = resp?.Channel ?? Channel.None, Success = false};
+            var response = new CANBMSResponse { Register = action?.Address??0, Action = resp?.Action ?? actionType, FailureCode = resp?.FailureCode ?? FailureCode.InvalidArgument, Channel = resp?.Channel ?? Channel.None, Success = false};
 
             this.SendCallback(response);
         }

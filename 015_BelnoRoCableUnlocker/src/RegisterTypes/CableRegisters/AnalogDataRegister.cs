@@ -58,7 +58,7 @@ namespace BelnoRo.CableUnlocker.RegisterTypes.CableRegisters
             byte[] result = base._TryParse(data);
 
             AnalogDataNative native;
-            result.ByteArrayToStructure(out native);
+            Utils.ByteArrayToStructure(result, out native);
             AnalogDataStatus analog = new AnalogDataStatus(native);
 
             // Only a change in the raw counts raises NotifyChanged; the timestamp is ignored by

@@ -40,7 +40,7 @@ namespace BelnoRo.CableUnlocker.RegisterTypes.CableRegisters
             _status = new CommandResponse {Status = BootloaderResponse.CommunicationError};
             if (args.Success)
             {
-                Value.ByteArrayToStructure(out _status);
+                Utils.ByteArrayToStructure(Value, out _status);
             }
             cb?.Invoke(this, _status);
         }

@@ -1,4 +1,5 @@
 using BelnoRo.CableUnlocker.RegisterSets;
+using BelnoRo.Core.Devices.Channels.BMS;
 using System;
 
 namespace BelnoRo.CableUnlocker.RegisterTypes.CableRegisters

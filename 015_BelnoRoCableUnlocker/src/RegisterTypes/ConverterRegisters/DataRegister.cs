@@ -1,3 +1,4 @@
+using BelnoRo.Core.Devices.Channels.BMS;
 namespace BelnoRo.CableUnlocker.RegisterTypes.ConverterRegisters {
 	public class DataRegister : ByteArrayRegister {
 		/// <summary>

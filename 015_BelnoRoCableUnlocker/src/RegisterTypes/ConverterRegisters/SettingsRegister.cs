@@ -1,5 +1,6 @@
 using System;
 using BelnoRo.CableUnlocker.RegisterSets;
+using BelnoRo.CableUnlocker.RegisterTypes.CableRegisters;
 using BelnoRo.Core.Devices.Channels.BMS;
 
 namespace BelnoRo.CableUnlocker.RegisterTypes.ConverterRegisters

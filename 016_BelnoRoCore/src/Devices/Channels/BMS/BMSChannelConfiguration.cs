@@ -38,6 +38,8 @@ namespace BelnoRo.Core.Devices.Channels.BMS
 					case BMSExtensionMode.Sbs:
 					case BMSExtensionMode.Full16Bit:
 					case BMSExtensionMode.LorlarixCan:
+					case BMSExtensionMode.Legacy:
+					case BMSExtensionMode.Mode2:
 						return new SbsFramer(this);
 					case BMSExtensionMode.SbsWithPec:
 						return new SbsPecFramer(this);

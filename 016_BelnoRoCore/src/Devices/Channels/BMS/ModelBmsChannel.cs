@@ -43,7 +43,17 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         /// <summary>
         /// Block transfers of the BMS firmware bootloader through the CAN converter, framed like SBS
         /// </summary>
-        LorlarixCan
+        LorlarixCan,
+
+        /// <summary>
+        /// Block transfers of the BMS cable adapter, framed like SBS
+        /// </summary>
+        Legacy,
+
+        /// <summary>
+        /// Block transfers through the cable's CAN converter, framed like SBS
+        /// </summary>
+        Mode2
     }
 
     /// <summary>
