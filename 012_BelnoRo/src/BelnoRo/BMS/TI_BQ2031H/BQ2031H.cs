@@ -5,9 +5,7 @@ using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logging;
-using BelnoRo.Core.Measurement;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Serialization;
 using static BelnoRo.Core.Utils;
 
 namespace BelnoRo.BMS.TI_BQ2031H
@@ -24,7 +22,7 @@ namespace BelnoRo.BMS.TI_BQ2031H
         internal static readonly BMSChannelConfiguration ChannelConfig = new BMSChannelConfiguration()
         {
             Address = 0b0000_0000,
-            Mode = BMSModeRegister.BQ2031H_P3E3
+            Mode = BMSModeRegister.HDQ
         };
         /// <summary>
         /// Read in this order and must stay ascending, because the padding only appends.
@@ -95,7 +93,7 @@ namespace BelnoRo.BMS.TI_BQ2031H
                 if (error) error &= ReadRegister();
                 if (error) return;
 
-                ((ILogger)Channel).LogWarning(Source.Plugin, $"BQ2031 readout failed: {response}");
+                ((ILogger)Channel).LogWarning(Source.BMSPlugin, $"BQ2031 readout failed: {response}");
                 StoreBMSMeasurement(response, null);
             } else {
                 // Restores the retry budget so that failures on one register do not use up the
@@ -133,7 +131,7 @@ namespace BelnoRo.BMS.TI_BQ2031H
         private void StoreBMSMeasurement(IBMSResponse resp, BQ2013HRegisterSet regset) {
             // The callback is invoked only when Reset returns one. A null register set reports a
             // failed readout.
-            _callback.Reset()?.Invoke(SettingsGUID, resp, StringExtensions.Serialize(regset));
+            _callback.Reset()?.Invoke(SettingsGUID, resp, regset?.Serialize());
         }
 
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)
