@@ -13,7 +13,6 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
-using BelnoRo.Text.XmlWorks;
 
 namespace BelnoRo.BMS.PrilaLix
 {
@@ -22,7 +21,7 @@ namespace BelnoRo.BMS.PrilaLix
 		internal readonly static BMSChannelConfiguration ChannelConfig = new BMSChannelConfiguration()
 		{
 			Address = 0x00,
-			Mode = BMSModeRegister.PrilaLix,
+			Mode = BMSModeRegister.Serial,
 
 			Baudrate = 57600,
 			StopBits = 1,
@@ -170,13 +169,13 @@ namespace BelnoRo.BMS.PrilaLix
 								{
 									if (!ReadRegisters())
 									{
-										Channel.LogWarning(Source.Bms, $"PrilaLix readout failed: {exception.Message} ({response})");
+										Channel.LogWarning(Source.BMSCommunication, $"PrilaLix readout failed: {exception.Message} ({response})");
 										StoreBMSMeasurement(response, null);
 									}
 								}
 								else
 								{
-									Channel.LogWarning(Source.Bms, $"PrilaLix readout failed: {exception.Message} ({response})");
+									Channel.LogWarning(Source.BMSCommunication, $"PrilaLix readout failed: {exception.Message} ({response})");
 									StoreBMSMeasurement(response, null);
 								}
 							}
@@ -212,7 +211,7 @@ namespace BelnoRo.BMS.PrilaLix
 
 		public IDynamicDataDescription[] DataDescription => _dynamicDataDescriptions.Values.ToArray();
 
-		public DataSource DataSource => DataSource.Bms;
+		public DataSource DataSource => DataSource.BMS;
 
 		private enum TransactionState
 		{
@@ -222,15 +221,15 @@ namespace BelnoRo.BMS.PrilaLix
 
 		private void CreateDynamicDataDescription()
 		{
-			Add(DynamicIdentifier.Voltage, DynamicDataTypes.DynamicVoltage, "BMS");
-			Add(DynamicIdentifier.Current, DynamicDataTypes.DynamicCurrent, "BMS");
-			Add(DynamicIdentifier.Temperature, DynamicDataTypes.DynamicTemperature, "BMS");
-			Add(DynamicIdentifier.Remaining, DynamicDataTypes.DynamicCustom, "BMS Remainging");
+			Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
+			Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
+			Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
+			Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
 		}
 
 		private void Add(DynamicIdentifier identifier, DynamicDataTypes type, string yName = null)
 		{
-			var description = new DynamicDataDescription(type, yName) { XMustBeSetByApplication = true };
+			var description = new DynamicDataDescription(type, yName) { ID = (int)identifier, XMustBeSetByApplication = true };
 
 			// Dictionary.Add throws on a duplicate identifier, so the descriptions are built only
 			// once, from the constructor.
@@ -327,7 +326,7 @@ namespace BelnoRo.BMS.PrilaLix
 
 		public override int TrackingReadoutInterval => 10000;
 
-		public override BMSModeRegister CommunicationMode => BMSModeRegister.PrilaLix;
+		public override BMSModeRegister CommunicationMode => BMSModeRegister.Serial;
 
 		public enum Battery
 		{
