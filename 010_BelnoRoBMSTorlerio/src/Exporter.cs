@@ -8,6 +8,7 @@ namespace BelnoRo.BMS.Torlerio
     using System.Text.RegularExpressions;
     using System.Xml;
     using BmsRegisters;
+    using Core.GUI;
     using Core.Plugins;
     using RegisterSets;
 

@@ -1,0 +1,20 @@
+namespace BelnoRo.BMS.Torlerio.BmsRegisters
+{
+    using System;
+    using Core;
+    using Core.Plugins;
+    using RegisterSets;
+
+    /// <summary>
+    /// A word in mV, held in V.
+    /// </summary>
+    [Serializable]
+    public class VoltageRegister : BmsRegister<double>
+    {
+        public VoltageRegister(Registers reg, ReadMode mode, string name) : base(reg, mode, name) { }
+
+        protected override double _TryParse(byte[] data) => data.ToUshort() / 1000.0;
+
+        public override string ToString() => Value.ToString("0.000");
+    }
+}

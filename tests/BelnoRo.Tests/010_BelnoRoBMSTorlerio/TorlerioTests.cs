@@ -1,0 +1,93 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using BelnoRo.BMS.Torlerio;
+using BelnoRo.Core;
+using BelnoRo.Core.Devices.Channels.BMS;
+using BelnoRo.Core.Plugins;
+using Xunit;
+using Plugin = BelnoRo.BMS.Torlerio.Torlerio;
+
+namespace BelnoRo.Tests.Torlerio
+{
+    public class TorlerioTests
+    {
+        private readonly PlayedTorlerio _bms = new PlayedTorlerio();
+        private readonly Plugin _plugin = new Plugin();
+
+        public TorlerioTests()
+        {
+            _bms.Word(0x08, 2982);
+            _bms.Word(0x09, 12600);
+            _bms.Word(0x0A, -1500);
+            _bms.Word(0x0E, 80);
+            _bms.Word(0x0F, 3000);
+            _bms.Word(0x10, 4400);
+            _bms.Word(0x17, 42);
+            _bms.Word(0x24, 4150);
+            _bms.Word(0x47, 12);
+            _plugin.Reset(_bms.Channel, null);
+        }
+
+        private static T Wait<T>(Func<Action<T>, bool> start)
+        {
+            var done = new TaskCompletionSource<T>();
+            Assert.True(start(result => done.TrySetResult(result)));
+            Assert.True(done.Task.Wait(10000));
+            return done.Task.Result;
+        }
+
+        [Fact]
+        public void ReadsIdentificationAndDynamicData()
+        {
+            var id = Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
+            Assert.Equal(42, id.CycleCount);
+
+            // voltage, current (as its size), temperature and remaining capacity
+            var values = Wait<double[]>(done => _plugin.GetDynamicData(this, (provider, resp, data) => done(data.Select(d => Math.Round(d.YValue, 2)).ToArray())));
+            Assert.Equal(new[] { 12.6, 1.5, 25.05, 3.0 }, values);
+        }
+
+        [Fact]
+        public void FullReadOutGivesTheResultData()
+        {
+            var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
+
+            var result = _plugin.GetResultData(xml, ReadMode.All);
+            Assert.Equal(new[] { "12.600", "4.150", "12", "80 %" },
+                new[] { Resource.Voltage, Resource.VoltageData1, Resource.LastChargeTime, Resource.AbsoluteStateOfCharge }.Select(key => result[key].Value));
+            Assert.Equal(new[] { Resource.Voltage, Resource.Temperature, Resource.AbsoluteStateOfCharge, Resource.RemainingCapacityAh, Resource.FullChargedCapacityAh, Resource.CycleCount },
+                _plugin.GetResultData(xml, ReadMode.None).Keys);
+        }
+
+        [Fact]
+        public void AFailedReadIsReportedWhenTheChannelDoesNotAnswer()
+        {
+            _bms.Silent = true;
+            var response = Wait<IBMSResponse>(done => _plugin.ReadBMS((guid, resp, data) => done(data == null ? resp : null)));
+            Assert.False(response.Success);
+        }
+
+        [Fact]
+        public void SettingsSurviveTheirOwnXml()
+        {
+            var page = _plugin.SettingsUI;
+            var settings = (TorlerioBmsSettings)page.SelectedObject;
+            settings.PrintCurrent = true;
+            Assert.Equal(Resource.namePrintCurrent, TypeDescriptor.GetProperties(settings)["PrintCurrent"].DisplayName);
+
+            var other = new Plugin();
+            Assert.False(other.ParseSettingsXML("<x/>"));
+            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
+            Assert.Contains("<PrintCurrent>true</PrintCurrent>", other.GetSettingsXML());
+        }
+
+        [Fact]
+        public void PluginServicesFindsThePlugin()
+        {
+            var info = Assert.Single(new PluginServices<IBMSPlugin>().PluginsInfo, i => i.GUID == Utils.GetAssemblyGuid(typeof(Plugin).Assembly));
+            Assert.True(info.Validated);
+        }
+    }
+}
