@@ -56,8 +56,8 @@ namespace BelnoRo.BMS.Briletec
             Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
             Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
             Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
-            Add(DynamicIdentifier.Remaining, DynamicDataTypes.CapacitymAh, "BMS Remainging");
-            Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.StateOfCharge, "BMS SoC");
+            Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
+            Add(DynamicIdentifier.StateOfCharge, DynamicDataTypes.Percentage, "BMS SoC");
         }
 
         private void Add(DynamicIdentifier identifier, DynamicDataTypes type, string yName = null)
@@ -65,6 +65,7 @@ namespace BelnoRo.BMS.Briletec
             // X values are left for the application to set; the plugin only supplies the Y series.
             var desc = new DynamicDataDescription(type, yName)
             {
+                ID = (int)identifier,
                 XMustBeSetByApplication = true
             };
             _dynamicDataDescriptions.Add(identifier, desc);

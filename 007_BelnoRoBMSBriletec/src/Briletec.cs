@@ -31,7 +31,7 @@ namespace BelnoRo.BMS.Briletec
         private RegisterSets.IRegisterSet _currentRegset;
         private Briletec_Settings _settings = new Briletec_Settings();
 
-        private ReadMode _readmode = ReadMode.Read;
+        private ReadMode _readmode = ReadMode.BatteryIdentification;
         private RegisterSets.BmsRegisterSet _regset;
 
 
@@ -75,7 +75,7 @@ namespace BelnoRo.BMS.Briletec
             BmsChannelConfiguration = new BMSChannelConfiguration
                                       {
                                           Address = 0x0B,
-                                          Mode = BMSModeRegister.M1_CommMode
+                                          Mode = BMSModeRegister.I2CUseRestart
                                       };
         }
 
@@ -92,7 +92,7 @@ namespace BelnoRo.BMS.Briletec
                                {
                                    Callback = callback
                                };
-            _readmode = ReadMode.BatId;
+            _readmode = ReadMode.BatteryIdentification;
             return ReadBmsRegs(readCallback);
         }
 
@@ -114,7 +114,7 @@ namespace BelnoRo.BMS.Briletec
                                };
             // A full read covers both the plain read registers and the identification or cell info
             // registers.
-            _readmode = ReadMode.Read | ReadMode.IdOrCellInfo;
+            _readmode = ReadMode.BatteryIdentification;
             return ReadBmsRegs(readCallback);
         }
 
@@ -169,10 +169,10 @@ namespace BelnoRo.BMS.Briletec
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)
         {
             var ret = new Dictionary<string, ValidatableValue>();
-            // A plain Read display is widened to also include identification and cell info,
-            // matching what a full read stores.
-            if (displayMode == ReadMode.Read)
-                displayMode = ReadMode.Read | ReadMode.IdOrCellInfo;
+            // A plain All display is shown in the mode a full read walks, matching what a full
+            // read stores.
+            if (displayMode == ReadMode.All)
+                displayMode = ReadMode.BatteryIdentification;
             // Always deserializes into a fresh full register set, so stored data is shown against
             // the full layout.
             var exporter = new Exporter(new BmsRegisterSet());

@@ -3,6 +3,7 @@ using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using BelnoRo.BMS.Briletec.RegisterSets;
+using IRegisterSet = BelnoRo.BMS.Briletec.RegisterSets.IRegisterSet;
 
 namespace BelnoRo.BMS.Briletec
 {

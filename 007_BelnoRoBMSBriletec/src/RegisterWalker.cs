@@ -1,4 +1,5 @@
 using BelnoRo.BMS.Briletec.RegisterSets;
+using IRegisterSet = BelnoRo.BMS.Briletec.RegisterSets.IRegisterSet;
 using BelnoRo.BMS.Briletec.RegisterTypes;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
@@ -120,7 +121,7 @@ namespace BelnoRo.BMS.Briletec
             // fall through and the walk continues.
             if (!args.Success && _index == 0)
             {
-                _channel.LogDebug(Source.Bms, "Failed to read register: {0} - {1}", _registers[_index].Register, _registers[_index].Name);
+                _channel.LogDebug(Source.BMSCommunication, "Failed to read register: {0} - {1}", _registers[_index].Register, _registers[_index].Name);
                 // Failure is reported without clearing _callback, so a later completion of this
                 // walker could still invoke it.
                 _callback.Invoke(this, args);

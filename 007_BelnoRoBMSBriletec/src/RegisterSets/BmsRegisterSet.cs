@@ -82,53 +82,53 @@ namespace BelnoRo.BMS.Briletec.RegisterSets
     /// </summary>
     public BmsRegisterSet()
     {
-      Temperature = new TemperatureRegister(Registers.Temperature, ReadMode.ReadPrint, Resource.Temperature);
-      Voltage = new VoltageRegister(Registers.Voltage, ReadMode.ReadPrint, Resource.Voltage);
-      Current = new AmpereRegister(Registers.Current, ReadMode.ReadPrint, Resource.Current);
+      Temperature = new TemperatureRegister(Registers.Temperature, ReadMode.ReadAlways, Resource.Temperature);
+      Voltage = new VoltageRegister(Registers.Voltage, ReadMode.ReadAlways, Resource.Voltage);
+      Current = new AmpereRegister(Registers.Current, ReadMode.ReadAlways, Resource.Current);
 
       // Read but not printed, although the field is marked PrintSettingsProperty.
-      RelativeStateOfCharge = new PercentageRegister(Registers.RelativeStateOfCharge, ReadMode.Read, Resource.RelativeStateOfCharge);
-      RemainingCapacity = new CapacityRegister(Registers.RemainingCapacity, ReadMode.ReadPrint, Resource.RemainingCapacityAh);
-      FullChargeCapacity = new CapacityRegister(Registers.FullChargeCapacity, ReadMode.Read, Resource.FullChargedCapacityAh);
+      RelativeStateOfCharge = new PercentageRegister(Registers.RelativeStateOfCharge, ReadMode.BatteryIdentification, Resource.RelativeStateOfCharge);
+      RemainingCapacity = new CapacityRegister(Registers.RemainingCapacity, ReadMode.ReadAlways, Resource.RemainingCapacityAh);
+      FullChargeCapacity = new CapacityRegister(Registers.FullChargeCapacity, ReadMode.BatteryIdentification, Resource.FullChargedCapacityAh);
 
       // Writable so the counter can be set on the chip.
-      CycleCount = new UInt16Register(Registers.CycleCount, ReadMode.ReadWritePrint, Resource.CycleCount);
+      CycleCount = new UInt16Register(Registers.CycleCount, ReadMode.ReadAlways, Resource.CycleCount);
 
-      DesignCapacity = new CapacityRegister(Registers.DesignCapacity, ReadMode.ReadWritePrint, Resource.DesignedCapacityAh);
-      DesignVoltage = new VoltageRegister(Registers.DesignVoltage, ReadMode.ReadWritePrint, Resource.DesignedVoltage);
+      DesignCapacity = new CapacityRegister(Registers.DesignCapacity, ReadMode.ReadAlways, Resource.DesignedCapacityAh);
+      DesignVoltage = new VoltageRegister(Registers.DesignVoltage, ReadMode.ReadAlways, Resource.DesignedVoltage);
 
       // Identity fields are writable so they can be programmed on the device.
-      ManufactureDate = new DateRegister(Registers.ManufactureDate, ReadMode.ReadWritePrint, Resource.ManufacturerDate);
-      SerialNumber = new UInt16Register(Registers.SerialNumber, ReadMode.ReadWritePrint, Resource.SerialNum);
+      ManufactureDate = new DateRegister(Registers.ManufactureDate, ReadMode.ReadAlways, Resource.ManufacturerDate);
+      SerialNumber = new UInt16Register(Registers.SerialNumber, ReadMode.ReadAlways, Resource.SerialNum);
 
       // Read only, unlike DeviceName and FirmwareVersion.
-      ManufacturerName = new StringRegister(Registers.ManufacturerName, ReadMode.Read, Resource.ManufacturerName);
-      DeviceName = new StringRegister(Registers.DeviceName, ReadMode.ReadWritePrint, Resource.DeviceName);
-      FirmwareVersion = new StringRegister(Registers.FirmwareVersion, ReadMode.ReadWritePrint, Resource.FiwmareVersion);
+      ManufacturerName = new StringRegister(Registers.ManufacturerName, ReadMode.BatteryIdentification, Resource.ManufacturerName);
+      DeviceName = new StringRegister(Registers.DeviceName, ReadMode.ReadAlways, Resource.DeviceName);
+      FirmwareVersion = new StringRegister(Registers.FirmwareVersion, ReadMode.ReadAlways, Resource.FiwmareVersion);
 
-      BatteryFullVoltage = new VoltageRegister(Registers.BatteryFullVoltage, ReadMode.Read, Resource.BatteryFullVoltage);
-      BatteryEmptyVoltage = new VoltageRegister(Registers.BatteryEmptyVoltage, ReadMode.Read, Resource.BatteryEmptyVoltage);
-      BatteryCutOffVoltage = new VoltageRegister(Registers.BatteryCutOffVoltage, ReadMode.Read, Resource.BatteryCutOffVoltage);
+      BatteryFullVoltage = new VoltageRegister(Registers.BatteryFullVoltage, ReadMode.BatteryIdentification, Resource.BatteryFullVoltage);
+      BatteryEmptyVoltage = new VoltageRegister(Registers.BatteryEmptyVoltage, ReadMode.BatteryIdentification, Resource.BatteryEmptyVoltage);
+      BatteryCutOffVoltage = new VoltageRegister(Registers.BatteryCutOffVoltage, ReadMode.BatteryIdentification, Resource.BatteryCutOffVoltage);
 
-      ChargeOverVoltageCutOffVoltageSet = new VoltageRegister(Registers.ChargeOverVoltageCutOffVoltageSet, ReadMode.Read, Resource.ChargeOverVoltageCutOffVoltageSet);
-      ChargeOverVoltageCutOffVoltageReset = new VoltageRegister(Registers.ChargeOverVoltageCutOffVoltageReset, ReadMode.Read, Resource.ChargeOverVoltageCutOffVoltageReset);
+      ChargeOverVoltageCutOffVoltageSet = new VoltageRegister(Registers.ChargeOverVoltageCutOffVoltageSet, ReadMode.BatteryIdentification, Resource.ChargeOverVoltageCutOffVoltageSet);
+      ChargeOverVoltageCutOffVoltageReset = new VoltageRegister(Registers.ChargeOverVoltageCutOffVoltageReset, ReadMode.BatteryIdentification, Resource.ChargeOverVoltageCutOffVoltageReset);
 
-      ChargeOverloadCurrentCutOff = new AmpereRegister(Registers.ChargeOverloadCurrentCutOff, ReadMode.Read, Resource.ChargeOverloadCurrentCutOff);
-      DischargeOverloadCurrentCutOffSet = new AmpereRegister(Registers.DischargeOverloadCurrentCutOffSet, ReadMode.Read, Resource.DischargeOverloadCurrentCutOffSet);
+      ChargeOverloadCurrentCutOff = new AmpereRegister(Registers.ChargeOverloadCurrentCutOff, ReadMode.BatteryIdentification, Resource.ChargeOverloadCurrentCutOff);
+      DischargeOverloadCurrentCutOffSet = new AmpereRegister(Registers.DischargeOverloadCurrentCutOffSet, ReadMode.BatteryIdentification, Resource.DischargeOverloadCurrentCutOffSet);
 
-      OverTemperatureCutOffSet = new TemperatureRegister(Registers.OverTemperatureCutOffSet, ReadMode.Read, Resource.OverTemperatureCutOffSet);
-      OverTemperatureCutOffReset = new TemperatureRegister(Registers.OverTemperatureCutOffReset, ReadMode.Read, Resource.OverTemperatureCutOffReset);
+      OverTemperatureCutOffSet = new TemperatureRegister(Registers.OverTemperatureCutOffSet, ReadMode.BatteryIdentification, Resource.OverTemperatureCutOffSet);
+      OverTemperatureCutOffReset = new TemperatureRegister(Registers.OverTemperatureCutOffReset, ReadMode.BatteryIdentification, Resource.OverTemperatureCutOffReset);
 
       // These types set their own address and mode; no arguments are given here.
       LastCutOffReason = new LastCutOffReason();
-      NumberOfChargeEvent = new UInt16Register(Registers.NumberOfChargeEvent, ReadMode.Read, Resource.NumberOfChargeEvent);
+      NumberOfChargeEvent = new UInt16Register(Registers.NumberOfChargeEvent, ReadMode.BatteryIdentification, Resource.NumberOfChargeEvent);
 
       Last10CutOffReasons = new Last10CutOffReasons();
 
-      BatteryLowVoltageCutOffReset = new VoltageRegister(Registers.BatteryLowVoltageCutOffReset, ReadMode.Read, Resource.BatteryLowVoltageCutOffReset);
-      DischargeOverloadCurrentCutOffReset = new AmpereRegister(Registers.DischargeOverloadCurrentCutOffReset, ReadMode.Read, Resource.DischargeOverloadCurrentCutOffReset);
+      BatteryLowVoltageCutOffReset = new VoltageRegister(Registers.BatteryLowVoltageCutOffReset, ReadMode.BatteryIdentification, Resource.BatteryLowVoltageCutOffReset);
+      DischargeOverloadCurrentCutOffReset = new AmpereRegister(Registers.DischargeOverloadCurrentCutOffReset, ReadMode.BatteryIdentification, Resource.DischargeOverloadCurrentCutOffReset);
 
-      ReadInput = new UInt16Register(Registers.ReadInput, ReadMode.Read, Resource.ReadInput);
+      ReadInput = new UInt16Register(Registers.ReadInput, ReadMode.BatteryIdentification, Resource.ReadInput);
     }
     #endregion
 

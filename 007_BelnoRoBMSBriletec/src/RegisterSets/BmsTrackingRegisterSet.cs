@@ -38,14 +38,14 @@ namespace BelnoRo.BMS.Briletec.RegisterSets
       _bms = bms;
 
       // Each Identifier links the register to the matching BmsDynamicDataProvider channel.
-      Current = new AmpereRegister(Registers.Current, Volatile, Resource.Current) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Current };
-      Temperature = new TemperatureRegister(Registers.Temperature, Volatile, Resource.Temperature) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Temperature };
-      Voltage = new VoltageRegister(Registers.Voltage, Volatile, Resource.Voltage) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Voltage };
+      Current = new AmpereRegister(Registers.Current, Tracking, Resource.Current) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Current };
+      Temperature = new TemperatureRegister(Registers.Temperature, Tracking, Resource.Temperature) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Temperature };
+      Voltage = new VoltageRegister(Registers.Voltage, Tracking, Resource.Voltage) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Voltage };
 
-      RemainingCapacity = new CapacityRegister(Registers.RemainingCapacity, Volatile, Resource.RemainingCapacityAh) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Remaining };
+      RemainingCapacity = new CapacityRegister(Registers.RemainingCapacity, Tracking, Resource.RemainingCapacityAh) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.Remaining };
       // The address comes from the static import of Registers, since this field is named
       // StateOfCharge.
-      StateOfCharge = new PercentageRegister(RelativeStateOfCharge, Volatile, Resource.RelativeStateOfCharge) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.StateOfCharge };
+      StateOfCharge = new PercentageRegister(RelativeStateOfCharge, Tracking, Resource.RelativeStateOfCharge) { Identifier = BmsDynamicDataProvider.DynamicIdentifier.StateOfCharge };
     }
 
     #endregion
