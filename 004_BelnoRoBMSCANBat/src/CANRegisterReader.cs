@@ -56,7 +56,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
 		void DebugLogging(string format, params object[] args)
 		{
-			_channel.LogDebug(Source.I2c, format, args);
+			_channel.LogDebug(Source.BMSCommunication, format, args);
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace BelnoRo.BMS.CAN_Bat
 		void ReceivedBytes_StartReadExpr(object sender, IBMSResponse data)
 		{
 			// A reply whose first byte is 0x04 counts as a failure even if its checksum is valid.
-			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer(data.Register, data.Data) || data.Data[0] == 0x04)
+			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)data.Register, data.Data) || data.Data[0] == 0x04)
 			{
 				OnReadError?.Invoke(data);
 				return;
@@ -136,7 +136,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
 		void ReceivedBytes_StartReadSegmented(object sender, IBMSResponse data)
 		{
-			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer(data.Register, data.Data) || data.Data[0] == 0x04)
+			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)data.Register, data.Data) || data.Data[0] == 0x04)
 			{
 				OnReadError?.Invoke(data);
 				return;
@@ -158,7 +158,7 @@ namespace BelnoRo.BMS.CAN_Bat
 		void ReceivedBytes_StartReadDataLength(object sender, IBMSResponse data)
 		{
 			// Checks the acknowledge before polling the length register.
-			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer(data.Register, data.Data) || data.Data[0] == 0x04)
+			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)data.Register, data.Data) || data.Data[0] == 0x04)
 			{
 				OnReadError?.Invoke(data);
 				return;
@@ -181,7 +181,7 @@ namespace BelnoRo.BMS.CAN_Bat
 			if (data.Register != 7)
 				return;
 			DebugLogging("ReceivedBytes_ReadLength reg {0} data {1}", data.Register, data.Data.Count());
-			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer(data.Register, data.Data))
+			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)data.Register, data.Data))
 			{
 				OnReadError?.Invoke(data);
 				return;
@@ -226,7 +226,7 @@ namespace BelnoRo.BMS.CAN_Bat
 			int dataLen = response.Data.Count()-2;
 			var arr = response.Data.Take(dataLen).ToArray();
 			DebugLogging("ReceivedBytes_RegisterData reg {0} data {1}", response.Register, arr);
-			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer(response.Register, response.Data))
+			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)response.Register, response.Data))
 			{
 				OnReadError?.Invoke(response);
 				return;

@@ -80,7 +80,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
     public override BMSModeRegister CommunicationMode
     {
-      get { return BMSModeRegister.I2C; }
+      get { return BMSModeRegister.I2CUseStopStart; }
     }
 
     public override bool RequiresCableAdapter
@@ -120,6 +120,7 @@ namespace BelnoRo.BMS.CAN_Bat
       {
         _regset?.AddParameterValue(_regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex, data);
         _regIdx++;
+        _triesLeft = RetryCount;
       }
       catch (Exception)
       {
@@ -167,6 +168,7 @@ namespace BelnoRo.BMS.CAN_Bat
         Callback = callback,
       };
 
+      _readmode = EReadMode.ALL;
       return ReadBMSRegs(readMode);
     }
 
@@ -255,7 +257,7 @@ namespace BelnoRo.BMS.CAN_Bat
     {
       // Every poll consumes one try; once _triesLeft reaches zero the pending callback gets a null
       // register set and polling stops.
-      if (_readMode == null || _triesLeft-- <= 0)
+      if (_readMode.Value == null || _triesLeft-- <= 0)
       {
         InvokeCallback(resp, null);
         return false;
@@ -266,7 +268,7 @@ namespace BelnoRo.BMS.CAN_Bat
         case EBMSReadMode_State.ReadIDRegisters:
           if (!Channel.BMSRead(I2C_Can_Interface.IdChannelConfiguration, 0, RetryCount, ReceivedBytes_IDRegister))
           {
-            ((ILogger)Channel).LogDebug(Source.BMS, "BMS: Can't write BMS");
+            ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
             return false;
           }
@@ -283,7 +285,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
           if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_checkCan1Write))
           {
-            ((ILogger)Channel).LogDebug(Source.BMS, "BMS: Can't write BMS");
+            ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
             return false;
           }
@@ -303,7 +305,7 @@ namespace BelnoRo.BMS.CAN_Bat
           ReadModeState = EBMSReadMode_State.InitializeCANStatus;
           if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes))
           {
-            ((ILogger)Channel).LogDebug(Source.BMS, "BMS: Can't write BMS");
+            ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
             return false;
           }
@@ -312,7 +314,7 @@ namespace BelnoRo.BMS.CAN_Bat
         case EBMSReadMode_State.InitializeCANStatus:
           if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes))
           {
-            ((ILogger)Channel).LogDebug(Source.BMS, "BMS: Can't read BMS");
+            ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't read BMS");
             Failed(resp);
             return false;
           }
@@ -337,7 +339,7 @@ namespace BelnoRo.BMS.CAN_Bat
           }
 
           if (_debugLogging)
-            ((ILogger)Channel).LogDebug(Source.BMS, "reading can register (0x{0:X4}) sub index (0x{1:X2}) : ", _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex);
+            ((ILogger)Channel).LogDebug(Source.BMSCommunication, "reading can register (0x{0:X4}) sub index (0x{1:X2}) : ", _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex);
            
           _registerReader?.ReadCanRegister(19, _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex, _regList[_regIdx].ReadMode);
           // From here on each reply, through OnReadData or OnReadError, calls PollNext, which
@@ -351,7 +353,7 @@ namespace BelnoRo.BMS.CAN_Bat
             return true;
           }
 
-          if (_readMode != null)
+          if (_readMode.Value != null)
           {
             while (!_regList[_regIdx].Mode.HasFlag(_readmode))
             {
@@ -364,7 +366,7 @@ namespace BelnoRo.BMS.CAN_Bat
             }
 
             if (_debugLogging)
-              ((ILogger)Channel).LogDebug(Source.BMS, "reading can register (0x{0:X4}) sub index (0x{1:X2}) : ", _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex);
+              ((ILogger)Channel).LogDebug(Source.BMSCommunication, "reading can register (0x{0:X4}) sub index (0x{1:X2}) : ", _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex);
             _registerReader?.ReadCanRegister(19, _regList[_regIdx].RegisterIndex, _regList[_regIdx].SubIndex, _regList[_regIdx].ReadMode);
           }
 
@@ -409,7 +411,7 @@ namespace BelnoRo.BMS.CAN_Bat
       ReadModeCallback cb = _readMode.Reset();
       _timeOutCount++;
       cb?.DoCallback(resp, null);
-      ((ILogger)Channel).LogDebug(Source.BMS, "BMS Timeout reached while trying to process: {0}->{1}", this, cb);
+      ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS Timeout reached while trying to process: {0}->{1}", this, cb);
     }
     public override ISettingsUI SettingsUI => new SettingsUI(Resource.nodeName, _settings);
 
@@ -457,7 +459,7 @@ namespace BelnoRo.BMS.CAN_Bat
       }
     }
 
-    public DataSource DataSource { get { return DataSource.Interface; } }
+    public DataSource DataSource { get { return DataSource.BMS; } }
     public object GetInterface()
     {
       return Channel;
@@ -473,7 +475,7 @@ namespace BelnoRo.BMS.CAN_Bat
       Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
       Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
       Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
-      Add(DynamicIdentifier.Remaining, DynamicDataTypes.AmpereHours, "BMS Remainging");
+      Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
       Add(DynamicIdentifier.MinCellVoltage, DynamicDataTypes.Voltage, "BMS Min Cell");
       Add(DynamicIdentifier.MaxCellVoltage, DynamicDataTypes.Voltage, "BMS Max Cell");
     }

@@ -381,7 +381,7 @@ namespace BelnoRo.BMS.CAN_Bat
             // The check comes first so that nothing is formatted or sent when debugging is off.
             if (DebugEnabled)
             {
-                _channel?.LogDebug(Source.Plugin, format, args);
+                _channel?.LogDebug(Source.BMSPlugin, format, args);
             }
         }
 

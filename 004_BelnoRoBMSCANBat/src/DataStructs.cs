@@ -34,12 +34,12 @@ namespace BelnoRo.BMS.CAN_Bat {
         internal static readonly BelnoRo.Core.Devices.Channels.BMS.BMSChannelConfiguration CommandChannelConfiguration = new Core.Devices.Channels.BMS.BMSChannelConfiguration()
         {
             Address = 0x53,
-            Mode = Core.Devices.BMSModeRegister.Segmented,
+            Mode = Core.Devices.BMSModeRegister.I2CUseStopStart,
         };
         internal static readonly BelnoRo.Core.Devices.Channels.BMS.BMSChannelConfiguration IdChannelConfiguration = new Core.Devices.Channels.BMS.BMSChannelConfiguration()
         {
             Address = 0x50,
-            Mode = Core.Devices.BMSModeRegister.Segmented,
+            Mode = Core.Devices.BMSModeRegister.I2CUseStopStart,
         };
 
         public const byte I2C_ADDR_CMD = 0;                    // 1 bytes
@@ -107,7 +107,14 @@ namespace BelnoRo.BMS.CAN_Bat {
         {
             if (regset != null)
             {
-                var value = new Core.Plugins.BMSTrackingData(regset.CreateDynamicData());
+                var value = new Core.Plugins.BMSTrackingData(regset.CreateDynamicData())
+                {
+                    Voltage = regset.PackVoltage,
+                    Current = regset.PackCurrent,
+                    Temperature = regset.PackTemperature,
+                    RemainingCapacity = regset.RemainingCapacity,
+                    CellVoltages = new Core.Plugins.MinMaxValue(regset.GetMinCellVoltage(), regset.GetMaxCellVoltage()),
+                };
                 Callback(SettingsGUID, resp, value);
             }
             else
