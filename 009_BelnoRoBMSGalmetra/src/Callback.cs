@@ -1,9 +1,8 @@
 using System;
 using BelnoRo.BMS.Galmetra.RegisterSets;
-using BelnoRo.BMS.Galmetra.Command;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Plugins.BMSPlugin;
+using static BelnoRo.Core.Plugins.BMSPlugin;
 using static BelnoRo.Core.Utils;
 using BelnoRo.Core.GUI.Extensions;
 

@@ -11,7 +11,6 @@ using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Devices.Channels.BMS.Framers;
-using BelnoRo.Core.Devices.Framers;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
@@ -36,7 +35,7 @@ namespace BelnoRo.BMS.Galmetra
         internal static readonly BMSChannelConfiguration BmsChannelConfiguration = new BMSChannelConfiguration
         {
             Address = CAN_Data_Address,
-            Mode = BMSModeRegister.TestBatteryDevice,
+            Mode = BMSChannelConfiguration.DefaultModeRegister,
         };
 
         internal static readonly ChecksumCRC8 CRC = new ChecksumCRC8();
@@ -83,7 +82,7 @@ namespace BelnoRo.BMS.Galmetra
 
 
         private Galmetra_Settings _settings = new Galmetra_Settings();
-        private ReadMode _readmode = ReadMode.Invalid;
+        private ReadMode _readmode = ReadMode.None;
 
 
 
@@ -299,7 +298,7 @@ namespace BelnoRo.BMS.Galmetra
         {
             // The cable taken here is the one every later readout uses until the next reset.
             _cable = BatterySlot.CableUnlocker;
-            _readmode = ReadMode.Invalid;
+            _readmode = ReadMode.None;
             // Clearing the callback here means late transport replies from an interrupted readout
             // report nothing.
             _callback.Reset();
@@ -383,7 +382,7 @@ namespace BelnoRo.BMS.Galmetra
         /// </summary>
         public BootloadDevice[] SupportedBootloaderDevices => new[]
         {
-            BootloadDevice.Battery,
+            BootloadDevice.BMS,
         };
 
         public void Dispose()

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using BelnoRo.Core.Plugins.BMSPlugin;
+using static BelnoRo.Core.Plugins.BMSPlugin;
 using BelnoRo.Core.UISupport;
 using BelnoRo.Text.Localization;
 using System.Drawing.Design;

@@ -2,7 +2,6 @@ using BelnoRo.Core.Atomics;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Devices.Channels.BMS.Framers;
 using BelnoRo.Core.Logging;
-using BelnoRo.Text.Formatters;
 using System;
 using System.Linq;
 
@@ -121,7 +120,7 @@ namespace BelnoRo.BMS.Galmetra.ConverterDevice
                 0x12,
                 _ReadCanMessage_callback))
             {
-                this._deviceChannel.LogDebug(Source.Cable, "BMS: Can't read BMS");
+                this._deviceChannel.LogDebug(Source.CableUnlocker, "BMS: Can't read BMS");
                 this.SendErrorCallback();
                 return false;
             }

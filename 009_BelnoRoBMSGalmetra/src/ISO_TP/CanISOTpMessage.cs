@@ -1,7 +1,5 @@
 using System;
-using BelnoRo.Core.Native.Extensions;
 using BelnoRo.BMS.Galmetra.ConverterDevice;
-using BelnoRo.BMS.Galmetra.Command;
 
 namespace BelnoRo.BMS.Galmetra.ISO_TP
 {

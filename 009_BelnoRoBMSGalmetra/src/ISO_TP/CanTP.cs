@@ -4,7 +4,6 @@ using BelnoRo.Core.Atomics;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Devices.Channels.BMS.Framers;
 using BelnoRo.Core.Logging;
-using BelnoRo.Text.Formatters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,27 +119,29 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
         }
 
         /// <summary>
-        /// A null or non-CAN response is ignored here, so the caller's callback is not called for
-        /// it.
+        /// A null or non-CAN response, which the converter hands on for a failed read or once it
+        /// has polled MAX_READ_TRYS times without a frame, ends the read with the error flag set.
         /// </summary>
         private void ReadCanMessageCallback(object arg1, IBMSResponse data)
         {
             var response = data as CANBMSResponse;
+            if (response == null)
+                this.SendErrorCallback(data);
             if (response != null)
             {
                 CanISOTpMessage decodedmsg = CanISOTpMessage.Decode(response.Msg);
 
                 if (decodedmsg.MsgType == CanISOTpMessage.MessageType.First)
                 {
+                    // Buffer, before the flow control lets the next frame in
+                    bufferCombine = new ISO_TP_BufferCombine();
+                    bufferCombine.DecodeBuffer(decodedmsg);
+
                     // ReadMultiFrame
                     var msg_fc = CanMessageGenerator.CanTP_GenerateFlowControlMessage(0x400, CanISOTpMessage.FlowControl.Ready, 1, 10);
                     // Sending flow control replaces the converter's pending callback. The next
                     // frame is then read through DataSendCallback once the write completes.
                     this.SendCanMessage(msg_fc, DataSendCallback);
-
-                    // Buffer
-                    bufferCombine = new ISO_TP_BufferCombine();
-                    bufferCombine.DecodeBuffer(decodedmsg);
                 }
                 else if (decodedmsg.MsgType == CanISOTpMessage.MessageType.Consecutive)
                 {
