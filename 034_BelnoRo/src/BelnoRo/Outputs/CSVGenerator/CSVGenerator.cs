@@ -8,6 +8,7 @@ using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
+using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.UISupport;
 
@@ -159,7 +160,7 @@ namespace BelnoRo.Outputs.CSVGenerator
             }
             catch (Exception ex)
             {
-                _logger.Log(Source.Output, ex, "Failed to parse csv header");
+                _logger.Log(Source.OutputPlugin, ex, "Failed to parse csv header");
             }
 
             String del = "";
@@ -227,7 +228,7 @@ namespace BelnoRo.Outputs.CSVGenerator
 
                 // Only entries at Warning level or above go into the last column, each wrapped in
                 // single quotes and joined with ";".
-                var messages = resultData.SlotMessageLog.Where(m => m.Type >= LogMessage.LogType.Warning)
+                var messages = resultData.SlotMessageLog.Where(m => m.Type >= MessageType.Warning)
                     .Select(m => "'" + m.State + " - " + m.Message + "'").ToArray();
 
                 // The whole list is double-quoted so that a tab inside a message stays inside the
@@ -240,7 +241,7 @@ namespace BelnoRo.Outputs.CSVGenerator
             catch (Exception ex)
             {
                 // On failure the partial row stays in the file and the stream is not closed here.
-                _logger?.LogDebug(Source.Output, "[plug-in] CSV Generator (ProcessResultData): {0}", ex.Message);
+                _logger?.LogDebug(Source.OutputPlugin, "[plug-in] CSV Generator (ProcessResultData): {0}", ex.Message);
                 return false;
             }
 
@@ -294,7 +295,7 @@ namespace BelnoRo.Outputs.CSVGenerator
             }
             catch (Exception ex)
             {
-                _logger?.LogDebug(Source.Output, "[plug-in] CSV Generator (CreateCSV): {0}", ex.Message);
+                _logger?.LogDebug(Source.OutputPlugin, "[plug-in] CSV Generator (CreateCSV): {0}", ex.Message);
                 return false;
             }
 
