@@ -110,7 +110,7 @@ namespace BelnoRo.Backups.FileCopier
 		/// The directory rule requires a non-empty, existing, accessible folder.
 		/// </summary>
 		[Editor( typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(UITypeEditor) )]
-		[DirectoryRule( DirectoryRules.NotEmpty | DirectoryRules.MustExits | DirectoryRules.IsAccessable )]
+		[DirectoryRule( DirectoryRules.Exists | DirectoryRules.ReadWrite )]
 		[LocalizedCategory(ResourceStrings.CatDestination1, ResourceStrings.ResourcePath)]
 		[LocalizedDisplayName( ResourceStrings.NameDestination, ResourceStrings.ResourcePath)]
 		[LocalizedDescription( ResourceStrings.DescDestination, ResourceStrings.ResourcePath)]
@@ -132,7 +132,7 @@ namespace BelnoRo.Backups.FileCopier
 		}
 
 		[Editor( typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(UITypeEditor) )]
-		[DirectoryRule( DirectoryRules.NotEmpty | DirectoryRules.MustExits | DirectoryRules.IsAccessable )]
+		[DirectoryRule( DirectoryRules.Exists | DirectoryRules.ReadWrite )]
 		[LocalizedCategory(ResourceStrings.CatDestination2, ResourceStrings.ResourcePath)]
 		[LocalizedDisplayName( ResourceStrings.NameDestination, ResourceStrings.ResourcePath)]
 		[LocalizedDescription( ResourceStrings.DescDestination, ResourceStrings.ResourcePath)]
@@ -158,7 +158,7 @@ namespace BelnoRo.Backups.FileCopier
 		}
 
 		[Editor( typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(UITypeEditor) )]
-		[DirectoryRule( DirectoryRules.NotEmpty | DirectoryRules.MustExits | DirectoryRules.IsAccessable )]
+		[DirectoryRule( DirectoryRules.Exists | DirectoryRules.ReadWrite )]
 		[LocalizedCategory(ResourceStrings.CatDestination3, ResourceStrings.ResourcePath)]
 		[LocalizedDisplayName( ResourceStrings.NameDestination, ResourceStrings.ResourcePath)]
 		[LocalizedDescription( ResourceStrings.DescDestination, ResourceStrings.ResourcePath)]
@@ -180,7 +180,7 @@ namespace BelnoRo.Backups.FileCopier
 		}
 
 		[Editor( typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(UITypeEditor) )]
-		[DirectoryRule( DirectoryRules.NotEmpty | DirectoryRules.MustExits | DirectoryRules.IsAccessable )]
+		[DirectoryRule( DirectoryRules.Exists | DirectoryRules.ReadWrite )]
 		[LocalizedCategory(ResourceStrings.CatDestination4, ResourceStrings.ResourcePath)]
 		[LocalizedDisplayName( ResourceStrings.NameDestination, ResourceStrings.ResourcePath)]
 		[LocalizedDescription( ResourceStrings.DescDestination, ResourceStrings.ResourcePath)]
@@ -202,7 +202,7 @@ namespace BelnoRo.Backups.FileCopier
 		}
 
 		[Editor( typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(UITypeEditor) )]
-		[DirectoryRule( DirectoryRules.NotEmpty | DirectoryRules.MustExits | DirectoryRules.IsAccessable )]
+		[DirectoryRule( DirectoryRules.Exists | DirectoryRules.ReadWrite )]
 		[LocalizedCategory(ResourceStrings.CatDestination5, ResourceStrings.ResourcePath)]
 		[LocalizedDisplayName( ResourceStrings.NameDestination, ResourceStrings.ResourcePath)]
 		[LocalizedDescription( ResourceStrings.DescDestination, ResourceStrings.ResourcePath)]

@@ -4,7 +4,7 @@ using System.IO;
 namespace BelnoRo.Backups.FileCopier
 {
 	/// <summary>
-	/// Copies or moves a source tree into a destination, copying only files whose last access time
+	/// Copies or moves a source tree into a destination, copying only files whose last write time
 	/// is at or after LastSuccess.
 	/// </summary>
 	public class FileMover
@@ -71,8 +71,8 @@ namespace BelnoRo.Backups.FileCopier
 		}
 
 		/// <summary>
-		/// Creates the destination if needed, then rejects it when read-only or when its access
-		/// control cannot be read.
+		/// Creates the destination if needed, then rejects it when read-only or when reading its
+		/// access control is denied.
 		/// </summary>
 		private bool AllValid()
 		{
@@ -94,6 +94,10 @@ namespace BelnoRo.Backups.FileCopier
 			{
 				return false;
 			}
+			catch( PlatformNotSupportedException )
+			{
+				// Mono reads no access control: the copy itself then finds a folder it may not write.
+			}
 			return true;
 		}
 
@@ -112,7 +116,7 @@ namespace BelnoRo.Backups.FileCopier
 				return false;
 			}
 			foreach( FileInfo fi in src.GetFiles() )
-				if( fi.LastAccessTimeUtc >= LastSuccess )
+				if( fi.LastWriteTimeUtc >= LastSuccess )
 					try
 					{
 						fi.CopyTo( Path.Combine( dst.ToString(), fi.Name ), true );
