@@ -45,7 +45,7 @@ namespace BelnoRo.Installer
             var message = "Ignored";
             // A file that already sits at its own target is listed as ignored instead of being
             // copied onto itself.
-            if (tempSrf != file)
+            if (tempSrf != Path.GetFullPath(file))
             {
                 message = "Installed";
                 if (File.Exists(tempSrf))
@@ -55,6 +55,7 @@ namespace BelnoRo.Installer
                     DeleteExistingFile(tempSrf);
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(tempSrf));
                 File.Copy(file, tempSrf);
                 Utils.SetReadOnlyAttribute(tempSrf, true);
             }
