@@ -30,21 +30,26 @@ namespace BelnoRo.Core.GUI.Extensions
         }
 
         /// <summary>
-        /// False, with default(T), for null, empty or unreadable text.
+        /// False for null, empty or unreadable text, with a new default object where T has one, so
+        /// that a settings field set from it is never left null.
         /// </summary>
         public static bool Deserialize<T>(this string xml, out T result)
         {
             result = default(T);
             try
             {
-                if (string.IsNullOrWhiteSpace(xml)) return false;
-                result = xml.Deserialize<T>();
-                return true;
+                if (!string.IsNullOrWhiteSpace(xml))
+                {
+                    result = xml.Deserialize<T>();
+                    return true;
+                }
             }
             catch (InvalidOperationException)
             {
-                return false;
             }
+            if (result == null && typeof(T).GetConstructor(Type.EmptyTypes) != null)
+                result = Activator.CreateInstance<T>();
+            return false;
         }
 
         public static void SerializeToFile<T>(this T obj, string path, FileMode mode)
