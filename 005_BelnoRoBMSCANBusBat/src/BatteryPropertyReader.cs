@@ -65,22 +65,21 @@ namespace BelnoRo.BMS.CANBus_Bat
 
         private void DebugLogging(string format, params object[] args)
         {
-            _channel.LogDebug(Source.System, format, args);
+            _channel.LogDebug(Source.Global, format, args);
         }
         /// <summary>
-        /// The cable comes from the battery slot and may be null, in which case a read fails on the
-        /// FIFO reset.
+        /// The cable is the one the plug-in took from the battery slot at its last reset and may be
+        /// null, in which case a read fails on the FIFO reset.
         /// </summary>
         public BatteryPropertyReader(CANBus_Battery bms)
         {
             _bms = bms;
-            _cable = bms.BatterySlot?.CableUnlocker;
         }
 
         ushort _propertyID;
 
         CANBus_Battery _bms;
-        readonly ICableUnlocker _cable;
+        ICableUnlocker _cable => _bms.Cable;
         /// <summary>
         /// Starts the chain: FIFO reset, then parameter request write, then polling reads; results
         /// arrive only through the events.
@@ -112,7 +111,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                         18,
                         ReceivedBytes_ReadCanMessage))
             {
-                _channel.LogDebug(Source.System, "BMS: Can't read BMS");
+                _channel.LogDebug(Source.Global, "BMS: Can't read BMS");
                 if (OnReadError != null)
                     OnReadError(null);
                 return false;

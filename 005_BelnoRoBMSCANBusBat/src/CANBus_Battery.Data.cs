@@ -285,7 +285,7 @@ namespace BelnoRo.BMS.CANBus_Bat
         {
             if (DebugEnabled)
             { 
-                this._channel?.LogDebug(Source.Channel, format, args);
+                this._channel?.LogDebug(Source.BMSCommunication, format, args);
             }
         }
 

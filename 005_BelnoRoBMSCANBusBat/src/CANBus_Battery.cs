@@ -14,11 +14,9 @@ using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Devices.Channels.BMS.Framers;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.IO;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Timers;
 using BelnoRo.Core.UISupport;
 using BelnoRo.CableUnlocker.Interface;
 using BelnoRo.Text;
@@ -128,7 +126,7 @@ namespace BelnoRo.BMS.CANBus_Bat
             _ReadMode.Reset();
 
             bool isCommunicating;
-            return _LogicStateChanged(LogicState.Resetting, out isCommunicating, done) & isCommunicating;
+            return _LogicStateChanged(LogicState.PrepareForDischarge, out isCommunicating, done) & isCommunicating;
         }
 
         public override BMSChannelConfiguration ChannelConfiguration
@@ -158,7 +156,7 @@ namespace BelnoRo.BMS.CANBus_Bat
         {
             get
             {
-                return BMSModeRegister.SerialPort;
+                return BMSModeRegister.Serial;
             }
         }
 
@@ -230,7 +228,10 @@ namespace BelnoRo.BMS.CANBus_Bat
                         }
                     }
                     else
+                    {
                         this.ReadTrys = 0;
+                        _triesLeft = RetryCount;
+                    }
                 }
             }
             catch (Exception)
@@ -250,6 +251,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
         private void ProppertyReader_OnReadData(IBMSResponse resp, byte[] data)
         {
+            _triesLeft = RetryCount;
             try
             {
                 if (_regset != null)
@@ -330,9 +332,9 @@ namespace BelnoRo.BMS.CANBus_Bat
             isCommunicating = false;
             switch (state)
             {
-                case LogicState.PrepareBatteryTest:
+                case LogicState.PrepareForCharging:
                     // One flag gates both directions. Once a charge or discharge command has
-                    // succeeded, PrepareBatteryTest and Resetting return true without sending
+                    // succeeded, PrepareForCharging and PrepareForDischarge return true without sending
                     // anything, and done is not called.
                     if (_prepareFinished)
                         return true;
@@ -346,7 +348,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                         done(resp);
                     });
                     return false;
-                case LogicState.Resetting:
+                case LogicState.PrepareForDischarge:
 
                     if (_prepareFinished)
                         return true;
@@ -358,7 +360,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                     });
                     return false;
             }
-            // Any other logic state clears the flag, so the next PrepareBatteryTest sends charge
+            // Any other logic state clears the flag, so the next PrepareForCharging sends charge
             // mode again.
             _prepareFinished = false;
             return true;
@@ -435,8 +437,9 @@ namespace BelnoRo.BMS.CANBus_Bat
         {
             // Each call spends one unit of _triesLeft, even when a reader event triggers it. After
             // ReadBMSRegs sets 10, calls see 10..1 and proceed, and the 11th sees 0 and ends the
-            // read with a null register set. Only the ReadModeState setter refills the budget.
-            if (this._ReadMode == null || this._triesLeft-- <= 0)
+            // read with a null register set. The ReadModeState setter, each decoded frame and each
+            // parameter answer refill the budget.
+            if (this._ReadMode.Value == null || this._triesLeft-- <= 0)
             {
                 InvokeCallback(resp, null);
                 return false;
@@ -498,10 +501,10 @@ namespace BelnoRo.BMS.CANBus_Bat
                     }
                     else
                     {
-                        if (this._ReadMode != null)
+                        if (this._ReadMode.Value != null)
                         {
                             if (this._debugLogging)
-                                Channel.LogDebug(Source.Battery, "reading can register : ");
+                                Channel.LogDebug(Source.BMSPlugin, "reading can register : ");
 
                             if (this.RegisterReader != null)
                             {
@@ -619,7 +622,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                 readMode.DoCallback(resp, null);
             }
 
-            Channel.LogDebug(Source.Battery, "BMS Timeout reached while trying to process: {0}->{1}", this, readMode);
+            Channel.LogDebug(Source.BMSPlugin, "BMS Timeout reached while trying to process: {0}->{1}", this, readMode);
         }
         #endregion
 
@@ -680,7 +683,7 @@ namespace BelnoRo.BMS.CANBus_Bat
         {
             get
             {
-                return DataSource.CANBus;
+                return DataSource.BMS;
             }
         }
         public object GetInterface()
@@ -703,7 +706,7 @@ namespace BelnoRo.BMS.CANBus_Bat
             Add(DynamicIdentifier.Voltage, DynamicDataTypes.Voltage, "BMS");
             Add(DynamicIdentifier.Current, DynamicDataTypes.Current, "BMS");
             Add(DynamicIdentifier.Temperature, DynamicDataTypes.Temperature, "BMS");
-            Add(DynamicIdentifier.Remaining, DynamicDataTypes.CapacityRemaining, "BMS Remainging");
+            Add(DynamicIdentifier.Remaining, DynamicDataTypes.Capacity, "BMS Remainging");
         }
 
         private void Add(DynamicIdentifier identifier, DynamicDataTypes type, string yName = null)

@@ -56,7 +56,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
         private void DebugLogging(string format, params object[] args)
         {
-            _channel.LogDebug(Source.System, format, args);
+            _channel.LogDebug(Source.Global, format, args);
         }
 
         readonly CANBus_Battery _parent;
@@ -81,7 +81,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                     ReceivedBytes_ReadCanMessage))
             {
 
-                _channel.LogDebug(Source.System, "BMS: Can't read BMS");
+                _channel.LogDebug(Source.Global, "BMS: Can't read BMS");
                 if (OnReadError != null)
                     OnReadError(null);
                 return false;

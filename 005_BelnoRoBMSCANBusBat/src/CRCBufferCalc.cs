@@ -120,7 +120,13 @@ namespace BelnoRo.BMS.CANBus_Bat
                 return;
             }
 
-            var bmsData = new Core.Plugins.BMSTrackingData(regset.CreateDynamicData());
+            var bmsData = new Core.Plugins.BMSTrackingData(regset.CreateDynamicData())
+            {
+                Voltage = regset.PackVoltage,
+                Current = regset.PackCurrent,
+                Temperature = regset.PackTemperature,
+                RemainingCapacity = regset.RemainingCapacity,
+            };
             _callback(this.SettingsGUID, resp, bmsData);
         }
 

@@ -1,9 +1,7 @@
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Devices.Channels.BMS;
-using BelnoRo.Core.Tools;
-using BelnoRo.Core.Tools.Tasking;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.Plugins.BMSPlugin;
+using static BelnoRo.Core.Plugins.BMSPlugin;
 
 namespace BelnoRo.BMS.CANBus_Bat
 {
