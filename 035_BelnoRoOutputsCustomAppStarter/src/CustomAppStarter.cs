@@ -103,7 +103,7 @@ namespace BelnoRo.Outputs.CustomAppStarter
                 // blocked while the application runs.
                 var thread = Utils.StartGlobalThread(() =>
                 {
-                    Logger.LogInfo(Source.Plugin, $"Staring application: {appSettings.ApplicationPath}\r\nwith args: {string.Join(" ", args)}");
+                    Logger?.LogInfo(Source.OutputPlugin, $"Starting application: {appSettings.ApplicationPath}\r\nwith args: {string.Join(" ", args)}");
                     var process = Process.Start(new ProcessStartInfo(appSettings.ApplicationPath, string.Join(" ", args)));
                     process?.WaitForExit();
                 }, "CustomAppRunner: (" + Parameters?.TesterIdentification + "): " + appSettings.ApplicationPath);
@@ -116,7 +116,7 @@ namespace BelnoRo.Outputs.CustomAppStarter
             {
                 // This only covers argument building and thread start. Failures of Process.Start
                 // inside the thread are not caught here and do not change the return value.
-                Logger.LogInfo(Source.Plugin, $"[plug-in] application starter ({ex.GetType().Name}): {ex.Message}");
+                Logger?.LogInfo(Source.OutputPlugin, $"[plug-in] application starter ({ex.GetType().Name}): {ex.Message}");
                 return false;
             }
 

@@ -35,7 +35,7 @@ namespace BelnoRo.Outputs.CustomAppStarter.TestApplication
         public string Brand { get; } = "Test Battery";
         public string ModelName { get; } = "Test Model";
         public string BarCodeMatch { get; } = "";
-        public BatteryChemistry Chemistry { get; } = BatteryChemistry.LiPo;
+        public BatteryChemistry Chemistry { get; } = BatteryChemistry.LiIon;
         public string AdditionalMessage { get; } = "Test Battery Message";
         /// <summary>
         /// 36 V × 10 Ah = 360 Wh.

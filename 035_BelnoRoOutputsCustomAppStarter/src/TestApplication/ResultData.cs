@@ -4,10 +4,7 @@ using System.Drawing;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Devices.Channels.BMS;
-using BelnoRo.Core.Grader.Profiles;
 using BelnoRo.Core.Logic;
-using BelnoRo.Core.Logic.Cell;
-using BelnoRo.Core.Logic.Test;
 using BelnoRo.Core.Plugins;
 
 // ReSharper disable UnassignedGetOnlyAutoProperty
