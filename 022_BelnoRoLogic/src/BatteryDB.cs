@@ -228,7 +228,7 @@ namespace BelnoRo.Logic
 						// When Update reports a change, the profile is written back to its file.
 						if (bp.Update(null, null))
 						{
-								bp.FileSave(true);
+								bp.FileSave(true, false);
 						}
 				}
 
@@ -391,7 +391,7 @@ namespace BelnoRo.Logic
 
 				public static float[] GetAvailableCapacities()
 				{
-						return GetAvailableCapacities(null);
+						return GetAvailableCapacities((BatteryParameters[])null);
 				}
 
 				public static float[] GetAvailableCapacities(float voltage)
@@ -450,7 +450,7 @@ namespace BelnoRo.Logic
 
 				public static float[] GetAvailableEnergies()
 				{
-						return GetAvailableEnergies(null);
+						return GetAvailableEnergies((BatteryParameters[])null);
 				}
 
 				public static float[] GetAvailableEnergies(float voltage)

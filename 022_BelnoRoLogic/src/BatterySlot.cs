@@ -14,6 +14,7 @@ using System.Xml.Serialization;
 using BelnoRo.CableUnlocker;
 using BelnoRo.CableUnlocker.BatteryInterfaces;
 using BelnoRo.CableUnlocker.RegisterTypes;
+using BelnoRo.CableUnlocker.RegisterTypes.CableRegisters;
 using BelnoRo.Core;
 using BelnoRo.Core.Atomics;
 using BelnoRo.Core.Data;
@@ -33,6 +34,7 @@ using BelnoRo.Core.Windows;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.DebugSupport;
 using BelnoRo.Logic.Devices;
+using BelnoRo.Logic.Logging;
 using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.Measurement.Results;
 using BelnoRo.Logic.OldV1;
@@ -240,7 +242,7 @@ namespace BelnoRo.Logic
         {
             var comm = ("Cable adapter unlock returned with " + (info.Success
                            ? BMSPrepeareResult.Success
-                           : BMSPrepeareResult.Failed) + ": " + info + "\r\n" +
+                           : BMSPrepeareResult.CommunicationError) + ": " + info + "\r\n" +
                        "   can status:    " + info.CanStatus + "\r\n" +
                        "   hsi status:    " + info.HsiStatus + "\r\n" +
                        "   firmware info: " + info.FirmwareInformation);
@@ -306,14 +308,19 @@ namespace BelnoRo.Logic
         /// </summary>
         [XmlIgnore]
         public bool HasBootloadableBMSPlugin => _bmsPlugin?.SupportsUpdate == true ||
-                                                _unlock.CanStatus.CableConnectorType ==
-                                                CableRegisters.CanConnectorType.Connected;
+                                                _unlock.CanStatus.CableConnectorType !=
+                                                CanConnectorType.ConnectorType_NotConnected;
+
+        /// <summary>
+        /// The BMS plug-in of the running analysis, if one loaded; the firmware update uses it.
+        /// </summary>
+        internal IBMSPlugin BMSPlugin => _bmsPlugin;
 
         /// <summary>
         /// Checks if the cable is connected, or if the device has just been initialized
         /// </summary>
         [XmlIgnore]
-        public bool HasBootloadableCable => AdapterCableDetected || CurrentGUIState == GuiBatteryState.DeviceInitialized;
+        public bool HasBootloadableCable => AdapterCableDetected || CurrentGUIState == GuiBatteryState.Init;
         #endregion
 
         private BelnoRo.CableUnlocker.DeviceUnlocker _unlock;
@@ -329,6 +336,9 @@ namespace BelnoRo.Logic
         /// still be using it. It starts unsignalled, so the worker waits for the first tick.
         /// </summary>
         [NonSerialized] private volatile AutoResetEvent _semaphore = new AutoResetEvent(false);
+        // The worker signals the end of a heartbeat on its own event: under Mono a Set on
+        // _semaphore may be taken back by the ticking thread's own WaitOne, skipping the heartbeat.
+        [NonSerialized] private volatile AutoResetEvent _heartbeatDone = new AutoResetEvent(false);
 
         private DebugVariables _debugVariables = new DebugVariables();
 
@@ -525,13 +535,13 @@ namespace BelnoRo.Logic
                     }
                     catch (Exception e)
                     {
-                        LogException(Source.BatteryChannel, e, "DoHeartBeat");
+                        LogException(Source.StateProcess, e, "DoHeartBeat");
                     }
                     finally
                     {
                         // This signals back to the waiting tick even when the heartbeat threw;
                         // otherwise EventTimerTick would block on its WaitOne.
-                        _semaphore.Set();
+                        _heartbeatDone.Set();
                     }
                 }
             }
@@ -540,13 +550,14 @@ namespace BelnoRo.Logic
             }
             catch (Exception abortException)
             {
-                _logger.Log(Source.BatteryChannel, abortException, "Exception during heartbeat");
+                _logger.Log(Source.StateProcess, abortException, "Exception during heartbeat");
             }
             finally
             {
                 // This is set on every exit path, including a ThreadAbortException from
                 // ForceFullReset, so CloseLogic stops pulsing the event.
                 _threadStopped.Set();
+                _heartbeatDone?.Set();
             }
         }
 
@@ -570,7 +581,7 @@ namespace BelnoRo.Logic
                 // in the debug log.
                 var statemsg = Utils.Format("{0,-5} | {1,-45} -> {2,-45} |",
                     args.TransitionType(), _previousState, args.NewState());
-                Device.LogDebug(Source.BatteryChannel, statemsg);
+                Device.LogDebug(Source.StateProcess, statemsg);
             }
 
             _previousState = args.NewState();
@@ -585,7 +596,7 @@ namespace BelnoRo.Logic
         {
             if (newState != _currentBatterySlotState)
             {
-                // Temporary states, such as DeviceNotResponding, are not logged as entered states.
+                // Temporary states, such as Disconnected, are not logged as entered states.
                 if (!temporary)
                 {
                     var counted = _logMessageRepeat.Where((k, v) => v > 1).Select((k, v) =>
@@ -594,7 +605,7 @@ namespace BelnoRo.Logic
                     var time = TimeSpan.FromMilliseconds(_timeIntoState);
                     foreach (var message in counted)
                         _results.LogSlotMessage(MessageType.Debug, _stateText, time, message);
-                    LogMessage(MessageType.BatteryWait, Utils.Format(Strings.EnterState, StateTextTranslator.ToName(newState)));
+                    LogMessage(MessageType.PrintableInfo, Utils.Format(Strings.EnterState, StateTextTranslator.ToName(newState)));
                 }
 
                 _currentBatterySlotState = newState;
@@ -646,11 +657,10 @@ namespace BelnoRo.Logic
                 // connection.
                 _unlock = _unlock ?? new DeviceUnlocker(this);
 
-                // DeviceNotResponding is only set by Disconnected, so this detects a reconnect
-                // during a run.
-                var wasInProgress = CurrentGUIState == GuiBatteryState.DeviceNotResponding;
+                // Disconnected is set by Disconnected(), so this detects a reconnect during a run.
+                var wasInProgress = CurrentGUIState == GuiBatteryState.Disconnected;
                 if (wasInProgress)
-                    DoGuiStateChanged(GuiBatteryState.DeviceInitialized);
+                    DoGuiStateChanged(GuiBatteryState.Init);
 
                 FinishedTemporaryState();
                 ResetFlags();
@@ -717,49 +727,48 @@ namespace BelnoRo.Logic
         {
             switch (state)
             {
-                case GuiBatteryState.InitiatedAndClean:
-                case GuiBatteryState.InformationAndRepairsOkay:
-                case GuiBatteryState.RunInformationAndConfiguration:
-                    _channel.SetLedState(LedState.OFF, LedColor.Green);
+                case GuiBatteryState.None:
+                case GuiBatteryState.GroupIncomplete:
+                case GuiBatteryState.NoBattery:
+                    _channel.SetLedState(LedState.Off, LedColor.Green);
                     break;
-                case GuiBatteryState.DeviceInitialized:
-                    _channel.SetLedState(LedState.BLINKING, LedColor.Green);
+                case GuiBatteryState.Init:
+                    _channel.SetLedState(LedState.BlinkFast, LedColor.Green);
                     break;
                 case GuiBatteryState.Error:
-                    _channel.SetLedState(LedState.BLINKING, LedColor.Red);
+                    _channel.SetLedState(LedState.BlinkFast, LedColor.Red);
                     break;
-                case GuiBatteryState.BmsUpdating:
-                case GuiBatteryState.VerifyingBMSPresence:
-                case GuiBatteryState.InformationAndPrecharging:
-                case GuiBatteryState.RunningAnalysis:
-                case GuiBatteryState.InformationAndReCharging:
-                case GuiBatteryState.BatteryRecovery:
-                case GuiBatteryState.Recovery:
-                case GuiBatteryState.BmsReadingOut:
-                    _channel.SetLedState(LedState.ON, LedColor.Red);
+                case GuiBatteryState.BlockingAction:
+                case GuiBatteryState.ReadingBMS:
+                case GuiBatteryState.WaitingForPrecharge:
+                case GuiBatteryState.PreCharging:
+                case GuiBatteryState.WaitingForDischarge:
+                case GuiBatteryState.Discharging:
+                case GuiBatteryState.WaitingForRecharge:
+                case GuiBatteryState.ReCharging:
+                case GuiBatteryState.BatteryPriming:
+                case GuiBatteryState.WaitingForPriming:
+                case GuiBatteryState.ReadingBMSEventLog:
+                    _channel.SetLedState(LedState.Constant, LedColor.Red);
                     break;
-                case GuiBatteryState.AwaitingAnalysisStart:
-                case GuiBatteryState.CoolingDown:
-                case GuiBatteryState.InformationAndDelayingCharge:
-                case GuiBatteryState.PreRechargeStateDischargeWaitTimedout:
-                case GuiBatteryState.ReportGeneration:
-                case GuiBatteryState.AnalysisCancel:
-                case GuiBatteryState.AwaitingConfirmation:
-                case GuiBatteryState.ErrorBMSFailed:
-                case GuiBatteryState.BatteryRecoveryError:
-                    _channel.SetLedState(LedState.ON, LedColor.Orange);
+                case GuiBatteryState.Starting:
+                case GuiBatteryState.DelayBeforeRecharge:
+                case GuiBatteryState.DelayBeforePrecharge:
+                case GuiBatteryState.GenerateReport:
+                case GuiBatteryState.StoppingDevice:
+                case GuiBatteryState.ReadyForAnalysis:
+                case GuiBatteryState.WaitForRepair:
+                    _channel.SetLedState(LedState.Constant, LedColor.Orange);
                     break;
                 // AnalysisSuccessfull rebuilds the end results on every read.
-                case GuiBatteryState.AnalysisFinished:
-                    _channel.SetLedState(LedState.BLINKING, AnalysisSuccessfull ? LedColor.Green : LedColor.Orange);
+                case GuiBatteryState.AnalysisComplete:
+                    _channel.SetLedState(LedState.BlinkFast, AnalysisSuccessfull ? LedColor.Green : LedColor.Orange);
                     break;
-                case GuiBatteryState.AnalysisFinishedErrors:
-                case GuiBatteryState.DeviceNotResponding:
-                    _channel.SetLedState(LedState.BLINKING_SLOW, LedColor.Orange);
+                case GuiBatteryState.Disconnected:
+                    _channel.SetLedState(LedState.BlinkSlow, LedColor.Orange);
                     break;
-                // DeviceNotPresent and unknown states throw. In TryRestoreHelpers that lands in
-                // the catch and forces a slot reset.
-                case GuiBatteryState.DeviceNotPresent:
+                // Unknown states throw. In TryRestoreHelpers that lands in the catch and forces a
+                // slot reset.
                 default:
                     throw new ArgumentException("State not handled", nameof(state));
             }
@@ -791,7 +800,7 @@ namespace BelnoRo.Logic
                 // A warm or hot restore without parameters is only logged; the steps below still
                 // run.
                 if (restoreType != RestoreType.Cold && _parameters == null)
-                    Logger.Log(Source.BatteryChannel, new Exception(string.Format("restoring with _parameters null: {0}", restoreType)));
+                    Logger.Log(Source.StateProcess, new Exception(string.Format("restoring with _parameters null: {0}", restoreType)));
 
                 TrySetDemoParameters();
                 // The charger is picked before the restore loop so that TryRestoreLogic(_charger)
@@ -810,7 +819,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e, "Restoring battery slot failed");
+                LogException(Source.StateProcess, e, "Restoring battery slot failed");
                 //try to reset results
                 ShutdownManager.MarkFinished(this);
                 // Any failure during restore drops the busy mark and resets the slot, instead of
@@ -956,11 +965,11 @@ namespace BelnoRo.Logic
             if (_parameters.Measurement.TrackBatteryBMS)
             {
                 if (_channel is IBMSChannel)
-                    LogMessage(MessageType.JalmetecError, Utils.Format(
+                    LogMessage(MessageType.Error, Utils.Format(
                         "Measurement got BMS tracking enabled, but couldn't load the proper BMS module. Requested: '{0}'",
                         _parameters.BatteryParams.BMSChip));
                 else
-                    LogMessage(MessageType.JalmetecError,
+                    LogMessage(MessageType.Error,
                         "The test device doesn't support BMS readouts");
             }
         }
@@ -1001,7 +1010,7 @@ namespace BelnoRo.Logic
             {
                 // An unsupported BMS is logged as a slot error and the analysis continues without
                 // tracking.
-                LogMessage(MessageType.JalmetecError, ns.Message);
+                LogMessage(MessageType.Error, ns.Message);
             }
         }
 
@@ -1174,7 +1183,7 @@ namespace BelnoRo.Logic
                     // This gives milliseconds since DateTime.MinValue, in UTC.
                     return new TimeSpan(DateTime.UtcNow.Ticks).TotalMilliseconds;
 
-                case DynamicDataTypes.AnalysisTime:
+                case DynamicDataTypes.TimeSpan:
                     // While a restore correction is pending, the raw total duration is reported.
                     // Once FinishBMSTimeCorrection has run, the gap measured between restore and
                     // the first lower-level data is subtracted. Example: restored at 3,600,000 ms,
@@ -1184,18 +1193,14 @@ namespace BelnoRo.Logic
                         ? _results.TotalDurationMS
                         : _results.TotalDurationMS - _bmsRestoreTimeCorrection;
 
-                case DynamicDataTypes.VBat:
+                case DynamicDataTypes.Voltage:
                     return _batteryVoltage;
 
-                case DynamicDataTypes.VBatStart:
-                case DynamicDataTypes.IChargeStart:
-                case DynamicDataTypes.ICharge:
-                case DynamicDataTypes.Capacity_Ah:
-                case DynamicDataTypes.Energy_Wh:
-                case DynamicDataTypes.CapacityRatio:
-                case DynamicDataTypes.EnergyRatio:
-                case DynamicDataTypes.InternalResistance:
-                case DynamicDataTypes.RemainingTime:
+                case DynamicDataTypes.Current:
+                case DynamicDataTypes.Capacity:
+                case DynamicDataTypes.Energy:
+                case DynamicDataTypes.Percentage:
+                case DynamicDataTypes.Resistance:
                 default:
                     throw new NotSupportedException(Utils.Format(
                         "The DynamicDataTypes.{0} is not handled by the 'double AnalysisResults.GetRawValue(DynamicDataTypes)', please implement the value",
@@ -1233,13 +1238,13 @@ namespace BelnoRo.Logic
             {
                 if (IsBusy && exitCode == StateExitCode.ApplicationClose)
                 {
-                    LogMessage(MessageType.JalmetecError,
+                    LogMessage(MessageType.Error,
                         Strings.AnalysisCancelledBecauseApplicationClose);
                     ErrorSolutions.Add(Strings.StopDueToClose, new []{Strings.WindowsUpdates, Strings.PowerOutage});
                 }
                 else if (IsBusy && exitCode == StateExitCode.OutOfMemory)
                 {
-                    LogMessage(MessageType.JalmetecError,
+                    LogMessage(MessageType.Error,
                         Strings.AnalysisCancelledBecauseOutOfMemory);
                     ErrorSolutions.Add(Strings.StopDueToMemory, new []{Strings.UpdateMemory});
                 }
@@ -1247,7 +1252,7 @@ namespace BelnoRo.Logic
                 {
                     if (_results.FinishedDischarge)
                     {
-                        LogMessage(MessageType.Information,
+                        LogMessage(MessageType.Info,
                             Strings.AnalysisCancelledByUserAfterDischarge);
                         // Stopping after the discharge finished is logged as information, and the
                         // exit code tells it apart from a plain interruption.
@@ -1255,7 +1260,7 @@ namespace BelnoRo.Logic
                     }
                     else
                     {
-                        LogMessage(MessageType.JalmetecError, Strings.AnalysisCancelledByUser);
+                        LogMessage(MessageType.Error, Strings.AnalysisCancelledByUser);
                     }
                 }
 
@@ -1290,11 +1295,11 @@ namespace BelnoRo.Logic
 
                 FinishedDischarging();
                 ClearAnalysisParameters();
-                LogMessage(MessageType.JalmetecError, Strings.ForceSlotReset);
+                LogMessage(MessageType.Error, Strings.ForceSlotReset);
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e, "Failed to reset the battery slot");
+                LogException(Source.StateProcess, e, "Failed to reset the battery slot");
             }
             // DoStop is tried even when a reset step above threw; a failure there skips the
             // remaining reset steps.
@@ -1304,7 +1309,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e, "Abort of the state process failed");
+                LogException(Source.StateProcess, e, "Abort of the state process failed");
             }
         }
 
@@ -1313,11 +1318,11 @@ namespace BelnoRo.Logic
             get
             {
                 // This is true only for a repeated stop in a busy slot. It requires the same GUI
-                // state as at the first stop, a state other than InitiatedAndClean, and more than
+                // state as at the first stop, a state other than None, and more than
                 // 5 s of results duration since then. Example: first stop at 120 s; a second stop
                 // at 124 s stops normally again, one at 126 s in the same state forces a reset.
                 return _lastStopState == CurrentGUIState
-                    && _lastStopState != GuiBatteryState.InitiatedAndClean
+                    && _lastStopState != GuiBatteryState.None
                     && _forceStopTimestamp != TimeSpan.Zero
                     && (_forceStopTimestamp).Add(new TimeSpan(0, 0, 5)) < Results.TotalDuration
                     && _isBusy;
@@ -1331,7 +1336,7 @@ namespace BelnoRo.Logic
             if (_latestStateSaved)
                 return;
             if (IsBusy)
-                LogMessage(MessageType.JalmetecWarning, Strings.AnalysisSaveApplicationClose);
+                LogMessage(MessageType.Warning, Strings.AnalysisSaveApplicationClose);
 
             try
             {
@@ -1340,7 +1345,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                Logger.Log(Source.BatteryChannel, e, "failed to commit analysis before exiting the application");
+                Logger.Log(Source.StateProcess, e, "failed to commit analysis before exiting the application");
             }
         }
 
@@ -1359,12 +1364,12 @@ namespace BelnoRo.Logic
             // The charger takes priority; at most one logic is marked done per call.
             if (_charger != null)
             {
-                LogMessage(MessageType.Information, "User Enforced State Done");
+                LogMessage(MessageType.Info, "User Enforced State Done");
                 _charger.Done = true;
             }
             else if (_discharger != null)
             {
-                LogMessage(MessageType.Information, "User Enforced State Done");
+                LogMessage(MessageType.Info, "User Enforced State Done");
                 _discharger.Done = true;
             }
         }
@@ -1375,7 +1380,7 @@ namespace BelnoRo.Logic
             {
                 return;
             }
-            LogMessage(MessageType.Information, "User Enforced State Timeout");
+            LogMessage(MessageType.Info, "User Enforced State Timeout");
             DoStateMapTimeout();
         }
 
@@ -1780,11 +1785,12 @@ namespace BelnoRo.Logic
 
             try
             {
+                _heartbeatDone?.Reset();
                 _semaphore?.Set();
             }
             catch (Exception exc)
             {
-                Logger.Log(Source.BatteryChannel, exc);
+                Logger.Log(Source.StateProcess, exc);
             }
 
             try
@@ -1792,12 +1798,13 @@ namespace BelnoRo.Logic
                 // This wait pairs with the Set just above and the Set in RunThread's finally. The
                 // worker wakes, runs one heartbeat and signals back, and the tick blocks here
                 // until then. So heartbeats run once per tick and never overlap the BMS tracking
-                // tick or the cable poll that follow.
-                _semaphore?.WaitOne();
+                // tick or the cable poll that follow. Without a running worker nothing answers.
+                if (_isRunning && !_threadStopped)
+                    _heartbeatDone?.WaitOne();
             }
             catch (Exception exc)
             {
-                Logger.Log(Source.BatteryChannel, exc);
+                Logger.Log(Source.StateProcess, exc);
             }
 
             // BMS tracking and cable polling run after the heartbeat.
@@ -1824,7 +1831,7 @@ namespace BelnoRo.Logic
         /// <param name="args">The <see cref="BelnoRo.Core.Devices.Channels.ChannelButtonEventArgs" /> instance containing the event data.</param>
         public void ButtonEvent(ChannelButtonEventArgs args)
         {
-            if (args.Pressed && args.Button == ChannelButtons.Start)
+            if (args.Pressed && args.Button == ChannelButtons.StartButton)
             {
                 StartButtonPushed();
             }
@@ -1844,12 +1851,13 @@ namespace BelnoRo.Logic
             {
                 switch (evt)
                 {
-                    case DischargeEvents.Started:
+                    case DischargeEvents.PrepareReady:
                         DischargerInitialized();
                         DischargerLocked = false;
                         break;
 
-                    case DischargeEvents.Error:
+                    case DischargeEvents.PrepareFailed:
+                    case DischargeEvents.InverterError:
                         DoError();
                         break;
 
@@ -1857,40 +1865,40 @@ namespace BelnoRo.Logic
                         _discharger?.CurrentApplied();
                         break;
 
-                    case DischargeEvents.CurrentClippingStarted:
+                    case DischargeEvents.HardwareClippingEnabled:
                         _discharger?.HardwareClippingChanged(true);
                         // This is checked before the increment, so the message is logged once, on
                         // the sixth clipping event, when the count moves from 5 to 6.
                         if (_results.DischargeCurrentLimitingOccurredCount == 5)
-                            LogMessage(MessageType.Information, Strings.DischargeLimitOccured);
+                            LogMessage(MessageType.Info, Strings.DischargeLimitOccured);
                         _results.DischargeCurrentLimitingOccurredCount++;
                         break;
 
-                    case DischargeEvents.CurrentClippingEnded:
+                    case DischargeEvents.HardwareClippingDisabled:
                         _discharger?.HardwareClippingChanged(false);
                         break;
 
-                    case DischargeEvents.Data:
+                    case DischargeEvents.DischargeData:
                         var data = Utils.CastEventArgs<DischargeDataEventArgs>(args);
                         DoDataProcessing(data.Data);
                         break;
 
-                    case DischargeEvents.DischargerCurrentNotApplicable:
+                    case DischargeEvents.DischargeCurrentCouldNotBeReached:
                         _discharger.DischargeCurrentCouldNotBeSet = true;
                         break;
 
-                    case DischargeEvents.AdapterInputVoltageToLow:
+                    case DischargeEvents.InverterLowVoltageError:
                         _discharger.InputVoltageToLow = true;
                         break;
 
-                    case DischargeEvents.UnhandledException:
+                    case DischargeEvents.DischargeException:
                         var exception = Utils.CastEventArgs<DischargeExceptionEventArgs>(args);
                         LogException(exception.Exception);
                         DoError();
                         break;
 
-                    case DischargeEvents.InverterOverTemperature:
-                        LogMessage(MessageType.JalmetecError, Strings.InverterOverTemperature);
+                    case DischargeEvents.OverTemperature:
+                        LogMessage(MessageType.Error, Strings.InverterOverTemperature);
                         DoError();
                         break;
 
@@ -1911,20 +1919,20 @@ namespace BelnoRo.Logic
             {
                 switch (evt)
                 {
-                    case ChargeEvents.Started:
+                    case ChargeEvents.StartSuccess:
                         ChargerInitialized();
                         break;
 
-                    case ChargeEvents.Error:
+                    case ChargeEvents.StartFailed:
                         DoError();
                         break;
 
-                    case ChargeEvents.Data:
+                    case ChargeEvents.ChargeData:
                         var data = Utils.CastEventArgs<ChargeDataEventArgs>(args);
                         DoDataProcessing(data.Data);
                         break;
 
-                    case ChargeEvents.UnhandledException:
+                    case ChargeEvents.ChargeException:
                         DoError();
                         break;
 
@@ -1941,15 +1949,15 @@ namespace BelnoRo.Logic
 
         private void LogException(Exception e)
         {
-            LogException(Source.BatteryChannel, e);
-            LogMessage(MessageType.JalmetecError, e.Message);
+            LogException(Source.StateProcess, e);
+            LogMessage(MessageType.Error, e.Message);
         }
 
         public void IdleEvent(IdleEvents evt, EventArgs args)
         {
             switch (evt)
             {
-                case IdleEvents.Data:
+                case IdleEvents.IdleData:
                     var data = Utils.CastEventArgs<IdleDataEventArgs>(args);
                     DoDataProcessing(data.Data);
 
@@ -1983,16 +1991,16 @@ namespace BelnoRo.Logic
             var time = TimeSpan.FromMilliseconds(_timeIntoState);
 
             _results.LogSlotMessage(type, _stateText, time, message);
-            // This relies on the enum order: every type from JalmetecWarning upward flags a warning and
+            // This relies on the enum order: every type from Warning upward flags a warning and
             // resends the GUI state.
-            if ((int) type >= (int) MessageType.JalmetecWarning)
+            if ((int) type >= (int) MessageType.Warning)
             {
                 _hasWarning = true;
                 this.resendGuiState();
             }
 
             // All error messages of a run are collected in the statistics, one per line.
-            if (type == MessageType.JalmetecError && _statistics != null)
+            if (type == MessageType.Error && _statistics != null)
             {
                 if (string.IsNullOrEmpty(_statistics.LastErrorMessage))
                     _statistics.LastErrorMessage = message;
@@ -2031,7 +2039,7 @@ namespace BelnoRo.Logic
 
                 // The temporary state is not logged as an entered state, and Connected uses it to
                 // detect the reconnect.
-                SetTemporaryState(GuiBatteryState.DeviceNotResponding);
+                SetTemporaryState(GuiBatteryState.Disconnected);
             }
         }
 
@@ -2098,7 +2106,7 @@ namespace BelnoRo.Logic
                 message += " " + Utils.Format(Strings.StartingWithCableAdapter,
                     _unlock.LastCableInformation);
 
-            LogMessage(MessageType.BatteryWait, message);
+            LogMessage(MessageType.PrintableInfo, message);
         }
 
         public override void StateMachineInitializing()
@@ -2131,7 +2139,7 @@ namespace BelnoRo.Logic
 
         public void ForceUserError()
         {
-            LogMessage(MessageType.JalmetecError, "User Enforced Error");
+            LogMessage(MessageType.Error, "User Enforced Error");
             DoError();
         }
 
@@ -2164,7 +2172,7 @@ namespace BelnoRo.Logic
         public override void DoDeviceLicenseCheck()
         {
             if (_device.License.IsCorrupted || !_device.License.IsSet)
-                LogMessage(MessageType.JalmetecWarning, Strings.FallbackLicenseInformation);
+                LogMessage(MessageType.Warning, Strings.FallbackLicenseInformation);
         }
 
         public override bool IsBatteryPresent => _batteryPresent;
@@ -2217,7 +2225,7 @@ namespace BelnoRo.Logic
 
         public override void BatteryStillFull()
         {
-            LogMessage(MessageType.JalmetecWarning, Strings.BatteryAlreadyFullyChargedAfterDischarge);
+            LogMessage(MessageType.Warning, Strings.BatteryAlreadyFullyChargedAfterDischarge);
             RemoveChargerLogic();
         }
 
@@ -2238,7 +2246,7 @@ namespace BelnoRo.Logic
                 // Cooldown.
                 var discharged = _discharger?.IsDone() ?? true;
                 if(discharged)
-                    LogicStateChange(LogicState.Cooldown);
+                    LogicStateChange(LogicState.StoppingDischarge);
                 return discharged;
             }
         }
@@ -2254,12 +2262,12 @@ namespace BelnoRo.Logic
         public override void StateMapTimedout()
         {
             string msg;
-            var level = MessageType.JalmetecError;
+            var level = MessageType.Error;
             // A timeout while waiting for the discharger before recharging is logged as
             // information, not as an error.
-            if (CurrentGUIState == GuiBatteryState.PreRechargeStateDischargeWaitTimedout)
+            if (CurrentGUIState == GuiBatteryState.DelayBeforeRecharge)
             {
-                level = MessageType.Information;
+                level = MessageType.Info;
                 msg = Utils.Format(Strings.StateTimedOutDuringRecharge,
                     StateTextTranslator.ToName(CurrentGUIState));
             }
@@ -2272,12 +2280,13 @@ namespace BelnoRo.Logic
                 msg);
             switch (CurrentGUIState)
             {
-                case GuiBatteryState.InformationAndPrecharging:
-                case GuiBatteryState.CoolingDown:
-                case GuiBatteryState.InformationAndReCharging:
-                case GuiBatteryState.BatteryRecovery:
-                case GuiBatteryState.Recovery:
-                case GuiBatteryState.PreRechargeStateDischargeWaitTimedout:
+                case GuiBatteryState.WaitingForPrecharge:
+                case GuiBatteryState.PreCharging:
+                case GuiBatteryState.WaitingForRecharge:
+                case GuiBatteryState.ReCharging:
+                case GuiBatteryState.BatteryPriming:
+                case GuiBatteryState.WaitingForPriming:
+                case GuiBatteryState.DelayBeforeRecharge:
                     ErrorSolutions.Add(msg,
                         new string[]
                         {
@@ -2286,7 +2295,8 @@ namespace BelnoRo.Logic
                             Strings.CheckChargeCurrent
                         });
                     break;
-                case GuiBatteryState.RunningAnalysis:
+                case GuiBatteryState.WaitingForDischarge:
+                case GuiBatteryState.Discharging:
                     ErrorSolutions.Add(msg,
                         new string[]
                         {
@@ -2295,7 +2305,7 @@ namespace BelnoRo.Logic
                             Strings.OtherSlotDoesntFreeDischarger
                         });
                     break;
-                case GuiBatteryState.InformationAndDelayingCharge:
+                case GuiBatteryState.DelayBeforePrecharge:
                     ErrorSolutions.Add(msg,
                         new string[]
                         {
@@ -2303,30 +2313,27 @@ namespace BelnoRo.Logic
                             Strings.CheckIfChargerDisabled
                         });
                     break;
-                case GuiBatteryState.ErrorBMSFailed:
-                case GuiBatteryState.BatteryRecoveryError:
+                case GuiBatteryState.WaitForRepair:
                     ErrorSolutions.Add(msg,
                         new string[]
                         {
                             Strings.CheckBMSCommunicationCable
                         });
                     break;
-                case GuiBatteryState.InitiatedAndClean:
-                case GuiBatteryState.InformationAndRepairsOkay:
-                case GuiBatteryState.RunInformationAndConfiguration:
-                case GuiBatteryState.DeviceInitialized:
-                case GuiBatteryState.BmsUpdating:
-                case GuiBatteryState.AwaitingAnalysisStart:
-                case GuiBatteryState.VerifyingBMSPresence:
+                case GuiBatteryState.None:
+                case GuiBatteryState.GroupIncomplete:
+                case GuiBatteryState.NoBattery:
+                case GuiBatteryState.Init:
+                case GuiBatteryState.BlockingAction:
+                case GuiBatteryState.Starting:
+                case GuiBatteryState.ReadingBMS:
                 case GuiBatteryState.Error:
-                case GuiBatteryState.ReportGeneration:
-                case GuiBatteryState.AnalysisCancel:
-                case GuiBatteryState.AnalysisFinished:
-                case GuiBatteryState.BmsReadingOut:
-                case GuiBatteryState.AwaitingConfirmation:
-                case GuiBatteryState.AnalysisFinishedErrors:
-                case GuiBatteryState.DeviceNotResponding:
-                case GuiBatteryState.DeviceNotPresent:
+                case GuiBatteryState.GenerateReport:
+                case GuiBatteryState.StoppingDevice:
+                case GuiBatteryState.AnalysisComplete:
+                case GuiBatteryState.ReadingBMSEventLog:
+                case GuiBatteryState.ReadyForAnalysis:
+                case GuiBatteryState.Disconnected:
                     break;
                 default:
                     // New GuiBatteryState values must be added to one of the lists above, or a
@@ -2410,7 +2417,7 @@ namespace BelnoRo.Logic
         {
             _results.PreChargingStarted();
             TriggerBMSTracking();
-            LogicStateChange(LogicState.Measuring);
+            LogicStateChange(LogicState.StartedCharging);
         }
 
         internal void PreChargeDataAdded(ChargerData data)
@@ -2435,7 +2442,7 @@ namespace BelnoRo.Logic
         {
             _results.PreChargingFinished();
             RemoveChargerLogic();
-            LogicStateChange(LogicState.SafeMeasuring);
+            LogicStateChange(LogicState.StoppedCharging);
         }
 
         private void TriggerBMSTracking()
@@ -2457,7 +2464,7 @@ namespace BelnoRo.Logic
         {
             _results.ReChargingStarted();
             TriggerBMSTracking();
-            LogicStateChange(LogicState.Measuring);
+            LogicStateChange(LogicState.StartedCharging);
         }
 
         internal void ReChargeDataAdded(ChargerData data)
@@ -2470,7 +2477,7 @@ namespace BelnoRo.Logic
         {
             _results.ReChargingFinished();
             RemoveChargerLogic();
-            LogicStateChange(LogicState.SafeMeasuring);
+            LogicStateChange(LogicState.StoppedCharging);
         }
 
         #endregion
@@ -2505,7 +2512,7 @@ namespace BelnoRo.Logic
             }
             catch (InvalidOperationException e)
             {
-                LogException(Source.BatteryChannel, e);
+                LogException(Source.StateProcess, e);
             }
         }
 
@@ -2526,7 +2533,7 @@ namespace BelnoRo.Logic
 
         private bool EnableChargeBMS()
         {
-            var bmsInterfaceAnswer = LogicStateChange(LogicState.EnableCharge);
+            var bmsInterfaceAnswer = LogicStateChange(LogicState.PrepareForCharging);
             return bmsInterfaceAnswer;
         }
 
@@ -2566,12 +2573,12 @@ namespace BelnoRo.Logic
             // A zero point at time 0 with the current voltage makes the charge curve start at the
             // battery voltage.
             SendStartingChargeData();
-            LogicStateChange(LogicState.Measuring);
+            LogicStateChange(LogicState.StartedCharging);
         }
 
         public override void ChargingStopped()
         {
-            LogicStateChange(LogicState.SafeMeasuring);
+            LogicStateChange(LogicState.StoppedCharging);
             _charger?.Stopped();
         }
 
@@ -2616,7 +2623,7 @@ namespace BelnoRo.Logic
 
         public override void WaitingForBatteryVoltageRecovery()
         {
-            LogMessage(MessageType.BatteryWait, Strings.DelayForChargeWaitForBatteryRestore);
+            LogMessage(MessageType.PrintableInfo, Strings.DelayForChargeWaitForBatteryRestore);
         }
 
         public override void ResetWaitForChargerTimeout()
@@ -2694,7 +2701,7 @@ namespace BelnoRo.Logic
 
         private bool EnableDischargingBMS()
         {
-            var bmsInterfaceAnswer = LogicStateChange(LogicState.EnableDischarge);
+            var bmsInterfaceAnswer = LogicStateChange(LogicState.PrepareForDischarge);
             return bmsInterfaceAnswer;
         }
 
@@ -2716,7 +2723,7 @@ namespace BelnoRo.Logic
 
         public override void DischargingStarted()
         {
-            LogMessage(MessageType.BatteryWait,
+            LogMessage(MessageType.PrintableInfo,
                 Utils.Format(Strings.StartingDischarge, _batteryVoltage));
             _discharger.Started();
 
@@ -2727,7 +2734,7 @@ namespace BelnoRo.Logic
             // The originally requested current and power are logged when the profile had to be
             // clipped to the device ratings.
             if (_parameters.ClippedToDeviceRatings)
-                LogMessage(MessageType.Information,
+                LogMessage(MessageType.Info,
                     Utils.Format(Strings.MeasurementClippingOccured, _parameters.OriginalCurrent,
                         _parameters.OriginalPower, _device.DeviceRatings.ContinuesDischargeCurrent,
                         _device.DeviceRatings.MaximumPower));
@@ -2735,7 +2742,7 @@ namespace BelnoRo.Logic
 
         public override void DischargingStopped()
         {
-            LogicStateChange(LogicState.SafeDischarge);
+            LogicStateChange(LogicState.StoppedDischarge);
             _results.DischargingFinished();
         }
 
@@ -2761,11 +2768,20 @@ namespace BelnoRo.Logic
                 return;
             }
 
-            var data = CreateMeasurmentData(_bmsGUID, _bmsData);
-            StoreMeasurmentData(data);
-            data.Release();
+            StoreMeasurmentData(_bmsGUID, _bmsData);
             // Both values are cleared, so the same readout is stored only once.
             _bmsGUID = _bmsData = null;
+        }
+
+        /// <summary>
+        /// Stores what a plug-in measured (a BMS readout, a discharge step, an over-temperature
+        /// record) with the results.
+        /// </summary>
+        internal void StoreMeasurmentData(string pluginGuid, string pluginData)
+        {
+            var data = CreateMeasurmentData(pluginGuid, pluginData);
+            StoreMeasurmentData(data);
+            data.Release();
         }
 
         internal void StoreMeasurmentData(IMeasurementData data)
@@ -2815,9 +2831,9 @@ namespace BelnoRo.Logic
                 // The debug charger can only run in idle-like states, at 10 above the present
                 // battery voltage. In any other state it is switched off and the setting is
                 // cleared.
-                if (_currentBatterySlotState == GuiBatteryState.DeviceInitialized ||
+                if (_currentBatterySlotState == GuiBatteryState.Init ||
                     _currentBatterySlotState == GuiBatteryState.Error ||
-                    _currentBatterySlotState == GuiBatteryState.AwaitingConfirmation)
+                    _currentBatterySlotState == GuiBatteryState.ReadyForAnalysis)
                 {
                     if (DebugSettings.EnableCharger)
                         _channel?.StartCharging(_batteryVoltage + 10, false, false, false);
@@ -2961,7 +2977,7 @@ namespace BelnoRo.Logic
             }
             else
             {
-                LogException(Source.BatteryChannel, new ArgumentNullException(nameof(pathInfo)), "No result path information");
+                LogException(Source.StateProcess, new ArgumentNullException(nameof(pathInfo)), "No result path information");
             }
         }
 
@@ -2978,7 +2994,7 @@ namespace BelnoRo.Logic
         public override void ClearAnalysisData()
         {
             // Resetting the stop state and time makes IsStopSlotReset false until the next stop.
-            _lastStopState = GuiBatteryState.InitiatedAndClean;
+            _lastStopState = GuiBatteryState.None;
             _forceStopTimestamp = TimeSpan.Zero;
 
             _analysisDataCleared = false;
@@ -3018,7 +3034,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                Logger.Log(Source.BatteryWorkspace, e, "Async clear analysis data");
+                Logger.Log(Source.StateProcess, e, "Async clear analysis data");
             }
         }
 
@@ -3086,7 +3102,7 @@ namespace BelnoRo.Logic
             {
                 // An exception ends the readout as failed and not running, so the state machine
                 // sees it done with an error instead of waiting for the timeout.
-                LogException(Source.BatteryChannel, e);
+                LogException(Source.StateProcess, e);
                 _bmsReadoutFailed.Set();
                 _bmsReadoutRunning.Reset();
             }
@@ -3111,7 +3127,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e);
+                LogException(Source.StateProcess, e);
                 _bmsLogReadoutFailed.Set();
             }
 
@@ -3205,7 +3221,7 @@ namespace BelnoRo.Logic
 
         public override void RemoveBMSLogic()
         {
-            LogMessage(MessageType.BatteryWait, "Can't communicate with the BMS chip, check if the wires are connected correctly");
+            LogMessage(MessageType.PrintableInfo, "Can't communicate with the BMS chip, check if the wires are connected correctly");
             _bmsReadoutRunning.Reset();
             StopAllBMSMeasurements();
         }
@@ -3240,7 +3256,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e, "Fault in RequestAnalysisStart", Level.Error);
+                LogException(Source.StateProcess, e, "Fault in RequestAnalysisStart", Level.Error);
             }
         }
 
@@ -3258,7 +3274,7 @@ namespace BelnoRo.Logic
             LastFileName = null;
             ResultFile = null;
             if (IsDemoSlot)
-                LogMessage(MessageType.JalmetecError, Strings.StartingTestWithDemoAnalyzer);
+                LogMessage(MessageType.Error, Strings.StartingTestWithDemoAnalyzer);
 
             // Tracking starts only when a plugin loaded and the profile asks for it.
             if (CanReadBMS && _parameters.Measurement.TrackBatteryBMS)
@@ -3372,7 +3388,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                _logger.Log(Source.BatteryChannel, e, "Error finding an error solution.");
+                _logger.Log(Source.StateProcess, e, "Error finding an error solution.");
             }
 
             // Statistics are sent once per finished cycle.
@@ -3446,7 +3462,7 @@ namespace BelnoRo.Logic
                 // and the slot carries on closing.
                 if(!_thread.Join(500))
                 {
-                    Logger.Log(Source.MeasurementTool, new Exception("Failed to join worker thread while closing BatterySlot: " +
+                    Logger.Log(Source.StateProcess, new Exception("Failed to join worker thread while closing BatterySlot: " +
                                                                          _thread.Name), "Thread not finished");
                 }
             }
@@ -3494,7 +3510,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception exception)
             {
-                _logger.Log(Source.BatteryWorkspace, exception, "Failed to delete temporary file", Level.Warning);
+                _logger.Log(Source.StateProcess, exception, "Failed to delete temporary file", Level.Warning);
             }
         }
 
@@ -3554,7 +3570,7 @@ namespace BelnoRo.Logic
                     slot = LoadAndUpdateSlotState(database);
                     if (slot != null)
                     {
-                        slot.LogMessage(MessageType.JalmetecWarning, Strings.SlotMessageApplicationRestarted);
+                        slot.LogMessage(MessageType.Warning, Strings.SlotMessageApplicationRestarted);
 
                         // State saved by another state machine version is discarded; the exception
                         // lands in the catch below, and a fresh slot reports it.
@@ -3590,7 +3606,7 @@ namespace BelnoRo.Logic
             //We didn't find a slot, so let's create a new one
             slot = new BatterySlot(new AnalysisDatabase(path, false, true, channel));
             if (exception != null)
-                slot.LogMessage(MessageType.JalmetecError,
+                slot.LogMessage(MessageType.Error,
                     Utils.Format(Strings.CouldntRestoreThePreviousSlotState, exception.Message));
 
             return slot;
@@ -3644,7 +3660,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                ((ILogger) slot._channel).Log(Source.BatteryChannel, e, "Force full reset failed");
+                ((ILogger) slot._channel).Log(Source.StateProcess, e, "Force full reset failed");
                 // The failure is logged through the channel and then rethrown to the caller.
                 throw;
             }
@@ -3690,7 +3706,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                Logger.Log(Source.BatteryChannel, e);
+                Logger.Log(Source.StateProcess, e);
             }
 
             return null;
@@ -3727,7 +3743,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                logger.Log(Source.BatteryChannel, e);
+                logger.Log(Source.StateProcess, e);
             }
 
             // The load counts only when results came with it.
@@ -3764,7 +3780,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                logger.Log(Source.BatteryChannel, e);
+                logger.Log(Source.StateProcess, e);
             }
 
             return slot != null;
@@ -3807,7 +3823,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception e)
             {
-                LogException(Source.BatteryChannel, e);
+                LogException(Source.StateProcess, e);
             }
 
             return null;
@@ -3848,6 +3864,7 @@ namespace BelnoRo.Logic
             _logger.Log(source, exception, message, level);
         }
 
+        [XmlIgnore]
         public LogFilter Filter
         {
             get
@@ -3926,7 +3943,7 @@ namespace BelnoRo.Logic
                         }
                         catch (Exception e)
                         {
-                            this.LogDebug(Source.Measurement, "failed to poll device response: " + e.GetType().Name + " - " + e.Message 
+                            this.LogDebug(Source.MeasurementData, "failed to poll device response: " + e.GetType().Name + " - " + e.Message 
                                                               + "\r\nStacktrace:\r\n" + e.StackTrace);
                         }
 

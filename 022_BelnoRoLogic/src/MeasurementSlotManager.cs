@@ -7,18 +7,14 @@ using System.Threading;
 using System.Windows.Forms;
 using BelnoRo.Core;
 using BelnoRo.Core.Atomics;
-using BelnoRo.Core.Batteries;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels;
-using BelnoRo.Core.GUI.PluginBase;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
-using BelnoRo.Core.Logic.States;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Logic.Devices;
 using BelnoRo.Logic.Preferences;
-using BelnoRo.Logic.ScriptControl;
 using BelnoRo.Logic.Services;
 using BelnoRo.Logic.StateMachine;
 using BelnoRo.Text;
@@ -247,10 +243,10 @@ namespace BelnoRo.Logic
                 {
                     foreach (var meachan in device.MeasurmentChannels)
                     {
-                        meachan.SetLedState(LedState.ErrorBlink, LedColor.Red);
+                        meachan.SetLedState(LedState.BlinkFast, LedColor.Red);
                     }
 
-                    Logger.Error(Source.Device,
+                    Logger.Error(Source.DeviceManager,
                         "Device is blocked: " + device.UniqueIdentifier + " (" + warning + ")");
                     UserInteractions.TrySendMessage(MessageType.Error, "Device: " + device.LicenseSerial +
                                                                        "\r\n\r\nIs blocked due to the following reason: " +
@@ -293,7 +289,7 @@ namespace BelnoRo.Logic
             {
                 // Errors are logged against the device and never reach the caller of the connect
                 // callback.
-                device.Log(Source.Device, ex, "MeasurementSlotManager.MeasurmentDeviceConnected");
+                device.Log(Source.DeviceManager, ex, "MeasurementSlotManager.MeasurmentDeviceConnected");
             }
         }
 
@@ -346,7 +342,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception ex)
             {
-                dev.Log(Source.Device, ex, "MeasurementSlotManager.MeasurmentDeviceDisconnected");
+                dev.Log(Source.DeviceManager, ex, "MeasurementSlotManager.MeasurmentDeviceDisconnected");
             }
         }
 

@@ -118,7 +118,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.Plugins, ex);
+                Logger.Log(Source.PluginManager, ex);
             }
         }
 
@@ -161,7 +161,7 @@ namespace BelnoRo.Logic
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.Plugins, ex);
+                Logger.Log(Source.PluginManager, ex);
             }
         }
 
@@ -182,7 +182,7 @@ namespace BelnoRo.Logic
             catch (Exception ex)
             {
                 if (!(ex is UnauthorizedAccessException))
-                    Logger.Log(Source.Plugins, ex);
+                    Logger.Log(Source.PluginManager, ex);
 
                 // The backup holds the state before this save, so the rollback drops the unsaved
                 // change.
@@ -217,7 +217,7 @@ namespace BelnoRo.Logic
                 // A missing file is normal on first start and is not logged, but the message still
                 // shows and a new file is written.
                 if (ex.GetType() != typeof(FileNotFoundException))
-                    Logger.Log(Source.Plugins, ex);
+                    Logger.Log(Source.PluginManager, ex);
                 UserInteractions.TrySendMessage(MessageType.Error, ex.Message, Strings.FailedToLoadVariables, false);
                 // Writes the current in-memory state, which is empty when nothing could be loaded.
                 Save();

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Xml.Serialization;
-using BelnoRo.Core.CustomMath;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Data.DataBase;
 using BelnoRo.Core.Data.Dynamics;
-using BelnoRo.Core.GUI.Renderer;
-using BelnoRo.Core.GUI.Renderer.AbstractManagerItems;
-using BelnoRo.Core.Misc;
 using NumericType = System.Double;
 using TimePointType = System.UInt64;
 
@@ -78,10 +74,10 @@ namespace BelnoRo.Logic.Data
 		public double Vdda { get; set; }
 
 		/// <summary>
-		/// Fixed to offline logging for every instance, so it is excluded from XML output.
+		/// Fixed to the BMS for every instance, so it is excluded from XML output.
 		/// </summary>
 		[XmlIgnore]
-		public DataSource Source => DataSource.OfflineLogging;
+		public DataSource Source => DataSource.BMS;
 
 		#region Not in use yet!
 		/// <summary>

@@ -15,7 +15,6 @@ using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Logic.Plugins;
 using BelnoRo.Logic.Preferences;
 using BelnoRo.Logic.Properties;
 using BelnoRo.Logic.Windows;
@@ -555,7 +554,7 @@ namespace BelnoRo.Logic.Data
 
                         if (measurement != null)
                         {
-                            if (!measurement.AnalysisMode.HasFlag(AnalysisMode.RechargeSteps))
+                            if (!measurement.AnalysisMode.HasFlag(AnalysisMode.DO_POST_CHARGE))
                             {
                                 measurement.ReChargePercentage = 0f; // Value was not actively used in previous version
                             }
@@ -563,7 +562,7 @@ namespace BelnoRo.Logic.Data
                         }
                         foreach (var measurementParameters in AvailableMeasurements)
                         {
-                            if (!measurementParameters.AnalysisMode.HasFlag(AnalysisMode.RechargeSteps))
+                            if (!measurementParameters.AnalysisMode.HasFlag(AnalysisMode.DO_POST_CHARGE))
                             {
                                 measurementParameters.ReChargePercentage = 0f; // Value was not actively used in previous version
                             }
@@ -617,7 +616,7 @@ namespace BelnoRo.Logic.Data
                         // image to bytes again, or clears it when it matches the default image, so
                         // old profiles stop carrying an embedded copy of the default picture.
                         Picture = Picture;
-                        foreach (var chargerParameters in Chargers)
+                        foreach (var chargerParameters in AvailableChargers)
                         {
                             chargerParameters.Picture = chargerParameters.Picture;
                         }
@@ -764,7 +763,7 @@ namespace BelnoRo.Logic.Data
                     {
                         bool saveTheFile;
                         // When the question cannot be asked, nothing is saved.
-                        if (UserInteractions.TryAskQuestion(MessageType.YesNo, Strings.SaveFileExistsHeader,
+                        if (UserInteractions.TryAskQuestion(MessageType.Warning, Strings.SaveFileExistsHeader,
                             Strings.OverwriteBatteryParameters, out saveTheFile))
                         {
                             if (saveTheFile)
@@ -814,7 +813,7 @@ namespace BelnoRo.Logic.Data
 
             if (!mayOverwrite)
             {
-                UserInteractions.TrySendMessage(MessageType.WarningNoContinue, Utils.Format(Strings.BatteryExists, newName), Strings.EntryAlreadyExists, false);
+                UserInteractions.TrySendMessage(MessageType.Warning, Utils.Format(Strings.BatteryExists, newName), Strings.EntryAlreadyExists, false);
             }
             else
             {
@@ -1026,7 +1025,7 @@ namespace BelnoRo.Logic.Data
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.App, ex, "failed to move file '" + fileName + "' to '" + curFilePath + "'");
+                Logger.Log(Source.Global, ex, "failed to move file '" + fileName + "' to '" + curFilePath + "'");
             }
             return result;
         }
@@ -1055,7 +1054,7 @@ namespace BelnoRo.Logic.Data
             }
             else
             {
-                UserInteractions.TrySendMessage(MessageType.WarningNoContinue, Resources.The_battery_profile_can_t_be_s, "Failed to save!", false);
+                UserInteractions.TrySendMessage(MessageType.Warning, Resources.The_battery_profile_can_t_be_s, "Failed to save!", false);
             }
         }
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using BelnoRo.Core;
-using BelnoRo.Core.CustomMath;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Logic;
 using BelnoRo.Logic.Properties;

@@ -200,22 +200,22 @@ namespace BelnoRo.Logic.Data
         {
             // This reads the same MeasureCharge flag that MustCharge tests, so pre-charge and the
             // charge test share one bit of the analysis mode.
-            get => analysisMode.HasFlag(AnalysisMode.MeasureCharge);
+            get => analysisMode.HasFlag(AnalysisMode.DO_PRE_CHARGE);
             set
             {
                 // Setting or clearing a single flag leaves the discharge and recharge flags of the
                 // analysis mode as they are.
                 if (value) //add flag to analysis mode
-                    analysisMode |= AnalysisMode.MeasureCharge;
+                    analysisMode |= AnalysisMode.DO_PRE_CHARGE;
                 else //remove flag from analysis mode
-                    analysisMode &= ~AnalysisMode.MeasureCharge;
+                    analysisMode &= ~AnalysisMode.DO_PRE_CHARGE;
             }
         }
 
         /// <summary> Gets a value indicating whether this charge measurement must be performed. </summary>
         /// <value> True if must charge, false if not. </value>
-        public bool MustCharge => analysisMode.HasFlag(AnalysisMode.MeasureCharge) ||
-                                  analysisMode.HasFlag(AnalysisMode.MeasureRecharge);
+        public bool MustCharge => analysisMode.HasFlag(AnalysisMode.DO_PRE_CHARGE) ||
+                                  analysisMode.HasFlag(AnalysisMode.DO_POST_CHARGE);
 
         /// <summary> Gets or sets the capacity percentage to which the battery must be charged in the pre-charge step. </summary>
         public float PreChargePercentage
@@ -229,14 +229,14 @@ namespace BelnoRo.Logic.Data
         [System.Xml.Serialization.XmlIgnore]
         public bool MustDischarge
         {
-            get => analysisMode.HasFlag(AnalysisMode.MeasureDischarge);
+            get => analysisMode.HasFlag(AnalysisMode.DO_DISCHARGE);
             set
             {
                 // Only the MeasureDischarge bit changes; the other step flags keep their values.
                 if (value) //add flag to analysis mode
-                    analysisMode |= AnalysisMode.MeasureDischarge;
+                    analysisMode |= AnalysisMode.DO_DISCHARGE;
                 else //remove flag from analysis mode
-                    analysisMode &= ~AnalysisMode.MeasureDischarge;
+                    analysisMode &= ~AnalysisMode.DO_DISCHARGE;
             }
         }
 
@@ -245,14 +245,14 @@ namespace BelnoRo.Logic.Data
         [System.Xml.Serialization.XmlIgnore]
         public bool MustReCharge
         {
-            get => analysisMode.HasFlag(AnalysisMode.MeasureRecharge);
+            get => analysisMode.HasFlag(AnalysisMode.DO_POST_CHARGE);
             set
             {
                 // Only the MeasureRecharge bit changes; the other step flags keep their values.
                 if (value) //add flag to analysis mode
-                    analysisMode |= AnalysisMode.MeasureRecharge;
+                    analysisMode |= AnalysisMode.DO_POST_CHARGE;
                 else //remove flag from analysis mode
-                    analysisMode &= ~AnalysisMode.MeasureRecharge;
+                    analysisMode &= ~AnalysisMode.DO_POST_CHARGE;
             }
         }
 
@@ -398,7 +398,7 @@ namespace BelnoRo.Logic.Data
         {
             // The list must already exist; the constructors create it before calling Reset.
             dischargeSteps.Clear();
-            analysisMode = AnalysisMode.All;
+            analysisMode = AnalysisMode.MODE_FULL;
             useExternalLoad = false;
             timesRepeatAnalysis = 1;
             nPauseBetweenDischargeAndCharge = 100; // 100ms pause
@@ -431,7 +431,7 @@ namespace BelnoRo.Logic.Data
                 var result = false;
                 // Nothing is saved when the question cannot be asked or the user answers no; the
                 // caller is not told either way.
-                if (UserInteractions.TryAskQuestion(MessageType.YesNoQuestion,  Strings.SaveFileExistsHeader,
+                if (UserInteractions.TryAskQuestion(MessageType.Warning,  Strings.SaveFileExistsHeader,
                         Strings.SaveFileExistsText, out result))
                 {
                     if (result)
@@ -533,7 +533,7 @@ namespace BelnoRo.Logic.Data
             var maxCurrent = battery.RatedCapicity * 0.7; // in A
             var maxPower = maxCurrent * battery.NominalVoltage; // in W
 
-            throw new ArgumentException(Strings.LastDischargeCurrentAboveNominalBattery.Format(ratedCapacity,
+            throw new ArgumentException(Utils.Format(Strings.LastDischargeCurrentAboveNominalBattery, ratedCapacity,
                 ratedEnergy, maxCurrent, maxPower));
         }
 
@@ -606,7 +606,7 @@ namespace BelnoRo.Logic.Data
             var measurementParams =
  new MeasurementParameters(plugin.Name)
  {
-     AnalysisMode = AnalysisMode.All, ReChargePercentage = reChargePercentage, PrintReportAutomatically = true, TimesRepeatAnalysis = 1, TrackBatteryBMS = false, MustReadBMSLog = false, UseExternalLoad = false, MeasureChargeCurrent = Settings.Current.EnableChargeCurrentMeasurement
+     AnalysisMode = AnalysisMode.MODE_FULL, ReChargePercentage = reChargePercentage, PrintReportAutomatically = true, TimesRepeatAnalysis = 1, TrackBatteryBMS = false, MustReadBMSLog = false, UseExternalLoad = false, MeasureChargeCurrent = Settings.Current.EnableChargeCurrentMeasurement
  };
             measurementParams.DischargePluginProfile.Add(new DischargePluginPoint(plugin));
 
@@ -627,7 +627,7 @@ namespace BelnoRo.Logic.Data
         {
             // Its name is the reserved BmsReadoutName, which Validate refuses when ratings is
             // null.
-            var measurementParams = new MeasurementParameters(BmsReadoutName) { AnalysisMode = AnalysisMode.None, ReChargePercentage = 100, PrintReportAutomatically = true, TimesRepeatAnalysis = 1, TrackBatteryBMS = true, MustReadBMSLog = true, UseExternalLoad = false, MeasureChargeCurrent = Settings.Current.EnableChargeCurrentMeasurement };
+            var measurementParams = new MeasurementParameters(BmsReadoutName) { AnalysisMode = AnalysisMode.NONE, ReChargePercentage = 100, PrintReportAutomatically = true, TimesRepeatAnalysis = 1, TrackBatteryBMS = true, MustReadBMSLog = true, UseExternalLoad = false, MeasureChargeCurrent = Settings.Current.EnableChargeCurrentMeasurement };
 
             return measurementParams;
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BelnoRo.Core;
-using BelnoRo.Core.CustomMath;
+using BelnoRo.Logic.StateMachine;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.GUI.Extensions;
@@ -22,12 +22,12 @@ namespace BelnoRo.Logic.Data
 			StartTime = DateTime.UtcNow;
 		}
 
-		public OverTemperatureData(BatterySlotState state) : this()
+		public OverTemperatureData(GuiBatteryState state) : this()
 		{
 			State = state;
 		}
 
-		public BatterySlotState State { get; set; }
+		public GuiBatteryState State { get; set; }
 		public DateTime StartTime { get; set; }
 		public DateTime StopTime { get; set; }
 		public double AverageCurrentSum { get; set; }
@@ -71,7 +71,7 @@ namespace BelnoRo.Logic.Data
 			var dic = new Dictionary<string, ValidatableValue>();
 			// If deserialization gives null, the charge warning is used with an empty temperature
 			// and a zero duration.
-			string header = Utils.Format(result?.State == BatterySlotState.Discharging ? Strings.DischargeTemperatureWarning : Strings.ChargeTemperatureWarning, result?.MaximumTemperature);
+			string header = Utils.Format(result?.State == GuiBatteryState.Discharging ? Strings.DischargeTemperatureWarning : Strings.ChargeTemperatureWarning, result?.MaximumTemperature);
 			dic.Add(header, new ValidatableValue(DynamicDataTypes.String, Utils.GetDurationString(result?.Duration ?? TimeSpan.Zero)));
 			return dic;
 		}

@@ -59,7 +59,7 @@ namespace BelnoRo.Logic.Devices
 		{
 			// Channel ID is used as the slot index, so IDs must run from 0 to the slot count minus
 			// 1.
-			_batterySlots[channel.ID] = slot;
+			_batterySlots[(int)channel.ID] = slot;
 		}
 
 		public IBatterySlot[] BatterySlots { get { return _batterySlots; } }

@@ -252,7 +252,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -267,7 +267,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -956,7 +956,7 @@ namespace BelnoRo.Logic.Measurement
                 }
                 catch(Exception e)
                 {
-                    _logger.Log(Source.Logic, e);
+                    _logger.Log(Source.StateProcess, e);
                 }
             }
         }
@@ -1150,7 +1150,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception exc)
             {
-                _logger.Log(Source.Logic, exc, "Could not save finished results");
+                _logger.Log(Source.StateProcess, exc, "Could not save finished results");
             }
         }
 
@@ -1166,12 +1166,12 @@ namespace BelnoRo.Logic.Measurement
             {
                 if (!iop.ProcessResultData(_logger, _parameters, this, pathInfo, Settings.Current.GetNewSettingsHandler()))
                 {
-                    _logger.LogWarning(Source.Logic, "Failed to generate output ");
+                    _logger.LogWarning(Source.StateProcess, "Failed to generate output ");
                 }
             }
             catch (Exception exc)
             {
-                _logger.Log(Source.Logic, exc, Utils.Format("Failed to generate output with module: {0}", iop.Name));
+                _logger.Log(Source.StateProcess, exc, Utils.Format("Failed to generate output with module: {0}", iop.Name));
             }
         }
 
@@ -1198,7 +1198,7 @@ namespace BelnoRo.Logic.Measurement
                 }
                 catch (Exception e)
                 {
-                    Logger.Log(Source.Configuration, e, "Failed to open BMS readout PDF");
+                    Logger.Log(Source.Settings, e, "Failed to open BMS readout PDF");
                 }
             }
         }
@@ -1240,7 +1240,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1252,7 +1252,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1264,7 +1264,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1276,7 +1276,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1290,7 +1290,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1302,7 +1302,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1316,7 +1316,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1328,7 +1328,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1342,7 +1342,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1356,7 +1356,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1368,7 +1368,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1380,7 +1380,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1394,7 +1394,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1408,7 +1408,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1420,7 +1420,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1432,7 +1432,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1444,7 +1444,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1456,7 +1456,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1468,7 +1468,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
 
@@ -1480,7 +1480,7 @@ namespace BelnoRo.Logic.Measurement
             }
             catch (Exception e)
             {
-                _logger.Log(Source.Logic, e);
+                _logger.Log(Source.StateProcess, e);
             }
         }
         #endregion
@@ -2004,13 +2004,13 @@ namespace BelnoRo.Logic.Measurement
             {
                 // The getter always returns None. The setter maps each mode flag onto the matching
                 // finished flag, which is how older result files mark finished phases.
-                return AnalysisMode.None;
+                return AnalysisMode.NONE;
             }
             set
             {
-                _finishedPreCharge.Set(value.HasFlag(AnalysisMode.PreCharge));
-                _finishedDischarge.Set(value.HasFlag(AnalysisMode.Discharge));
-                _finishedReCharge.Set(value.HasFlag(AnalysisMode.ReCharge));
+                _finishedPreCharge.Set(value.HasFlag(AnalysisMode.DO_PRE_CHARGE));
+                _finishedDischarge.Set(value.HasFlag(AnalysisMode.DO_DISCHARGE));
+                _finishedReCharge.Set(value.HasFlag(AnalysisMode.DO_POST_CHARGE));
             }
         }
 
@@ -2024,19 +2024,19 @@ namespace BelnoRo.Logic.Measurement
         public Bitmap GetChargeGraph(Rectangle docSize)
         {
             // Without an image provider the graph getters return null and log a warning.
-            if (_imageProvider == null) _logger.LogWarning(Source.UI, "GetChargeGraph() doesn't have an image provider");
+            if (_imageProvider == null) _logger.LogWarning(Source.GUI, "GetChargeGraph() doesn't have an image provider");
             return _imageProvider?.GetChargeGraph(docSize);
         }
 
         public Bitmap GetTimeDischargeGraph(Rectangle docSize)
         {
-            if (_imageProvider == null) _logger.LogWarning(Source.UI, "GetTimeDischargeGraph() doesn't have an image provider");
+            if (_imageProvider == null) _logger.LogWarning(Source.GUI, "GetTimeDischargeGraph() doesn't have an image provider");
             return _imageProvider?.GetDischargeTimeGraph(docSize);
         }
 
         public Bitmap GetCapacityDischargeGraph(Rectangle docSize)
         {
-            if (_imageProvider == null) _logger.LogWarning(Source.UI, "GetCapacityDischargeGraph() doesn't have an image provider");
+            if (_imageProvider == null) _logger.LogWarning(Source.GUI, "GetCapacityDischargeGraph() doesn't have an image provider");
             return _imageProvider?.GetDischargeCapacityGraph(docSize);
         }
 
@@ -2128,7 +2128,7 @@ namespace BelnoRo.Logic.Measurement
         {
             get
             {
-                return DataSource.File;
+                return DataSource.AnalysisResults;
             }
         }
 

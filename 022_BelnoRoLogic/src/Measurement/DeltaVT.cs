@@ -128,14 +128,14 @@ namespace BelnoRo.Logic.Measurement
             add
             {
                 if( _debugging )
-                    _logger.LogDebug( Source.DeltaVT, "Added {0} to DeltaUpdated, count now: {1}", value, _DeltaUpdated );
+                    _logger.LogDebug( Source.MeasurementData, "Added {0} to DeltaUpdated, count now: {1}", value, _DeltaUpdated );
 
                 _DeltaUpdated += value;
             }
             remove
             {
                 if( _debugging )
-                    _logger.LogDebug( Source.DeltaVT, "Removed {0} from DeltaUpdated, count now: {1}", value, _DeltaUpdated );
+                    _logger.LogDebug( Source.MeasurementData, "Removed {0} from DeltaUpdated, count now: {1}", value, _DeltaUpdated );
 
                 _DeltaUpdated -= value;
             }
@@ -180,7 +180,7 @@ namespace BelnoRo.Logic.Measurement
             long time = GetFirstTime();
 
             _deltaVT = (dvt.Volts - volts) / (dvt.TimeMS - time);
-            if ( _debugging ) _logger.LogDebug( Source.DeltaVT, "{7} new _deltaVT == {0} !! ((dvt.Volts=({1:0.000}) - volts=({2:0.000})) / (dvt.TimeMS=({3:0.000}) - time=({4:0.000})) !! dV=({5}) dT=({6})", this, dvt.Volts, volts, dvt.TimeMS, time, dvt.Volts - volts, dvt.TimeMS - time, _stabalized ? "STABLE" : "INSTABLE" );
+            if ( _debugging ) _logger.LogDebug( Source.MeasurementData, "{7} new _deltaVT == {0} !! ((dvt.Volts=({1:0.000}) - volts=({2:0.000})) / (dvt.TimeMS=({3:0.000}) - time=({4:0.000})) !! dV=({5}) dT=({6})", this, dvt.Volts, volts, dvt.TimeMS, time, dvt.Volts - volts, dvt.TimeMS - time, _stabalized ? "STABLE" : "INSTABLE" );
         }
 
         private double GetFirstVoltage()

@@ -4,6 +4,7 @@ using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
+using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 
 namespace BelnoRo.Logic.Measurement
@@ -71,7 +72,7 @@ namespace BelnoRo.Logic.Measurement
 
 
 
-                _measurementsPassed = measurmentDataList.SelectMany( md => md.Dictify( _logger, Logic.Preferences.Settings.Current.GetNewSettingsHandler(),ReadMode.ExcludeSkipValidation, cache ) ).All( dk => dk.Value.Valid );
+                _measurementsPassed = measurmentDataList.SelectMany( md => md.Dictify( _logger, Logic.Preferences.Settings.Current.GetNewSettingsHandler(),ReadMode.All, cache ) ).All( dk => dk.Value.Valid );
 
                 ObjectPool.ClearList( measurmentDataList );
             }
@@ -84,7 +85,7 @@ namespace BelnoRo.Logic.Measurement
 
         private void ValidateMessageLog()
         {
-            MeasurementWarnings = _result.SlotMessageLog.Any( m => m.Type >= LogType.Warning );
+            MeasurementWarnings = _result.SlotMessageLog.Any( m => m.Type >= MessageType.Warning );
         }
 
         private static bool ValidString( string str )

@@ -28,7 +28,7 @@ namespace BelnoRo.Logic.Measurement
 
             mp.BMSCheckInterval = 10;
 
-            mp.AnalysisMode = AnalysisMode.Discharge;
+            mp.AnalysisMode = AnalysisMode.DO_DISCHARGE;
 
             mp.PreChargePercentage = 0;
 

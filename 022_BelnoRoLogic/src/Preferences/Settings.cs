@@ -107,7 +107,7 @@ namespace BelnoRo.Logic.Preferences
             }
             catch (System.Exception exception)
             {
-                Logger.Log(Source.File, exception, "Failed to save company logo");
+                Logger.Log(Source.Database, exception, "Failed to save company logo");
             }
         }
 

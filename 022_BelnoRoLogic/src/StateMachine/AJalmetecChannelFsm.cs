@@ -84,7 +84,7 @@ namespace BelnoRo.Logic.StateMachine
 
         public void FinishedTemporaryState()
         {
-            if (_returnAfterTemporaryTo.Value != GuiBatteryState.Undefined)
+            if (_returnAfterTemporaryTo.Value != GuiBatteryState.None)
                 DoGuiStateChanged(_returnAfterTemporaryTo.Value, true, false);
         }
 
@@ -141,7 +141,7 @@ namespace BelnoRo.Logic.StateMachine
             _deviceDataGuardTicks.Add((ulong)msPassed);
 
             return _deviceDataGuardTimeout.Value > 0 && _deviceDataGuardTicks.Value > _deviceDataGuardTimeout.Value &&
-                _currentGUIState.Value != GuiBatteryState.Idling;
+                _currentGUIState.Value != GuiBatteryState.None;
         }
 
         public virtual void DoError()
@@ -175,7 +175,7 @@ namespace BelnoRo.Logic.StateMachine
 
         public void DoStart()
         {
-            DoGuiStateChanged(GuiBatteryState.Queued);
+            DoGuiStateChanged(GuiBatteryState.Starting);
             lock (_mutex)
             {
                 _fsm.CmdSchedule();
@@ -316,8 +316,8 @@ namespace BelnoRo.Logic.StateMachine
 
         public void _PrepareBatteryRecovery()
         {
-            DoGuiStateChanged(GuiBatteryState.PreparingRecovery);
-            SetGuiStateIfStarted(GuiBatteryState.RecoveringBattery);
+            DoGuiStateChanged(GuiBatteryState.WaitingForPriming);
+            SetGuiStateIfStarted(GuiBatteryState.BatteryPriming);
             PrepareBatteryRecovery();
         }
 
@@ -365,44 +365,46 @@ namespace BelnoRo.Logic.StateMachine
                 switch (_currentGUIState.Value)
                 {
 
-                    case GuiBatteryState.Undefined:
-                    case GuiBatteryState.Faulty:
-                    case GuiBatteryState.Disabled:
+                    case GuiBatteryState.None:
+                    case GuiBatteryState.Init:
+                    case GuiBatteryState.GroupIncomplete:
                     case GuiBatteryState.Disconnected:
+                        return LogicState.NoAnalyzer;
+                    case GuiBatteryState.NoBattery:
+                        return LogicState.NoBattery;
+                    case GuiBatteryState.ReadyForAnalysis:
                         return LogicState.Ready;
-                    case GuiBatteryState.Idling:
-                        return LogicState.Idling;
-                    case GuiBatteryState.AnalyzingDone:
-                    case GuiBatteryState.AnalyzingFailed:
-                        return LogicState.Done;
+                    case GuiBatteryState.AnalysisComplete:
+                        return LogicState.AnalysisClosed;
                     case GuiBatteryState.Error:
-                    case GuiBatteryState.Restored:
-                        return LogicState.Error;
-                    case GuiBatteryState.Queued:
-                        return LogicState.Scheduled;
-                    case GuiBatteryState.ConfirmedStart:
-                        return LogicState.StartButtonPressed;
-                    case GuiBatteryState.Delay:
-                        return LogicState.Delay;
-                    case GuiBatteryState.Charging:
-                    case GuiBatteryState.ChargingPrecharge:
-                    case GuiBatteryState.ChargingRecharge:
-                    case GuiBatteryState.Cooling:
+                    case GuiBatteryState.WaitForRepair:
+                        return LogicState.StoppedAnalysis;
+                    case GuiBatteryState.Starting:
+                        return LogicState.StartingAnalysis;
+                    case GuiBatteryState.DelayBeforePrecharge:
+                    case GuiBatteryState.DelayBeforeRecharge:
+                        return LogicState.Waiting;
+                    case GuiBatteryState.WaitingForPriming:
+                    case GuiBatteryState.WaitingForPrecharge:
+                    case GuiBatteryState.WaitingForRecharge:
+                        return LogicState.PrepareForCharging;
+                    case GuiBatteryState.BatteryPriming:
+                    case GuiBatteryState.PreCharging:
+                    case GuiBatteryState.ReCharging:
                         return LogicState.Charging;
-                    case GuiBatteryState.DischargingPreparation:
-                        return LogicState.DischargingPrep;
+                    case GuiBatteryState.WaitingForDischarge:
+                        return LogicState.PrepareForDischarge;
                     case GuiBatteryState.Discharging:
                         return LogicState.Discharging;
-                    case GuiBatteryState.PreparingRecovery:
-                    case GuiBatteryState.Removed:
-                    case GuiBatteryState.Required:
-                        return LogicState.Analysing;
-                    case GuiBatteryState.RecoveringBattery:
-                    case GuiBatteryState.Aborting:
-                    case GuiBatteryState.Cancelled:
-                        return LogicState.CancelReceived;
-                    case GuiBatteryState.StopReceived:
-                        return LogicState.StopReceived;
+                    case GuiBatteryState.BlockingAction:
+                    case GuiBatteryState.GenerateReport:
+                        return LogicState.Busy;
+                    case GuiBatteryState.ReadingBMS:
+                        return LogicState.ReadBMS;
+                    case GuiBatteryState.ReadingBMSEventLog:
+                        return LogicState.ReadEventLog;
+                    case GuiBatteryState.StoppingDevice:
+                        return LogicState.StoppingAnalysis;
                     default:
                         throw new ArgumentException("Unknown GUI state", "_currentGUIState");
                 }

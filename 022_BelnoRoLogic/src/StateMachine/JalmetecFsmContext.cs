@@ -662,7 +662,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateInit);
+                fsm.DoGuiStateChanged(GuiBatteryState.Init);
 
                 fsm.DoChangeCommandPossibilities
                     (JalmetecFsmCommands.None);
@@ -706,7 +706,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                         try
                         {
                             fsm.DoGuiStateChanged
-                                (GuiBatteryState.StateInit);
+                                (GuiBatteryState.Init);
 
                             fsm.DoChangeCommandPossibilities
                                 (JalmetecFsmCommands.None);
@@ -749,7 +749,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateNoDevice);
+                fsm.DoGuiStateChanged(GuiBatteryState.GroupIncomplete);
 
                 fsm.DoChangeCommandPossibilities
                     (JalmetecFsmCommands.None);
@@ -790,7 +790,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                         try
                         {
                             fsm.DoGuiStateChanged
-                                (GuiBatteryState.StateNoDevice);
+                                (GuiBatteryState.GroupIncomplete);
 
                             fsm.DoChangeCommandPossibilities
                                 (JalmetecFsmCommands.None);
@@ -832,7 +832,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateNoBattery);
+                fsm.DoGuiStateChanged(GuiBatteryState.NoBattery);
 
                 fsm.DoChangeCommandPossibilities
                     (JalmetecFsmCommands.CanStartRecovery |
@@ -934,7 +934,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                         try
                         {
                             fsm.DoGuiStateChanged
-                                (GuiBatteryState.StateNoBattery);
+                                (GuiBatteryState.NoBattery);
 
                             fsm.DoChangeCommandPossibilities
                                 (JalmetecFsmCommands.CanStartRecovery |
@@ -1009,7 +1009,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateReady);
+                fsm.DoGuiStateChanged(GuiBatteryState.ReadyForAnalysis);
 
                 fsm.DoChangeCommandPossibilities
                     (JalmetecFsmCommands.CanStartRecovery |
@@ -1153,7 +1153,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                         try
                         {
                             fsm.DoGuiStateChanged
-                                (GuiBatteryState.StateReady);
+                                (GuiBatteryState.ReadyForAnalysis);
 
                             fsm.DoChangeCommandPossibilities
                                 (JalmetecFsmCommands.CanStartRecovery |
@@ -1619,7 +1619,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateBlockingActionInit);
+                fsm.DoGuiStateChanged(GuiBatteryState.BlockingAction);
             }
 
             /// <summary>
@@ -2354,7 +2354,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateStopping);
+                fsm.DoGuiStateChanged(GuiBatteryState.StoppingDevice);
             }
 
             /// <summary>
@@ -2463,7 +2463,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateSyncDatabase);
+                fsm.DoGuiStateChanged(GuiBatteryState.GenerateReport);
 
                 fsm.SyncDatabase();
             }
@@ -2706,7 +2706,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateAnalysisCompleted);
+                fsm.DoGuiStateChanged(GuiBatteryState.AnalysisComplete);
             }
 
             protected internal override void
@@ -3251,7 +3251,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateDelayingBeforePrecharge);
+                fsm.DoGuiStateChanged(GuiBatteryState.DelayBeforePrecharge);
                 fsm.PrepareDelayBeforeCharge ();
                 fsm.SetOverallChargeTimeout ();
             }
@@ -3305,8 +3305,8 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StatePrecharging);
-                fsm.SetGuiStateIfStarted (GuiBatteryState.StateStarted);
+                fsm.DoGuiStateChanged(GuiBatteryState.WaitingForPrecharge);
+                fsm.SetGuiStateIfStarted (GuiBatteryState.PreCharging);
                 fsm.SetOverallChargeTimeout ();
                 fsm.PreparePrecharging();
             }
@@ -3403,7 +3403,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StatePrepareDischarging);
+                fsm.DoGuiStateChanged(GuiBatteryState.WaitingForDischarge);
                 fsm.PrepareDischarging ();
                 fsm.SetOverallDischargeWaitTimeout ();
             }
@@ -3481,7 +3481,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateDelayingBeforeRecharge);
+                fsm.DoGuiStateChanged(GuiBatteryState.DelayBeforeRecharge);
                 fsm.PrepareDelayBeforeCharge ();
                 fsm.SetOverallChargeTimeout ();
             }
@@ -3527,8 +3527,8 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateRecharging);
-                fsm.SetGuiStateIfStarted (GuiBatteryState.StateRechargingStarted);
+                fsm.DoGuiStateChanged(GuiBatteryState.WaitingForRecharge);
+                fsm.SetGuiStateIfStarted (GuiBatteryState.ReCharging);
                 fsm.SetOverallChargeTimeout ();
                 fsm.PrepareRecharging();
             }
@@ -5374,7 +5374,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.DoGuiStateChanged(GuiBatteryState.StateDischarging);
+                fsm.DoGuiStateChanged(GuiBatteryState.Discharging);
                 fsm.DischargingStarted();
                 fsm.StoreLastReadBMSData ();
             }
@@ -7071,7 +7071,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                 // Handle all states that use the StartingBMS transition
                 //-----------------------------------------------------------
                 #region StartingBMS -> ReadingBMS
-                else if (fsm.ChangeLogicState (LogicState.LogicRequestBMS) == true &&
+                else if (fsm.ChangeLogicState (LogicState.ReadBMS) == true &&
                          fsm.StartBMSReadout () == true)
                 {
                     context.State.Exit(context);
@@ -7117,7 +7117,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             {
                 AJalmetecChannelFsm fsm = context.Owner;
 
-                fsm.SetTemporaryState(GuiBatteryState.StateReadingBms);
+                fsm.SetTemporaryState(GuiBatteryState.ReadingBMS);
                 fsm.ResetBMSReadTimeout ();
             }
 
@@ -7242,7 +7242,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                 // Handle all states that use the StartingBMS transition
                 //-----------------------------------------------------------
                 #region StartingBMSLogReadout -> ReadingBMSLog
-                if (fsm.ChangeLogicState (LogicState.LogicRequestEventLog) == true &&
+                if (fsm.ChangeLogicState (LogicState.ReadEventLog) == true &&
                     fsm.StartBMSLogReadout () == true)
                 {
                     context.State.Exit(context);
@@ -7286,7 +7286,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
 
                 // The temporary GUI state set here is ended on Exit, which also stops the log
                 // readout on every way out.
-                fsm.SetTemporaryState(GuiBatteryState.StateReadingEventLog);
+                fsm.SetTemporaryState(GuiBatteryState.ReadingBMSEventLog);
                 fsm.ResetBMSLogReadTimeout ();
             }
 

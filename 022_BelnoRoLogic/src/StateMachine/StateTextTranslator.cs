@@ -20,39 +20,37 @@ namespace BelnoRo.Logic.StateMachine
       // through to the throw below at run time.
       switch (state)
       {
-        // None and Unknown return fixed English text rather than a translated string, so they are
-        // not localized.
+        // None returns fixed English text rather than a translated string, so it is not
+        // localized.
         case GuiBatteryState.None:
           return "None";
-        // WaitForBattery is shown with the group-incomplete text, not a string named after the
-        // state itself.
-        case GuiBatteryState.WaitForBattery:
+        case GuiBatteryState.GroupIncomplete:
           return Strings.StateGroupIncomplete;
         case GuiBatteryState.Init:
           return Strings.StateInit;
         case GuiBatteryState.NoBattery:
           return Strings.StateNoBattery;
-        case GuiBatteryState.WaitingBatteryRecovery:
+        case GuiBatteryState.WaitingForPriming:
           return Strings.StateWaitingBatteryRecovery;
-        case GuiBatteryState.BatteryRecovery:
+        case GuiBatteryState.BatteryPriming:
           return Strings.StateBatteryRecovery;
         case GuiBatteryState.Starting:
           return Strings.StateStarting;
         case GuiBatteryState.ReadyForAnalysis:
           return Strings.StateReadyForAnalysis;
-        case GuiBatteryState.WaitingPreCharging:
+        case GuiBatteryState.WaitingForPrecharge:
           return Strings.StateWaitingPreCharging;
         case GuiBatteryState.PreCharging:
           return Strings.StatePreCharging;
-        case GuiBatteryState.WaitingDischarging:
+        case GuiBatteryState.WaitingForDischarge:
           return Strings.StateWaitingDischarging;
         case GuiBatteryState.Discharging:
           return Strings.StateDischarging;
-        case GuiBatteryState.DelayForPrecharge:
+        case GuiBatteryState.DelayBeforePrecharge:
           return Strings.StateDelayForPrecharge;
-        case GuiBatteryState.DelayForRecharge:
+        case GuiBatteryState.DelayBeforeRecharge:
           return Strings.StateDelayForRecharge;
-        case GuiBatteryState.WaitingReCharging:
+        case GuiBatteryState.WaitingForRecharge:
           return Strings.StateWaitingReCharging;
         case GuiBatteryState.ReCharging:
           return Strings.StateReCharging;
@@ -60,7 +58,7 @@ namespace BelnoRo.Logic.StateMachine
           return Strings.StateStoppingDevice;
         case GuiBatteryState.GenerateReport:
           return Strings.StateGenerateReport;
-        case GuiBatteryState.AnalysisCompleted:
+        case GuiBatteryState.AnalysisComplete:
           return Strings.StateAnalysisCompleted;
         case GuiBatteryState.WaitForRepair:
           return Strings.StateWaitForRepair;
@@ -74,8 +72,6 @@ namespace BelnoRo.Logic.StateMachine
           return Strings.ReadingBMS;
         case GuiBatteryState.ReadingBMSEventLog:
           return Strings.ReadingBMSEventLog;
-        case GuiBatteryState.Unknown:
-          return "Unknown";
       }
       // Reached only for a value with no case above, including an integer cast to the enum that
       // matches no member.

@@ -115,17 +115,17 @@ namespace BelnoRo.Logic.Threading
 				_tasksExecutedLast = _tasksExecuted;
 				_tasksQueuedLast = _tasksQueued;
 
-				_logger.LogInfo(Source.TaskScheduler, "TaskScheduler.{0}(): Warning! {1} Tasks waiting in thread '{2}': executed {3}/{4} queued {5}/{6} running task '{7}'", caller, count, _thread.Name, diffExecuted, _tasksExecuted, diffQueued, _tasksQueued, _task?.Status);
+				_logger.LogInfo(Source.Global, "TaskScheduler.{0}(): Warning! {1} Tasks waiting in thread '{2}': executed {3}/{4} queued {5}/{6} running task '{7}'", caller, count, _thread.Name, diffExecuted, _tasksExecuted, diffQueued, _tasksQueued, _task?.Status);
 
 				if (stacktrace != null)
 				{
-					_logger.LogWarning(Source.TaskScheduler, "Running task stacktrace: \r\n{0}", stacktrace);
+					_logger.LogWarning(Source.Global, "Running task stacktrace: \r\n{0}", stacktrace);
 				}
 				else
 				{
 					if (threadWasNotAlive)
 					{
-						_logger.LogWarning(Source.TaskScheduler, "Tried to get stack trace, but we failed");
+						_logger.LogWarning(Source.Global, "Tried to get stack trace, but we failed");
 					}
 				}
 			}
@@ -161,7 +161,7 @@ namespace BelnoRo.Logic.Threading
 					if (_task?.Exception != null)
 					{
 						Exception ex = _task.Exception.GetBaseException();
-						_logger.Log(Source.TaskScheduler, ex, "Error while executing task");
+						_logger.Log(Source.Global, ex, "Error while executing task");
 					}
 
 					if (_tasks.IsCompleted)
@@ -176,7 +176,7 @@ namespace BelnoRo.Logic.Threading
 			{
 				if (!_cancelToken.IsCancellationRequested)
 				{
-					_logger.Log(Source.TaskScheduler, ex);
+					_logger.Log(Source.Global, ex);
 				}
 			}
 
@@ -217,7 +217,7 @@ namespace BelnoRo.Logic.Threading
 				}
 				catch (Exception ex)
 				{
-					_logger.Log(Source.TaskScheduler, ex, "Could not add task");
+					_logger.Log(Source.Global, ex, "Could not add task");
 				}
 			}
 		}

@@ -31,6 +31,13 @@ namespace BelnoRo.Logic.Windows
         /// </summary>
         private static readonly long TicksRestartPossible = TimeSpan.FromSeconds(60).Ticks;
 
+        /// <summary>
+        /// Restart registration exists on Windows from Vista on. Another host (Mono on Linux)
+        /// reports its kernel version here, so the platform is checked first.
+        /// </summary>
+        private static bool IsRestartSupported => Environment.OSVersion.Platform == PlatformID.Win32NT &&
+                                                  Environment.OSVersion.Version.Major >= WindowsVista;
+
         #endregion Constants
 
         #region Methods
@@ -48,7 +55,7 @@ namespace BelnoRo.Logic.Windows
         {
             // Older Windows versions return without registering and without changing the exception
             // mode.
-            if (Environment.OSVersion.Version.Major < WindowsVista)
+            if (!IsRestartSupported)
             {
                 // Restart only supported with Windows Vista and up.
                 return;
@@ -73,7 +80,7 @@ namespace BelnoRo.Logic.Windows
             if (DateTime.UtcNow.Subtract(StartTime).Ticks < TicksRestartPossible)
                 return false;
 
-            if (Environment.OSVersion.Version.Major < WindowsVista)
+            if (!IsRestartSupported)
                 return false;
 
             return true;
@@ -84,7 +91,7 @@ namespace BelnoRo.Logic.Windows
         /// </summary>
         public static void TryUnRegisterApplicationRestart()
         {
-            if (Environment.OSVersion.Version.Major < WindowsVista)
+            if (!IsRestartSupported)
             {
                 // Restart only supported with Windows Vista and up.
                 return;

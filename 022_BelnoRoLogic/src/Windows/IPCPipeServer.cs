@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.IO.Pipes;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -54,6 +55,8 @@ namespace BelnoRo.Logic.Windows
 
         void StartListening()
         {
+            // A pipe that could not be created (logged in InitializeNamedPipe) is not listened on.
+            if (_pipeStream == null) return;
             _asyncConnect = _pipeStream.BeginWaitForConnection(OnConnection, this);
         }
 
@@ -70,7 +73,7 @@ namespace BelnoRo.Logic.Windows
                 // longer message arrives over several OnRead calls.
                 IPCPipeTransaction trans = new IPCPipeTransaction { Message = new byte[_msgSize]}; // Receive span or message size
 
-                _pipeStream.WaitForConnection();
+                _pipeStream.EndWaitForConnection(ar);
 
                 StartReceiving(trans);
             }
@@ -98,16 +101,17 @@ namespace BelnoRo.Logic.Windows
                 // AsyncState is the transaction given to BeginRead, so every chunk of one message
                 // appends to the same builder.
                 IPCPipeTransaction trans = (IPCPipeTransaction)ar.AsyncState;
+                int read = _pipeStream.EndRead(ar);
 
                 // Clean message by removing trailing zeros (we assume the message does not contain zeros inside string sequence)
-                trans.StringMessage.Append(Encoding.Unicode.GetString(trans.Message).TrimEnd('\0'));
+                trans.StringMessage.Append(Encoding.Unicode.GetString(trans.Message, 0, read).TrimEnd('\0'));
 
-                // This is meaningful only because the pipe is created with
-                // PipeTransmissionMode.Message.
-                if (_pipeStream.IsMessageComplete)
+                // A message-mode pipe tells where a message ends; on a byte-mode pipe (see
+                // InitializeNamedPipe) the message ends with a read shorter than the buffer.
+                if (_pipeStream.ReadMode == PipeTransmissionMode.Message ? _pipeStream.IsMessageComplete : read < trans.Message.Length)
                 {
                     // Complete messages
-                    Logger.Debug(Source.IPC, "Received message: {0}", trans.StringMessage.ToString());
+                    Logger.Debug(Source.Commands, "Received message: {0}", trans.StringMessage.ToString());
                     // Handlers run synchronously on the callback thread before the reply is
                     // written, so the client's wait for "OK" includes all handler time.
                     MessageHandlers?.Invoke(trans.StringMessage.ToString());
@@ -136,7 +140,7 @@ namespace BelnoRo.Logic.Windows
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.IPC, ex, "Failed to read on IPC pipe");
+                Logger.Log(Source.Commands, ex, "Failed to read on IPC pipe");
             }
         }
 
@@ -155,26 +159,36 @@ namespace BelnoRo.Logic.Windows
                     ps.SetAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite | PipeAccessRights.CreateNewInstance
                         | PipeAccessRights.ReadPermissions, AccessControlType.Allow));
                 }
-                catch (Exception ex) { Logger.Log(Source.IPC, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:USERS")); }
+                catch (Exception ex) { Logger.Log(Source.Commands, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:USERS")); }
 
                 // Each rule has its own try, so a failed SID lookup drops only that rule and the
                 // pipe is still created with the rules that succeeded.
                 try { sid = new SecurityIdentifier(WellKnownSidType.CreatorOwnerSid, null); ps.SetAccessRule(new PipeAccessRule(sid, PipeAccessRights.FullControl, AccessControlType.Allow)); }
-                catch (Exception ex) { Logger.Log(Source.IPC, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:CREATOR OWNER")); }
+                catch (Exception ex) { Logger.Log(Source.Commands, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:CREATOR OWNER")); }
 
                 try { sid = new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null); ps.SetAccessRule(new PipeAccessRule(sid, PipeAccessRights.FullControl, AccessControlType.Allow)); }
-                catch (Exception ex) { Logger.Log(Source.IPC, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:SYSTEM")); }
+                catch (Exception ex) { Logger.Log(Source.Commands, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:SYSTEM")); }
 
                 // PipeOptions.Asynchronous is required for BeginWaitForConnection and BeginRead.
                 // The out-buffer size is 0 and the in-buffer size matches the read buffer.
-                _pipeStream = new NamedPipeServerStream(_name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, 
-                    PipeTransmissionMode.Message, PipeOptions.Asynchronous, _msgSize, 0, ps, HandleInheritability.None);
+                try
+                {
+                    _pipeStream = new NamedPipeServerStream(_name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, 
+                        PipeTransmissionMode.Message, PipeOptions.Asynchronous, _msgSize, 0, ps, HandleInheritability.None);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // A host without message-mode pipes and pipe access rules (Mono) gets a
+                    // byte-mode pipe with its default access.
+                    _pipeStream = new NamedPipeServerStream(_name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+                        PipeTransmissionMode.Byte, PipeOptions.Asynchronous, _msgSize, 0);
+                }
 
-                Logger.Debug(Source.IPC, "Created named pipe: '{0}'", _name);
+                Logger.Debug(Source.Commands, "Created named pipe: '{0}'", _name);
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.IPC, ex, "Failed to create named pipe server");
+                Logger.Log(Source.Commands, ex, "Failed to create named pipe server");
             }
         }
 

@@ -8,6 +8,7 @@ using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.Measurement.Results;
+using BelnoRo.Logic.Preferences;
 using BelnoRo.Text;
 
 namespace BelnoRo.Logic.Measurement.CustomValidators
@@ -26,16 +27,16 @@ namespace BelnoRo.Logic.Measurement.CustomValidators
         DictifyCache dictifyCache = new DictifyCache();
         List<IMeasurementData> list = results.GetMeasurementData();
         // just get the first value
-        ValidatableValue cap = list.SelectMany(md => md.Dictify(slot, Settings.Current.GetNewSettingsHandler(), ReadMode.MachineReadable, dictifyCache)).First().Value;
+        ValidatableValue cap = list.SelectMany(md => md.Dictify(slot, Settings.Current.GetNewSettingsHandler(), ReadMode.All, dictifyCache)).First().Value;
         ret = new[] {cap};
         // The list goes back to the pool only when the value was read successfully.
         ObjectPool.ClearList(list);
       }
       catch (Exception ex)
       {
-        Logger.Log(Source.General, ex, "Failed to process quick test measurement");
+        Logger.Log(Source.Global, ex, "Failed to process quick test measurement");
         results.MarkInvalid = true;
-        results.LogSlotMessage(MessageType.Done, Strings.StateAnalysisCompleted, TimeSpan.Zero, Strings.TestIncomplete);
+        results.LogSlotMessage(MessageType.Warning, Strings.StateAnalysisCompleted, TimeSpan.Zero, Strings.TestIncomplete);
 
         // The invalid data is built from the first discharge step whose generator name contains
         // "Resistance".

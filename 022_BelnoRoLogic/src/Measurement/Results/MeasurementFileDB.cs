@@ -6,7 +6,6 @@ using BelnoRo.Core;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logging;
 using BelnoRo.Logic.Preferences;
-using BelnoRo.Logic.Windows.FileList;
 
 namespace BelnoRo.Logic.Measurement.Results
 {
@@ -65,7 +64,7 @@ namespace BelnoRo.Logic.Measurement.Results
       }
       catch (Exception ex)
       {
-        Logger.Log(Source.Advanced, ex, "MeasurementFileDB open");
+        Logger.Log(Source.Database, ex, "MeasurementFileDB open");
         if (retry == false)
         {
           // A damaged gzip file is overwritten with the backup, and loading is retried exactly
@@ -89,7 +88,7 @@ namespace BelnoRo.Logic.Measurement.Results
       }
       catch (Exception ex)
       {
-        Logger.Log(Source.Advanced, ex, "MeasurementFileDB deserialize");
+        Logger.Log(Source.Database, ex, "MeasurementFileDB deserialize");
       }
     }
 
@@ -105,7 +104,7 @@ namespace BelnoRo.Logic.Measurement.Results
       }
       catch (Exception ex)
       {
-        Logger.Log(Source.General, ex, "Failed to add measurement to the measurement database");
+        Logger.Log(Source.Global, ex, "Failed to add measurement to the measurement database");
       }
 
       return false;
@@ -130,7 +129,7 @@ namespace BelnoRo.Logic.Measurement.Results
       }
       catch (Exception ex)
       {
-        Logger.Log(Source.Advanced, ex, "MeasurementFileDB save file");
+        Logger.Log(Source.Database, ex, "MeasurementFileDB save file");
         Utils.TryCopyFile(BackupFile, ApplicationSettings.MeasurementDBFileGzip, true);
       }
     }

@@ -71,7 +71,7 @@ namespace BelnoRo.Logic.Measurement.Results
                                     {
                                         // A failing file is logged and keeps its entry, and the
                                         // rest of the batch continues.
-                                        Logger.Log(Source.Logic,
+                                        Logger.Log(Source.StateProcess,
                                                    ex,
                                                    "Failed to update measurement information for measurement: " +
                                                    Path.GetFileName(

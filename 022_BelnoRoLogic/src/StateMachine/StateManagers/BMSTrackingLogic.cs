@@ -7,7 +7,6 @@ using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Core.Plugins.BMSPlugin;
 
 namespace BelnoRo.Logic.StateMachine.StateManagers
 {
@@ -128,7 +127,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     {
       // Warns only on the transition from working to lost, so repeated misses log once.
       if (_bmsCommunicationWorking)
-        Channel.LogWarning(Source.JalmetecTest, "Lost BMS tracking data of previous transaction");
+        Channel.LogWarning(Source.StateProcess, "Lost BMS tracking data of previous transaction");
       _bmsCommunicationWorking.Reset();
     }
 
@@ -137,7 +136,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
       // Logs only on the transition from lost to working; the flag starts true, so the first
       // readout logs nothing.
       if (!_bmsCommunicationWorking)
-        Channel.LogInfo(Source.JalmetecTest, "BMS communication to the battery restored");
+        Channel.LogInfo(Source.StateProcess, "BMS communication to the battery restored");
       _bmsCommunicationWorking.Set();
     }
 
@@ -153,7 +152,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
       // A field count mismatch is logged only; the values are still passed on for graphs.
       if (values.Length != provider.DataDescription.Length)
-        Channel.LogDebug(Source.JalmetecTest, "Recieved {0} dynamic data fields instead of the expected {1} for dynamic data provider: {2}",
+        Channel.LogDebug(Source.StateProcess, "Recieved {0} dynamic data fields instead of the expected {1} for dynamic data provider: {2}",
           values.Length, provider.DataDescription.Length, provider.ToString());
 
       if (_generateGraphData)

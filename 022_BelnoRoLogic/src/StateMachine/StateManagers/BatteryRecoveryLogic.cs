@@ -77,7 +77,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
           && _trickleAfterVMax.Start())
       {
         SetStepDuration((int)_trickleAfterVMax.TrickleTime);
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeDeltaVTDroppedBelowThreshold,
             GetDeltaVT().ToString("F6"),
             DeltaVTSecondenIndicatesCharging,
@@ -87,7 +87,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
       else if (IsDeltaVTStable() && DeltaVTSecondenIndicatesCharging < GetDeltaVT()
                && _trickleAfterVMax.Reset())
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeDeltaVTRaisedAboveThreshold,
             GetDeltaVT(),
             DeltaVTSecondenIndicatesCharging));
@@ -97,7 +97,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         if (_sendFinishedByVoltage)
           return true;
 
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.TrickleChargeAfterDeltaVTThresholdReached,
             data.VBat,
             data.ChargeCurrent));
@@ -115,14 +115,14 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
           && _trickleAfterIMin.Start())
       {
         SetStepDuration((int)_trickleAfterIMin.TrickleTime);
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeCurrentDroppedBelowMinimumChargeParameters,
             data.ChargeCurrent, MinimumChargeCurrent, TrickleChargeAfterIMin));
       }
       else if (MinimumChargeCurrent < data.ChargeCurrent
                && _trickleAfterIMin.Reset())
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Strings.ChargeCurrentRaisedAboveMinimumChargeCurrentParameter);
       }
       else if (_trickleAfterIMin.HasFinished())
@@ -130,7 +130,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         if (_sendFinishedByAmperes)
           return true;
 
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.TrickleChargeAfterMinimumChargeCurrentReached,
             data.VBat,
             data.ChargeCurrent));

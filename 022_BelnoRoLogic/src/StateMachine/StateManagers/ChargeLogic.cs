@@ -120,7 +120,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		{
 			// DeltaVT over a 600000 ms window with a 60000 ms step, fed through an IIR filter at
 			// the channel's data point rate.
-			_chargeDeltaVT = new DeltaVT(600000, 60000, new IIRFilter(0.15, Channel.DataPointRateHz, Channel), false);
+			_chargeDeltaVT = new DeltaVT(600000, 60000, new IIRFilter(0.15, ((IChargeChannel)Channel).DataPointRateHz, Channel), false);
 		}
 
 		protected override void onRestore( RestoreType restoreType )
@@ -172,11 +172,11 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
 		public void UpdateBmsData( IDynamicData[] dynamicData )
 		{
-			IDynamicData currentData  = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.ChargeCurrent );
+			IDynamicData currentData  = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.Current );
 			// Only voltage readings above 5.0 V are accepted, so the first such entry is used and
 			// lower voltage entries are skipped.
 			IDynamicData voltageData  = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.Voltage && d.YValue > 5.0 );
-			IDynamicData bmsTemp      = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.ChargeModeTemperature );
+			IDynamicData bmsTemp      = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.Temperature );
 			IDynamicData bmsTempLimit = dynamicData.FirstOrDefault( d => d.Description.YType == DynamicDataTypes.ChargeModeTempLimit );
 
 			// A BMS sample needs both current and voltage; temperature and its limit fall back to
@@ -203,7 +203,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 			// BMS data older than 5 minutes (300000 ms) relative to the charger sample is dropped,
 			// so the current checks fall back to charger readings only.
 			if( LastBMSData != null && (long)( data.TimeMS - LastBMSData.TimeMS ) > 300000 ) /* 5 minutes*/ {
-				TrySendMessage( MessageType.RestartChargerAfterMinutes, Strings.NoNewBMSDataReceivedDroppingCheck );
+				TrySendMessage( MessageType.Info, Strings.NoNewBMSDataReceivedDroppingCheck );
 				LastBMSData = null;
 			}
 
@@ -291,8 +291,8 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 			{
 				if (_overTemperature == null)
 				{
-					TrySendMessage(MessageType.RestartChargerAfterMinutes, Strings.ChargeProcessPausedDueToTemperature);
-					_overTemperature = new OverTemperatureData(BatterySlotState.PreCharging);
+					TrySendMessage(MessageType.Info, Strings.ChargeProcessPausedDueToTemperature);
+					_overTemperature = new OverTemperatureData(GuiBatteryState.PreCharging);
 				}
 			}
 			if (!BatterySlot.BMSChargeTemperatureAlarm && !BatterySlot.BMSChargeTempearturePause)
@@ -301,7 +301,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 				// UpdateDone continue.
 				if (_overTemperature != null)
 				{
-					TrySendMessage(MessageType.RestartChargerAfterMinutes, Strings.ChargeProcessResumedAfterCooldown);
+					TrySendMessage(MessageType.Info, Strings.ChargeProcessResumedAfterCooldown);
 					_overTemperature.Store(SaveMeaurementData);
 					_overTemperature =null;
 				}
@@ -319,7 +319,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 			if( _startVoltage > 0 ) return;
 
 			_startVoltage = data.VBat;
-			TrySendMessage( MessageType.RestartChargerAfterMinutes, Utils.Format( Strings.ChargeStartVoltage, _startVoltage ) );
+			TrySendMessage( MessageType.Info, Utils.Format( Strings.ChargeStartVoltage, _startVoltage ) );
 		}
 
 		private void CheckCharging( IChargerData data )
@@ -336,7 +336,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		private void CheckIfChargingByBms( IChargerData data )
 		{
 			if( _bmsPluginOverridesChargeState == false ) return;
-			TrySendMessage( MessageType.RestartChargerAfterMinutes,
+			TrySendMessage( MessageType.Info,
 			                Utils.Format( Strings.BMSPluginDetermensWhenChargeDone,
 			                                 _bmsPluginCurrentBmsState, LastBMSData?.VBat ?? data.VBat,
 			                                 LastBMSData?.ChargeCurrent ?? data.ChargeCurrent ) );
@@ -346,7 +346,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		{
 			_canMeasureCurrent = data.ChargeCurrent >= AIndicatingCharge;
 			_canMeasureCurrentFromBms = LastBMSData != null && LastBMSData.ChargeCurrent >= AIndicatingCharge;
-			TrySendMessage( MessageType.RestartChargerAfterMinutes,
+			TrySendMessage( MessageType.Info,
 			                _canMeasureCurrent
 				                ? Utils.Format( Strings.CanMeasureChargeCurrent, data.ChargeCurrent, AIndicatingCharge )
 				                : _canMeasureCurrentFromBms && LastBMSData != null
@@ -357,7 +357,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		private void CheckIfChargingByVoltage( IChargerData data )
 		{
 			_canMeasureVoltageIncrease = IsValidVoltageIncrease( data );
-			TrySendMessage( MessageType.RestartChargerAfterMinutes,
+			TrySendMessage( MessageType.Info,
 			                _canMeasureVoltageIncrease
 				                ? Utils.Format( Strings.VoltageIncreaseIndicatesCharging, GetVoltageIncrease( data.VBat ),
 				                                   VIncreaseIndicatingCharge )
@@ -392,9 +392,9 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 				Finished( Utils.Format( Strings.BatteryAlreadyFullyCharged, data.ChargeCurrent, data.VBat ), false );
 			}
 			else if( FinishedIfNoChargerDetect ) {
-				// ReChargeLogic waits the minutes-based restart; other subclasses use the
-				// seconds-based wait.
-				var messageType = GetType() == typeof( ReChargeLogic ) ? MessageType.RestartChargerAfterMinutes : MessageType.RestartChargerWaitStartSeconds;
+				// A recharge without charging is reported as a warning, the other charges as an
+				// error.
+				var messageType = GetType() == typeof( ReChargeLogic ) ? MessageType.Warning : MessageType.Error;
 				Finished( Utils.Format( Strings.BatteryVoltageDidntIncrease ), true, messageType );
 			}
 		}

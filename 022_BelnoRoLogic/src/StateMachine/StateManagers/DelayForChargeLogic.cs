@@ -51,7 +51,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
 		private void CreateVoltageDeltaVT()
 		{
-			_iirFilter = new IIRFilter( 0.15, Channel.DataPointRateHz, Channel );
+			_iirFilter = new IIRFilter( 0.15, ((IChargeChannel)Channel).DataPointRateHz, Channel );
 			_chargeDeltaVT = new BelnoRo.Logic.Measurement.DeltaVT( 600000, 10000, _iirFilter, true );
 			_chargeDeltaVT.DeltaUpdated += _chargeDeltaVT_DeltaUpdated;
 		}
@@ -149,7 +149,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		private bool SendTemperatureOk(string str)
 		{
 			if( !TemperatureOk )
-				TrySendMessage(MessageType.TemperatureOk, str);
+				TrySendMessage(MessageType.Info, str);
 			TemperatureOk = true;
 			return true;
 		}
@@ -176,7 +176,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
 		public void StartingCooldown()
 		{
-			TrySendMessage( MessageType.TemperatureOk , Utils.Format( Strings.StartCoolDownDelayOf, Parameters.MeasurementParams.PauseBetweenDischargeAndCharge ) );
+			TrySendMessage( MessageType.Info , Utils.Format( Strings.StartCoolDownDelayOf, Parameters.MeasurementParams.PauseBetweenDischargeAndCharge ) );
 			_state = States.CoolingDown;
 		}
 
@@ -187,7 +187,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
 		public void SkipCooldown()
 		{
-			TrySendMessage( MessageType.TemperatureOk, Strings.NoCoolDownDelay );
+			TrySendMessage( MessageType.Info, Strings.NoCoolDownDelay );
 		}
 
 		public void ResetWaitForPowerDownTimer()

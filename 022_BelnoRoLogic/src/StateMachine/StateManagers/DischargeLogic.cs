@@ -140,7 +140,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
             {
                 LogBoosterVoltage--;
 
-                BatterySlot.LogWarning(Source.Discharge, string.Format("Internal voltages: (booster: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.BoosterVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
+                BatterySlot.LogWarning(Source.StateProcess, string.Format("Internal voltages: (booster: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.BoosterVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
             }
 
             TryUpdateDischargeCurrent(null);
@@ -160,11 +160,11 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
                 if (BatterySlot.Device.BaseDevice.IsConfigurableLoad)
                 {
-                    BatterySlot.LogWarning(Source.Discharge, string.Format("Internal voltages: (dac: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.DacOutputVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
+                    BatterySlot.LogWarning(Source.StateProcess, string.Format("Internal voltages: (dac: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.DacOutputVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
                 }
                 else
                 {
-                    BatterySlot.LogWarning(Source.Discharge, string.Format("Internal voltages: (booster: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.BoosterVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
+                    BatterySlot.LogWarning(Source.StateProcess, string.Format("Internal voltages: (booster: {0:0.000} - inverterHigh: {1:0.000} - inverterLow: {2:0.000})", data.BoosterVoltage, data.HighDischargerVoltage, data.LowDischargerVoltage));
                 }
 
                 // When the last booster log line is written, the communication statistics are
@@ -172,10 +172,10 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
                 // logged.
                 if (LogBoosterVoltage == 0)
                 {
-                    BatterySlot.LogWarning(Source.Discharge, string.Format("Last USB comm status: {0}", Channel.DischargeDevice.LastUsbStatistics));
-                    BatterySlot.LogWarning(Source.Discharge, string.Format("Last inverter comm status: {0}", Channel.DischargeDevice.LastInverterCommStatistics));
+                    BatterySlot.LogWarning(Source.StateProcess, string.Format("Last USB comm status: {0}", Channel.DischargeDevice.LastUsbStatistics));
+                    BatterySlot.LogWarning(Source.StateProcess, string.Format("Last inverter comm status: {0}", Channel.DischargeDevice.LastInverterCommStatistics));
                     var bmsStats = BatterySlot.BMSChannel?.LastBmsCommStatistics;
-                    BatterySlot.LogWarning(Source.Discharge, string.Format("Last BMS comm status: {0}", bmsStats));
+                    BatterySlot.LogWarning(Source.StateProcess, string.Format("Last BMS comm status: {0}", bmsStats));
                 }
             }
 
@@ -220,7 +220,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
         private string GetFailureReason(IDischargerData data)
         {
-            return Strings.DischargingValuesAreNotWithinParameterLimits.Format(data.VBatLoad, data.VBatLoad * data.DischargeCurrent, _absoluteMaxDischargeVoltage, _absoluteMaxPeakPower);
+            return Utils.Format(Strings.DischargingValuesAreNotWithinParameterLimits, data.VBatLoad, data.VBatLoad * data.DischargeCurrent, _absoluteMaxDischargeVoltage, _absoluteMaxPeakPower);
         }
 
 		private void UpdateDone(IDischargerData data)
@@ -290,7 +290,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
                 _currentNotAppliedDebounce--;
                 if (_currentNotAppliedDebounce == 0)
                 {
-                    Logger.Warning(Source.BatterySlot, "Current not applied, _currentApplied not cleared.");
+                    Logger.Warning(Source.StateProcess, "Current not applied, _currentApplied not cleared.");
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 			else if (BatterySlot.BMSDischargeTemperatureAlarm && _overTemperature == null)
 			{
 				TrySendMessage(MessageType.Info, Strings.DischargeProcessPausedDueToTemperature);
-				_overTemperature = new OverTemperatureData(BatterySlotState.Discharging);
+				_overTemperature = new OverTemperatureData(GuiBatteryState.Discharging);
 			}
 
 			// UpdateOverTemperature reads data.DischargeCurrent. The IIdleData overload passes
@@ -392,7 +392,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 	        }
 		    else if (Parameters.BatteryParams.MinimumVoltageEndTest)
 		    {
-			    message = Strings.StopDischargingByLowVoltage.Format(
+			    message = Utils.Format(Strings.StopDischargingByLowVoltage,
 				    data.VBatLoad,
 				    Parameters.BatteryParams.MinimumVoltageEndTest
 					    ? Parameters.BatteryParams.MinimumVoltage
@@ -400,15 +400,15 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		    }
 		    else if (IsMininumSupportedDeviceVoltage(data))
 		    {
-			    message = Strings.MinimumSupportedDeviceVoltage.Format(data.VBatLoad, BatterySlot.Device.DeviceRatings.MinimumVoltage);
+			    message = Utils.Format(Strings.MinimumSupportedDeviceVoltage, data.VBatLoad, BatterySlot.Device.DeviceRatings.MinimumVoltage);
 		    }
 		    else if (BatteryBMSTurnedOff(data))
 		    {
 			    message = Strings.StopDischargingDueToBatteryTurnoff;
 		    }
 
-            Channel.LogDebug(Source.BatterySlot, message);
-		    MessageType messageType = Settings.Current.ShowDischargeEndReasonOnPdf ? MessageType.DischargeAbort : MessageType.Info;
+            Channel.LogDebug(Source.StateProcess, message);
+		    MessageType messageType = Settings.Current.ShowDischargeEndReasonOnPdf ? MessageType.PrintableInfo : MessageType.Info;
 		    TrySendMessage(messageType, message);
 	    }
 
@@ -450,7 +450,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
             {
                 // An exception here is logged and not rethrown, so it does not stop the tick
                 // caller.
-                Channel.Log(Source.BatterySlot, e);
+                Channel.Log(Source.StateProcess, e);
             }
         }
         #endregion
@@ -531,7 +531,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         /// </summary>
         public override string GetAbsoluteLimitsMessage()
         {
-            return Strings.SettingAbsoluteDischargeLimits.Format(_absoluteMaxDischargeVoltage, _absoluteMaxPeakPower);
+            return Utils.Format(Strings.SettingAbsoluteDischargeLimits, _absoluteMaxDischargeVoltage, _absoluteMaxPeakPower);
         }
         #endregion
 

@@ -114,13 +114,13 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
       if (BmsPluginOverrideChargeFailed)
       {
-        TrySendMessage(MessageType.ErrorWarning,
+        TrySendMessage(MessageType.Warning,
           "No charging was detected according to the BMS (End statistics: " + 
           $"Voltage: {LastBMSData?.VBat ?? data.VBat:0.00} [V] - Current: {LastBMSData?.ChargeCurrent ?? data.ChargeCurrent:0.00} [A] - State: {BmsPluginCurrentState})");
       }
       else
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           "The BMS indicates that charging has finished (End statistics: " +
           $"Voltage: {LastBMSData?.VBat ?? data.VBat:0.00} [V] - Current: {LastBMSData?.ChargeCurrent ?? data.ChargeCurrent:0.00} [A] - State: {BmsPluginCurrentState})");
       }
@@ -148,7 +148,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
       {
         // The step duration is extended to cover the trickle period.
         SetStepDuration((int)_trickleAfterVMax.TrickleTime);
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeDeltaVTDroppedBelowThreshold,
             GetDeltaVT().ToString("F6"),
             DeltaVTSecondenIndicatesCharging,
@@ -158,7 +158,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
       else if (IsDeltaVTStable() && DeltaVTSecondenIndicatesCharging < GetDeltaVT()
                && _trickleAfterVMax.Reset())
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeDeltaVTRaisedAboveThreshold,
             GetDeltaVT(),
             DeltaVTSecondenIndicatesCharging));
@@ -169,7 +169,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         if (_sendFinishedByVoltage)
           return true;
 
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.TrickleChargeAfterDeltaVTThresholdReached,
             data.VBat,
             data.ChargeCurrent));
@@ -194,14 +194,14 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
           && _trickleAfterIMin.Start())
       {
         SetStepDuration((int)_trickleAfterIMin.TrickleTime);
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeCurrentDroppedBelowMinimumChargeParameters,
             data.ChargeCurrent, Parameters.BatteryParams.MinimumChargeCurrent, Parameters.BatteryParams.TrickleChargeDurationAfterMinChargeCurrent));
       }
       else if (Parameters.BatteryParams.MinimumChargeCurrent < data.ChargeCurrent
                && _trickleAfterIMin.Reset())
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Strings.ChargeCurrentRaisedAboveMinimumChargeCurrentParameter);
       }
       else if (_trickleAfterIMin.HasFinished())
@@ -209,7 +209,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         if (_sendFinishedByAmperes)
           return true;
 
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.TrickleChargeAfterMinimumChargeCurrentReached,
             data.VBat,
             data.ChargeCurrent));
@@ -234,14 +234,14 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
           && _trickleAfterBmsIMin.Start())
       {
         SetStepDuration((int)_trickleAfterBmsIMin.TrickleTime);
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.ChargeCurrentDroppedBelowMinimumBmsChargeParameters,
             LastBMSData.ChargeCurrent, Parameters.BatteryParams.MinimumChargeCurrent, Parameters.BatteryParams.TrickleChargeDurationAfterMinChargeCurrent));
       }
       else if (Parameters.BatteryParams.MinimumChargeCurrent < LastBMSData.ChargeCurrent
                && _trickleAfterBmsIMin.Reset())
       {
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Strings.ChargeCurrentRaisedAboveMinimumBmsChargeCurrentParameter);
       }
       else if (_trickleAfterBmsIMin.HasFinished())
@@ -249,7 +249,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         if (_sendFinishedByBmsAmperes)
           return true;
 
-        TrySendMessage(MessageType.Information,
+        TrySendMessage(MessageType.Info,
           Utils.Format(Strings.TrickleChargeAfterMinimumBmsChargeCurrentReached,
             data.VBat,
             LastBMSData.ChargeCurrent));
@@ -270,7 +270,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
       if (_sendFinishedByAh)
         return true;
 
-      TrySendMessage(MessageType.Information,
+      TrySendMessage(MessageType.Info,
         Utils.Format(Strings.ReChargeCapacityReached, data.Capacity_Ah, _chargeToCapacity));
       _sendFinishedByAh = true;
       return true;

@@ -1,6 +1,5 @@
 using System;
 using BelnoRo.Logic;
-using BelnoRo.Logic.Logic;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Data;

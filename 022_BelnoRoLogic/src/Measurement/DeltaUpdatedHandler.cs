@@ -1,0 +1,4 @@
+namespace BelnoRo.Logic.Measurement
+{
+    public delegate void DeltaUpdatedHandler(object sender, DeltaUpdatedEventArgs args);
+}

@@ -1,0 +1,7 @@
+namespace BelnoRo.Logic
+{
+    public enum ReleaseType
+    {
+        Stable
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.NetworkInformation;
+
+namespace BelnoRo.Logic
+{
+    public static class WebHelpers
+    {
+        public static bool HasInternetConnection => NetworkInterface.GetIsNetworkAvailable();
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using BelnoRo.BMS.FirmwareUpdateLibrary;
+using BelnoRo.Core;
+using BelnoRo.Core.Logic;
+using BelnoRo.Core.Measurements;
+using BelnoRo.Core.Plugins;
+
+namespace BelnoRo.Logic.StateMachine.BlockingActions
+{
+    /// <summary>
+    /// Updates the firmware of the battery's BMS (through a BMS plug-in that can update) or of the
+    /// cable adapter (through the BMS firmware update library on the slot's BMS channel). The
+    /// argument is the firmware file to write, a battery profile whose plug-in updates the BMS, or
+    /// nothing (or the device itself) for the newest firmware found for the device.
+    /// </summary>
+    public class FirmwareUpdateAction : BlockingAction
+    {
+        private readonly BootloadDevice _device;
+        private IProgressMonitor _progress;
+
+        public FirmwareUpdateAction(BootloadDevice device)
+        {
+            _device = device;
+        }
+
+        public override string Name => "Firmware update " + _device;
+
+        public override bool CloseGuiWhenFinished => true;
+
+        public override LogicState LogicState => LogicState.Busy;
+
+        public override object[] GetAvailableStartArguments()
+        {
+            return _device == BootloadDevice.Cable
+                ? Bootloader.AllAvailableFirmwareFiles.Cast<object>().ToArray()
+                : BatteryDB.GetAllProfilesSupporting<IFirmwareUpdate>();
+        }
+
+        public override string GetStartArgumentsTypeName() => _device == BootloadDevice.Cable ? "Firmware file" : base.GetStartArgumentsTypeName();
+
+        protected override bool TryStart(object[] arguments)
+        {
+            var file = arguments.OfType<string>().FirstOrDefault();
+            _progress = Slot.CreateProgressMonitor(Name);
+
+            if (_device == BootloadDevice.Cable)
+            {
+                var bootloader = new Bootloader(true);
+                return file == null
+                    ? bootloader.Update(Slot.BMSChannel, _progress, Updated)
+                    : bootloader.Update(Slot.BMSChannel, file, _progress, Updated);
+            }
+
+            if (!TryGetPlugin(arguments, out IFirmwareUpdate plugin) && !TryGetPlugin(new object[] { (Slot as BatterySlot)?.BMSPlugin }, out plugin))
+                return false;
+            return file == null
+                ? plugin.Update(_device, _progress, Updated)
+                : plugin.Update(_device, file, _progress, Updated);
+        }
+
+        private void Updated(BMSPrepeareResult result, ResultInformation information)
+        {
+            _progress?.Done();
+            Finish(information?.Type ?? (result == BMSPrepeareResult.Success ? MessageType.Info : MessageType.Error),
+                information?.Message ?? "Firmware update: " + result);
+        }
+    }
+}
