@@ -204,14 +204,14 @@ namespace BelnoRo.Measurements.ConstantCurrentMeasurement
             // the description but are not enforced.
             if ((_mySettings.EndVoltage > 0.1) && (measuredData.VBatLoad <= _mySettings.EndVoltage))
             {
-                return MeasurementAction.BatteriesFullyDischarged;
+                return MeasurementAction.EndOfMeasurement;
             }
 
-            // Both end conditions report BatteriesFullyDischarged, so the caller cannot tell a
+            // Both end conditions report EndOfMeasurement, so the caller cannot tell a
             // timeout from reaching the voltage.
             if (_mySettings.Duration.TotalMilliseconds <= msRunTime)
             {
-                return MeasurementAction.BatteriesFullyDischarged;
+                return MeasurementAction.EndOfMeasurement;
             }
 
 
