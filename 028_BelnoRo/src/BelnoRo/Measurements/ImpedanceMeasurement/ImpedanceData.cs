@@ -16,7 +16,7 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement
             // maximum. The key embeds the maximum, so results made under different limits land
             // under different keys.
             results[Utils.Format(Resource.Impedance, Settings.MaximumImpedance)] =
-                new ValidatableValue(BelnoRo.Core.Data.Dynamics.DynamicDataTypes.Voltage, Impedance.ToString("0.000"),
+                new ValidatableValue(BelnoRo.Core.Data.Dynamics.DynamicDataTypes.Resistance, Impedance.ToString("0.000"),
                                      Impedance <= Settings.MaximumImpedance, Impedance, 0, Settings.MaximumImpedance);
         }
     }

@@ -143,15 +143,15 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement
         /// </summary>
         public MeasurementAction GetMeasurementAction(double msRunTime, IDischargerData measuredData)
         {
-            if (measuredData == null) return MeasurementAction.FetchData;
+            if (measuredData == null) return MeasurementAction.ContinueMeasurement;
             // Keep fetching until the full Duration has elapsed, so the low-load half also runs
             // before the result is taken.
             if (_mySettings.Duration * 1000 > msRunTime)
-                return MeasurementAction.FetchData;
+                return MeasurementAction.ContinueMeasurement;
             if (DataStoreCallBack == null)
-                return MeasurementAction.Finished;
+                return MeasurementAction.EndOfMeasurement;
             if (double.IsNaN(_impedance))
-                return MeasurementAction.Finished;
+                return MeasurementAction.EndOfMeasurement;
             var pluginData= new ImpedanceData
             {
                 Impedance = _impedance,
@@ -162,7 +162,7 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement
             DataStoreCallBack(SettingsGUID, pluginData.Serialize());
             // Ensure that the data is stored only once
             DataStoreCallBack = null;
-            return MeasurementAction.Finished;
+            return MeasurementAction.EndOfMeasurement;
         }
 
         #endregion
@@ -195,7 +195,7 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement
             var data = ObjectPool.New<MeasurementData>();
             data.PluginGuid = this.SettingsGUID;
             data.PluginData = pluginData.Serialize();
-            result = this.GetResultData(data.PluginData, ReadMode.MinimumAndMaximum).Values.ToArray();
+            result = this.GetResultData(data.PluginData, ReadMode.None).Values.ToArray();
             return data;
         }
 

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BelnoRo.Core;
+using BelnoRo.Core.Data;
+using BelnoRo.Core.Devices;
+using BelnoRo.Core.GUI.Extensions;
+using BelnoRo.Core.Logic;
+using BelnoRo.Core.Plugins;
+using BelnoRo.Logic;
+using BelnoRo.Logic.Data;
+using BelnoRo.Logic.Measurement;
+using BelnoRo.Logic.StateMachine.StateManagers;
+using BelnoRo.Measurements.ImpedanceMeasurement;
+using Xunit;
+
+namespace BelnoRo.Tests.Impedance
+{
+    /// <summary>
+    /// The default impedance step (10 s, 5 A, at most 0.35 Ohm) run by the step queue on a played
+    /// 12.5 V battery sampled every second; the slot stores its result in a result store of its own.
+    /// </summary>
+    public class ImpedanceTests
+    {
+        [Theory]
+        [InlineData(0.02, true)]
+        [InlineData(0.5, false)]
+        public void TheStepDrawsFullThenHalfCurrentAndStoresTheImpedanceAtItsEnd(double resistance, bool valid)
+        {
+            var slot = new BatterySlot();
+            var database = new AnalysisDatabase(System.IO.Path.GetTempFileName(), false, true, slot);
+            slot.AnalysisResults = (AnalysisResults)typeof(AnalysisResults).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(AnalysisDatabase) }, null).Invoke(new object[] { database });
+            var measurement = new MeasurementParameters("Impedance");
+            measurement.DischargePluginProfile.Add(new DischargePluginPoint { PluginGuid = new ImpedanceMeasurement().SettingsGUID, PluginSettings = new ImpedanceSettings().Serialize() });
+            var queue = new DischargeStepQueue(slot, new AnalysisParameters { Measurement = measurement });
+            queue.Started();
+
+            var drawn = new List<double>();
+            var current = 0.0;
+            for (var t = 0; !queue.Finished && t < 100; t++)
+            {
+                queue.Tick(t == 0 ? 0 : 1000);
+                var data = ObjectPool.New<DischargerData>();
+                data.VBatLoad = 12.5 - current * resistance;
+                data.DischargeCurrent = current;
+                current = queue.GetNewDischargeCurrent(data, out _);
+                if (!queue.Finished)
+                    drawn.Add(current);
+            }
+
+            Assert.Equal(new[] { 5, 5, 5, 5, 5, 2.5, 2.5, 2.5, 2.5, 2.5 }, drawn);
+            var stored = slot.AnalysisResults.GetMeasurementData().Single();
+            var impedance = new ImpedanceMeasurement().GetResultData(stored.PluginData, ReadMode.None).Values.Single();
+            Assert.Equal(resistance, impedance.RawValue, 9);
+            Assert.Equal(valid, impedance.Valid);
+        }
+
+        [Fact]
+        public void TheInvalidDataOfARunWithoutResultIsAnInfiniteImpedanceThatFails()
+        {
+            var plugin = new ImpedanceMeasurement();
+
+            var data = plugin.CreateInvalidData(out var result);
+
+            Assert.Equal(plugin.SettingsGUID, data.PluginGuid);
+            Assert.Equal(double.PositiveInfinity, result.Single().RawValue);
+            Assert.False(result.Single().Valid);
+        }
+
+        [Fact]
+        public void ACurrentAboveTheDevicePeakRatingIsRefused()
+        {
+            var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
+            var battery = new BatteryParameters { MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
+            using (var form = new SettingsForm(new ImpedanceMeasurement(), ratings, battery) { Settings = new ImpedanceSettings { dSetValue = 60 } })
+                Assert.Equal(25, form.Settings.dSetValue);
+        }
+    }
+}
