@@ -141,7 +141,7 @@ namespace BelnoRo.Measurements.ConstantPowerMeasurement
         public MeasurementAction GetMeasurementAction(double msRunTime, IDischargerData measuredData)
         {
             if (measuredData == null)
-                return MeasurementAction.CONTINUE_MEASURE;
+                return MeasurementAction.ContinueMeasurement;
 
             // An end voltage of 0.1 V or less counts as unset, so only the duration ends the step.
             if (_mySettings.EndVoltage > EPS)
@@ -150,7 +150,7 @@ namespace BelnoRo.Measurements.ConstantPowerMeasurement
                 // the end voltage.
                 if (measuredData.VBatLoad <= _mySettings.EndVoltage)
                 {
-                    return MeasurementAction.NEXT_STEP;
+                    return MeasurementAction.EndOfMeasurement;
                 }
             }
 
@@ -158,10 +158,10 @@ namespace BelnoRo.Measurements.ConstantPowerMeasurement
             if (_mySettings.Duration.TotalMilliseconds <= msRunTime)
             {
                 // Duration Expired, go to next step
-                return MeasurementAction.NEXT_STEP;
+                return MeasurementAction.EndOfMeasurement;
             }
 
-            return MeasurementAction.CONTINUE_MEASURE;
+            return MeasurementAction.ContinueMeasurement;
         }
 
         /// <summary>
