@@ -104,7 +104,11 @@ namespace BelnoRo.Measurements.ConstantResistanceMeasurement
 		{
 			// When the unloaded voltage is more than 5 V above the loaded one, the unloaded
 			// voltage sets the current. Otherwise the loaded voltage does. With 12 V and the
-			// default 3 Ω the step asks for 4 A.
+			// default 3 Ω the step asks for 4 A. Before any reading it starts at 5 A.
+			if (measuredData == null)
+			{
+				return (5.0);
+			}
 			if (measuredData.VBatUnLoad - measuredData.VBatLoad > 5.0)
 			{
 				return (measuredData.VBatUnLoad / _mySettings.dSetValue);
@@ -137,7 +141,7 @@ namespace BelnoRo.Measurements.ConstantResistanceMeasurement
 			// Without a reading the step keeps running.
 			if (measuredData == null)
 			{
-				return (MeasurementAction.Continue);
+				return (MeasurementAction.ContinueMeasurement);
 			}
 
 			// The end voltage only ends the step when it is above 0.1 V. The default of 0 leaves
@@ -145,14 +149,14 @@ namespace BelnoRo.Measurements.ConstantResistanceMeasurement
 			if ((_mySettings.EndVoltage > 0.1) &&
 				(measuredData.VBatLoad <= _mySettings.EndVoltage))
 			{
-				return (MeasurementAction.Finish);
+				return (MeasurementAction.EndOfMeasurement);
 			}
 			if (_mySettings.Duration.TotalMilliseconds <= msRunTime)
 			{
-				return (MeasurementAction.Finish);
+				return (MeasurementAction.EndOfMeasurement);
 			}
 
-			return (MeasurementAction.Continue);
+			return (MeasurementAction.ContinueMeasurement);
 		}
 
 		public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent,
