@@ -171,28 +171,29 @@ namespace BelnoRo.Measurements.ConstantVoltageMeasurement
 		{
 			// nothing measured yet
             if (measuredData == null)
-                return MeasurementAction.SAVE_CONTINUE;
+                return MeasurementAction.ContinueMeasurement;
 
             // The countdown only drops while the requested current stays at or below the
             // termination current; the step ends on the call after STOP_TIMEOUT such checks in a
             // row.
             if (_nReqAmps <= _mySettings.TerminationCurrent && dStopCountdown-- == 0)
             {
-                    return MeasurementAction.LOG_END;
+                    return MeasurementAction.EndOfMeasurement;
             }
 
             // An end voltage of 0.1 V or less turns the voltage end condition off.
             if (_mySettings.EndVoltage > 0.1 && measuredData.VBatLoad <= _mySettings.EndVoltage)
-                return MeasurementAction.SAVE_END;
+                return MeasurementAction.EndOfMeasurement;
 
 
 			if (msRunTime > _mySettings.Duration.TotalMilliseconds)
-				return MeasurementAction.SAVE_END;
+				return MeasurementAction.EndOfMeasurement;
 
-            // Any call that gets this far rearms the countdown, so a low current must persist
-            // without a break to end the step.
-            dStopCountdown = STOP_TIMEOUT;
-			return MeasurementAction.SAVE_CONTINUE;
+            // A current above the termination current rearms the countdown, so a low current must
+            // persist without a break to end the step.
+            if (_nReqAmps > _mySettings.TerminationCurrent)
+                dStopCountdown = STOP_TIMEOUT;
+			return MeasurementAction.ContinueMeasurement;
 		}
 
 		public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent, out double maximumCurrent, out double stepDuration)
