@@ -145,12 +145,12 @@ namespace BelnoRo.Measurements.DelayMeasurement
 		{
 			// With no reading available yet, the step waits rather than store empty data.
 			if (measuredData == null)
-				return MeasurementAction.Nothing;
+				return MeasurementAction.ContinueMeasurement;
 
-			// Once Store has been returned, the next call returns SendFinish, so exactly one
-			// reading is stored before the step ends.
+			// Once the duration has been reached, the next call ends the step, so one more reading
+			// comes in before the step ends.
 			if (_sendFinish)
-				return MeasurementAction.SendFinish;
+				return MeasurementAction.EndOfMeasurement;
 
 			// ends when timer ticks
 			if (_mySettings.Duration.TotalMilliseconds <= msRunTime)
@@ -158,9 +158,9 @@ namespace BelnoRo.Measurements.DelayMeasurement
 				// _sendFinish is never cleared, so a reused instance would finish at once on the
 				// next run.
 				_sendFinish = true;
-				return MeasurementAction.Store;
+				return MeasurementAction.ContinueMeasurement;
 			}
-			return MeasurementAction.Nothing;
+			return MeasurementAction.ContinueMeasurement;
 		}
 
 		public void GetAverageCurrent(
