@@ -20,7 +20,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
             // different entries; the value passes only when the measured resistance does not
             // exceed that maximum.
             results[Utils.Format(Resource.Impedance, MaximumImpedance)] = new ValidatableValue(
-                DynamicDataTypes.PowerPercentage,
+                DynamicDataTypes.Resistance,
                 Impedance.ToString("0.000"),
                 Impedance <= MaximumImpedance,
                 Impedance, 0.0, MaximumImpedance);

@@ -194,7 +194,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
 
         public DynamicDataTypes ConfigurationUnitType
         {
-            get { return DynamicDataTypes.PeakLoadPower; }
+            get { return DynamicDataTypes.Power; }
         }
 
         public bool UsesPeakFactor
@@ -433,7 +433,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
 
         public MeasurementAction GetMeasurementAction(double msRunTime, IDischargerData measuredData)
         {
-            return MeasurementAction.Continue;
+            return MeasurementAction.ContinueMeasurement;
         }
 
         public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent, out double maximumCurrent, out double stepDuration)
