@@ -242,8 +242,8 @@ namespace BelnoRo.Measurements.SingleStaticLoad
             if(data.TimeMS - _startTimeStamp > (ulong)Utils.MillisecFromSeconds(20))
             {
                 SaveImpedance(_internalResistance);
-                // The duration constant is cast to MessageType and passed as the log category.
-                LogLineCallback?.Invoke((MessageType)ImpedanceDuration, Utils.Format(Resource.FinishedInternalResistance, _impedancePeakCurrent, _internalResistance, _settings.MaximumImpedance));
+                // The measured resistance is a result, so it is logged for the report.
+                LogLineCallback?.Invoke(MessageType.PrintableInfo, Utils.Format(Resource.FinishedInternalResistance, _impedancePeakCurrent, _internalResistance, _settings.MaximumImpedance));
                 if (++_impedanceIndex < MeasurementTriggerPoints.Length)
                 {
                     _currentState = 0;
@@ -358,7 +358,7 @@ namespace BelnoRo.Measurements.SingleStaticLoad
             // Called on every action poll, so the saved state always follows the live one.
             _variableStore.SetValue(CurrentStateKey, _currentState.ToString());
             _variableStore.SetValue(ImpedanceIndexKey, _impedanceIndex.ToString());
-            return MeasurementAction.None;
+            return MeasurementAction.ContinueMeasurement;
         }
 
         public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent, out double maximumCurrent, out double stepDuration)
