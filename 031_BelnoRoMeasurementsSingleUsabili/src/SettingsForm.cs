@@ -63,9 +63,9 @@ namespace BelnoRo.Measurements.SingleUsabilityLoad
 
         private void numEnginePower_ValueChanged(object sender, EventArgs e)
         {
-            // Peak follows engine power at 1.8 times, e.g. 250 gives 450, clipped to the control's
-            // range.
-            numPeakPower.SetValueClipped(numEnginePower.Value * 1.8m);
+            // Peak follows engine power at the peak factor, e.g. 250 gives 400, clipped to the
+            // control's range.
+            numPeakPower.SetValueClipped(numEnginePower.Value * (decimal)PeakFactor);
         }
     }
 }

@@ -413,7 +413,7 @@ namespace BelnoRo.Measurements.SingleUsabilityLoad
         {
             _lastImpedance = impedance;
 
-            LogLineCallback?.Invoke(MessageType.ImportantMessage, $"Measured internal resistance of: {impedance:0.000}");
+            LogLineCallback?.Invoke(MessageType.PrintableInfo, $"Measured internal resistance of: {impedance:0.000}");
 
             if (DataStoreCallBack == null)
                 return;
@@ -516,7 +516,7 @@ namespace BelnoRo.Measurements.SingleUsabilityLoad
 
         public MeasurementAction GetMeasurementAction(double msRunTime, IDischargerData measuredData)
         {
-            return MeasurementAction.Normal;
+            return MeasurementAction.ContinueMeasurement;
         }
 
         public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent,
