@@ -170,7 +170,7 @@ namespace BelnoRo.Measurements.SingleWarrantyEvaluation
         {
             get
             {
-                return DynamicDataTypes.CurrentDC;
+                return DynamicDataTypes.Current;
             }
         }
 
@@ -237,7 +237,7 @@ namespace BelnoRo.Measurements.SingleWarrantyEvaluation
         {
             // No action is ever requested, so ending the step depends on the remaining run time
             // above.
-            return MeasurementAction.None;
+            return MeasurementAction.ContinueMeasurement;
         }
 
         public void GetAverageCurrent(IBatteryParameters parameters, out double averageCurrent, out double maximumCurrent, out double stepDuration)
