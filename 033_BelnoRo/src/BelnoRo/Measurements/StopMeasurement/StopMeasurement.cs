@@ -166,22 +166,22 @@ namespace BelnoRo.Measurements.StopMeasurement
         {
             // Without data yet, no decision is made.
             if (measuredData == null)
-                return MeasurementAction.Continue;
+                return MeasurementAction.ContinueMeasurement;
 
             // Read cycle count from previous run (restore)
             if (GetCycleCount() >= _mySettings.StopCount)
             {
                 // Send stop command
-                return MeasurementAction.StopBatteryTest;
+                return MeasurementAction.EndDischarge;
             }
 
-            // Post-increment compares the old value, so with StopCount 2 the calls return Repeat,
-            // Repeat, then StopBatteryTest. _loopCount is never reset, not even by ResetSettings.
+            // Post-increment compares the old value, so with StopCount 2 the calls return
+            // EndOfMeasurement twice, then EndDischarge. _loopCount is never reset, not even by ResetSettings.
             if ((_loopCount++) >= _mySettings.StopCount)
-                return MeasurementAction.StopBatteryTest;
+                return MeasurementAction.EndDischarge;
 
             // Next cycle
-            return MeasurementAction.Repeat;
+            return MeasurementAction.EndOfMeasurement;
         }
 
         #region Undocumented past version functions
