@@ -13,6 +13,7 @@ using System.Threading;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices.Channels.BMS;
+using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Measurements;
@@ -31,12 +32,12 @@ namespace BelnoRo.Outputs.PDFGenerator
 
         /// <summary>
         /// The font is embedded with IDENTITY_H encoding, which lets the report show any Unicode
-        /// text; the font file must exist in the application folder or type initialisation fails.
+        /// text; the font file (Debian's fonts-dejavu-core) must exist or type initialisation fails.
         /// </summary>
-        private static readonly BaseFont BaseFont = BaseFont.CreateFont(Path.Combine(Core.Utils.ApplicationPath, "ARIALUNI.TTF"), BaseFont.IDENTITY_H, true);
+        private static readonly BaseFont BaseFont = BaseFont.CreateFont("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", BaseFont.IDENTITY_H, true);
 
         // font values
-        private static readonly Font ErrorFont = new Font(BaseFont, 13.5f, Font.UNDERLINE, BaseColor.RED);
+        private static readonly Font ErrorFont = new Font(BaseFont, 13.5f, Font.UNDERLINE, BaseColor.Red);
         private static readonly Font HeaderFont = new Font(BaseFont, 13.5f, Font.UNDERLINE);
         private static readonly Font NormalFont = new Font(BaseFont, 10f);
         private static readonly Font NormalBoldFont = new Font(BaseFont, 10f, Font.BOLD);
@@ -108,7 +109,7 @@ namespace BelnoRo.Outputs.PDFGenerator
         private static BaseColor ColorBool(bool success)
         {
             // Null means no background colour, so a passed value keeps the default cell colour.
-            if (!success) return BaseColor.RED;
+            if (!success) return BaseColor.Red;
             else return null;
         }
 
@@ -134,7 +135,7 @@ namespace BelnoRo.Outputs.PDFGenerator
 
                 // Setup output file for pdf generator's
                 writer = PdfWriter.GetInstance(document, new FileStream(filepath, FileMode.Create));
-                writer.SetLanguage(System.Windows.Forms.Application.CurrentCulture.Name);
+                writer.ExtraCatalog.Put(PdfName.Lang, new PdfString(System.Windows.Forms.Application.CurrentCulture.Name));
 
                 SetDocumentMetaData(document);
                 SetDocumentHeaderAndFooter(writer);
@@ -173,10 +174,10 @@ namespace BelnoRo.Outputs.PDFGenerator
             }
             finally
             {
-                // PageNumber has already moved on to the next, unwritten page when this runs, so
-                // one is subtracted; with no writer the count is 0, and DoPrint compares this
-                // value against the auto-print page limit.
-                _numberOfPages = (writer?.PageNumber ?? 1) - 1;
+                // Before Close, PageNumber is the last page, which always holds content, so it is
+                // the page count; with no writer the count is 0, and DoPrint compares this value
+                // against the auto-print page limit.
+                _numberOfPages = writer?.PageNumber ?? 0;
                 document.Close();
             }
             // This runs only when generation succeeded; after an exception the measurement list is
@@ -191,7 +192,7 @@ namespace BelnoRo.Outputs.PDFGenerator
             document.AddSubject("Battery Test Report");
             document.AddCreator("vendor.example");
             document.AddAuthor("vendor.example");
-            document.AddLanguage(System.Windows.Forms.Application.CurrentCulture.Name);
+            document.AddHeader("Language", System.Windows.Forms.Application.CurrentCulture.Name);
         }
 
         private void SetDocumentHeaderAndFooter(PdfWriter writer)
@@ -259,7 +260,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 {
                     new TableItem(Resource.repBatResult, Element.ALIGN_LEFT, null), 
                     new TableItem(PrintMeasurementResult(_overallResult.PassedOverall), Element.ALIGN_LEFT, ColorMeasurementResult(_overallResult.PassedOverall))
-                }, BaseColor.BLACK);
+                }, BaseColor.Black);
                 AddTableRow(new[] { "", "" }, NormalFont, table);
             }
         }
@@ -278,7 +279,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 {
                     new TableItem(Resource.repChrgResult, Element.ALIGN_LEFT, null), 
                     new TableItem(PrintMeasurementResult(_overallResult.PassedChargeOutputVoltageTest), Element.ALIGN_LEFT, ColorMeasurementResult(_overallResult.PassedChargeOutputVoltageTest))
-                }, BaseColor.BLACK);
+                }, BaseColor.Black);
             }
             AddTableRow(new[] { "", "" }, NormalFont, table);
         }
@@ -289,7 +290,7 @@ namespace BelnoRo.Outputs.PDFGenerator
             // A tester whose identification contains "demo" is highlighted red. A null
             // identification throws here.
             bool isDemoTester = _parameters.TesterIdentification.ToLower().Contains("demo");
-            AddTableRow(new[] { Resource.repTstEquip, Core.Utils.Format("{0} ({1})", _parameters.TesterIdentification, _parameters.SoftwareVersion) }, NormalFont, table, bgColor: isDemoTester ? BaseColor.RED : null);
+            AddTableRow(new[] { Resource.repTstEquip, Core.Utils.Format("{0} ({1})", _parameters.TesterIdentification, _parameters.SoftwareVersion) }, NormalFont, table, bgColor: isDemoTester ? BaseColor.Red : null);
             AddTableRow(new[] { Resource.repTstProfile, _parameters.MeasurementParams.Name + " -- " + Core.Utils.Format(Resource.repTstRepeat + " {0}", _results.AnalysisCount) }, NormalFont, table);
             AddTableRow(new[] { Resource.strTestDate, _results.StartTime.ToString("F") }, NormalFont, table);
             AddTableRow(new[] { "", "" }, NormalFont, table);
@@ -302,7 +303,7 @@ namespace BelnoRo.Outputs.PDFGenerator
             var battImage = Image.GetInstance(_parameters.BatteryParams.ImageByteArray);
             battImage.Alt = "The battery picture";
             battImage.Border = Rectangle.BOX;
-            battImage.BorderColor = BaseColor.BLACK;
+            battImage.BorderColor = BaseColor.Black;
             battImage.BorderWidth = 1f;
             battImage.ScaleToFit(100, 75);
             // 155 points below the top edge; 50.5 keeps the frame inside the 50-point right
@@ -327,7 +328,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 table.SetWidths(relativeColumnWidths);
                 try
                 {
-                    IDictionary<string, ValidatableValue> dictVals = m.Dictify(_logger, _settingsHandler, ReadMode.BATTERY_INFORMATION, dictifyCache);
+                    IDictionary<string, ValidatableValue> dictVals = m.Dictify(_logger, _settingsHandler, ReadMode.BatteryIdentification, dictifyCache);
                     foreach (KeyValuePair<string, ValidatableValue> kvp in dictVals)
                     {
                         AddTableRow(new[] { kvp.Key, kvp.Value.Value }, SmallFont, table, bgColor: ColorBool(kvp.Value.Valid));
@@ -391,7 +392,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(PrintBool(_overallResult.PassedDischargeVoltageTest), Element.ALIGN_LEFT, ColorBool(_overallResult.PassedDischargeVoltageTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
 
@@ -410,7 +411,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(_parameters.BatteryParams.BatteryRatedInEnergy ? PrintBool(_overallResult.PassedEnergyTest) : "", Element.ALIGN_LEFT, ColorBool(!_parameters.BatteryParams.BatteryRatedInEnergy || _overallResult.PassedEnergyTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
 
@@ -429,7 +430,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(!_parameters.BatteryParams.BatteryRatedInEnergy ? PrintBool(_overallResult.PassedCapicityTest) : "", Element.ALIGN_LEFT, ColorBool(_parameters.BatteryParams.BatteryRatedInEnergy || _overallResult.PassedCapicityTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
 
@@ -449,7 +450,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                     new TableItem(PrintBool(_overallResult.PassedImpedanceTest), Element.ALIGN_LEFT, ColorBool(_overallResult.PassedImpedanceTest))
                 };
                 if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
             }
 
             // Minimum battery voltage
@@ -467,7 +468,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(PrintBool(_overallResult.PassedCutOffVoltageTest), Element.ALIGN_LEFT, ColorBool(_overallResult.PassedCutOffVoltageTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
 
@@ -486,7 +487,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(PrintBool(_overallResult.PassedChargeOutputVoltageTest), Element.ALIGN_LEFT, ColorBool(_overallResult.PassedChargeOutputVoltageTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
 
@@ -505,7 +506,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         new TableItem(PrintBool(_overallResult.PassedChargeDurationTest), Element.ALIGN_LEFT, ColorBool(_overallResult.PassedChargeDurationTest))
                     };
                     if (!_parameters.ValidateProfile) tableItems = new[] { tableItems[0], tableItems[1], tableItems[2], tableItems[5] };
-                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.BLACK);
+                    AddTableRowItems(table, SmallFont, tableItems, BaseColor.Black);
                 }
             }
             document.Add(table);
@@ -539,15 +540,15 @@ namespace BelnoRo.Outputs.PDFGenerator
             {
                 try
                 {
-                    ReadMode readMode = ReadMode.DEFAULT;
+                    ReadMode readMode = ReadMode.None;
                     if (_parameters.MeasurementParams.Name == @"BMS Readout")
-                        readMode = ReadMode.BMS_MEASUREMENT;
+                        readMode = ReadMode.Complete;
 
                     // Keys are sorted so that every sample lists its values in the same order.
                     IDictionary<string, ValidatableValue> dictVals = data.Dictify(_logger, _settingsHandler, readMode, cache).OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
 
                     // Calculate time string
-                    TimeSpan measurementTime = new TimeSpan(data.TimeMS * TimeSpan.TicksPerMillisecond);
+                    TimeSpan measurementTime = new TimeSpan((long)data.TimeMS * TimeSpan.TicksPerMillisecond);
 
                     // A sample taken before discharge starts belongs to pre-charge. A sample
                     // exactly at a phase boundary matches neither later branch and is logged as
@@ -560,7 +561,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         {
                             if (!first) AddTableHeader(" ", SmallBoldFont, table);
                             if (_results.FinishedPreCharge)
-                                AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StatePreCharging) + " at " + _results.StartedPreCharging, SmallBoldFont, table, BaseColor.LIGHT_GRAY);
+                                AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StatePreCharging) + " at " + _results.StartedPreCharging, SmallBoldFont, table, BaseColor.LightGray);
                         }
                         // Times are shown relative to the start of their own phase and clamped at
                         // zero, so a sample taken just before the recorded start reads 00:00:00.
@@ -573,7 +574,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         if (state != 1)
                         {
                             if (!first) AddTableHeader(" ", SmallBoldFont, table);
-                            AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StateDischarging) + " at " + _results.StartedDischarging, SmallBoldFont, table, BaseColor.LIGHT_GRAY);
+                            AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StateDischarging) + " at " + _results.StartedDischarging, SmallBoldFont, table, BaseColor.LightGray);
                         }
                         measurementTime = measurementTime.Subtract(_results.DischargeStartTime);
                         if (measurementTime < TimeSpan.Zero) measurementTime = TimeSpan.Zero;
@@ -584,7 +585,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         if (state != 2)
                         {
                             if (!first) AddTableHeader(" ", SmallBoldFont, table);
-                            AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StateReCharging) + " at " + _results.StartedReCharging, SmallBoldFont, table, BaseColor.LIGHT_GRAY);
+                            AddTableHeader(Core.Utils.Format(Strings.EnterState, Strings.StateReCharging) + " at " + _results.StartedReCharging, SmallBoldFont, table, BaseColor.LightGray);
                         }
                         measurementTime = measurementTime.Subtract(_results.ReChargeStartTime);
                         if (measurementTime < TimeSpan.Zero) measurementTime = TimeSpan.Zero;
@@ -600,13 +601,13 @@ namespace BelnoRo.Outputs.PDFGenerator
                         // Valid rows alternate: the first key of each sample is grey and the rest
                         // are white, which groups the keys of one sample visually. Any invalid
                         // value is red whatever its position.
-                        var dColor = dictVals[key].Valid ? pre ? BaseColor.LIGHT_GRAY : BaseColor.WHITE : BaseColor.RED;
+                        var dColor = dictVals[key].Valid ? pre ? BaseColor.LightGray : BaseColor.White : BaseColor.Red;
                         AddTableRowItems(table, SmallFont, new[]
                         {
                             new TableItem(new DateTime(0).Add(measurementTime).ToString("HH:mm:ss"), Element.ALIGN_LEFT, dColor),
                             new TableItem(key, Element.ALIGN_LEFT, dColor),
                             new TableItem(dictVals[key].Value, Element.ALIGN_RIGHT, dColor),
-                        }, BaseColor.BLACK);
+                        }, BaseColor.Black);
                         pre = false;
                     }
                     first = false;
@@ -624,7 +625,7 @@ namespace BelnoRo.Outputs.PDFGenerator
 
         private void AddMeasurementLog(Document document)
         {
-            var messages = _results.SlotMessageLog.Where(m => m.Type >= MessageType.Summary).ToArray();
+            var messages = _results.SlotMessageLog.Where(m => m.Type >= MessageType.PrintableInfo).ToArray();
             if (!messages.Any()) return;
 
             document.Add(new Paragraph(Resource.strLogMessages, HeaderFont));
@@ -642,10 +643,10 @@ namespace BelnoRo.Outputs.PDFGenerator
                 BaseColor color = null;
                 var font = SmallFont;
                 if (item.Type == MessageType.Warning)
-                    color = BaseColor.ORANGE;
+                    color = BaseColor.Orange;
                 else if (item.Type == MessageType.Error)
-                    color = BaseColor.RED;
-                else if (item.Type == MessageType.Summary)
+                    color = BaseColor.Red;
+                else if (item.Type == MessageType.PrintableInfo)
                     font = SmallBoldFont;
                 AddTableRowItems(table, font, new[]
                 {
@@ -653,7 +654,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                     new TableItem(item.DateTime.ToString(CultureInfo.CurrentUICulture), Element.ALIGN_LEFT, color),
                     new TableItem(item.State, Element.ALIGN_LEFT, color),
                     new TableItem(item.Message, Element.ALIGN_LEFT, color)
-                }, BaseColor.BLACK);
+                }, BaseColor.Black);
             }
             document.Add(table);
         }
@@ -785,7 +786,7 @@ namespace BelnoRo.Outputs.PDFGenerator
             {
                 var array = item.ReportColumns.Select(t => new TableItem(t, number.IsMatch(t) ? Element.ALIGN_RIGHT : Element.ALIGN_LEFT)).ToArray();
                 AddTableRowItems(table, ExtraSmallFont, array,
-                    BaseColor.LIGHT_GRAY, item.Index == 1);
+                    BaseColor.LightGray, item.Index == 1);
             }
 
             if (!items.Any())
@@ -793,7 +794,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 // With no events, a single row marks the table as empty in its third column, so
                 // this assumes there are at least three headers.
                 AddTableRowItems(table, ExtraSmallFont, headers.Select((v, i) => new TableItem(i == 2 ? "-- EMPTY --" : "", Element.ALIGN_LEFT)).ToArray(),
-                    BaseColor.LIGHT_GRAY, true);
+                    BaseColor.LightGray, true);
             }
 
             document.Add(table);
@@ -815,7 +816,7 @@ namespace BelnoRo.Outputs.PDFGenerator
         {
             if (document == null || img == null)
             {
-                _logger.LogWarning(Source.REPORT, document == null ? "PDF document is null" : "PDF image to place is null");
+                _logger.LogWarning(Source.OutputPlugin, document == null ? "PDF document is null" : "PDF image to place is null");
                 // AddGraphToPDF throws so that callers can show their error paragraph in place of
                 // the image.
                 throw new Exception("no image found");
@@ -827,7 +828,7 @@ namespace BelnoRo.Outputs.PDFGenerator
         {
             if (bm == null)
             {
-                _logger.LogWarning(Source.REPORT, "PDF source conversion image is null");
+                _logger.LogWarning(Source.OutputPlugin, "PDF source conversion image is null");
                 return null;
             }
             MemoryStream stream = new MemoryStream();
@@ -879,7 +880,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 cell.Border = table.DefaultCell.Border;
                 if (isFirst)
                 {
-                    cell.BorderColorTop = BaseColor.BLACK;
+                    cell.BorderColorTop = BaseColor.Black;
                     cell.BorderWidth = table.DefaultCell.BorderWidth;
                 }
                 table.AddCell(cell);
@@ -900,12 +901,12 @@ namespace BelnoRo.Outputs.PDFGenerator
 
         private void Log(Exception exception, string message)
         {
-            _logger.Log(Source.REPORT, exception, message);
+            _logger.Log(Source.OutputPlugin, exception, message);
         }
 
         private void LogError(string format, params object[] args)
         {
-            _logger.LogError(Source.REPORT, format, args);
+            _logger.LogError(Source.OutputPlugin, format, args);
         }
 
         #endregion
@@ -1007,8 +1008,10 @@ namespace BelnoRo.Outputs.PDFGenerator
                 // it is deleted.
                 assignedProcess?.WaitForExit(MAXIMUM_WAIT_TIME_ADOBE);
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                // No reader installed: the start fails and is reported in the log.
+                Log(exception, "Couldn't print PDF report");
             }
             finally
             {
@@ -1034,8 +1037,8 @@ namespace BelnoRo.Outputs.PDFGenerator
 
         public bool Print(IWin32Window owner, ILogger logger, IAnalysisParameters parameters, IResultData resultData, bool automatic, ISettingsHandler settings)
         {
-            // Printing runs on its own thread, so this always returns true; failures are swallowed
-            // inside DoPrint.
+            // Printing runs on its own thread, so this always returns true; failures are logged
+            // inside DoPrint and go no further.
             Core.Utils.StartGlobalThread(() => DoPrint(logger, parameters, resultData, automatic, settings), "PDF Report generator for: " + resultData.Name);
             return true;
         }

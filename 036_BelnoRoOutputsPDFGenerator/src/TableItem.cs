@@ -8,9 +8,9 @@ namespace BelnoRo.Outputs.PDFGenerator
     internal struct TableItem
     {
         /// <summary>
-        /// A null bgColor leaves BackColor unset.
+        /// A null bgColor leaves BackColor unset; a label with no alignment is left-aligned.
         /// </summary>
-        public TableItem(string name, int alignment, BaseColor bgColor = null)
+        public TableItem(string name, int alignment = Element.ALIGN_LEFT, BaseColor bgColor = null)
         {
             ItemName = name;
             Alignment = alignment;

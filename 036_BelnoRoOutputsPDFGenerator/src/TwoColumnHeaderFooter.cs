@@ -190,12 +190,12 @@ namespace BelnoRo.Outputs.PDFGenerator
 
 		public override void OnStartPage(PdfWriter writer, Document document)
 		{
-			writer.DirectContent.SetRGBColorFill(0, 0, 0);
+			writer.DirectContent.SetRgbColorFill(0, 0, 0);
 
 			// Drawn before base content so that the background sits beneath everything else on the
 			// page.
 			if (HeaderImage != null)
-				writer.DirectContent.AddImage(HeaderImage);
+				writer.DirectContentUnder.AddImage(HeaderImage);
 
 			base.OnStartPage(writer, document);
 		}
@@ -208,7 +208,7 @@ namespace BelnoRo.Outputs.PDFGenerator
 
 			var pageSize = document.PageSize;
 
-			writer.DirectContent.SetRGBColorFill(0, 68, 123);
+			writer.DirectContent.SetRgbColorFill(0, 68, 123);
 
 			// show left footer page text
 			var pageText = "Page " + writer.PageNumber + " of ";
@@ -240,7 +240,7 @@ namespace BelnoRo.Outputs.PDFGenerator
 
 
 			// change the background for all other pages
-			writer.DirectContent.SetRGBColorFill(0, 0, 0);
+			writer.DirectContent.SetRgbColorFill(0, 0, 0);
 
 			try
 			{
