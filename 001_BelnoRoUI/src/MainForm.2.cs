@@ -1,20 +1,14 @@
 using BelnoRo.Core;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Logic;
-using BelnoRo.Logic.Formatting;
 using BelnoRo.Logic.Measurement.Results;
-using BelnoRo.Logic.Measurement.Results.Analysis;
-using BelnoRo.Logic.ProcedureOptions;
-using BelnoRo.Logic.Upgrade;
 using BelnoRo.UI.Measurements;
-using BelnoRo.UI.Upgrade;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Windows;
-using BelnoRo.Logic.Action;
 using BelnoRo.Text;
 
 namespace BelnoRo.UI
@@ -53,11 +47,11 @@ namespace BelnoRo.UI
                 // otherwise.
                 if (ui.BatterySlot != null)
                 {
-                    ui.BatterySlot.Log(Source.UI, exception);
+                    ui.BatterySlot.Log(Source.GUI, exception);
                 }
                 else
                 {
-                    Logger.Log(Source.UI, exception);
+                    Logger.Log(Source.GUI, exception);
                 }
 
                 // ShowMessageWindow posts to the GUI thread, so the error box appears after this
@@ -109,15 +103,15 @@ namespace BelnoRo.UI
             {
                 if (ui.BatterySlot != null)
                 {
-                    ui.BatterySlot.Log(Source.UI, exception);
+                    ui.BatterySlot.Log(Source.GUI, exception);
                 }
                 else
                 {
-                    Logger.Log(Source.UI, exception);
+                    Logger.Log(Source.GUI, exception);
                 }
 
                 // The caption has no placeholders, so Format only passes the text through.
-                ShowMessageWindow(exception.Message, "Failed to start BMS event log reader".Format(), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
+                ShowMessageWindow(exception.Message, Core.Utils.Format("Failed to start BMS event log reader"), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
             }
 
         }
@@ -149,16 +143,16 @@ namespace BelnoRo.UI
             {
                 if (slot != null)
                 {
-                    slot.Log(Source.UI, exception);
+                    slot.Log(Source.GUI, exception);
                 }
                 else
                 {
-                    Logger.Log(Source.UI, exception);
+                    Logger.Log(Source.GUI, exception);
                 }
 
                 // The action is dereferenced here, so a null action would throw inside this catch
                 // block.
-                ShowMessageWindow(exception.Message, "Failed to start blocking action: {0}".Format(action.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
+                ShowMessageWindow(exception.Message, Core.Utils.Format("Failed to start blocking action: {0}", action.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
             }
         }
         #endregion
@@ -191,16 +185,16 @@ namespace BelnoRo.UI
             {
                 if (slot != null)
                 {
-                    slot.Log(Source.UI, exception);
+                    slot.Log(Source.GUI, exception);
                 }
                 else
                 {
-                    Logger.Log(Source.UI, exception);
+                    Logger.Log(Source.GUI, exception);
                 }
 
                 // The slot is dereferenced here, so a null slot would throw inside this catch
                 // block even though the branch above allows for it.
-                ShowMessageWindow(exception.Message, "Failed to open the debug support window for the given batteryslot: {0}".Format(slot.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
+                ShowMessageWindow(exception.Message, Core.Utils.Format("Failed to open the debug support window for the given batteryslot: {0}", slot.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Error, null);
             }
         }
 
@@ -225,7 +219,7 @@ namespace BelnoRo.UI
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.Measurement, ex, "failed to full reset the measurement channel");
+                Logger.Log(Source.MeasurementData, ex, "failed to full reset the measurement channel");
                 // The box is owned by ParentForm, not by this form.
                 MessageBox.Show(ParentForm, ex.Message, ex.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -324,13 +318,6 @@ namespace BelnoRo.UI
             }
         }
 
-        /// <summary>
-        /// Win32 system-menu constants. The separator flag and WM_SYSCOMMAND must match the values
-        /// the native API expects.
-        /// </summary>
-        private const int MF_SEPERATOR = 0x00000800;
-        private const int WM_SYSCOMMAND = 0x0112;
-
         protected override void OnHandleCreated(EventArgs e)
         {
             // The window handle exists only from this point on, which is why the system menu is
@@ -342,7 +329,7 @@ namespace BelnoRo.UI
 
             SafeNativeMethods.AppendMenu(systemMenuHandle, MF_SEPERATOR, IntPtr.Zero, String.Empty);
             // The command id 3 must match the WParam check in HandleSystemMenu.
-            SafeNativeMethods.AppendMenu(systemMenuHandle, (int)Enum.MenuFlags.String, new IntPtr(3), "&Enable Debug Support");
+            SafeNativeMethods.AppendMenu(systemMenuHandle, MF_STRING, new IntPtr(3), "&Enable Debug Support");
         }
 
         /// <summary>

@@ -10,23 +10,17 @@ using System.Threading;
 using System.Windows.Forms;
 using BelnoRo.CableUnlocker;
 using BelnoRo.Core;
-using BelnoRo.Core.ApplicationManagement;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices;
-using BelnoRo.Core.Extensions;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.GUI.Forms;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
-using BelnoRo.Core.Logic.Devices;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Windows;
 using BelnoRo.Logic;
-using BelnoRo.Logic.Analyser;
 using BelnoRo.Logic.Devices;
 using BelnoRo.Logic.Measurement.Results;
 using BelnoRo.Logic.Preferences;
-using BelnoRo.Logic.Profiles;
 using BelnoRo.Logic.Services;
 using BelnoRo.Logic.Services.CloudStorage;
 using BelnoRo.Logic.Services.ProfileStorage;
@@ -36,7 +30,6 @@ using BelnoRo.UI.Measurements;
 using BelnoRo.UI.Preferences;
 using BelnoRo.UI.Profiles;
 using BelnoRo.Utils;
-using BelnoRo.Core.Measurements.Battery;
 
 namespace BelnoRo.UI
 {
@@ -335,7 +328,7 @@ namespace BelnoRo.UI
                 if (NetworkDetector.RunningAtHome)
                 {
                     StackTrace trace = new StackTrace();
-                    Logger.Warning(MF_SEPERATOR, string.Format("Visibility of mainform changed from location:{0}{1}", Environment.NewLine, trace));
+                    Logger.Warning(Source.GUI, string.Format("Visibility of mainform changed from location:{0}{1}", Environment.NewLine, trace));
                 }
             }
             catch (Exception ex)
@@ -366,7 +359,7 @@ namespace BelnoRo.UI
                 if (NetworkDetector.RunningAtHome)
                 {
                     StackTrace trace = new StackTrace();
-                    Logger.Warning(MF_SEPERATOR, string.Format("Closing main form from location:{0}{1}", Environment.NewLine, trace));
+                    Logger.Warning(Source.GUI, string.Format("Closing main form from location:{0}{1}", Environment.NewLine, trace));
                 }
             }
             catch (Exception ex)
@@ -903,7 +896,7 @@ namespace BelnoRo.UI
             }
             catch (Exception exp)
             {
-                Logger.Log(Program.GeneralLog, exp);
+                Logger.Log(Source.Global, exp);
             }
 
         }

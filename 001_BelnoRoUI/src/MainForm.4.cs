@@ -2,47 +2,26 @@ namespace BelnoRo.UI
 {
     using BelnoRo.Core;
     using BelnoRo.Core.Devices;
-    using BelnoRo.Core.Exceptions;
-    using BelnoRo.Core.Extensions;
     using BelnoRo.Core.Logging;
     using BelnoRo.Core.Logic;
     using BelnoRo.Core.Windows;
-    using BelnoRo.Core.Windows.Menu;
     using BelnoRo.Logic;
-    using BelnoRo.Logic.BQ40Z50.BQ20Z45;
-    using BelnoRo.Logic.BQ40Z50.BQ20Z45.Parameters;
-    using BelnoRo.Logic.BQ40Z50.Data;
-    using BelnoRo.Logic.BQ40Z50.GuaranteedParameters;
-    using BelnoRo.Logic.BQ40Z50.Parameters;
-    using BelnoRo.Logic.BQ7632x.BQ7632X;
-    using BelnoRo.Logic.BQ7632x.Parameters;
     using BelnoRo.Logic.Data;
-    using BelnoRo.Logic.Data.Parameters.Definitions;
-    using BelnoRo.Logic.DataSender;
     using BelnoRo.Logic.Devices;
-    using BelnoRo.Logic.InfoLogger;
     using BelnoRo.Logic.Measurement;
     using BelnoRo.Logic.Measurement.Results;
     using BelnoRo.Logic.Preferences;
-    using BelnoRo.Logic.Remote;
     using BelnoRo.Logic.Services;
     using BelnoRo.Logic.Services.ProfileStorage;
-    using BelnoRo.Logic.Services.Reader;
-    using BelnoRo.Logic.Utilities;
     using BelnoRo.Text;
-    using BelnoRo.UI.Charges.LiIon;
-    using BelnoRo.UI.Charges.NiMH;
     using BelnoRo.UI.Devices;
     using BelnoRo.UI.Helpers;
     using BelnoRo.UI.Logging;
     using BelnoRo.UI.Measurements;
     using BelnoRo.UI.Measurements.BlockingActionUI;
-    using BelnoRo.UI.Measurements.BmsUpdate;
     using BelnoRo.UI.Plugins;
     using BelnoRo.UI.Preferences;
     using BelnoRo.UI.Profiles;
-    using BelnoRo.UI.Services;
-    using BelnoRo.UI.Services.Reader;
     using System;
     using System.Diagnostics;
     using System.IO;
@@ -220,7 +199,7 @@ namespace BelnoRo.UI
             }
             catch (Exception exc)
             {
-                Logger.Log(Source.UserInterface, exc, @"Show Current profile failed");
+                Logger.Log(Source.GUI, exc, @"Show Current profile failed");
                 MessageBox.Show(this, exc.Message, exc.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -344,7 +323,7 @@ namespace BelnoRo.UI
             }
             catch (Exception exc)
             {
-                Logger.Log(Source.UserInterface, exc, @"Failed to open company logo");
+                Logger.Log(Source.GUI, exc, @"Failed to open company logo");
                 MessageBox.Show(this, exc.Message, exc.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -369,7 +348,7 @@ namespace BelnoRo.UI
                 if (BelnoRo.Core.Windows.NetworkDetector.RunningAtHome)
                 {
                     var stackTrace = new StackTrace();
-                    Logger.Warning(Source.UserInterface, $"Closed main form from location:\r\n{stackTrace}");
+                    Logger.Warning(Source.GUI, $"Closed main form from location:\r\n{stackTrace}");
                 }
             }
             catch (Exception ex)
@@ -403,7 +382,7 @@ namespace BelnoRo.UI
             }
             catch (Exception exc)
             {
-                Logger.Log(Source.ImportExport, exc, @"Profile Update");
+                Logger.Log(Source.Database, exc, @"Profile Update");
                 MessageBox.Show(this, exc.Message, Strings.ProfileUpdate, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

@@ -24,7 +24,6 @@ using BelnoRo.UI.Devices;
 using BelnoRo.UI.Helpers;
 using BelnoRo.UI.Measurements;
 using BelnoRo.UI.Storage;
-using BelnoRo.UI.WaitWindow;
 using DotNetSettings = BelnoRo.Properties.DotNetSettings;
 
 namespace BelnoRo.UI
@@ -107,7 +106,7 @@ namespace BelnoRo.UI
 			// and the list stays collapsed.
 			if (!(user || display))
 			{
-				bool.TryParse(PersistentVariableHandler.GetValue(Utils.GetAssemblyGuid(), "UI_DisplayDevices"), out display);
+				bool.TryParse(PersistentVariableHandler.GetValue(Core.Utils.GetAssemblyGuid(), "UI_DisplayDevices"), out display);
 			}
 			CheckDeviceListToggleButtons(display);
 			UpdateToolStripButtonText(display);
@@ -151,7 +150,7 @@ namespace BelnoRo.UI
 
 		private static void SaveDeviceListShowPreference(bool display)
 		{
-			PersistentVariableHandler.TrySetValue(Utils.GetAssemblyGuid(), "UI_DisplayDevices", display.ToString());
+			PersistentVariableHandler.TrySetValue(Core.Utils.GetAssemblyGuid(), "UI_DisplayDevices", display.ToString());
 		}
 
 		private void listViewDevices_SelectedIndexChanged(object sender, EventArgs e)
@@ -256,7 +255,7 @@ namespace BelnoRo.UI
 			MeasurementSlotListItem measurementSlotListItem = listViewDevices.SelectedItems[0] as MeasurementSlotListItem;
 			// Confirming the end of charging is only offered while the slot is in Cooldown or
 			// Optional.
-			chargeDoneToolStripMenuItem.Enabled = (measurementSlotListItem.CurrentState == GuiBatteryState.Cooldown || measurementSlotListItem.CurrentState == GuiBatteryState.Optional);
+			chargeDoneToolStripMenuItem.Enabled = (measurementSlotListItem.CurrentState == GuiBatteryState.DelayBeforeRecharge || measurementSlotListItem.CurrentState == GuiBatteryState.ReCharging);
 		}
 
 		private void InitializeFileManagement()
@@ -347,7 +346,7 @@ namespace BelnoRo.UI
 				{
 					return false;
 				}
-				tabPage.BatterySlot.Log(Source.UI, ex, "Couldn't create PDF report!");
+				tabPage.BatterySlot.Log(Source.GUI, ex, "Couldn't create PDF report!");
 			}
 			return false;
 		}
@@ -418,14 +417,14 @@ namespace BelnoRo.UI
 					string[] files = wnd.Arguments as string[];
 					// Background thread, so an unfinished load does not keep the process alive at
 					// exit.
-					Utils.StartGlobalThread(delegate
+					Core.Utils.StartGlobalThread(delegate
 					{
 						ThreadedFileOpen(wnd, files);
 					}, "File open thread", isBackground: true, ApartmentState.MTA);
 				}
 				catch (Exception value)
 				{
-					Logger.Log(Source.UI, value);
+					Logger.Log(Source.GUI, value);
 					wnd.Done();
 				}
 			}
@@ -461,7 +460,7 @@ namespace BelnoRo.UI
 				}
 				catch (Exception value)
 				{
-					Logger.Log(Source.UI, value);
+					Logger.Log(Source.GUI, value);
 				}
 				pw.FinishedStep();
 			}
@@ -470,7 +469,7 @@ namespace BelnoRo.UI
 			if (list.Count > 0)
 			{
 				MessageBox.Show(Resources.We_would_like_to_install_updat, Resources.Install_JALMETEC_BIN_Files, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-				AdminApplicationExecuter.Execute(Path.Combine(Utils.ApplicationPath, "BelnoRo.Installer.exe"), list.ToArray());
+				AdminApplicationExecuter.Execute(Path.Combine(Core.Utils.ApplicationPath, "BelnoRo.Installer.exe"), list.ToArray());
 			}
 			// The wait window is closed before the profile summary so the message does not appear
 			// behind it.
@@ -543,7 +542,7 @@ namespace BelnoRo.UI
 					}
 					catch (Exception ex2)
 					{
-						Logger.Log(Source.UI, ex2, "Failed to load existing measurement data", Level.Warning);
+						Logger.Log(Source.GUI, ex2, "Failed to load existing measurement data", Level.Warning);
 						ex = ex2;
 					}
 				}
@@ -554,11 +553,11 @@ namespace BelnoRo.UI
 			}
 			catch (Exception ex3)
 			{
-				Logger.Log(Source.UI, ex3, Utils.Format("Failed to open existing measurement result ({0})", filePath));
+				Logger.Log(Source.GUI, ex3, Core.Utils.Format("Failed to open existing measurement result ({0})", filePath));
 			}
 			// Reached on every path that did not return true, including a wrong extension and
 			// exhausted retries.
-			MessageBox.Show(this, Utils.Format(Strings.InvalidMeasurementFileText, Path.GetFileName(filePath), Settings.Current.AnalysisResultExtension), Strings.InvalidMeasurementFileTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			MessageBox.Show(this, Core.Utils.Format(Strings.InvalidMeasurementFileText, Path.GetFileName(filePath), Settings.Current.AnalysisResultExtension), Strings.InvalidMeasurementFileTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			return false;
 		}
 
@@ -574,7 +573,7 @@ namespace BelnoRo.UI
 			}
 			// Appending the current tick count keeps the tab key distinct, so opening the same
 			// result file twice gives two tabs instead of reusing one.
-			OpenTabPage(batterySlot.AnalysisResults.Name + DateTime.Now.Ticks, batterySlot, Utils.Format("File: {0}", batterySlot.AnalysisResults.Name));
+			OpenTabPage(batterySlot.AnalysisResults.Name + DateTime.Now.Ticks, batterySlot, Core.Utils.Format("File: {0}", batterySlot.AnalysisResults.Name));
 			// The file is added to the recent list only after its tab opened without an exception.
 			_recentMeasurmentFiles.AddFilePath(file);
 			batterySlot.LoadFinished();
@@ -605,7 +604,7 @@ namespace BelnoRo.UI
 					File.Copy(source, text);
 					// Installed profiles are marked read-only, which the next update depends on
 					// DeleteExistingFile undoing.
-					Utils.SetReadOnlyAttribute(text, true);
+					Core.Utils.SetReadOnlyAttribute(text, true);
 				}
 				else
 				{
@@ -626,9 +625,9 @@ namespace BelnoRo.UI
 
 		private static void DeleteExistingFile(string path)
 		{
-			if (Utils.IsReadOnlyFile(path))
+			if (Core.Utils.IsReadOnlyFile(path))
 			{
-				Utils.SetReadOnlyAttribute(path, false);
+				Core.Utils.SetReadOnlyAttribute(path, false);
 			}
 			File.Delete(path);
 		}
@@ -659,7 +658,7 @@ namespace BelnoRo.UI
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(Source.UI, ex, "Failed to start upload");
+				Logger.Log(Source.GUI, ex, "Failed to start upload");
 				MessageBox.Show(this, ex.Message, "Error During Upload", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}

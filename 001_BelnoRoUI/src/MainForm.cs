@@ -16,22 +16,17 @@ using BelnoRo.UI.Profiles;
 using BelnoRo.UI.Devices;
 using BelnoRo.Logic.Data;
 using BelnoRo.Utils;
-using BelnoRo.Utils.Plotting;
 using BelnoRo.Core.Devices;
 using BelnoRo.UI.Measurements.BlockingActionUI;
-using BelnoRo.Core.Unmanaged;
 using BelnoRo.Logic.Preferences;
 using BelnoRo.Logic;
 using BelnoRo.Core.Windows;
-using BelnoRo.Upgrade;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.Logging;
 using BelnoRo.Text;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Measurements;
-using BelnoRo.Logic.Asset;
 using BelnoRo.Logic.Helpers;
-using BelnoRo.UI.Asset;
 
 namespace BelnoRo.UI
 {
@@ -451,15 +446,15 @@ namespace BelnoRo.UI
                 // skip this, so a scan dialog can switch mode without the setting overriding it.
                 switch (Settings.Current.ProfileSelectionType)
                 {
-                    case ProfileSelectionType.Automatically:
+                    case ProfileSelectionType.ByVoltageAndCapacity:
                         // Automatic selection generates the parameters instead of asking for a
                         // stored profile.
                         startAction = StartAction.GenerateParameters;
                         break;
-                    case ProfileSelectionType.Basic:
+                    case ProfileSelectionType.StandardTest:
                         startAction = StartAction.Basic;
                         break;
-                    case ProfileSelectionType.Advanced:
+                    case ProfileSelectionType.BySerialOrBarcode:
                         startAction = StartAction.Advanced;
                         break;
                     default:
@@ -557,13 +552,13 @@ namespace BelnoRo.UI
                         // Runs after ShowDialog returns, when the dialog has closed and its
                         // FormClosed handler (ScanCompleted) has already run. It also runs when
                         // the form was disposed and never shown.
-                        slot.PrepareForAnalysis();
+                        (slot as BatterySlot)?.PrepareForAnalysis();
                     }
                     catch (Exception e)
                     {
                         // Only logged, with no message to the user. A failed start then shows
                         // nothing in the UI.
-                        Logger.Log(Source.UI, e, "StartPauseMeasurement async invoke");
+                        Logger.Log(Source.GUI, e, "StartPauseMeasurement async invoke");
                     }
                 });
             }
@@ -684,11 +679,11 @@ namespace BelnoRo.UI
                 // null-conditional. Without a slot, the general logger is used.
                 if (_startForm?.BatterySlot != null)
                 {
-                    _startForm.BatterySlot.Log(Source.UI, e);
+                    _startForm.BatterySlot.Log(Source.GUI, e);
                 }
                 else
                 {
-                    Logger.Log(Source.UI, e);
+                    Logger.Log(Source.GUI, e);
                 }
 
                 // Always cleared on failure so start requests are not blocked from then on.
@@ -791,12 +786,12 @@ namespace BelnoRo.UI
                 // Logged against the slot when it is known, so the error shows in that slot's log.
                 if (_slotTryingToStart != null)
                 {
-                    _slotTryingToStart.BatterySlot.Log(Source.UI, exp, "Failed to close startForm");
+                    _slotTryingToStart.BatterySlot.Log(Source.GUI, exp, "Failed to close startForm");
                 }
                 else
                 {
                     // No slot is known, so the general logger is used.
-                    Logger.Log(Source.UI, exp, "Failed to close startForm");
+                    Logger.Log(Source.GUI, exp, "Failed to close startForm");
                 }
             }
         }
@@ -852,14 +847,14 @@ namespace BelnoRo.UI
                 // If slot will reset BMS
                 if (MessageBox.Show(Strings.OnStopSlotWillReset,
                     Strings.Confirmation, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error) == DialogResult.Yes)
-                    item.BatterySlot.StopAnalysis(StateExitCode.UserStopped);
+                    item.BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
             }
             else if (!item.BatterySlot.IsBusy || MessageBox.Show(
                 Core.Utils.Format(Strings.StopMeasurementQuestion, item.AnalysisName),
                 Strings.Confirmation,
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button2) == DialogResult.Yes)
-                item.BatterySlot.StopAnalysis(StateExitCode.UserStopped);
+                item.BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
         }
 
         /// <summary>
@@ -995,7 +990,7 @@ namespace BelnoRo.UI
         private void updateConverterFirmwareToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Same update path as the BMS, with only the BootloadDevice target changed.
-            this.updateFirmwareToolStrip_Click(BootloadDevice.Converter);
+            this.updateFirmwareToolStrip_Click(BootloadDevice.Cable);
         }
     }
 }

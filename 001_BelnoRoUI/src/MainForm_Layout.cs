@@ -7,31 +7,20 @@ using System.Linq;
 using System.Windows.Forms;
 using BelnoRo.Core;
 using BelnoRo.Core.Atomics;
-using BelnoRo.Core.Communication.Streams;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.GUI.MessageLogger;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.Windows;
 using BelnoRo.Logic;
-using BelnoRo.Logic.Formatting;
 using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.Measurement.Results;
-using BelnoRo.Logic.Measurement.Results.Analysis;
 using BelnoRo.Logic.Preferences;
 using BelnoRo.Logic.StateMachine;
-using BelnoRo.Logic.Upgrade;
 using BelnoRo.Logic.StateMachine.BlockingActions;
-using BelnoRo.UI.Communication;
 using BelnoRo.UI.Helpers;
 using BelnoRo.UI.Measurements;
-using BelnoRo.UI.Upgrade;
-using BelnoRo.Core.Container;
-using BelnoRo.Logic.Action;
-using BelnoRo.Logic.ProcedureOptions;
 using BelnoRo.UI.Devices;
 using BelnoRo.Text;
-using BelnoRo.UI.Profile;
 
 namespace BelnoRo.UI
 {
@@ -195,7 +184,7 @@ namespace BelnoRo.UI
                     return f;
                 }
 
-                MessageBox.Show(this, Strings.FileNotFound.Format(Path.GetFileName(f)),
+                MessageBox.Show(this, Core.Utils.Format(Strings.FileNotFound, Path.GetFileName(f)),
                     Strings.InvalidMeasurementFileTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                 // Cleanup
@@ -255,7 +244,7 @@ namespace BelnoRo.UI
             if (exception is OutOfMemoryException)
             {
                 // Just in case someone is in a measurement
-                MeasurementSlotManager.StopAllMeasurements(StateExitCode.Failed, null);
+                MeasurementSlotManager.StopAllMeasurements(StateExitCode.OutOfMemory, null);
                 MessageBox.Show(this, Strings.OutOfMemory, exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -273,7 +262,7 @@ namespace BelnoRo.UI
         {
             bool displayDevices;
             // If the value is missing or not a valid bool, displayDevices stays false.
-            bool.TryParse(PersistentVariableHandler.GetValue(Utils.GetAssemblyGuid(), PV_DISPLAY_DEVICES), out displayDevices);
+            bool.TryParse(PersistentVariableHandler.GetValue(Core.Utils.GetAssemblyGuid(), PV_DISPLAY_DEVICES), out displayDevices);
             ShowDeviceList(true, displayDevices);
         }
 
@@ -289,7 +278,7 @@ namespace BelnoRo.UI
             {
                 // For example, a title "Analyser" becomes "Analyser - <version>". The original
                 // title is kept so a second call does not append twice.
-                Text = "{0} - {1}".Format(_originalFormTitle, LogicRelease.CompleteVersion);
+                Text = Core.Utils.Format("{0} - {1}", _originalFormTitle, LogicRelease.CompleteVersion);
                 return;
             }
 

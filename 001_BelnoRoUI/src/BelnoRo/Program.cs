@@ -11,7 +11,6 @@ using BelnoRo.Core;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.Windows;
-using BelnoRo.Core.Windows.WMI;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Preferences;
 using BelnoRo.Logic.Services;
@@ -89,7 +88,7 @@ namespace BelnoRo
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(Source.UI, ex, "Application closed because of exception");
+                    Logger.Log(Source.GUI, ex, "Application closed because of exception");
                     _loggedException = ex;
                     // Devices are reset here only when no restart will follow. When a restart is
                     // coming they are left as they are.
@@ -102,13 +101,13 @@ namespace BelnoRo
 
                 MeasurementSlotManager.ResetDevices();
                 ApplicationRestart.TryUnRegisterApplicationRestart();
-                Logger.Info(Source.UI, "Application closed normally");
+                Logger.Info(Source.GUI, "Application closed normally");
             }
             catch (Exception ex)
             {
                 if (_loggedException != ex)
                 {
-                    Logger.Log(Source.UI, ex, "Main Failed");
+                    Logger.Log(Source.GUI, ex, "Main Failed");
                     _loggedException = ex;
                 }
                 // Waits for any open crash report dialog before the rethrow ends the process.
@@ -181,8 +180,16 @@ namespace BelnoRo
             // old copy stays open.
             if (CommandLineArguments.Contains(LanguageChangedRestartedArgument) || CommandLineArguments.Contains("/CCR"))
             {
-                while (SystemInformationProvider.Processes.Count(p => p.ExecutablePath == Assembly.GetExecutingAssembly().Location) != 1)
-                    Thread.Sleep(100);
+                try
+                {
+                    while (Core.Windows.WMI.SystemInformationProvider.Processes.Count(p => p.ExecutablePath == Assembly.GetExecutingAssembly().Location) != 1)
+                        Thread.Sleep(100);
+                }
+                catch (Exception)
+                {
+                    // Without WMI (Mono) the process list can't be read; the single-instance wait
+                    // below is then the only one.
+                }
 
                 while (!SingleInstance.Start(false))
                     Thread.Sleep(100);
@@ -220,13 +227,13 @@ namespace BelnoRo
         {
             // Skips exceptions that Main has already logged.
             if (_loggedException == args.Exception) return;
-            Logger.Log(Source.UI, args.Exception, "ApplicationThreadException");
+            Logger.Log(Source.GUI, args.Exception, "ApplicationThreadException");
         }
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             if (_loggedException == e.ExceptionObject) return;
-            Logger.Log(Source.UI, (Exception)e.ExceptionObject, "CurrentDomain_UnhandledException");
+            Logger.Log(Source.GUI, (Exception)e.ExceptionObject, "CurrentDomain_UnhandledException");
         }
 
         private static void ApplyLanguageGlobally()
@@ -318,7 +325,7 @@ namespace BelnoRo
         private static void LogApplicationStarted()
         {
             var version = new Version(Application.ProductVersion).ToString(3);
-            Logger.Info(Source.UI, "Application started: v{0}", version);
+            Logger.Info(Source.GUI, "Application started: v{0}", version);
         }
 
         private static void SetVisualUISettings()
@@ -339,7 +346,7 @@ namespace BelnoRo
             // MainForm.OpenFiles.
             IPCCommunication.CreateReceivingIPCPipe(MainForm.OpenFiles);
             Application.Run(MainForm);
-            Logger.Info(Source.Report_Diagnostic, $"Application.Run() returned MainForm statistics: (visible: {MainForm.Visible})");
+            Logger.Info(Source.GUI, $"Application.Run() returned MainForm statistics: (visible: {MainForm.Visible})");
         }
 
         public static void ChangeUserRightsMode(bool admin)
@@ -375,7 +382,7 @@ namespace BelnoRo
                 return;
             if (fileName == null)
             {
-                Logger.Log(Source.Report_Diagnostic, new Exception("Tried to open a file which was file name path as null"));
+                Logger.Log(Source.GUI, new Exception("Tried to open a file which was file name path as null"));
                 return;
             }
 

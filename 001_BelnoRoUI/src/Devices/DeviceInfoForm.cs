@@ -5,7 +5,6 @@ using BelnoRo.Core;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.GUI;
 using BelnoRo.Core.GUI.Extensions;
-using BelnoRo.Core.GUI.UserControls;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Windows;
 using BelnoRo.Logic.Devices;
@@ -210,8 +209,8 @@ namespace BelnoRo.UI.Devices
             string deviceName = _device.License.Name;
             // The designer text is used as the template, so this must run only once. A second pass
             // would format text that was already filled in.
-            this.Text = Utils.Format(this.Text, deviceName);
-            this.txtDescription.Text = Utils.Format(this.txtDescription.Text, deviceName);
+            this.Text = Core.Utils.Format(this.Text, deviceName);
+            this.txtDescription.Text = Core.Utils.Format(this.txtDescription.Text, deviceName);
         }
 
         private void UpdateDeviceVersionInfo()

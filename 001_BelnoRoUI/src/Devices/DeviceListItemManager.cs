@@ -41,7 +41,7 @@ namespace BelnoRo.UI.Devices
       {
         i.Group = DeviceGroup;
         // Assumes the new device has a slot at every old slot ID; a shorter slot list throws here.
-        i.SetBatterySlot(device.BatterySlots[(int) i.BatterySlot.ID], RestoreType.Reconnect);
+        i.SetBatterySlot(device.BatterySlots[(int) i.BatterySlot.ID], RestoreType.Hot);
         i.Restore();
       }
 

@@ -39,7 +39,7 @@ namespace BelnoRo.UI.Devices
             }
 			catch (Exception ex)
             {
-                device.Log(Source.GeneralAppError, ex, "Failed to add the device to the device list");
+                device.Log(Source.Global, ex, "Failed to add the device to the device list");
 				return false;
             }
 
@@ -118,7 +118,7 @@ namespace BelnoRo.UI.Devices
             }
 			catch (Exception ex)
             {
-                device.Log(Source.GeneralAppError, ex, "Failed to remove the device to the device list");
+                device.Log(Source.Global, ex, "Failed to remove the device to the device list");
 				return false;
             }
 

@@ -35,7 +35,7 @@ namespace BelnoRo.UI.Devices
       }
       catch (Exception ex)
       {
-        device.Log(Source.DeviceUI, ex, "Failed to add the device to the menu");
+        device.Log(Source.GUI, ex, "Failed to add the device to the menu");
         return false;
       }
 
@@ -94,7 +94,7 @@ namespace BelnoRo.UI.Devices
       }
       catch (Exception ex)
       {
-        device.Log(Source.DeviceUI, ex, "Failed to remove the device from the menu");
+        device.Log(Source.GUI, ex, "Failed to remove the device from the menu");
         return false;
       }
 

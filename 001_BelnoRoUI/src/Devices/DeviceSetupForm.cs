@@ -97,7 +97,7 @@ namespace BelnoRo.UI.Devices
             }
             catch (Exception e)
             {
-                Logger.Log(Source.UI, e, "DeviceSetupForm->UpdateConnectedDevices");
+                Logger.Log(Source.GUI, e, "DeviceSetupForm->UpdateConnectedDevices");
                 // Logged here, then rethrown so the caller still sees the failure.
                 throw;
             }

@@ -24,11 +24,11 @@ namespace BelnoRo.UI.Devices
 
 		private void SetDeviceLabels(IDevice device, Version newVersion)
 		{
-			Text = Text.Format(device.DeviceInfo.DriverInfo.ProductName);
+			Text = Core.Utils.Format(Text, device.DeviceInfo.DriverInfo.ProductName);
 			device_NameChanged(device);
 			rtlbSerial.Text = device.DeviceInfo.SerialString;
 			rtlbCurrentVersion.Text = device.DeviceVersion.FirmwareString;
-			rtlbNewVersion.Text = "v{0}".Format(newVersion.ToString());
+			rtlbNewVersion.Text = Core.Utils.Format("v{0}", newVersion.ToString());
 		}
 
 		private void device_NameChanged(IDevice device)

@@ -166,7 +166,7 @@ namespace BelnoRo.UI.Helpers
 
                 backupTimeoutTimer.Interval = 2000;
                 backupTimeoutTimer.Start();
-            }, InvokeAction.BeginInvoke);
+            }, InvokeAction.Force);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace BelnoRo.UI.Helpers
         public void StartStep(string status)
         {
             ParentControl.RunOnGuiAsync(() => SetText(status),
-                InvokeAction.BeginInvoke);
+                InvokeAction.Force);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace BelnoRo.UI.Helpers
                 {
                     pbPleaseWait.Value++;
                 }
-            }, InvokeAction.BeginInvoke);
+            }, InvokeAction.Force);
         }
 
         private void SetText(string text)

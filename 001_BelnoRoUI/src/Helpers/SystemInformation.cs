@@ -37,7 +37,7 @@ namespace BelnoRo.UI.Helpers
         {
             if (_informationCallback != null)
             {
-                _collectionThread = Utils.StartGlobalThread(Collect, "Collect System Information", true,
+                _collectionThread = Core.Utils.StartGlobalThread(Collect, "Collect System Information", true,
                     ApartmentState.MTA);
                 return;
             }
@@ -118,7 +118,7 @@ namespace BelnoRo.UI.Helpers
                 // means lone "\n" line breaks stay inside one entry.
                 foreach (string line in rdr.ReadToEnd().Split(new[] {"\r\n"},
                         StringSplitOptions.RemoveEmptyEntries)
-                    .Reverse().Take(1000).ToArray())
+                    .AsEnumerable().Reverse().Take(1000).ToArray())
                 {
                     _stringBuilder.AppendLine(line);
                 }

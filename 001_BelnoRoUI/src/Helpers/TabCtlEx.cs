@@ -220,7 +220,7 @@ namespace BelnoRo.UI.Helpers
 			}
 		}
 
-		private static bool MayCloseTab(TabPage tabPage) => MessageBox.Show(Utils.Format("Are you sure you want to close tab page '{0}'?", tabPage.Text.TrimEnd()), "Close tab page?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes;
+		private static bool MayCloseTab(TabPage tabPage) => MessageBox.Show(Core.Utils.Format("Are you sure you want to close tab page '{0}'?", tabPage.Text.TrimEnd()), "Close tab page?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes;
 
 		private void RemoveTab(TabPage tabPage)
 		{

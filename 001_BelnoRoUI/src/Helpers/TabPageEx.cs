@@ -74,7 +74,7 @@ namespace BelnoRo.UI.Helpers
 		{
 			set
 			{
-				this.CloseButtonState = (value) ? TabCloseState.Normal : TabCloseState.Hidden;
+				this.CloseButtonState = (value) ? TabCloseState.Normal : TabCloseState.DontClose;
 				this.Invalidate();
 			}
 		}
@@ -101,7 +101,7 @@ namespace BelnoRo.UI.Helpers
 			TabCloseState oldState = this.CloseButtonState;
 			// Returns true only when the hover state changed, so the caller repaints only on a
 			// transition.
-			this.CloseButtonState = (this.CloseButtonLocation.Contains(location)) ? TabCloseState.Over : TabCloseState.Normal;
+			this.CloseButtonState = (this.CloseButtonLocation.Contains(location)) ? TabCloseState.MouseOver : TabCloseState.Normal;
 			return (oldState != this.CloseButtonState);
 		}
 

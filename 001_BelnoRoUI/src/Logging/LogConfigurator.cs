@@ -35,7 +35,7 @@ namespace BelnoRo.UI.Logging
             cbAll.Items.AddRange(Enum.GetValues(typeof(Level)).Cast<object>().ToArray());
             cbAll.SelectedIndex = 1;
             // The title from resources is a format string that receives the logger's text.
-            Text = Utils.Format(Text, logger.ToString());
+            Text = Core.Utils.Format(Text, logger.ToString());
 
             foreach (var source in Enum.GetValues(typeof(Source)).Cast<Source>().ToArray())
             {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows.Forms;
+using BelnoRo.Core.Annotations;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.GUI;
 using BelnoRo.Core.GUI.Extensions;

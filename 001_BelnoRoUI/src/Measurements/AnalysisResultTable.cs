@@ -23,7 +23,7 @@ namespace BelnoRo.UI.Measurements {
             : base("Results Analysis", AnalysisTable, dataGridView) { }
 
         public void SetDuration(TimeSpan duration) {
-            SetValue(AnalysisTableRows.TotalDuration, Utils.GetDurationString(duration));
+            SetValue(AnalysisTableRows.TotalDuration, Core.Utils.GetDurationString(duration));
         }
 
         public void SetAnalysis(IAnalysisParameters parameters, IResultData results) {
@@ -34,19 +34,19 @@ namespace BelnoRo.UI.Measurements {
 
             TimeSpan totalDuration = results.TotalDuration;
 
-            SetValue(AnalysisTableRows.TotalDuration, Utils.GetDurationString(totalDuration));
+            SetValue(AnalysisTableRows.TotalDuration, Core.Utils.GetDurationString(totalDuration));
             // Without parameters the configuration and version rows show a dash, and the count is
             // shown against a single repetition, e.g. "3 / 1".
             if (parameters != null) {
                 SetValue(AnalysisTableRows.UsedConfiguration, parameters.MeasurementParams.Name);
                 // Shows completed analyses against the configured repeat count, e.g. "2 / 5".
-                SetValue(AnalysisTableRows.AnalysisCount, Utils.Format("{0} / {1}",
+                SetValue(AnalysisTableRows.AnalysisCount, Core.Utils.Format("{0} / {1}",
                     results.AnalysisCount, parameters.MeasurementParams.TimesRepeatAnalysis));
                 SetValue(AnalysisTableRows.SoftwareVersion, parameters.SoftwareVersion);
                 SetValue(AnalysisTableRows.TesterFirmwareVersion, parameters.TesterFirmwareVersion);
             } else {
                 SetValue(AnalysisTableRows.UsedConfiguration, "-");
-                SetValue(AnalysisTableRows.AnalysisCount, Utils.Format("{0} / 1", results.AnalysisCount));
+                SetValue(AnalysisTableRows.AnalysisCount, Core.Utils.Format("{0} / 1", results.AnalysisCount));
                 SetValue(AnalysisTableRows.SoftwareVersion, "-");
                 SetValue(AnalysisTableRows.TesterFirmwareVersion, "-");
             }

@@ -13,7 +13,6 @@ using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Performance.GUI;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Core.Windows;
-using BelnoRo.Data;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.Measurement;
@@ -103,7 +102,7 @@ namespace BelnoRo.UI.Measurements
             slot.SetImageProvider(this);
             if(restoreType != RestoreType.Measurement)
             {
-                ResultsCleared(new ResetEventArgs(ResetEvent.NewResultFile));
+                ResultsCleared(new ResetEventArgs(ResetEvent.InitialState));
                 PopulateAnalysis();
             }
             //restore previously shown errorsolutions
@@ -219,9 +218,9 @@ namespace BelnoRo.UI.Measurements
             {
                 IDevice device = BatterySlot.Device.BaseDevice;
                 cbChannelA.Items.AddRange(device.Channels.Cast<object>().ToArray());
-                cbChannelA.SelectedItem = AdcChannel.ZrBat;
+                cbChannelA.SelectedItem = AdcChannel.VbatA;
                 cbChannelB.Items.AddRange(device.Channels.Cast<object>().ToArray());
-                cbChannelB.SelectedItem = AdcChannel.DemoChannel;
+                cbChannelB.SelectedItem = AdcChannel.VbatB;
             }
         }
 
@@ -249,7 +248,7 @@ namespace BelnoRo.UI.Measurements
         private void PopulateAnalysis()
         {
             // Make sure the tables are 'empty' to begin with
-            ResultsCleared(new ResetEventArgs(ResetEvent.NewResultFile));
+            ResultsCleared(new ResetEventArgs(ResetEvent.InitialState));
             // update label values.
             UpdateGeneralTablesValues();
             // Add datacolumns
@@ -496,7 +495,7 @@ namespace BelnoRo.UI.Measurements
         {
             try
             {
-                if(reset.Event == ResetEvent.NewResultFile)
+                if(reset.Event == ResetEvent.InitialState)
                 {
                     ResetAnalysisSettings();
                 }
@@ -553,7 +552,7 @@ namespace BelnoRo.UI.Measurements
             _dischargeResults.ResetData();
 
             // How the graph should be reset
-            if(Results.AnalysisCount > 1 && args.Event == ResetEvent.NewDataReceived)
+            if(Results.AnalysisCount > 1 && args.Event == ResetEvent.NextCycle)
             {
                 timeDischargeGraph.SetPreviousCycle();
                 capacityDischargeGraph.SetPreviousCycle();
@@ -1270,21 +1269,21 @@ namespace BelnoRo.UI.Measurements
         {
             switch(type)
             {
-            case DynamicDataTypes.Vdda:
+            case DynamicDataTypes.Voltage:
                 return LocationVoltage;
-            case DynamicDataTypes.Osc0:
+            case DynamicDataTypes.Current:
                 return LocationAmperes;
-            case DynamicDataTypes.Impedance:
+            case DynamicDataTypes.Resistance:
                 return LocationImpedance;
-            case DynamicDataTypes.InverterTemp:
+            case DynamicDataTypes.Temperature:
                 return LocationTemperature;
-            case DynamicDataTypes.DACVoltage:
-            case DynamicDataTypes.SteerCurrent:
+            case DynamicDataTypes.Capacity:
+            case DynamicDataTypes.Energy:
                 return LocationAmperes;
-            case DynamicDataTypes.VloadSet:
+            case DynamicDataTypes.Percentage:
                 return LocationPercentage;
             default:
-                throw new NotSupportedException(Utils.Format("Can't handle DynamicdDataType.{0}", type));
+                throw new NotSupportedException(Core.Utils.Format("Can't handle DynamicdDataType.{0}", type));
             }
         }
 
@@ -1292,17 +1291,17 @@ namespace BelnoRo.UI.Measurements
         {
             switch(type)
             {
-            case DynamicDataTypes.Vdda:
-            case DynamicDataTypes.Osc0:
-            case DynamicDataTypes.Impedance:
-            case DynamicDataTypes.InverterTemp:
-            case DynamicDataTypes.DACVoltage:
-            case DynamicDataTypes.SteerCurrent:
+            case DynamicDataTypes.Voltage:
+            case DynamicDataTypes.Current:
+            case DynamicDataTypes.Resistance:
+            case DynamicDataTypes.Temperature:
+            case DynamicDataTypes.Capacity:
+            case DynamicDataTypes.Energy:
                 return MinimumAllowedYValue;
-            case DynamicDataTypes.VloadSet:
+            case DynamicDataTypes.Percentage:
                 return 0;
             default:
-                throw new NotSupportedException(Utils.Format("Can't handle DynamicdDataType.{0}", type));
+                throw new NotSupportedException(Core.Utils.Format("Can't handle DynamicdDataType.{0}", type));
             }
         }
 
@@ -1313,24 +1312,24 @@ namespace BelnoRo.UI.Measurements
         {
             switch(type)
             {
-            case DynamicDataTypes.Phase:
-            case DynamicDataTypes.Osc0:
+            case DynamicDataTypes.Frequency:
+            case DynamicDataTypes.Current:
                 return StepSizeAmperesScale;
-            case DynamicDataTypes.Vdda:
+            case DynamicDataTypes.Voltage:
                 return StepSizeVoltageScale;
-            case DynamicDataTypes.Impedance:
+            case DynamicDataTypes.Resistance:
                 return StepSizeImpedanceScale;
-            case DynamicDataTypes.Calibration:
+            case DynamicDataTypes.Time:
                 return StepSizeTimeScale;
-            case DynamicDataTypes.VloadSet:
+            case DynamicDataTypes.Percentage:
                 return StepSizePercentageScale;
-            case DynamicDataTypes.InverterTemp:
+            case DynamicDataTypes.Temperature:
                 return StepSizeTemperature;
-            case DynamicDataTypes.DACVoltage:
-            case DynamicDataTypes.SteerCurrent:
+            case DynamicDataTypes.Capacity:
+            case DynamicDataTypes.Energy:
                 return MinimumAllowedYValue;
             default:
-                throw new NotSupportedException(Utils.Format("Can't handle DynamicdDataType.{0}", type));
+                throw new NotSupportedException(Core.Utils.Format("Can't handle DynamicdDataType.{0}", type));
             }
         }
 
@@ -1656,13 +1655,13 @@ namespace BelnoRo.UI.Measurements
             }
         }
 
-        private ZedGraph.XDate _date = new ZedGraph.XDate(0);
+        private ZedGraph.XDate _date = new ZedGraph.XDate(0.0);
         /// <summary>
         /// Used for axis step sizes: one minute expressed in XDate day units.
         /// </summary>
         private double GetDoubleTimeFromMinutes(int timeMinutes)
         {
-            return GetDoubleTimeFromMS((ulong)timeMinutes.MillisecFromMinutes());
+            return GetDoubleTimeFromMS((ulong)Core.Utils.MillisecFromMinutes(timeMinutes));
         }
         /// <summary>
         /// Fractions of a millisecond are dropped by the cast to ulong.
@@ -1755,7 +1754,7 @@ namespace BelnoRo.UI.Measurements
 
             catch(Exception e)
             {
-                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->UpdateChargeGraph", Level.SevereError);
+                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->UpdateChargeGraph", Level.Error);
             }
         }
 
@@ -1876,7 +1875,7 @@ namespace BelnoRo.UI.Measurements
 
             catch(Exception e)
             {
-                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->ShowCurrent", Level.SevereError);
+                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->ShowCurrent", Level.Error);
             }
         }
 
@@ -1923,7 +1922,7 @@ namespace BelnoRo.UI.Measurements
 
             catch(Exception e)
             {
-                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->ShowImpedance", Level.SevereError);
+                BatterySlot.Log(Source.GUI, e, "AnalysisResultTab->ShowImpedance", Level.Error);
             }
         }
 
@@ -2021,7 +2020,7 @@ namespace BelnoRo.UI.Measurements
         public new void Dispose()
         {
             // explicitly disposed by the user, so we don't need to show the error solutions anymore.
-            ResultsCleared(new ResetEventArgs(ResetEvent.NewResultFile));
+            ResultsCleared(new ResetEventArgs(ResetEvent.InitialState));
             BatterySlot.SetAnalysisDisplay(null);
             base.Dispose();
         }
@@ -2063,7 +2062,7 @@ namespace BelnoRo.UI.Measurements
             }
             catch(Exception ex)
             {
-                Logger.Log(Source.GUI, ex, "Can't open link location", Level.SevereError);
+                Logger.Log(Source.GUI, ex, "Can't open link location", Level.Error);
             }
         }
 
@@ -2156,7 +2155,7 @@ namespace BelnoRo.UI.Measurements
                 case GraphView.DischargeOverTime:
                     return timeDischargeGraph;
                 default:
-                    throw new InvalidRequestException(Utils.Format("The graph {0} isn't handled in GetCurrentGraph", ActiveGraph));
+                    throw new InvalidRequestException(Core.Utils.Format("The graph {0} isn't handled in GetCurrentGraph", ActiveGraph));
             }
         }
 
@@ -2215,7 +2214,7 @@ namespace BelnoRo.UI.Measurements
             case ErrorSolutionResponse.StopTest: return;
             }
             IAnalysisParameters parameters = BatterySlot.Parameters;
-            BatterySlot.StopAnalysis(StateExitCode.UserRequested);
+            BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
             try
             {
                 BatterySlot.StartAnalysis(parameters);
@@ -2248,7 +2247,7 @@ namespace BelnoRo.UI.Measurements
                 {
                     items =
                         selected.MeasurementData
-                            .Dictify(null, null, ReadMode.Device, new DictifyCache())
+                            .Dictify(null, null, ReadMode.All, new DictifyCache())
                             .Select(kvp => new ListViewItem(new[] {kvp.Key, kvp.Value.Value})).ToArray();
                 }
                 catch (Exception exception)
@@ -2369,7 +2368,7 @@ namespace BelnoRo.UI.Measurements
             }
             else
             {
-                BatterySlot.DebugSettings.DischargeOptions.CurrentMode = CurrentMode.SmoothSine;
+                BatterySlot.DebugSettings.DischargeOptions.CurrentMode = CurrentMode.Default;
             }
         }
 
@@ -2818,7 +2817,7 @@ namespace BelnoRo.UI.Measurements
             timeDischargeGraph.ScrollMinY = 0D;
             timeDischargeGraph.ScrollMinY2 = 0D;
             timeDischargeGraph.ZoomStepFraction = 0.5D;
-            timeDischargeGraph.ZoomWheelModifierKeys = Keys.Control;
+            timeDischargeGraph.ZoomModifierKeys = Keys.Control;
             // 
             // chargerGraph
             // 
@@ -2837,7 +2836,7 @@ namespace BelnoRo.UI.Measurements
             chargerGraph.ScrollMinY = 0D;
             chargerGraph.ScrollMinY2 = 0D;
             chargerGraph.ZoomStepFraction = 0.5D;
-            chargerGraph.ZoomWheelModifierKeys = Keys.Control;
+            chargerGraph.ZoomModifierKeys = Keys.Control;
             // 
             // capacityDischargeGraph
             // 
@@ -2856,7 +2855,7 @@ namespace BelnoRo.UI.Measurements
             capacityDischargeGraph.ScrollMinY = 0D;
             capacityDischargeGraph.ScrollMinY2 = 0D;
             capacityDischargeGraph.ZoomStepFraction = 0.5D;
-            capacityDischargeGraph.ZoomWheelModifierKeys = Keys.Control;
+            capacityDischargeGraph.ZoomModifierKeys = Keys.Control;
             // 
             // numericTabPage
             // 

@@ -57,7 +57,7 @@ namespace BelnoRo.UI.Measurements
             {
                 // Text still holds the resource title at this point, so the slot name is appended
                 // to it.
-                Text = Utils.Format("{0} - ({1})", IsQuickTest ? Strings.QuickTest : Text, BatterySlot.Name);
+                Text = Core.Utils.Format("{0} - ({1})", IsQuickTest ? Strings.QuickTest : Text, BatterySlot.Name);
             }
         }
 
@@ -91,14 +91,14 @@ namespace BelnoRo.UI.Measurements
 
         private bool TryGetPersistentValue(string identifier, out string value)
         {
-            return PersistentVariableHandler.TryGetValue(Utils.GetAssemblyGuid(), GetSlotIdentifier(identifier), out value);
+            return PersistentVariableHandler.TryGetValue(Core.Utils.GetAssemblyGuid(), GetSlotIdentifier(identifier), out value);
         }
 
         private string GetSlotIdentifier(string identifier)
         {
             // Produces "<slot unique identifier>_<identifier>", which keeps stored values separate
             // for each slot.
-            return Utils.Format("{0}_{1}", BatterySlot.UniqueIdentifier, identifier);
+            return Core.Utils.Format("{0}_{1}", BatterySlot.UniqueIdentifier, identifier);
         }
 
         private static void SetNumericUpDown(NumericUpDown control, string stringValue)
@@ -157,7 +157,7 @@ namespace BelnoRo.UI.Measurements
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.UI, ex, "Failed to load the battery profile voltages");
+                Logger.Log(Source.GUI, ex, "Failed to load the battery profile voltages");
             }
             finally
             {
@@ -315,7 +315,7 @@ namespace BelnoRo.UI.Measurements
             SetCustomAnalysisInformation();
             SaveParameters();
 
-            Close(DialogResult.OK, IsQuickTest ? StartAction.StartQuickTest : StartAction.StartTest);
+            Close(DialogResult.OK, IsQuickTest ? StartAction.StartQuickTest : StartAction.Start);
         }
 
         private void SetAnalysisProfileSelection(bool useSelection)
@@ -338,8 +338,8 @@ namespace BelnoRo.UI.Measurements
                     // measured slot voltage and the entered capacity. An average of 36 V gives
                     // 46.8 V for the 1.3 × values.
                     var range = new VoltageRange(BatterySlot.GetCurrentVoltage());
-                    var battery = BatteryParameters.Generate(range.AverageVoltage, (float)numCapacity.Value, 16f, 0f, range.AverageVoltage * 1.3f);
-                    var charger = ChargerParameters.Generate(battery.NominalVoltage, battery.RatedCapicity, 2f, range.AverageVoltage * 1.3f);
+                    var battery = BatteryParameters.Generate(range.AverageVoltage, (float)numCapacity.Value, 16f, 0f, range.AverageVoltage * 1.3f, null, null);
+                    var charger = ChargerParameters.Generate(battery.NominalVoltage, battery.RatedCapicity, 2f, range.AverageVoltage * 1.3f, null);
                     AnalysisParameters.SetBattery_NoChrgNoMeas(battery);
                     AnalysisParameters.Charger = charger;
                 }
@@ -381,7 +381,7 @@ namespace BelnoRo.UI.Measurements
 
         private void SaveParameter(string identifier, NumericUpDown control)
         {
-            PersistentVariableHandler.TrySetValue(Utils.GetAssemblyGuid(), GetSlotIdentifier(identifier), control.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            PersistentVariableHandler.TrySetValue(Core.Utils.GetAssemblyGuid(), GetSlotIdentifier(identifier), control.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private void btAddAdditionalInfo_Click(object sender, EventArgs e)
@@ -432,7 +432,7 @@ namespace BelnoRo.UI.Measurements
         private void timeoutTimer_Tick(object sender, EventArgs e)
         {
             _quickTestAutoClose = _quickTestAutoClose.Subtract(_quickTestAutoCloseSubtract);
-            lbAutoCloseTimeout.Text = Utils.Format(_autoCloseFormat, Utils.GetDurationString(_quickTestAutoClose, true));
+            lbAutoCloseTimeout.Text = Core.Utils.Format(_autoCloseFormat, Core.Utils.GetDurationString(_quickTestAutoClose, true));
 
             if (_quickTestAutoClose.TotalMilliseconds <= 0)
             {

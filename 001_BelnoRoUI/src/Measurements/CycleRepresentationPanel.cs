@@ -15,7 +15,7 @@ namespace BelnoRo.UI.Measurements
         private int _currentCycle;
         private bool _needCycle;
         private bool _lastCycle;
-        private GuiBatteryState _currentState = GuiBatteryState.IDLE;
+        private GuiBatteryState _currentState = GuiBatteryState.None;
 
         public CycleRepresentationPanel()
         {
@@ -33,7 +33,7 @@ namespace BelnoRo.UI.Measurements
 
         internal void Reset()
         {
-            _currentState = GuiBatteryState.IDLE;
+            _currentState = GuiBatteryState.None;
             _currentCycle = 0;
             _needCycle = false;
             _lastCycle = false;
@@ -60,14 +60,14 @@ namespace BelnoRo.UI.Measurements
             _lastCycle = currentCycle == cycleCount && cycleCount > 1;
             BackgroundImage = _needCycle || _lastCycle ? Resources.CycleEnabled : Resources.CycleDisabled;
             lbCycleCount.Visible = _needCycle || _lastCycle;
-            lbCycleCount.Text = Utils.PrintPhaseOfTotal(currentCycle, cycleCount);
+            lbCycleCount.Text = Core.Utils.PrintPhaseOfTotal(currentCycle, cycleCount);
         }
 
         internal void SetGuiState(GuiBatteryState guiState)
         {
             // This tests the previous state, so the reset happens on the first call after DONE was
             // reached during the last cycle.
-            if (_lastCycle && _currentState == GuiBatteryState.DONE)
+            if (_lastCycle && _currentState == GuiBatteryState.AnalysisComplete)
             {
                 ResetComponents();
             }

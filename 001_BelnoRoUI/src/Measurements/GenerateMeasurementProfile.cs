@@ -190,7 +190,7 @@ namespace BelnoRo.UI.Measurements
             numMotorPower_ValueChanged(null, EventArgs.Empty);
             numConstantCurrent_ValueChanged(null, EventArgs.Empty);
             if (BatterySlot != null)
-                Text = Utils.Format("{0} - ({1})", Text, BatterySlot.Name);
+                Text = Core.Utils.Format("{0} - ({1})", Text, BatterySlot.Name);
             AutoUpdateForm();
         }
 
@@ -554,8 +554,8 @@ namespace BelnoRo.UI.Measurements
                 DialogResult = DialogResult.None;
                 return;
             }
-            // Profile mode closes as Basic, test mode as Custom.
-            Close(DialogResult.OK, _createProfile ? BelnoRo.UI.Measurements.StartAction.Basic : BelnoRo.UI.Measurements.StartAction.Custom);
+            // Profile mode closes as Basic, test mode as Start.
+            Close(DialogResult.OK, _createProfile ? BelnoRo.UI.Measurements.StartAction.Basic : BelnoRo.UI.Measurements.StartAction.Start);
         }
 
         /// <summary>

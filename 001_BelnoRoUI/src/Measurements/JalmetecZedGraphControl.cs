@@ -63,18 +63,17 @@ namespace BelnoRo.UI.Measurements {
 
             IsShowPointValues = true;
             PointDateFormat = "[hh]:[mm]:[ss]";
-            CanRestore = false;
 
             SetGraphZoomSettings();
 
-            XDate xmin = new XDate(DefaultOffset);
+            XDate xmin = new XDate((double)DefaultOffset);
 
             ScrollMinX = xmin;
         }
 
         private void SetGraphZoomSettings() {
             IsEnableWheelZoom = true;
-            ZoomWheelModifierKeys = Keys.Control;
+            ZoomModifierKeys = Keys.Control;
             ZoomStepFraction = 0.5;
             ZoomEvent += JalmetecZedGraphControl_ZoomEvent;
         }
@@ -336,7 +335,7 @@ namespace BelnoRo.UI.Measurements {
 			try {
 				// Automatic rescaling is skipped while zoomed or during a mouse action, so the
 				// view does not jump under the user.
-				if (IsZoomed || IsMouseActionBusy) {
+				if (IsZoomed || MouseButtons != MouseButtons.None) {
 					return;
 				}
 
@@ -606,7 +605,7 @@ namespace BelnoRo.UI.Measurements {
             }
 
             for (int i = 0; i < _initialCurves; i++) {
-                _lines[i].RemoveLastPoint();
+                (_lines[i].Points as IPointListEdit)?.RemoveAt(_lines[i].Points.Count - 1);
             }
         }
 

@@ -9,6 +9,7 @@ using BelnoRo.Logic.Measurement.Results;
 using BelnoRo.Core.Helpers;
 using BelnoRo.Logic.Preferences;
 using BelnoRo.UI.Storage;
+using BelnoRo.Core;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Windows;
 
@@ -128,7 +129,7 @@ namespace BelnoRo.UI.Measurements
                     var c = ex as System.ComponentModel.Win32Exception;
                     // A missing PDF is not logged, but the user still gets the message box.
                     if (c == null || !c.IsErrorCode(Win32ErrorCodes.ERROR_FILE_NOT_FOUND))
-                        Logger.Log(Source.UIControl, ex, "Failed to open PDF file");
+                        Logger.Log(Source.GUI, ex, "Failed to open PDF file");
                     MessageBox.Show("Failed to open the PDF document\r\n\r\nException: " + ex.Message, ex.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             });
@@ -146,7 +147,7 @@ namespace BelnoRo.UI.Measurements
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.UIControl, ex, "Failed to show the file in explorer");
+                Logger.Log(Source.GUI, ex, "Failed to show the file in explorer");
                 MessageBox.Show("Failed to show the file in it's folder\r\n\r\nException: " + ex.Message, ex.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -172,7 +173,7 @@ namespace BelnoRo.UI.Measurements
             }
             catch (Exception ex)
             {
-                Logger.Log(Source.UIControl, ex, "Failed to open the result folder");
+                Logger.Log(Source.GUI, ex, "Failed to open the result folder");
                 MessageBox.Show("Failed to open the result folder\r\n\r\nException: " + ex.Message, ex.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 

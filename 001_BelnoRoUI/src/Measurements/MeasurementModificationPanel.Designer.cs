@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using BelnoRo.Core.GUI;
-using BelnoRo.Core.Properties;
 
 namespace BelnoRo.UI.Measurements
 {

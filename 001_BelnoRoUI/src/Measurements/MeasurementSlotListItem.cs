@@ -2,7 +2,6 @@ using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Data;
-using static BelnoRo.Core.Logic.LogLocation;
 using System.Windows.Forms;
 using System.Drawing;
 using BelnoRo.Core.Data.Dynamics;
@@ -69,7 +68,7 @@ namespace BelnoRo.UI.Measurements
 
 		internal void SetBatterySlot( IBatterySlot slot )
 		{
-			this.SetBatterySlot( slot, RestoreType.FullReset );
+			this.SetBatterySlot( slot, RestoreType.Cold );
 		}
 		/// <summary>
 		/// Order matters: BatterySlot must be set before UpdateStateText, because GetStateString
@@ -83,7 +82,7 @@ namespace BelnoRo.UI.Measurements
 			_hasWarning = slot.HasWarning;
 
 			// Update state of the MeasurementSlotListItem 
-			UpdateStateText( GuiBatteryState.Startup );
+			UpdateStateText( GuiBatteryState.Init );
 
 			// Let the slot know that we are listening in on it.
 			slot.SetAnalysisDisplay( this );
@@ -181,6 +180,14 @@ namespace BelnoRo.UI.Measurements
 		public bool CanStartBlockingAction => BatterySlot?.AllowedCommands?.CanStartBlockingAction ?? false;
 		public bool CanStartRecovery => BatterySlot?.AllowedCommands?.CanStartRecovery ?? false;
 		public bool CanStop => BatterySlot?.AllowedCommands?.CanStop ?? false;
+		/// <summary>
+		/// The item shows the commands of its slot, so it reads and writes the slot's.
+		/// </summary>
+		public JalmetecFsmCommands AllowedCommands
+		{
+			get => BatterySlot?.AllowedCommands?.AllowedCommands ?? JalmetecFsmCommands.None;
+			set { if (BatterySlot?.AllowedCommands != null) BatterySlot.AllowedCommands.AllowedCommands = value; }
+		}
 		public bool SupportsBMS => BatterySlot?.CanAccessBMS ?? false;
 
 		/// <summary>
@@ -212,7 +219,7 @@ namespace BelnoRo.UI.Measurements
 		#region Gui Handling
 
 		/// <summary>
-		/// Returns false for Unknown and when the item is not yet in a ListView; Completed and any
+		/// Returns false for None and when the item is not yet in a ListView; Maximum and any
 		/// unlisted state throw NotSupportedException.
 		/// </summary>
 		private bool UpdateStateText(GuiBatteryState state)
@@ -220,66 +227,59 @@ namespace BelnoRo.UI.Measurements
 			switch( state )
 			{
 
-			case GuiBatteryState.Unknown:
+			case GuiBatteryState.None:
 				return false;
-			case GuiBatteryState.Locked:      
+			case GuiBatteryState.GroupIncomplete:
 				return SetStateTextAndColor(state, Color.Red);
-			case GuiBatteryState.Startup:     
+			case GuiBatteryState.Init:
 				return SetStateTextAndColor(state, Color.Orange);
-			case GuiBatteryState.Idle:        
+			case GuiBatteryState.NoBattery:
+			case GuiBatteryState.ReadyForAnalysis:
 				return SetStateTextAndColor(state, Color.DarkGray);
 				 
-			case GuiBatteryState.PreCharge:   
+			case GuiBatteryState.WaitingForPrecharge:
+			case GuiBatteryState.PreCharging:
 				return SetStateTextAndColor(state, Color.Goldenrod);
-			case GuiBatteryState.Discharge:   
+			case GuiBatteryState.WaitingForDischarge:
+			case GuiBatteryState.Discharging:
 				return SetStateTextAndColor(state, Color.Orange);
-			case GuiBatteryState.Delay:       
+			case GuiBatteryState.DelayBeforePrecharge:
+			case GuiBatteryState.DelayBeforeRecharge:
 				return SetStateTextAndColor(state, Color.LightBlue);
-			case GuiBatteryState.Charge:      
+			case GuiBatteryState.WaitingForRecharge:
+			case GuiBatteryState.ReCharging:
 				return SetStateTextAndColor(state, Color.Green);
-			case GuiBatteryState.Finalize:    
+			case GuiBatteryState.GenerateReport:
 				return SetStateTextAndColor(state, Color.LightBlue);
 
-			case GuiBatteryState.Abort:       
-				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Cleanup:     
-				return SetStateTextAndColor(state, Color.LightBlue);
-
-			case GuiBatteryState.Cleared:     
-				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Measurement: 
-				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Analysing:   
-				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Done:        
-				return SetStateTextAndColor(state, Color.LightBlue);
-
-			case GuiBatteryState.Finished:    
+			case GuiBatteryState.StoppingDevice:
 				return SetStateTextAndColor(state, Color.DarkBlue);
 
-			case GuiBatteryState.Paused:      
-				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Unlocked:    
+			case GuiBatteryState.Starting:
 				return SetStateTextAndColor(state, Color.DarkBlue);
 
-			case GuiBatteryState.AnalysisDone:
+
+			case GuiBatteryState.WaitForRepair:
+				return SetStateTextAndColor(state, Color.DarkBlue);
+
+			case GuiBatteryState.AnalysisComplete:
 				// Colour depends on the slot's result: green for success, red otherwise.
 				return SetStateTextAndColor(state, this.BatterySlot.AnalysisSuccessfull ? Color.Green : Color.Red);
 
-			case GuiBatteryState.Recovery:    
+			case GuiBatteryState.WaitingForPriming:
+			case GuiBatteryState.BatteryPriming:
 				return SetStateTextAndColor(state, Color.Orange);
-			case GuiBatteryState.Unlocking:   
+			case GuiBatteryState.BlockingAction:
 				return SetStateTextAndColor(state, Color.DarkBlue);
-			case GuiBatteryState.Reconnect:   
+			case GuiBatteryState.Error:
 				return SetStateTextAndColor(state, Color.Red);
-			case GuiBatteryState.Disconnect:  
+			case GuiBatteryState.Disconnected:
 				return SetStateTextAndColor(state, Color.Firebrick);
 
-			case GuiBatteryState.History:     
-			case GuiBatteryState.Firmware:    
+			case GuiBatteryState.ReadingBMSEventLog:
+			case GuiBatteryState.ReadingBMS:
 				return SetStateTextAndColor(state, Color.Goldenrod);
 
-			case GuiBatteryState.Completed:   
 			default:
 				throw new NotSupportedException( Core.Utils.Format("The state '{0}' is not implemented in the MeasurementSlotListItem.UpdateStateText function.", state) );
 
@@ -331,48 +331,47 @@ namespace BelnoRo.UI.Measurements
 
 			switch( state )
 			{
-				case GuiBatteryState.Idle:        
+				case GuiBatteryState.NoBattery:
+				case GuiBatteryState.ReadyForAnalysis:
 					return (int) BatterySlotListImages.GrayStop;
 
-				case GuiBatteryState.Charge:      
+				case GuiBatteryState.WaitingForRecharge:
+				case GuiBatteryState.ReCharging:
 					return (int) BatterySlotListImages.GreenCharge;
 
-				case GuiBatteryState.PreCharge:   
-				case GuiBatteryState.Discharge:   
-				case GuiBatteryState.Delay:       
-				case GuiBatteryState.Finalize:    
-				case GuiBatteryState.Abort:       
-				case GuiBatteryState.Cleanup:     
-				case GuiBatteryState.Cleared:     
-				case GuiBatteryState.Measurement: 
-				case GuiBatteryState.Analysing:   
-				case GuiBatteryState.Done:        
-				case GuiBatteryState.Finished:    
-				case GuiBatteryState.Paused:      
-				case GuiBatteryState.Unlocked:    
-				case GuiBatteryState.Recovery:    
-				case GuiBatteryState.History:     
-				case GuiBatteryState.Firmware: 
+				case GuiBatteryState.WaitingForPrecharge:
+				case GuiBatteryState.PreCharging:
+				case GuiBatteryState.WaitingForDischarge:
+				case GuiBatteryState.Discharging:
+				case GuiBatteryState.DelayBeforePrecharge:
+				case GuiBatteryState.DelayBeforeRecharge:
+				case GuiBatteryState.GenerateReport:
+				case GuiBatteryState.StoppingDevice:
+				case GuiBatteryState.Starting:
+				case GuiBatteryState.WaitForRepair:
+				case GuiBatteryState.WaitingForPriming:
+				case GuiBatteryState.BatteryPriming:
+				case GuiBatteryState.ReadingBMSEventLog:
+				case GuiBatteryState.ReadingBMS:
 					// Running states share one icon, with a warning variant when the slot has a
 					// warning.
 					return hasWarning ? (int) BatterySlotListImages.GreenPlayWithWarning: (int) BatterySlotListImages.GreenPlay;
 
-				case GuiBatteryState.AnalysisDone:
+				case GuiBatteryState.AnalysisComplete:
 					return (int) BatterySlotListImages.GreenPlayWithSuccess;
 
-				case GuiBatteryState.Unknown:     
-				case GuiBatteryState.Locked:      
-				case GuiBatteryState.Startup:     
-				case GuiBatteryState.Reconnect:   
-				case GuiBatteryState.Disconnect:  
+				case GuiBatteryState.None:
+				case GuiBatteryState.GroupIncomplete:
+				case GuiBatteryState.Init:
+				case GuiBatteryState.Error:
+				case GuiBatteryState.Disconnected:
 					return (int) BatterySlotListImages.GrayPause;
 				
-				case GuiBatteryState.Unlocking:   
+				case GuiBatteryState.BlockingAction:
 					return (int) BatterySlotListImages.Hourglass;
 
 
-				// Completed is deliberately not mapped and throws like any unknown state.
-				case GuiBatteryState.Completed:   
+				// Maximum is not a state and throws like any unknown state.
 				default:
 					throw new NotSupportedException( Core.Utils.Format("The state '{0}' is not implemented in the MeasurementSlotListItem.UpdateStateText function.", state) );
 
@@ -402,11 +401,11 @@ namespace BelnoRo.UI.Measurements
 				if (this.ListView == null)
 					return true;
 
-				if (this._visibleWhenDisconnected == false && state == GuiBatteryState.Disconnect && this.ListView.Items.Contains(this))
+				if (this._visibleWhenDisconnected == false && state == GuiBatteryState.Disconnected && this.ListView.Items.Contains(this))
 				{
 					this.ListView.Items.Remove(this);
 				} 
-				else if ((this._visibleWhenDisconnected == false && state != GuiBatteryState.Disconnect && this.ListView.Items.Contains(this) == false)
+				else if ((this._visibleWhenDisconnected == false && state != GuiBatteryState.Disconnected && this.ListView.Items.Contains(this) == false)
 					|| (this._visibleWhenDisconnected 					 && this.ListView.Items.Contains(this) == false))
 				{
 					this.ListView.Items.Add(this);
@@ -452,7 +451,7 @@ namespace BelnoRo.UI.Measurements
 		internal void ResetWarning()
 		{
 			this._hasWarning = false;
-			this.HighestMessageType = MessageType.Verbose;
+			this.HighestMessageType = MessageType.Debug;
 			this._tabPage?.ResetColor();
 
 			if (this.BatterySlot?.ClearLastWarning() == false)
@@ -471,7 +470,7 @@ namespace BelnoRo.UI.Measurements
 			this.Restore();
 
 			// clear all old data controls.
-			_tabControl?.HookBatterySlot(oldBattery, RestoreType.FullReset);
+			_tabControl?.HookBatterySlot(oldBattery, RestoreType.Cold);
 		}
 
 		#endregion
@@ -496,7 +495,7 @@ namespace BelnoRo.UI.Measurements
 		void IAnalysisDisplay.ButtonPushed(ChannelButtons button, bool pressed)
 		{
 			this.ListView?.RunOnGuiAsync( () => {
-				if( button == ChannelButtons.GripTimer && pressed )
+				if( button == ChannelButtons.StartButton && pressed )
 					this.Selected = true;
 			});
 		}
@@ -763,7 +762,7 @@ namespace BelnoRo.UI.Measurements
 		{
 			this.ListView?.RunOnGuiAsync(() =>
             {
-				this.displayCurrentState(GuiBatteryState.Disconnect, true);
+				this.displayCurrentState(GuiBatteryState.Disconnected, true);
                 this._tabControl?.DeviceDisconnected();
             });
 		}

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using BelnoRo.Core.Properties;
 using BelnoRo.UI.Helpers;
 
 namespace BelnoRo.UI.Measurements

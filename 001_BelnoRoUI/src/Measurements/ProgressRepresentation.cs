@@ -63,7 +63,7 @@ namespace BelnoRo.UI.Measurements {
 
         private bool _reChargeDone;
 
-        private GuiBatteryState _currentState = GuiBatteryState.Start;
+        private GuiBatteryState _currentState = GuiBatteryState.None;
 
         #endregion
 
@@ -119,7 +119,7 @@ namespace BelnoRo.UI.Measurements {
         #region Public Methods
 
         internal void Reset() {
-            this._currentState = GuiBatteryState.Start;
+            this._currentState = GuiBatteryState.None;
 
             // This must come before the Enabled setters, because they show a label only while both
             // fields are set. Clearing the fields first leaves all labels hidden.
@@ -166,13 +166,13 @@ namespace BelnoRo.UI.Measurements {
                 // Cooldown is shown when a recharge follows or when more analysis cycles remain.
                 this.CooldownEnabled = parameters.MustReCharge || (parameters.TimesRepeatAnalysis > resultData.AnalysisCount);
                 this.ReChargeEnabled = parameters.MustReCharge && parameters.TimesRepeatAnalysis == resultData.AnalysisCount
-                                       && (this._currentState != GuiBatteryState.RunningAnalysis)
-                                       && (this._currentState != GuiBatteryState.AnalyseDone);
+                                       && (this._currentState != GuiBatteryState.Starting)
+                                       && (this._currentState != GuiBatteryState.AnalysisComplete);
 
                 this.cycleRepresentationPanel.SetCycleInformation(resultData.AnalysisCount, parameters.TimesRepeatAnalysis);
             }
 
-            if (this._currentState != GuiBatteryState.Start && this._currentState != GuiBatteryState.RunningAnalysis) {
+            if (this._currentState != GuiBatteryState.None && this._currentState != GuiBatteryState.Starting) {
                 this.SetGUIStateName(this._currentState);
             }
 
@@ -190,7 +190,7 @@ namespace BelnoRo.UI.Measurements {
         /// </summary>
         internal void SetGUIStateName(GuiBatteryState state) {
             // Aborted states leave the last shown stage unchanged.
-            if (state == GuiBatteryState.AnalyseAborted || state == GuiBatteryState.AnalyseAbortedGood) { return; }
+            if (state == GuiBatteryState.StoppingDevice || state == GuiBatteryState.Error) { return; }
 
             this._currentState = state;
 
@@ -201,30 +201,30 @@ namespace BelnoRo.UI.Measurements {
             var runningCycle = this._resultData.AnalysisCount < this._parameters.MeasurementParams.TimesRepeatAnalysis;
             var lastCycle = this._resultData.AnalysisCount == this._parameters.MeasurementParams.TimesRepeatAnalysis;
 
-            this.PreChargeDone = (state > GuiBatteryState.Charging && (state <= GuiBatteryState.AnalyseDone && runningCycle || state <= GuiBatteryState.PreChargingDone && !runningCycle));
-            SetProgressBar(this.preChargeProgressBar, state == GuiBatteryState.Charging);
+            this.PreChargeDone = (state > GuiBatteryState.PreCharging && (state <= GuiBatteryState.AnalysisComplete && runningCycle || state <= GuiBatteryState.AnalysisComplete && !runningCycle));
+            SetProgressBar(this.preChargeProgressBar, state == GuiBatteryState.PreCharging);
 
-            this.WaitingForDischargerDone = (state > GuiBatteryState.WaitForDischarging && (state <= GuiBatteryState.AnalyseDone && runningCycle || state <= GuiBatteryState.PreChargingDone && !runningCycle));
-            SetProgressBar(this.waitForDischargeProgressBar, state == GuiBatteryState.WaitForDischarging);
+            this.WaitingForDischargerDone = (state > GuiBatteryState.WaitingForDischarge && (state <= GuiBatteryState.AnalysisComplete && runningCycle || state <= GuiBatteryState.AnalysisComplete && !runningCycle));
+            SetProgressBar(this.waitForDischargeProgressBar, state == GuiBatteryState.WaitingForDischarge);
 
-            this.DischargeDone = (state > GuiBatteryState.Discharging && (state <= GuiBatteryState.AnalyseDone && runningCycle || state <= GuiBatteryState.PreChargingDone && !runningCycle));
+            this.DischargeDone = (state > GuiBatteryState.Discharging && (state <= GuiBatteryState.AnalysisComplete && runningCycle || state <= GuiBatteryState.AnalysisComplete && !runningCycle));
             SetProgressBar(this.dischargingProgressBar, state == GuiBatteryState.Discharging);
 
-            SetProgressBar(this.cooldownProgressBar, state == GuiBatteryState.Cooldown || state == GuiBatteryState.QueueCooldown);
+            SetProgressBar(this.cooldownProgressBar, state == GuiBatteryState.DelayBeforeRecharge || state == GuiBatteryState.DelayBeforePrecharge);
 
             // This can be true only on the final cycle, once the state is past both cooldown
             // states and no later than PreChargingDone.
-            this.CooldownDone = state > GuiBatteryState.Cooldown && state > GuiBatteryState.QueueCooldown && !runningCycle
-                                && (state < GuiBatteryState.AnalyseDone && runningCycle ||
-                                    state <= GuiBatteryState.PreChargingDone && !runningCycle);
-            SetProgressBar(this.reChargeProgressBar, state == GuiBatteryState.Recharging);
+            this.CooldownDone = state > GuiBatteryState.DelayBeforeRecharge && state > GuiBatteryState.DelayBeforePrecharge && !runningCycle
+                                && (state < GuiBatteryState.AnalysisComplete && runningCycle ||
+                                    state <= GuiBatteryState.AnalysisComplete && !runningCycle);
+            SetProgressBar(this.reChargeProgressBar, state == GuiBatteryState.ReCharging);
 
             // Recomputed on every state change, so recharge shows only on the last cycle and not
             // while a cooldown is queued.
-            this.ReChargeEnabled = lastCycle && this._parameters.MeasurementParams.MustReCharge && state != GuiBatteryState.QueueCooldown;
+            this.ReChargeEnabled = lastCycle && this._parameters.MeasurementParams.MustReCharge && state != GuiBatteryState.DelayBeforePrecharge;
 
-            this.ReChargeDone = (state > GuiBatteryState.Recharging && (state < GuiBatteryState.AnalyseDone && runningCycle ||
-                                                                        state <= GuiBatteryState.PreChargingDone && !runningCycle));
+            this.ReChargeDone = (state > GuiBatteryState.ReCharging && (state < GuiBatteryState.AnalysisComplete && runningCycle ||
+                                                                        state <= GuiBatteryState.AnalysisComplete && !runningCycle));
 
             if (this._resultData != null) { this.SetCycleCount(this._resultData.AnalysisCount); }
 

@@ -67,7 +67,7 @@ namespace BelnoRo.UI.Measurements
             // First() throws InvalidOperationException if Dictify yields no entries. If it does,
             // ClearList below is not reached.
             _internalResistance = data
-                .SelectMany(md => md.Dictify(_slot, Settings.Current.GetNewSettingsHandler(), ReadMode.Values, cache))
+                .SelectMany(md => md.Dictify(_slot, Settings.Current.GetNewSettingsHandler(), ReadMode.None, cache))
                 .First().Value;
             ObjectPool.ClearList(data);
         }
@@ -81,16 +81,16 @@ namespace BelnoRo.UI.Measurements
             rtlbBatteryProfile.Text = _parameters.BatteryParams.ModelName;
 
             // Get required data
-            this.rtlbMaximumImpedance.Text = Utils.Format(this.rtlbMaximumImpedance.Text,
+            this.rtlbMaximumImpedance.Text = Core.Utils.Format(this.rtlbMaximumImpedance.Text,
                 _parameters.BatteryParams.RatedImpedance / 1000d);
-            this.rtlbMaximumInternalResistance.Text = Utils.Format(this.rtlbMaximumInternalResistance.Text,
+            this.rtlbMaximumInternalResistance.Text = Core.Utils.Format(this.rtlbMaximumInternalResistance.Text,
                 _internalResistance.MaxValue);
         }
 
         private void UpdateMeasuredValues()
         {
-            rtlbImpedanceResult.Text = Utils.Format(rtlbImpedanceResult.Text, _result.GetAverageImpedance() / 1000d);
-            rtlbInternalResistance.Text = Utils.Format(rtlbInternalResistance.Text, _internalResistance.RawValue);
+            rtlbImpedanceResult.Text = Core.Utils.Format(rtlbImpedanceResult.Text, _result.GetAverageImpedance() / 1000d);
+            rtlbInternalResistance.Text = Core.Utils.Format(rtlbInternalResistance.Text, _internalResistance.RawValue);
         }
 
         private void UpdateEndResult()
@@ -112,7 +112,7 @@ namespace BelnoRo.UI.Measurements
             {
                 // The exception is logged and not rethrown, so any colour or text not yet set
                 // keeps its designer default.
-                _slot.Log(Source.QuickTest, e);
+                _slot.Log(Source.MeasurementData, e);
             }
         }
 
@@ -125,7 +125,7 @@ namespace BelnoRo.UI.Measurements
 
             if (!_completed)
                 MessageBox.Show(this,
-                    Utils.Format(Strings.QuickTestFailed, _parameters.BatteryParams.MinimumVoltage,
+                    Core.Utils.Format(Strings.QuickTestFailed, _parameters.BatteryParams.MinimumVoltage,
                         _result.MinDischargeVoltage), Strings.TestIncomplete, MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
         }
@@ -134,7 +134,7 @@ namespace BelnoRo.UI.Measurements
         {
             // This runs on every close path: the close button, the title bar and Escape through
             // CancelButton. Each one stops the slot's analysis as UserCancelled.
-            _slot.StopAnalysis(StateExitCode.UserCancelled);
+            _slot.StopAnalysis(StateExitCode.UserInterrupted);
             base.OnClosed(e);
         }
 

@@ -23,14 +23,14 @@ namespace BelnoRo.UI.Measurements
             // gives "01:02:03". Values of 24 h or more wrap around.
             var offsetZero = new DateTime(0L);
             DateTime actualTimeStamp = offsetZero.AddMilliseconds(utcMs);
-            SetValue((ReChargeTableRows)column, Utils.Format(actualTimeStamp.ToString("HH:mm:ss")));
+            SetValue((ReChargeTableRows)column, Core.Utils.Format(actualTimeStamp.ToString("HH:mm:ss")));
             SetValue(ReChargeTableRows.MeasuredEnergy, results.MeasuredPostChargeEnergy.ToString("0.00"));
             SetValue(ReChargeTableRows.MeasuredCapacity, results.MeasuredPostChargeCapacity.ToString("0.00"));
             // End current is written only once the re-charge has finished; until then the row
             // keeps its earlier value.
             if (results.FinishedReCharge)
             {
-                SetValue(ReChargeTableRows.EndCurrent, Utils.Format("{0:0.00}", data.ChargeCurrent));
+                SetValue(ReChargeTableRows.EndCurrent, Core.Utils.Format("{0:0.00}", data.ChargeCurrent));
             }
         }
 

@@ -135,7 +135,7 @@ namespace BelnoRo.UI.Measurements
 
         public void SetDuration(TimeSpan duration)
         {
-            rtlbDuration.Text = Utils.GetDurationString(duration);
+            rtlbDuration.Text = Core.Utils.GetDurationString(duration);
         }
 
         public bool ReceivedLogMessage(LogMessage logEntry)
@@ -211,7 +211,7 @@ namespace BelnoRo.UI.Measurements
 
         private void SetRealTimeHeaderLabel(Label label, double value, string unit)
         {
-            label.Text = double.IsNaN(value) ? ResetValue : Utils.Format("{0:0.00} {1}", value, unit);
+            label.Text = double.IsNaN(value) ? ResetValue : Core.Utils.Format("{0:0.00} {1}", value, unit);
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace BelnoRo.UI.Measurements
         /// </summary>
         private void SetRealTimeHeaderLabel(Label label, double value, string unit, string fmt)
         {
-            label.Text = double.IsNaN(value) ? ResetValue : Utils.Format("{0:0} {1}", value, unit);
+            label.Text = double.IsNaN(value) ? ResetValue : Core.Utils.Format("{0:0} {1}", value, unit);
         }
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -248,9 +248,9 @@ namespace BelnoRo.UI.Measurements
             }
             catch (ExternalException ex)
             { // Copy failed
-                MessageBox.Show(ParentForm, Utils.Format(Strings.ClipboardLockedMessage, toCopy), Strings.ClipboardLockedTitle,
+                MessageBox.Show(ParentForm, Core.Utils.Format(Strings.ClipboardLockedMessage, toCopy), Strings.ClipboardLockedTitle,
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Source.UI, ex, "The clipboard is locked by another application");
+                Logger.Log(Source.GUI, ex, "The clipboard is locked by another application");
             }
         }
 

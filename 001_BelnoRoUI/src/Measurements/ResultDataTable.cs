@@ -165,7 +165,7 @@ namespace BelnoRo.UI.Measurements
             }
 
             // Thrown for any key that is not listed in the rows passed to the constructor.
-            throw new Exception(Utils.Format("Can't find item with index {0}", row));
+            throw new Exception(Core.Utils.Format("Can't find item with index {0}", row));
         }
     }
 }

@@ -80,7 +80,7 @@ namespace BelnoRo.UI.Measurements
 
             if (BatterySlot != null)
             {
-                Text = Utils.Format("{0} - ({1})", Text, BatterySlot.Name);
+                Text = Core.Utils.Format("{0} - ({1})", Text, BatterySlot.Name);
             }
 
             btView.Enabled = ProfileLicense.HasEnabledLicense;
@@ -88,13 +88,13 @@ namespace BelnoRo.UI.Measurements
 
         private void LoadComboBoxes()
         {
-            _customers = SerializableSortedList<string>.StaticLoad(Preferences.Settings.AutoCompletionPathForCustomers);
+            _customers = SerializableSortedList<string>.StaticLoad(Logic.Preferences.Settings.AutoCompletionPathForCustomers);
             LoadComboBox(cbCustomerName, _customers.Items, PvCustomerIdentifier);
 
-            _dealers = SerializableSortedList<string>.StaticLoad(Preferences.Settings.AutoCompletionPathForDealers);
+            _dealers = SerializableSortedList<string>.StaticLoad(Logic.Preferences.Settings.AutoCompletionPathForDealers);
             LoadComboBox(cbDealerName, _dealers.Items, PvDealerIdentifier);
 
-            _bikes = SerializableSortedList<string>.StaticLoad(Preferences.Settings.AutoCompletionPathForBikes);
+            _bikes = SerializableSortedList<string>.StaticLoad(Logic.Preferences.Settings.AutoCompletionPathForBikes);
             LoadComboBox(cbBike, _bikes.Items, PvBikeIdentifier);
         }
 
@@ -108,9 +108,9 @@ namespace BelnoRo.UI.Measurements
 
             // A null identifier, or the auto-fill setting switched off, leaves the box empty
             // instead of presetting the last saved value.
-            if (pvIdentifier != null && Preferences.Settings.Current.AutoFillLastMeasurementIdentifiers)
+            if (pvIdentifier != null && Logic.Preferences.Settings.Current.AutoFillLastMeasurementIdentifiers)
             {
-                cb.Text = PersistentVariableHandler.GetValue(Utils.GetAssemblyGuid(), pvIdentifier);
+                cb.Text = PersistentVariableHandler.GetValue(Core.Utils.GetAssemblyGuid(), pvIdentifier);
             }
             else
             {
@@ -131,7 +131,7 @@ namespace BelnoRo.UI.Measurements
             int tabId;
             // A missing or unparsable stored value leaves the designer tab and the default
             // _searchOp in place and only runs the initial search.
-            if (PersistentVariableHandler.TryGetValue(Utils.GetAssemblyGuid(), PvTabSelection, out tabSel)
+            if (PersistentVariableHandler.TryGetValue(Core.Utils.GetAssemblyGuid(), PvTabSelection, out tabSel)
             && int.TryParse(tabSel, out tabId))
             {
                 tcSearchMethod.SelectedIndex = tabId;
@@ -261,7 +261,7 @@ namespace BelnoRo.UI.Measurements
         {
             switch (_searchOp)
             {
-                case SearchOperation.Barcode:
+                case SearchOperation.BarCode:
                     DoBarcodeBatterySearch(initial);
                     break;
 
@@ -414,7 +414,7 @@ namespace BelnoRo.UI.Measurements
             {
                 switch (_searchOp)
                 {
-                    case SearchOperation.Barcode:
+                    case SearchOperation.BarCode:
                         return simpleMeasurementScanSelectionPanel.CompleteSelection;
                     case SearchOperation.Parameters:
                         return simpleMeasurementParametersSelectionPanel.CompleteSelection;
@@ -430,7 +430,7 @@ namespace BelnoRo.UI.Measurements
             {
                 switch (_searchOp)
                 {
-                    case SearchOperation.Barcode:
+                    case SearchOperation.BarCode:
                         return simpleMeasurementScanSelectionPanel.TestType;
                     case SearchOperation.Parameters:
                         return simpleMeasurementParametersSelectionPanel.TestType;
@@ -446,7 +446,7 @@ namespace BelnoRo.UI.Measurements
             {
                 switch (_searchOp)
                 {
-                    case SearchOperation.Barcode:
+                    case SearchOperation.BarCode:
                         return simpleMeasurementScanSelectionPanel.Battery;
                     case SearchOperation.Parameters:
                         return simpleMeasurementParametersSelectionPanel.Battery;
@@ -560,7 +560,7 @@ namespace BelnoRo.UI.Measurements
             AnalysisParameters = new AnalysisParameters();
             switch (_searchOp)
             {
-                case SearchOperation.Barcode:
+                case SearchOperation.BarCode:
                     CreateAnalysisParametersFromSelection(simpleMeasurementScanSelectionPanel);
                     break;
                 case SearchOperation.Parameters:
@@ -608,7 +608,7 @@ namespace BelnoRo.UI.Measurements
         /// </summary>
         private static void SaveComboBox(Control cb, SerializableSortedList<string> list, string pvIdentifier)
         {
-            PersistentVariableHandler.TrySetValue(Utils.GetAssemblyGuid(), pvIdentifier, cb.Text);
+            PersistentVariableHandler.TrySetValue(Core.Utils.GetAssemblyGuid(), pvIdentifier, cb.Text);
 
             list.Add(cb.Text);
             list.Save();
@@ -617,7 +617,7 @@ namespace BelnoRo.UI.Measurements
         private void SaveLastSelectedTabPage()
         {
             // The tab index is stored as text and parsed back by LoadLastTabPage.
-            PersistentVariableHandler.TrySetValue(Utils.GetAssemblyGuid(), PvTabSelection, tcSearchMethod.SelectedIndex.ToString());
+            PersistentVariableHandler.TrySetValue(Core.Utils.GetAssemblyGuid(), PvTabSelection, tcSearchMethod.SelectedIndex.ToString());
         }
 
         /// <summary>
@@ -688,7 +688,7 @@ namespace BelnoRo.UI.Measurements
 
             switch (_searchOp)
             {
-                case SearchOperation.Barcode:
+                case SearchOperation.BarCode:
                     ResetBarcodeSearch();
                     break;
                 case SearchOperation.Parameters:
@@ -745,7 +745,7 @@ namespace BelnoRo.UI.Measurements
             // the prompt.
             name = name.Replace("&", "");
 
-            if (MessageBox.Show(Utils.Format(Strings.DelCurrentItemTxt, cb.Text, name), Strings.DelCurrentItemTitle,
+            if (MessageBox.Show(Core.Utils.Format(Strings.DelCurrentItemTxt, cb.Text, name), Strings.DelCurrentItemTitle,
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
             {
                 return;

@@ -12,7 +12,7 @@ namespace BelnoRo.UI.Plugins
 			: base(new[]
 			{
 				pluginInfo.Name,
-				Utils.Format("v{0}", pluginInfo.Version),
+				Core.Utils.Format("v{0}", pluginInfo.Version),
 				pluginInfo.Description,
 				pluginInfo.Author,
 				pluginInfo.Signed.ToString(),

@@ -81,7 +81,7 @@ namespace BelnoRo.UI.Preferences
             foreach (var plugin in PluginManager.GetBackupPlugins())
                 AddPlugin(_backupModules.Nodes, plugin.SettingsUI, plugin.SettingsGUID);
 
-            _newSettings = Utils.Clone(Settings.Current);
+            _newSettings = Core.Utils.Clone(Settings.Current);
             // Plugin sections are cleared here and rebuilt in Save from each plugin UI's current
             // XML.
             _newSettings.ClearPluginSettings();

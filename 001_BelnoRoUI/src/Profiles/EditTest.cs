@@ -106,8 +106,8 @@ namespace BelnoRo.UI.Profiles
                 return;
             }
 
-            cbPreCharging.Checked = _measurement.AnalysisMode.HasFlag(AnalysisMode.Charge);
-            cbDischarge.Checked = _measurement.AnalysisMode.HasFlag(AnalysisMode.Discharge);
+            cbPreCharging.Checked = _measurement.AnalysisMode.HasFlag(AnalysisMode.DO_PRE_CHARGE);
+            cbDischarge.Checked = _measurement.AnalysisMode.HasFlag(AnalysisMode.DO_DISCHARGE);
             // Changing this box fires cbAnalysisRepeats_CheckedChanged, so the range rules run
             // before the count below is assigned.
             cbAnalysisRepeats.Checked = _measurement.TimesRepeatAnalysis > 1;
@@ -116,7 +116,7 @@ namespace BelnoRo.UI.Profiles
 
         private void ApplyChosenMeasurementProfile()
         {
-            var profile = AnalysisMode.None;
+            var profile = AnalysisMode.NONE;
             // While repeats are on, the mode boxes are disabled but still counted, because
             // UpdateMeasurementPosibilities forces both checked. Example: both checked with
             // recharge 80 gives Charge | Discharge | ChargeCycle.
@@ -124,21 +124,21 @@ namespace BelnoRo.UI.Profiles
             {
                 if (cbPreCharging.Checked)
                 {
-                    profile |= AnalysisMode.Charge;
+                    profile |= AnalysisMode.DO_PRE_CHARGE;
                 }
             }
             if ((cbAnalysisRepeats.Checked) || (cbDischarge.Enabled))
             {
                 if (cbDischarge.Checked)
                 {
-                    profile |= AnalysisMode.Discharge;
+                    profile |= AnalysisMode.DO_DISCHARGE;
                 }
             }
             // ChargeCycle depends only on the recharge level, not on the boxes above. A level of 0
             // leaves it out.
             if (numChargePercentage.Value > 0)
             {
-                profile |= AnalysisMode.ChargeCycle;
+                profile |= AnalysisMode.DO_POST_CHARGE;
             }
 
             _measurement.AnalysisMode = profile;

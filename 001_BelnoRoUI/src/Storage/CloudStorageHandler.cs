@@ -125,12 +125,12 @@ namespace BelnoRo.UI.Storage
                 }
 
                 // The thread is kept so that Closing can abort it when the user cancels.
-                _fileUploadThread = Utils.StartGlobalThread(() => ThreadedFileUpload(pw, settings), "Cloud storage upload thread");
+                _fileUploadThread = Core.Utils.StartGlobalThread(() => ThreadedFileUpload(pw, settings), "Cloud storage upload thread");
             }
             #region catch
             catch (Exception ex)
             {
-                Logger.Log(Source.GUI | Source.Other, ex);
+                Logger.Log(Source.GUI | Source.Global, ex);
                 pw.Done();
             }
             #endregion
@@ -156,7 +156,7 @@ namespace BelnoRo.UI.Storage
                     {
                         // Example: files a.csv and b.csv give " - a.csv\r\n - b.csv".
                         var fileNames = " - " + String.Join("\r\n - ", settings.Files.Select(Path.GetFileName));
-                        MessageBox.Show(_form, Utils.Format(Strings.UploadComplete, fileNames), Strings.UploadTitle, MessageBoxButtons.OK,
+                        MessageBox.Show(_form, Core.Utils.Format(Strings.UploadComplete, fileNames), Strings.UploadTitle, MessageBoxButtons.OK,
                         MessageBoxIcon.Information);
                     }));
                 }

@@ -78,7 +78,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
         private void SetBlockingAction(IBlockingAction action)
         {
-            Text = Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
+            Text = Core.Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
             SetAction(action);
             DisplayStartArguments();
             // readOnly is false here, so Start, Stop and the argument list stay visible.
@@ -104,7 +104,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
                 if (argums != null)
                 {
                     // Index 0 is a prompt entry. CanStart blocks starting while it is selected.
-                    cbStartArguments.Items.Add(Utils.Format(Strings.BlockingActionSelectArgument, tstring));
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, tstring));
                     cbStartArguments.Items.AddRange(argums);
                     cbStartArguments.SelectedIndex = 0;
                     cbStartArguments.Enabled = true;
@@ -234,7 +234,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
         public void LogLine(string line)
         {
             if (!InvokeRequired)
-                rtbLog.AppendText(Utils.Format("{0}\r\n", line));
+                rtbLog.AppendText(Core.Utils.Format("{0}\r\n", line));
             else BeginInvoke(new Action<string>(LogLine), line);
         }
 
@@ -438,7 +438,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             dialog.ApplyActionOutputType(type, true);
             try
             {
-                dialog.SetResult(dataToDisplay.Dictify(null, null, ReadMode.Display, new DictifyCache()));
+                dialog.SetResult(dataToDisplay.Dictify(null, null, ReadMode.All, new DictifyCache()));
             }
             catch (Exception ex)
             {

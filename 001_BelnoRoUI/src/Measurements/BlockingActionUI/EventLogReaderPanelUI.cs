@@ -78,7 +78,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
         private void btStart_Click(object sender, EventArgs e)
         {
-            StartAction(BmsCommand.ReadEventLog);
+            StartAction(BmsCommand.ReadBmsEventLog);
         }
 
         private void btBrowse_Click(object sender, EventArgs e)
@@ -116,7 +116,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
                 if (availableArguments != null) 
                 {
                     // Index 0 is a "select" placeholder, so CanStart needs SelectedIndex > 0.
-                    cbStartArguments.Items.Add(Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
                     cbStartArguments.Items.AddRange(availableArguments);
 
                     // This fires SelectedIndexChanged, which disables every button and leaves the
@@ -167,11 +167,11 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             }
 
             btGotoTransportMode.Enabled         = enabled && commands.Contains(BmsCommand.GotoTransportMode);
-            btSetTime.Enabled                   = enabled && commands.Contains(BmsCommand.SetTime);
-            btEraseLog.Enabled                  = enabled && commands.Contains(BmsCommand.EraseLog);
-            btTestChargeControl.Enabled         = enabled && commands.Contains(BmsCommand.TestChargeControl);
-            btHardwareReset.Enabled             = enabled && commands.Contains(BmsCommand.HardwareReset);
-            btStart.Enabled                     = enabled && commands.Contains(BmsCommand.ReadEventLog);
+            btSetTime.Enabled                   = enabled && commands.Contains(BmsCommand.UpdateRtcTime);
+            btEraseLog.Enabled                  = enabled && commands.Contains(BmsCommand.EraseEventLog);
+            btTestChargeControl.Enabled         = enabled && commands.Contains(BmsCommand.DisableChargeControl);
+            btHardwareReset.Enabled             = enabled && commands.Contains(BmsCommand.RestartFirmware);
+            btStart.Enabled                     = enabled && commands.Contains(BmsCommand.ReadBmsEventLog);
         }
 
         private bool CanStart
@@ -255,7 +255,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             catch (Exception ex) 
             {
                 UpdateButtons(null, true);
-                MessageBox.Show(this, Utils.Format(Strings.BmsEventLogSelectionError, ex.GetType().Name, ex.Message), Strings.BmsEventLogErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, Core.Utils.Format(Strings.BmsEventLogSelectionError, ex.GetType().Name, ex.Message), Strings.BmsEventLogErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -264,7 +264,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             this.RunOnGuiAsync(() => {
                 if (!response.Success) 
                 {
-                    var dialogResult = MessageBox.Show(this, Utils.Format(Strings.FailedToReadBmsIdentification, response.FailureCode), Strings.FailedToReadBmsIdentificationTitle, MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error);
+                    var dialogResult = MessageBox.Show(this, Core.Utils.Format(Strings.FailedToReadBmsIdentification, response.FailureCode), Strings.FailedToReadBmsIdentificationTitle, MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error);
 
                     // Abort leaves every button disabled. Retry polls again with the same plugin.
                     // Ignore allows only reading the log.
@@ -277,7 +277,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
                     }
                     else if (dialogResult == DialogResult.Ignore)
                     {
-                        UpdateButtons(new[] { BmsCommand.ReadEventLog }); //	Only enable read log
+                        UpdateButtons(new[] { BmsCommand.ReadBmsEventLog }); //	Only enable read log
                         return;
                     }
                 }
@@ -302,17 +302,17 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
         private void btEraseLog_Click(object sender, EventArgs e)
         {
-            StartAction(BmsCommand.EraseLog);
+            StartAction(BmsCommand.EraseEventLog);
         }
 
         private void btSetTime_Click(object sender, EventArgs e)
         {
-            StartAction(BmsCommand.SetTime);
+            StartAction(BmsCommand.UpdateRtcTime);
         }
 
         private void btTestChargeControl_Click(object sender, EventArgs e)
         {
-            StartAction(BmsCommand.TestChargeControl);
+            StartAction(BmsCommand.DisableChargeControl);
         }
 
         private void btGotoTransportMode_Click(object sender, EventArgs e)
@@ -322,7 +322,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
         private void btHardwareReset_Click(object sender, EventArgs e)
         {
-            StartAction(BmsCommand.HardwareReset);
+            StartAction(BmsCommand.RestartFirmware);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             var sha = SHA256.Create();
 
             sha.Initialize();
-            return Utils.ToAsciiArray(sha.ComputeHash(dayString.ToCharArray().Select(c => (byte)c).ToArray()), "", "x2")
+            return Core.Utils.ToAsciiArray(sha.ComputeHash(dayString.ToCharArray().Select(c => (byte)c).ToArray()), "", "x2")
                                        .Substring(0, 6)
                                        .ToLowerInvariant();
         }

@@ -53,7 +53,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
         private void SetBlockingAction(IBlockingAction action)
         {
             // Example: action "Update" on slot "S1" gives "Update - (S1)".
-            Title                                           = Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
+            Title                                           = Core.Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
 
             SetAction(action);
 
@@ -79,7 +79,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
                 if (availableArguments != null)
                 {
-                    cbStartArguments.Items.Add(Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
                     cbStartArguments.Items.AddRange(availableArguments);
 
                     cbStartArguments.SelectedIndex  = 0;

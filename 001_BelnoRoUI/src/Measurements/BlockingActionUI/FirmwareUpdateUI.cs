@@ -57,7 +57,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
 
         private void SetBlockingAction(IBlockingAction action)
         {
-            Text = Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
+            Text = Core.Utils.Format("{0} - ({1})", action.Name, BatterySlot.Name);
             SetAction(action);
             DisplayStartArguments();
             UpdateButtons();
@@ -82,7 +82,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
                 {
                     // Index 0 is a prompt entry, not an argument. CanStart refuses to start while
                     // it is selected.
-                    cbStartArguments.Items.Add(Utils.Format(Strings.BlockingActionSelectArgument, tstring));
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, tstring));
                     cbStartArguments.Items.AddRange(argums);
                     cbStartArguments.SelectedIndex = 0;
                     cbStartArguments.Enabled = true;

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace BelnoRo.Tests.UI
+{
+    /// <summary>
+    /// Runs BelnoRo.exe's Main with /DEMO on an STA thread of an application domain of its own (the
+    /// device manager starts once per process) and reads its main window through the window's
+    /// own controls.
+    /// </summary>
+    public class ProgramRunner : MarshalByRefObject
+    {
+        private Thread _thread;
+        private string _error;
+
+        public void Start()
+        {
+            _thread = new Thread(() =>
+            {
+                try { Program.Main(new[] { "/DEMO" }); }
+                catch (Exception e) { _error = e.ToString(); }
+            }) { IsBackground = true };
+            _thread.SetApartmentState(ApartmentState.STA);
+            _thread.Start();
+        }
+
+        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        private T OnMainForm<T>(Func<Form, T> read, int timeoutMs)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < timeoutMs)
+            {
+                if (_error != null)
+                    throw new InvalidOperationException(_error);
+                var form = MainForm;
+                if (form != null && form.IsHandleCreated)
+                {
+                    var value = (T)form.Invoke(new Func<T>(() => read(form)));
+                    if (value != null)
+                        return value;
+                }
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("The main window did not show what was waited for");
+        }
+
+        /// <summary>
+        /// Waits until the device list shows the demo analyzer; returns the rows' texts.
+        /// </summary>
+        public string[] WaitForDemoDevice(int timeoutMs) => OnMainForm(form =>
+        {
+            var rows = ((ListView)form.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
+                .Select(item => string.Join(" | ", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
+            return rows.Any(r => r.Contains("Demo")) ? rows : null;
+        }, timeoutMs);
+
+        /// <summary>
+        /// The main menu: each top menu's name with the names (or texts) of its entries; a top menu
+        /// that is hidden is listed with "(hidden)" after its name.
+        /// </summary>
+        public Dictionary<string, string[]> Menus() => OnMainForm(form =>
+            ((MenuStrip)form.Controls.Find("menuStrip", true).Single()).Items.Cast<ToolStripItem>().ToDictionary(
+                top => top.Name + (top.Available ? "" : " (hidden)"),
+                top => ((ToolStripMenuItem)top).DropDownItems.Cast<ToolStripItem>().Select(i => string.IsNullOrEmpty(i.Name) ? i.Text : i.Name).ToArray()), 10000);
+
+        /// <summary>
+        /// Closes every window as the user's exit does and waits for Main to return.
+        /// </summary>
+        public bool Exit(int timeoutMs)
+        {
+            var form = MainForm;
+            if (form != null && form.IsHandleCreated)
+                form.BeginInvoke(new Action(Application.Exit));
+            return _thread.Join(timeoutMs);
+        }
+    }
+}
