@@ -86,7 +86,7 @@ namespace BelnoRo.Tests.Torlerio
         [Fact]
         public void PluginServicesFindsThePlugin()
         {
-            var info = Assert.Single(new PluginServices<IBMSPlugin>().PluginsInfo, i => i.GUID == Utils.GetAssemblyGuid(typeof(Plugin).Assembly));
+            var info = Assert.Single(new PluginServices<IBMSPlugin>().PluginsInfo, i => i.GUID == BelnoRo.Core.Utils.GetAssemblyGuid(typeof(Plugin).Assembly));
             Assert.True(info.Validated);
         }
     }

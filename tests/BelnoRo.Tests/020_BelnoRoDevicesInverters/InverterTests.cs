@@ -76,7 +76,7 @@ namespace BelnoRo.Tests.Inverters
                 DcCurrent = 5u << 15,
                 MaximumTemperature = 50
             };
-            var status = V4Status.ParseInverterResponse(_comm, Driver(DischargerVersion.V4), null, Reply(Utils.StructureToByteArray(native)));
+            var status = V4Status.ParseInverterResponse(_comm, Driver(DischargerVersion.V4), null, Reply(BelnoRo.Core.Utils.StructureToByteArray(native)));
             Assert.True(status.Valid && status.DCErrorCode && status.FanOn && !status.ACErrorCode);
             Assert.Equal(50, status.ACFrequency, 3);
             Assert.Equal(48, status.DCVoltage, 3);

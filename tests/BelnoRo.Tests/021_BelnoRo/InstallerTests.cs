@@ -32,7 +32,7 @@ namespace BelnoRo.Tests.Installer
                 try
                 {
                     // the installer ends with its summary box, which waits for the user
-                    for (var i = 0; i < 300 && !(File.Exists(copies[1]) && Utils.IsReadOnlyFile(copies[1])); i++)
+                    for (var i = 0; i < 300 && !(File.Exists(copies[1]) && BelnoRo.Core.Utils.IsReadOnlyFile(copies[1])); i++)
                     {
                         Thread.Sleep(100);
                     }
@@ -42,7 +42,7 @@ namespace BelnoRo.Tests.Installer
                     for (var i = 0; i < 2; i++)
                     {
                         Assert.Equal(sources[i], File.ReadAllText(copies[i]));
-                        Assert.True(Utils.IsReadOnlyFile(copies[i]));
+                        Assert.True(BelnoRo.Core.Utils.IsReadOnlyFile(copies[i]));
                     }
                 }
                 finally
