@@ -27,8 +27,17 @@ namespace BelnoRo.Logic.Preferences
         /// Defaults sit under the shared Documents folder in a subfolder named after the executable
         /// without extension, so renaming the executable moves the default location.
         /// </summary>
-        internal static readonly string DefaultAnalysisResults = IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), IO.Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath), "AnalysisResults");
-        internal static readonly string DefaultBatteryParameters = IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), IO.Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath), "BatteryParameters");
+        internal static readonly string DefaultAnalysisResults = IO.Path.Combine(SharedDocuments(), IO.Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath), "AnalysisResults");
+        internal static readonly string DefaultBatteryParameters = IO.Path.Combine(SharedDocuments(), IO.Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath), "BatteryParameters");
+
+        /// <summary>
+        /// Mono has no shared Documents folder (it gives an empty path); the user's own stands in there.
+        /// </summary>
+        private static string SharedDocuments()
+        {
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+            return folder.Length > 0 ? folder : Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+        }
 
         /// <summary>
         /// Keyed by plugin GUID, so each GUID holds at most one settings entry; the serialized form
