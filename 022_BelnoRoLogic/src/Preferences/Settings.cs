@@ -17,7 +17,7 @@ namespace BelnoRo.Logic.Preferences
         static Settings()
         {
             // This folder is shared by all users and named after the executable.
-            ApplicationSettingsPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), Path.GetFileNameWithoutExtension(Application.ExecutablePath));
+            ApplicationSettingsPath = SharedApplicationFolder(Path.GetFileNameWithoutExtension(Application.ExecutablePath));
             SlotDataFolder = Path.Combine(ApplicationSettingsPath, "SlotData");
             DebugPresetsDataFolder = Path.Combine(ApplicationSettingsPath, "DebugPresets");
             LogoPath = Path.Combine(ApplicationSettingsPath, "company_logo.bmp");
@@ -44,6 +44,24 @@ namespace BelnoRo.Logic.Preferences
             if (UpdatePluginSettings())
             {
                 Save();
+            }
+        }
+
+        /// <summary>
+        /// The named folder in the shared application data. Mono's (/usr/share) is writable by root
+        /// alone: for another user, the user's own application data stands in.
+        /// </summary>
+        static string SharedApplicationFolder(string name)
+        {
+            string folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), name);
+            try
+            {
+                Directory.CreateDirectory(folder);
+                return folder;
+            }
+            catch (System.UnauthorizedAccessException)
+            {
+                return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), name);
             }
         }
 
