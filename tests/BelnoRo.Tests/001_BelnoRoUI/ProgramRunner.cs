@@ -18,6 +18,8 @@ namespace BelnoRo.Tests.UI
         private Thread _thread;
         private string _error;
 
+        public override object InitializeLifetimeService() => null;
+
         public void Start()
         {
             _thread = new Thread(() =>
@@ -70,14 +72,19 @@ namespace BelnoRo.Tests.UI
                 top => ((ToolStripMenuItem)top).DropDownItems.Cast<ToolStripItem>().Select(i => string.IsNullOrEmpty(i.Name) ? i.Text : i.Name).ToArray()), 10000);
 
         /// <summary>
-        /// Closes every window as the user's exit does and waits for Main to return.
+        /// Waits until the main window has been shown and closes the start-up prompt for the company
+        /// information while that is incomplete.
         /// </summary>
-        public bool Exit(int timeoutMs)
+        public void WaitForMainWindow()
         {
-            var form = MainForm;
-            if (form != null && form.IsHandleCreated)
-                form.BeginInvoke(new Action(Application.Exit));
-            return _thread.Join(timeoutMs);
+            OnMainForm(form => (bool)form.GetType().GetField("_formShown", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) ? "" : null, 90000);
+            if (!new BelnoRo.Logic.CompanyInfo(true).FullInfoProvided)
+                OnMainForm(form =>
+                {
+                    var prompt = Application.OpenForms.OfType<BelnoRo.UI.Preferences.CompanyLogo>().FirstOrDefault();
+                    prompt?.Close();
+                    return prompt == null ? null : "";
+                }, 30000);
         }
     }
 }

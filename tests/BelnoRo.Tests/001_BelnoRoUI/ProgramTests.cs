@@ -5,23 +5,35 @@ using Xunit;
 namespace BelnoRo.Tests.UI
 {
     /// <summary>
-    /// The program started as a user starts it with /DEMO, once for the tests of this class.
+    /// The program started as a user starts it with /DEMO, once for all the tests of the collection
+    /// (it holds its single-instance lock until the process ends), in an application domain of its
+    /// own; the tests' runners work in that domain. The company information prompt of a first start
+    /// is closed, as a user may close it. The program stays open until the test process ends:
+    /// closing its windows while other tests use Windows Forms can crash Mono's X11 driver.
     /// </summary>
-    public class DemoProgramFixture : IDisposable
+    public class DemoProgramFixture
     {
+        private readonly AppDomain _domain = AppDomain.CreateDomain("BelnoRo /DEMO", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+
         public DemoProgramFixture()
         {
-            var domain = AppDomain.CreateDomain("BelnoRo /DEMO", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
-            Program = (ProgramRunner)domain.CreateInstanceAndUnwrap(typeof(ProgramRunner).Assembly.FullName, typeof(ProgramRunner).FullName);
+            Program = Runner<ProgramRunner>();
             Program.Start();
+            Program.WaitForMainWindow();
         }
 
         public ProgramRunner Program { get; }
 
-        public void Dispose() => Program.Exit(20000);
+        public T Runner<T>() where T : MarshalByRefObject => (T)_domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
     }
 
-    public class ProgramTests : IClassFixture<DemoProgramFixture>
+    [CollectionDefinition("Demo program")]
+    public class DemoProgramCollection : ICollectionFixture<DemoProgramFixture>
+    {
+    }
+
+    [Collection("Demo program")]
+    public class ProgramTests
     {
         private readonly ProgramRunner _program;
 
