@@ -74,7 +74,7 @@ namespace BelnoRo.UI
 
             // Applies the current user mode once, then keeps it in step through the global event.
             UserModeChanged(null, EventArgs.Empty);
-            GlobalEventManager.RegisterCallback(ActionEvents.ProgramInAdministratorMode, UserModeChanged);
+            GlobalEventManager.RegisterCallback(ActionEvents.UpdateUserPermissions, UserModeChanged);
 
             InitializeDeviceList();
 

@@ -1,0 +1,291 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelnoRo.Core.UISupport;
+using BelnoRo.Logic;
+using BelnoRo.Logic.Data;
+using BelnoRo.Logic.Measurement;
+using BelnoRo.Logic.Preferences;
+
+namespace BelnoRo.Tests.UI.Profiles
+{
+    /// <summary>
+    /// Works in the application domain of the program that ProgramRunner started: clicks the Options
+    /// menu's items on the main window's GUI thread and answers the dialogs they open.
+    /// </summary>
+    public class ProfilesRunner : MarshalByRefObject
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public override object InitializeLifetimeService() => null;
+
+        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
+
+        private static object Field(object owner, string name) => owner.GetType().GetField(name, Any).GetValue(owner);
+
+        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
+
+        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
+
+        /// <summary>
+        /// Queues an action on the GUI thread, for clicks that open a modal dialog.
+        /// </summary>
+        private static void Later(Action action) => MainForm.BeginInvoke(action);
+
+        private static T WaitFor<T>(Func<T> read, string what) where T : class
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 30000)
+            {
+                var value = OnGui(read);
+                if (value != null)
+                    return value;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("Waited in vain for " + what);
+        }
+
+        private static Form OpenForm(string typeName) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible);
+
+        private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
+
+        private static void WaitClosed(Form form) => WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
+
+        /// <summary>
+        /// Answers the message box that is open; returns its message.
+        /// </summary>
+        private static string Answer(DialogResult result)
+        {
+            var box = WaitForForm("MessageBoxForm");
+            return OnGui(() =>
+            {
+                var text = (string)Field(box, "msgbox_text");
+                box.DialogResult = result;
+                return text;
+            });
+        }
+
+        private static void Click(string menuItem) => Later(((ToolStripItem)Field(MainForm, menuItem)).PerformClick);
+
+        private static void Click(Form form, string buttonText) => Later(form.Controls.OfType<Button>().Single(b => b.Text == buttonText).PerformClick);
+
+        /// <summary>
+        /// Clicks Options > Administrator mode, answering its confirmation (asked only when switching
+        /// it on); returns whether the item is checked and Manage battery profiles is enabled.
+        /// </summary>
+        public bool[] ClickAdministratorMode(DialogResult answer)
+        {
+            var on = !Program.AdministratorMode;
+            Click("administratorModeToolStripMenuItem");
+            if (on)
+                Answer(answer);
+            WaitFor(() => OpenForm("MessageBoxForm") == null ? "" : null, "the confirmation to close");
+            return OnGui(() => new[] { ((ToolStripMenuItem)Field(MainForm, "administratorModeToolStripMenuItem")).Checked, ((ToolStripItem)Field(MainForm, "manageBatteryProfilesToolStripMenuItem")).Enabled });
+        }
+
+        /// <summary>
+        /// Clicks the menu item, waits for the licence dialog, enters the licence and clicks OK. Returns
+        /// the message shown (null when the dialog closed), then cancels an open dialog; the last entry
+        /// tells whether Manage battery profiles opened.
+        /// </summary>
+        public string[] EnterLicence(string menuItem, string username, string licence)
+        {
+            Click(menuItem);
+            var form = WaitForForm("ProfileLicenseManager");
+            OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; return ""; });
+            Click(form, "OK");
+            var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer(DialogResult.OK) : null;
+            var stillOpen = OnGui(() => form.Visible);
+            if (stillOpen)
+                Click(form, "Cancel");
+            WaitClosed(form);
+            Thread.Sleep(500);
+            return new[] { message, stillOpen.ToString(), ProfileLicense.HasValidLicense.ToString(), OnGui(() => OpenForm("ManageProfiles") != null).ToString() };
+        }
+
+        /// <summary>
+        /// Opens Manage battery profiles as the menu does once the licence is valid (behind the check).
+        /// </summary>
+        public void OpenManageProfiles() => Later(() => ((Form)Activator.CreateInstance(typeof(Program).Assembly.GetType("BelnoRo.UI.Profiles.ManageProfiles"), true)).ShowDialog(MainForm));
+
+        private static ListBox ProfileList(Form manage) => manage.Controls.OfType<ListBox>().Single();
+
+        public string[] ListedProfiles() => OnGui(() => ProfileList(OpenForm("ManageProfiles")).Items.Cast<object>().Select(o => o.ToString()).ToArray());
+
+        private static void Select(Form manage, string name) => OnGui(() => ProfileList(manage).SelectedItem = ProfileList(manage).Items.Cast<object>().First(o => o.ToString() == name));
+
+        /// <summary>
+        /// Clicks Add..., first saves with an empty name (returns the refusal), then with the given
+        /// name and a charger voltage, accepting the questions on the values; waits for the list to show it.
+        /// </summary>
+        public string AddProfile(string name)
+        {
+            Click(WaitForForm("ManageProfiles"), "Add...");
+            var form = WaitForForm("GenerateMeasurementProfile");
+            WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the profile dialog");
+            Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
+            var refusal = Answer(DialogResult.OK);
+            OnGui(() =>
+            {
+                ((TextBox)Field(form, "txtBatteryIdentification")).Text = name;
+                ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 54.6m;
+                return "";
+            });
+            Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
+            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "saving the profile") == "box")
+                Answer(DialogResult.Yes);
+            WaitFor(() => ListedProfiles().Contains(name) ? "" : null, "the new profile in the list");
+            return refusal;
+        }
+
+        /// <summary>
+        /// Selects the profile, clicks Edit..., sets the pause of its test in Test... and closes both
+        /// dialogs with OK; returns the pause stored in the profile file.
+        /// </summary>
+        public int EditProfilePause(string name, int pause)
+        {
+            var manage = WaitForForm("ManageProfiles");
+            Select(manage, name);
+            Click(manage, "Edit...");
+            var edit = WaitForForm("EditProfile");
+            Click(edit, "Test...");
+            var test = WaitForForm("EditTest");
+            OnGui(() => ((NumericUpDown)Field(test, "numPauseBetweenDischargeAndCharge")).Value = pause);
+            Later(((Button)Field(test, "btOk")).PerformClick);
+            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
+                Answer(DialogResult.Yes);
+            Click(edit, "OK");
+            WaitClosed(edit);
+            var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
+            return BatteryParameters.FileLoad(file, false).AvailableMeasurements[0].PauseBetweenDischargeAndCharge;
+        }
+
+        /// <summary>
+        /// Selects the profile, clicks Delete and answers Yes; waits until the list no longer shows
+        /// it and returns whether its file is still there.
+        /// </summary>
+        public bool DeleteProfile(string name)
+        {
+            var manage = WaitForForm("ManageProfiles");
+            var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
+            Select(manage, name);
+            Click(manage, "Delete");
+            Answer(DialogResult.Yes);
+            WaitFor(() => ListedProfiles().Contains(name) ? null : "", "the profile to leave the list");
+            Click(manage, "OK");
+            WaitClosed(manage);
+            return File.Exists(file);
+        }
+
+        /// <summary>
+        /// Opens Options > Preferences and, on every page of its tree (selected as a click does),
+        /// changes one value (undo: takes it back); returns each page's name with its values before
+        /// and after, then clicks Save.
+        /// </summary>
+        public string[][] ChangeEverySettingsPage(bool undo)
+        {
+            Click("toolStripMenuItemPreferences");
+            var form = WaitForForm("ApplicationPreferences");
+            var pages = OnGui(() =>
+            {
+                var settingUIs = (IDictionary)Field(form, "_settingUIs");
+                var nodes = settingUIs.Keys.Cast<TreeNode>().ToArray();
+                var objects = nodes.Select(node =>
+                {
+                    Call(form, "ChangePropertiesTo", node);
+                    var settings = settingUIs[node];
+                    return ((ISettingsUI)settings.GetType().GetProperty("UI").GetValue(settings)).SelectedObject;
+                }).ToArray();
+                var before = objects.Select(Values).ToArray();
+                // a plug-in that is an output and a printer shows one settings object on both pages
+                foreach (var settings in objects.Distinct())
+                    Change(settings, undo);
+                return nodes.Select((node, i) => new[] { node.FullPath, before[i], Values(objects[i]) }).ToArray();
+            });
+            Later(((Button)Field(form, "btSave")).PerformClick);
+            WaitClosed(form);
+            return pages;
+        }
+
+        private static IEnumerable<PropertyDescriptor> Properties(object settings) => TypeDescriptor.GetProperties(settings).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable);
+
+        private static string Values(object settings) => string.Join("|", Properties(settings).Select(p => p.Name + "=" + (p.GetValue(settings) is ICollection list ? "count " + list.Count : p.GetValue(settings))));
+
+        /// <summary>
+        /// Switches the first yes/no value; else appends to the first text, or adds an entry to the
+        /// first list; undo takes that back.
+        /// </summary>
+        private static void Change(object settings, bool undo)
+        {
+            var property = Properties(settings).Where(p => !p.IsReadOnly).OrderBy(p => p.PropertyType == typeof(bool) ? 0 : p.PropertyType == typeof(string) ? 1 : 2).First();
+            var value = property.GetValue(settings);
+            if (value is bool flag)
+                property.SetValue(settings, !flag);
+            else if (value is string text)
+                property.SetValue(settings, undo ? text.Substring(0, text.Length - 2) : text + " x");
+            else if (undo)
+                ((IList)value).RemoveAt(((IList)value).Count - 1);
+            else
+                ((IList)value).Add(Activator.CreateInstance(value.GetType().GetGenericArguments()[0]));
+        }
+
+        /// <summary>
+        /// Opens Options > Company information, enters the company and a logo (as Add... does after
+        /// its file dialog) and saves; reopens it and returns what it shows: name, e-mail, website,
+        /// whether a logo is shown, and whether the information counts as complete.
+        /// </summary>
+        public string[] SaveCompanyInformation(string name, string email, string website, string logo)
+        {
+            Click("companyLogoToolStripMenuItem");
+            var form = WaitForForm("CompanyLogo");
+            OnGui(() =>
+            {
+                foreach (var (box, text) in new[] { ("tbCompanyName", name), ("tbCompanyEmail", email), ("tbCompanyWebsite", website) })
+                {
+                    var textBox = (TextBox)Field(form, box);
+                    textBox.Text = text;
+                    textBox.DataBindings[0].WriteValue();
+                }
+                Call(form, "SetPicture", logo);
+                return "";
+            });
+            Later(((Button)Field(form, "btSave")).PerformClick);
+            WaitClosed(form);
+            Click("companyLogoToolStripMenuItem");
+            form = WaitForForm("CompanyLogo");
+            var shown = OnGui(() => new[] { ((TextBox)Field(form, "tbCompanyName")).Text, ((TextBox)Field(form, "tbCompanyEmail")).Text, ((TextBox)Field(form, "tbCompanyWebsite")).Text,
+                (((PictureBox)Field(form, "picBoxAdditionalImage")).Image != null).ToString(), new CompanyInfo(true).FullInfoProvided.ToString() });
+            Later(((Button)Field(form, "btCancel")).PerformClick);
+            WaitClosed(form);
+            return shown;
+        }
+
+        public string[] CompanyInformation()
+        {
+            var info = new CompanyInfo(true);
+            return new[] { info.CompanyName, info.CompanyEmail, info.CompanyWebsite };
+        }
+
+        public byte[] CompanyLogo()
+        {
+            using (var logo = Settings.GetCompanyLogo())
+                return (logo as MemoryStream)?.ToArray();
+        }
+
+        /// <summary>
+        /// Puts back the company information that a test replaced.
+        /// </summary>
+        public void RestoreCompanyInformation(string[] info, byte[] logo)
+        {
+            new CompanyInfo(true) { CompanyName = info[0], CompanyEmail = info[1], CompanyWebsite = info[2] }.Save();
+            Settings.SaveCompanyLogo(logo);
+        }
+    }
+}

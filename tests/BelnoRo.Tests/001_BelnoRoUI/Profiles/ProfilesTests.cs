@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BelnoRo.Text;
+using Xunit;
+
+namespace BelnoRo.Tests.UI.Profiles
+{
+    /// <summary>
+    /// The Options menu's jobs: administrator mode, the profile licence, battery profiles, the
+    /// preferences with every plug-in's page, and the company information.
+    /// </summary>
+    [Collection("Demo program")]
+    public class ProfilesTests
+    {
+        private readonly ProfilesRunner _run;
+
+        public ProfilesTests(DemoProgramFixture fixture) => _run = fixture.Runner<ProfilesRunner>();
+
+        [Fact]
+        public void AdministratorModeSwitchesOnOnlyAfterItsConfirmationAndEnablesProfileManagement()
+        {
+            Assert.Equal(new[] { false, false }, _run.ClickAdministratorMode(DialogResult.No));
+            Assert.Equal(new[] { true, true }, _run.ClickAdministratorMode(DialogResult.Yes));
+            Assert.Equal(new[] { false, false }, _run.ClickAdministratorMode(DialogResult.None));
+        }
+
+        [Fact]
+        public void TheLicenceManagerRefusesAWrongLicenceAndProfileManagementStaysBehindIt()
+        {
+            var refused = _run.EnterLicence("profileLicenseManagerToolStripMenuItem", "workshop-user-01", "0123456789abcdef0123456789abcdef");
+            Assert.Equal(new[] { Strings.InvalidPasswordMessage, "True", "False", "False" }, refused);
+
+            _run.ClickAdministratorMode(DialogResult.Yes);
+            try
+            {
+                var behind = _run.EnterLicence("manageBatteryProfilesToolStripMenuItem", "workshop-user-01", "not a licence");
+                Assert.Equal(new[] { Strings.InvalidPasswordMessage, "True", "False", "False" }, behind);
+            }
+            finally
+            {
+                _run.ClickAdministratorMode(DialogResult.None);
+            }
+        }
+
+        [Fact]
+        public void ABatteryProfileIsAddedEditedAndDeletedAndAnEmptyNameIsRefused()
+        {
+            var name = "Profiles test " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            _run.OpenManageProfiles();
+
+            Assert.Equal(Strings.NoBatteryNameProvided, _run.AddProfile(name));
+            Assert.Contains(name, _run.ListedProfiles());
+            Assert.Equal(30, _run.EditProfilePause(name, 30));
+            Assert.False(_run.DeleteProfile(name));
+        }
+
+        [Fact]
+        public void EverySettingsPageKeepsAChangedValueAfterSaveAndReopen()
+        {
+            var changed = _run.ChangeEverySettingsPage(false);
+            string[][] restored;
+            try
+            {
+                Assert.All(changed, page => Assert.NotEqual(page[1], page[2]));
+                Assert.Contains(changed, page => page[0].EndsWith("CSV Generator"));
+                Assert.Contains(changed, page => page[0].EndsWith("Torlerio"));
+                Assert.Contains(changed, page => page[0].EndsWith("File Copier"));
+            }
+            finally
+            {
+                restored = _run.ChangeEverySettingsPage(true);
+            }
+
+            Assert.Equal(changed.Select(page => page[2]), restored.Select(page => page[1]));
+            Assert.Equal(changed.Select(page => page[1]), restored.Select(page => page[2]));
+        }
+
+        [Fact]
+        public void TheCompanyInformationAndLogoAreSavedAndShownAgain()
+        {
+            var info = _run.CompanyInformation();
+            var logo = _run.CompanyLogo();
+            var image = Path.Combine(Path.GetTempPath(), "profiles-test-logo.png");
+            new System.Drawing.Bitmap(60, 30).Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            try
+            {
+                Assert.Equal(new[] { "Profiles Test Co", "test@example.org", "https://example.org", "True", "True" },
+                    _run.SaveCompanyInformation("Profiles Test Co", "test@example.org", "https://example.org", image));
+            }
+            finally
+            {
+                _run.RestoreCompanyInformation(info, logo);
+                File.Delete(image);
+            }
+        }
+    }
+}
