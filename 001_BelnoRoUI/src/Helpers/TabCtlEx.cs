@@ -207,6 +207,9 @@ namespace BelnoRo.UI.Helpers
 
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
+			// Selects the clicked tab first, as Windows does before this runs (under Mono the
+			// base selects the tab).
+			base.OnMouseDown(e);
 			foreach (var tab in this.ExtendedTabPages)
 			{
 				if (tab.CloseButtonState != TabCloseState.MouseOver) continue;

@@ -195,7 +195,9 @@ namespace BelnoRo.UI.Measurements
             // btAdvancedParameters
             // 
             resources.ApplyResources(this.btAdvancedParameters, "btAdvancedParameters");
-            this.btAdvancedParameters.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            // None (also btAdvancedScan): under Mono a button's DialogResult closes the dialog, and runs
+            // the main form's FormClosed handler, before the Click handler sets the start action.
+            this.btAdvancedParameters.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btAdvancedParameters.ForeColor = System.Drawing.SystemColors.ControlText;
             this.btAdvancedParameters.Name = "btAdvancedParameters";
             this.btAdvancedParameters.UseVisualStyleBackColor = true;
@@ -204,7 +206,7 @@ namespace BelnoRo.UI.Measurements
             // btAdvancedScan
             // 
             resources.ApplyResources(this.btAdvancedScan, "btAdvancedScan");
-            this.btAdvancedScan.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btAdvancedScan.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btAdvancedScan.ForeColor = System.Drawing.SystemColors.ControlText;
             this.btAdvancedScan.Name = "btAdvancedScan";
             this.btAdvancedScan.UseVisualStyleBackColor = true;

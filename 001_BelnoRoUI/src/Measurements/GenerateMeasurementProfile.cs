@@ -548,9 +548,7 @@ namespace BelnoRo.UI.Measurements
                 GenerateAnalysisParameters();
             if (!ValidParameters())
             {
-                // btStart's own DialogResult is Cancel, and the button hands that to the form
-                // before this handler runs, so it must be reset to None here or the dialog would
-                // close as cancelled on invalid input.
+                // None keeps the dialog open on invalid input.
                 DialogResult = DialogResult.None;
                 return;
             }
@@ -1053,7 +1051,9 @@ namespace BelnoRo.UI.Measurements
             // btStart
             // 
             resources.ApplyResources(btStart, "btStart");
-            btStart.DialogResult = DialogResult.Cancel;
+            // None (also btCustomtest): under Mono a button's DialogResult closes the dialog, and
+            // runs the main form's FormClosed handler, before the Click handler sets the start action.
+            btStart.DialogResult = DialogResult.None;
             btStart.Name = "btStart";
             btStart.UseVisualStyleBackColor = true;
             btStart.Click += btStart_Click;
@@ -1308,7 +1308,7 @@ namespace BelnoRo.UI.Measurements
             // btCustomtest
             // 
             resources.ApplyResources(btCustomtest, "btCustomtest");
-            btCustomtest.DialogResult = DialogResult.OK;
+            btCustomtest.DialogResult = DialogResult.None;
             btCustomtest.Name = "btCustomtest";
             btCustomtest.UseVisualStyleBackColor = true;
             btCustomtest.Click += btCustomtest_Click;

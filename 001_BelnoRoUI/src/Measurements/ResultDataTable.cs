@@ -1,6 +1,7 @@
 using BelnoRo.Core;
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BelnoRo.UI.Measurements
@@ -120,7 +121,10 @@ namespace BelnoRo.UI.Measurements
 
         public int GetBiggestColumnSize()
         {
-            return _attributeColumn.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCellsExceptHeader, true);
+            // Mono answers GetPreferredWidth with a few pixels; the widest cell's preferred width is
+            // what Windows answers.
+            return Math.Max(_attributeColumn.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCellsExceptHeader, true),
+                _dataGridView.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[_attributeColumn.Index].PreferredSize.Width).DefaultIfEmpty().Max());
         }
 
         public void SetAppropriateSize(int width)

@@ -197,6 +197,9 @@ namespace BelnoRo.Logic.StateMachine
                 _fsm.EvtRestoreRequired();
 
                 DoGuiStateChanged(_currentGUIState.Value);
+                // The restored commands reach the slot too; a state that is not entered again (such as
+                // AnalysisComplete) sends none itself.
+                SendPossibleCommands();
             }
         }
 

@@ -11,7 +11,8 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     /// Runs the discharge profile of a measurement (MeasurementParams.DischargePluginProfile) one
     /// step after the other: each step is a measurement plug-in that gives the current to draw and,
     /// with every sample, what to do next. ContinueMeasurement keeps the step, EndOfMeasurement
-    /// ends the step and starts the next one (after the last step the discharge ends),
+    /// ends the step and starts the next one (after the last step the discharge ends, or the
+    /// profile starts again at its first step when MeasurementParams.LoopMeasurmentSteps is set),
     /// EndDischarge ends the discharge at once. A step's data goes to the slot's results, its log
     /// lines to the slot's log, and its variables to the slot's variable store. Serialized with the
     /// discharge logic: the step and its run time are kept, the plug-ins are built again by
@@ -22,6 +23,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     {
         [NonSerialized] private BatterySlot _slot;
         [NonSerialized] private IMeasurementPlugin[] _steps = new IMeasurementPlugin[0];
+        [NonSerialized] private bool _loopSteps;
 
         /// <summary>
         /// Needed by the serializer; Restore makes it usable.
@@ -65,6 +67,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
             _steps = parameters?.MeasurementParams?.DischargePluginProfile?
                          .Select(point => point.GetPlugin(parameters.BatteryParams))
                          .ToArray() ?? new IMeasurementPlugin[0];
+            _loopSteps = parameters?.MeasurementParams?.LoopMeasurmentSteps == true;
 
             foreach (var step in _steps)
                 step.SetVariableStore(_slot);
@@ -136,11 +139,13 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
         {
             CurrentStep++;
             StepRunTime = 0;
-            if (CurrentStep >= _steps.Length)
+            if (CurrentStep >= _steps.Length && !_loopSteps)
             {
                 Finished = true;
                 return;
             }
+
+            CurrentStep %= _steps.Length;
 
             InitializeStep();
         }

@@ -1,0 +1,201 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelnoRo.Logic.StateMachine;
+using BelnoRo.Logic;
+
+namespace BelnoRo.Tests.UI.Measure
+{
+    /// <summary>
+    /// Works in the application domain of the shared demo program: selects the demo slot, clicks
+    /// the main window's Actions menu items on its GUI thread, answers the dialogs they open and
+    /// reads the slot's result tab.
+    /// </summary>
+    public class MeasureRunner : MarshalByRefObject
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public override object InitializeLifetimeService() => null;
+
+        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
+
+        private static object Field(object owner, string name) => owner.GetType().GetField(name, Any).GetValue(owner);
+
+        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
+
+        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
+
+        private static void Later(Action action) => MainForm.BeginInvoke(action);
+
+        private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < timeoutMs)
+            {
+                var value = OnGui(read);
+                if (value != null)
+                    return value;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("Waited in vain for " + what + "; the slot is " + OnGui(() => Slot.CurrentGUIState.ToString()));
+        }
+
+        private static Form OpenForm(string typeName) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible);
+
+        private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
+
+        /// <summary>
+        /// Answers the open message box; returns its message.
+        /// </summary>
+        private static string Answer(DialogResult result)
+        {
+            var box = WaitForForm("MessageBoxForm");
+            return OnGui(() =>
+            {
+                var text = (string)Field(box, "msgbox_text");
+                box.DialogResult = result;
+                return text;
+            });
+        }
+
+        private static ListViewItem SlotItem => ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
+
+        private static BatterySlot Slot => (BatterySlot)SlotItem.GetType().GetProperty("BatterySlot", Any).GetValue(SlotItem);
+
+        /// <summary>
+        /// Selects the demo slot in the device list, as the user's click does.
+        /// </summary>
+        public void SelectSlot() => WaitFor(() => { SlotItem.Selected = true; return ""; }, "the demo slot");
+
+        public string State => OnGui(() => Slot.CurrentGUIState.ToString());
+
+        /// <summary>
+        /// Waits until the slot is in one of the given states; returns it.
+        /// </summary>
+        public string WaitState(int timeoutMs, params GuiBatteryState[] states) => WaitFor(() => states.Contains(Slot.CurrentGUIState) ? Slot.CurrentGUIState.ToString() : null, string.Join(" or ", states), timeoutMs);
+
+        /// <summary>
+        /// Clicks a menu item of the main window (by its field name); false when it is disabled.
+        /// </summary>
+        public bool Click(string menuItem)
+        {
+            SelectSlot();
+            var item = OnGui(() => { Call(MainForm, "UpdateInterfaceActions"); return (ToolStripItem)Field(MainForm, menuItem); });
+            if (!OnGui(() => item.Enabled))
+                return false;
+            Later(item.PerformClick);
+            return true;
+        }
+
+        /// <summary>
+        /// Clicks the menu item and answers the confirmation it asks for; returns the question.
+        /// </summary>
+        public string ClickAndAnswer(string menuItem, DialogResult answer) => Click(menuItem) ? Answer(answer) : null;
+
+        /// <summary>
+        /// Actions > Start measurement: confirms the message that no battery profile is stored (the
+        /// start then generates its parameters), fills the start dialog with the charger voltage of
+        /// its 24 V battery (29.4 V), with recharge only if asked (Change the measurement process),
+        /// and clicks its Start button; waits until it charges or discharges.
+        /// </summary>
+        public string StartAnalysis(bool rechargeOnly = false)
+        {
+            LeaveReady();
+            Click("startMeasurementToolStripMenuItem");
+            var form = WaitFor(() => OpenForm("GenerateMeasurementProfile") ?? OpenForm("BasicMeasurement") ?? OpenForm("MessageBoxForm"), "the start dialog");
+            if (form.GetType().Name == "MessageBoxForm")
+                Answer(DialogResult.OK);
+            else if (form.GetType().Name == "BasicMeasurement")
+                Later(((Button)Descend(form).First(c => c.Name == "btBatteryNotListed")).PerformClick);
+            form = WaitForForm("GenerateMeasurementProfile");
+            WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the start dialog's parameters");
+            OnGui(() =>
+            {
+                ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 29.4m;
+                if (rechargeOnly)
+                    foreach (var box in Descend(form).OfType<CheckBox>().Where(c => c.Name == "cbChangeMeasurementProcess" || c.Name == "cbDoPreCharge" || c.Name == "cbDoDischarge").ToArray())
+                        box.Checked = box.Name == "cbChangeMeasurementProcess";
+                return "";
+            });
+            Later(((Button)Field(form, "btStart")).PerformClick);
+            return WaitState(60000, GuiBatteryState.PreCharging, GuiBatteryState.Discharging, GuiBatteryState.ReCharging);
+        }
+
+        /// <summary>
+        /// Opens the slot's context menu (its Opening handler enables what the state allows) and
+        /// clicks the item, answering its confirmation; returns the question, or null when the item
+        /// is disabled.
+        /// </summary>
+        public string ClickInContextMenu(string menuItem, DialogResult answer)
+        {
+            SelectSlot();
+            var item = OnGui(() =>
+            {
+                Call(MainForm, "UpdateInterfaceActions");
+                Call(MainForm, "contextMenuStripDevices_Opening", Field(MainForm, "contextMenuStripDevices"), new System.ComponentModel.CancelEventArgs());
+                return (ToolStripItem)Field(MainForm, menuItem);
+            });
+            if (!OnGui(() => item.Enabled))
+                return null;
+            Later(item.PerformClick);
+            return Answer(answer);
+        }
+
+        public bool HasWarning => OnGui(() => Slot.HasWarning);
+
+        /// <summary>
+        /// Waits until the result tab's charge graph holds the given number of points; returns
+        /// what ResultTab reads.
+        /// </summary>
+        public int[] WaitForCharge(int points) => WaitFor(() => ResultTab()?[0] >= points ? ResultTab() : null, points + " charge points");
+
+        /// <summary>
+        /// The selected slot's result tab: the points of its three graphs, the rows of its value
+        /// tables for the analysis and the pre-charge.
+        /// </summary>
+        public int[] ResultTab() => OnGui(() =>
+        {
+            var args = new object[1];
+            if (!(bool)Call(MainForm, "TryGetSelectedAnalysisTab", args))
+                return null;
+            var tab = args[0];
+            return new[] { "chargerGraph", "timeDischargeGraph", "capacityDischargeGraph" }
+                .Select(graph => ((ZedGraph.ZedGraphControl)Field(tab, graph)).GraphPane.CurveList.Sum(curve => curve.Points.Count))
+                .Concat(new[] { "dataGridViewResultsAnalysis", "dataGridViewResultsBatteryPreCharging" }.Select(table => ((DataGridView)Field(tab, table)).Rows.Count))
+                .ToArray();
+        });
+
+        /// <summary>
+        /// The text of the slot's progress log.
+        /// </summary>
+        public string Messages() => OnGui(() =>
+        {
+            var args = new object[1];
+            return (bool)Call(MainForm, "TryGetSelectedAnalysisTab", args) ? ((RichTextBox)Field(args[0], "richTextBoxMessages")).Text : "";
+        });
+
+        private static System.Collections.Generic.IEnumerable<Control> Descend(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descend(x)));
+
+        /// <summary>
+        /// Leaves the slot as the tests find it: a running measurement stopped, the slot reset to
+        /// ready for analysis, no dialog left open.
+        /// </summary>
+        public void LeaveReady()
+        {
+            foreach (var name in new[] { "MessageBoxForm", "GenerateMeasurementProfile", "BasicMeasurement" })
+                OnGui(() => { OpenForm(name)?.Close(); return ""; });
+            if (OnGui(() => Slot.AllowedCommands.CanStop && Slot.IsBusy))
+                ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.Yes);
+            if (OnGui(() => Slot.CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
+            {
+                Thread.Sleep(1000);
+                if (OnGui(() => Slot.CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
+                    ClickAndAnswer("resetSlotStateToolStripMenuItem1", DialogResult.Yes);
+            }
+            WaitState(60000, GuiBatteryState.ReadyForAnalysis);
+        }
+    }
+}

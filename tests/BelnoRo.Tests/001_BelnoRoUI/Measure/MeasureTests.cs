@@ -1,0 +1,130 @@
+using System.Windows.Forms;
+using BelnoRo.Logic.StateMachine;
+using BelnoRo.Text;
+using Xunit;
+
+namespace BelnoRo.Tests.UI.Measure
+{
+    /// <summary>
+    /// The Actions menu's jobs on the demo analyzer's slot: start, watch and stop an analysis,
+    /// charge (battery recovery), charge done, clear warning and reset slot state.
+    /// Each test leaves the slot stopped and ready for analysis.
+    /// </summary>
+    [Collection("Demo program")]
+    public class MeasureTests
+    {
+        private readonly MeasureRunner _run;
+
+        public MeasureTests(DemoProgramFixture fixture) => _run = fixture.Runner<MeasureRunner>();
+
+        [Fact]
+        public void AnAnalysisStartedFromTheStartDialogShowsItsChargeInTheResultTabsGraphAndTables()
+        {
+            try
+            {
+                _run.StartAnalysis();
+                var first = _run.WaitForCharge(10);
+                var later = _run.WaitForCharge(first[0] + 10);
+
+                Assert.True(first[3] > 0 && first[4] > 0, "the analysis and pre-charge tables show values");
+                Assert.Equal(new[] { 0, 0 }, new[] { later[1], later[2] });
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void StopAsksFirstAndStopsTheAnalysisOnlyOnYes()
+        {
+            try
+            {
+                _run.StartAnalysis();
+
+                Assert.Contains("DemoAnalyzer A", _run.ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.No));
+                Assert.NotEqual("Error", _run.State);
+                _run.ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.Yes);
+                Assert.Equal("Error", _run.WaitState(60000, GuiBatteryState.Error));
+                Assert.Contains(Strings.AnalysisCancelledByUser, _run.Messages());
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void ClearWarningClearsTheWarningOfAStoppedAnalysis()
+        {
+            try
+            {
+                _run.StartAnalysis();
+                _run.ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.Yes);
+                _run.WaitState(60000, GuiBatteryState.Error);
+
+                Assert.True(_run.HasWarning);
+                Assert.True(_run.Click("clearWarningToolStripMenuItem"));
+                _run.WaitState(10000, GuiBatteryState.Error);
+                Assert.False(_run.HasWarning);
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void ResetSlotStateAsksFirstAndMakesAStoppedSlotReadyAgain()
+        {
+            try
+            {
+                _run.StartAnalysis();
+                _run.ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.Yes);
+                _run.WaitState(60000, GuiBatteryState.Error);
+
+                Assert.Equal(Strings.ResetSlotLogicMessage, _run.ClickAndAnswer("resetSlotStateToolStripMenuItem1", DialogResult.No));
+                Assert.Equal("Error", _run.State);
+                _run.ClickAndAnswer("resetSlotStateToolStripMenuItem1", DialogResult.Yes);
+                Assert.Equal("ReadyForAnalysis", _run.WaitState(60000, GuiBatteryState.ReadyForAnalysis));
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void ChargeBatteryStartsTheBatteryRecovery()
+        {
+            try
+            {
+                _run.LeaveReady();
+                Assert.True(_run.Click("chargeBatteryToolStripMenuItem"));
+                Assert.Equal("BatteryPriming", _run.WaitState(60000, GuiBatteryState.BatteryPriming));
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void ChargeDoneIsOfferedWhileRechargingAndEndsTheRecharge()
+        {
+            try
+            {
+                _run.StartAnalysis(rechargeOnly: true);
+                _run.WaitState(60000, GuiBatteryState.ReCharging);
+
+                Assert.Equal(Strings.ForceStateDone, _run.ClickInContextMenu("chargeDoneToolStripMenuItem", DialogResult.Yes));
+                Assert.Equal("AnalysisComplete", _run.WaitState(60000, GuiBatteryState.AnalysisComplete));
+                Assert.Contains("User Enforced State Done", _run.Messages());
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+    }
+}
