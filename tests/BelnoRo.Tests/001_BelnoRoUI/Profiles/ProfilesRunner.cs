@@ -164,7 +164,10 @@ namespace BelnoRo.Tests.UI.Profiles
             Click(edit, "OK");
             WaitClosed(edit);
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
-            return BatteryParameters.FileLoad(file, false).AvailableMeasurements[0].PauseBetweenDischargeAndCharge;
+            // Edit...'s handler saves the profile once the closed dialog's ShowDialog has returned.
+            var stored = 0;
+            WaitFor(() => (stored = BatteryParameters.FileLoad(file, false).AvailableMeasurements[0].PauseBetweenDischargeAndCharge) == pause ? "" : null, "the profile to be saved");
+            return stored;
         }
 
         /// <summary>
