@@ -398,7 +398,8 @@ namespace BelnoRo.UI.Devices
             this.deviceUsbStats.Manager.ResetStats();
             this.bmsStats.Manager.ResetStats();
             this.inverterStats.Manager.ResetStats();
-            this.invStatus.Manager.ResetStats();
+            // A device without an inverter (the demo analyzer) has no inverter status manager.
+            this.invStatus.Manager?.ResetStats();
 
             this.bmsStatsA.Manager.ResetStats();
             this.hsiStatsA.Manager.ResetStats();

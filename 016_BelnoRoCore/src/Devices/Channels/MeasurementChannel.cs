@@ -74,7 +74,7 @@ namespace BelnoRo.Core.Devices.Channels
         public void LogException(Source source, Exception exception, string message) => LogException(source, exception, message, Level.Error);
         public void LogException(Source source, Exception exception, string message, Level level) => _device.Trace(Logger.Log(source, exception, Prefix(message), level), ChannelLogMessage);
 
-        public LogFilter Filter { get; set; }
+        public LogFilter Filter { get; set; } = new LogFilter();
 
         #endregion
 

@@ -1,0 +1,263 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelnoRo.Core;
+using BelnoRo.Core.Data;
+using BelnoRo.Core.Logging;
+using BelnoRo.Core.Plugins;
+using BelnoRo.Logic;
+using BelnoRo.Logic.Data;
+using BelnoRo.Logic.Preferences;
+
+namespace BelnoRo.Tests.UI.Devices
+{
+    /// <summary>
+    /// Works in the application domain of the demo program: runs the jobs of the BMS, device, help
+    /// and debug menus on the main window's GUI thread and returns what their windows show.
+    /// </summary>
+    public class DevicesRunner : MarshalByRefObject
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public override object InitializeLifetimeService() => null;
+
+        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
+
+        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Any).GetValue(owner);
+
+        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
+
+        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
+
+        /// <summary>
+        /// Runs the action later on the GUI thread, for clicks that open a modal window.
+        /// </summary>
+        private static void Later(Action action) => MainForm.BeginInvoke(action);
+
+        private static void Click(ToolStripItem item) => Later(item.PerformClick);
+
+        private static void Click(Form form, string button) => Later(Field<Button>(form, button).PerformClick);
+
+        private static void Handler(string name) => Later(() => Call(MainForm, name, MainForm, EventArgs.Empty));
+
+        private static ToolStripItem Menu(string name) => Field<ToolStripItem>(MainForm, name);
+
+        private static T WaitFor<T>(Func<T> read, string what) where T : class
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 60000)
+            {
+                var value = OnGui(read);
+                if (value != null)
+                    return value;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("Waited in vain for " + what + " (slot: " + _state + ") among " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name))));
+        }
+
+        private static Form Window(string typeName) => WaitFor(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible), typeName);
+
+        private static void Close(Form form)
+        {
+            OnGui(() => { form.Close(); return ""; });
+            WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
+        }
+
+        /// <summary>
+        /// Clicks the button in the message box that is open; returns the box's message.
+        /// </summary>
+        private static string Answer(string button)
+        {
+            var box = Window("MessageBoxForm");
+            var text = OnGui(() =>
+            {
+                box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+                return Field<string>(box, "msgbox_text");
+            });
+            WaitFor(() => box.Visible ? null : "", "the message box to close");
+            return text;
+        }
+
+        /// <summary>
+        /// Selects the demo slot in the device list, as the user's click does, once it can start a
+        /// blocking action (it is idle).
+        /// </summary>
+        private static BatterySlot SelectSlot() => WaitFor(() =>
+        {
+            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
+            item.Selected = true;
+            var slot = (BatterySlot)item.GetType().GetProperty("BatterySlot", Any).GetValue(item);
+            _state = slot.CurrentGUIState + " " + slot.AllowedCommands?.AllowedCommands;
+            return slot.AllowedCommands?.CanStartBlockingAction == true ? slot : null;
+        }, "the demo slot to be idle");
+
+        private static string _state;
+
+        private static string[] SlotMessages(BatterySlot slot) => ((IEnumerable)slot.Results.GetType().GetProperty("SlotMessageLog").GetValue(slot.Results)).Cast<LogMessage>().Select(m => m.Message).ToArray();
+
+        /// <summary>
+        /// The BMS items of the Actions menu with the demo slot selected: whether each is enabled,
+        /// then what the scanner, the reader (started with a profile whose chip a BMS plug-in
+        /// supports), the event log reader and the BMS and converter firmware updates report when
+        /// their handlers run all the same.
+        /// </summary>
+        public string[] Bms()
+        {
+            var slot = SelectSlot();
+            var shown = OnGui(() => new[] { "bMSScannerToolStripMenuItem", "readBMSToolStripMenuItem", "readBMSEventLogToolStripMenuItem1", "updateBMSFirmwareToolStripMenuItem", "updateConverterFirmwareToolStripMenuItem" }
+                .Select(n => n + "=" + Menu(n).Enabled)).ToList();
+
+            var profile = new BatteryParameters { ModelName = "Devices test BMS " + Process.GetCurrentProcess().Id, BMSChip = PluginManager.GetBMSPlugins(Settings.Current.GetNewSettingsHandler()).OfType<IBMSEventLogPlugin>().First().SupportedChips.First() };
+            try
+            {
+                profile.FileSave(true, true);
+                WaitFor(() => BatteryDB.GetAllProfilesSupporting<IBMSPlugin>().Any(p => p.ToString() == profile.ToString()) ? "" : null, "the profile with a BMS chip");
+
+                Handler("bMSScannerToolStripMenuItem_Click");
+                var scanner = Window("BlockingActionUI");
+                Click(scanner, "btStart");
+                shown.Add(scanner.Text + ": " + Answer("OK"));
+                Close(scanner);
+                SelectSlot();
+
+                Handler("readBMSToolStripMenuItem_Click");
+                var reader = Window("BlockingActionUI");
+                OnGui(() => { var list = Field<ComboBox>(reader, "cbStartArguments"); return list.SelectedItem = list.Items.Cast<object>().First(p => p.ToString() == profile.ToString()); });
+                Click(reader, "btStart");
+                shown.Add(reader.Text + ": " + Answer("OK"));
+                Close(reader);
+                SelectSlot();
+
+                Handler("readBMSEventLogToolStripMenuItem1_Click");
+                var eventLog = Window("EventLogReaderFormUI");
+                shown.Add(eventLog.Text + ": " + OnGui(() => string.Join(",", eventLog.Controls.Find("cbStartArguments", true).Cast<ComboBox>().Single().Items.Cast<object>())));
+                Close(eventLog);
+
+                foreach (var update in new[] { "updateBMSFirmwareToolStripMenuItem_Click", "updateConverterFirmwareToolStripMenuItem_Click" })
+                {
+                    SelectSlot();
+                    var before = SlotMessages(slot).Length;
+                    Handler(update);
+                    shown.Add(update + ": " + WaitFor(() => SlotMessages(slot).Skip(before).LastOrDefault(m => m.Contains("support BMS")), "the report of " + update));
+                }
+            }
+            finally
+            {
+                File.Delete(profile.FullPath());
+            }
+            SelectSlot();
+            return shown.ToArray();
+        }
+        /// <summary>
+        /// Devices > the demo analyzer: its information window (title, firmware, system information),
+        /// Reset counters, then Update firmware, Update inverter and Reset device, each confirmed
+        /// with Yes (the question is returned), after which the window closes.
+        /// </summary>
+        public string[] DeviceInfo()
+        {
+            var shown = new System.Collections.Generic.List<string>();
+            var entry = OnGui(() => ((ToolStripMenuItem)Menu("devicesToolStripMenuItem")).DropDownItems.Cast<ToolStripItem>().First(i => i.GetType().Name == "DeviceMenuButton"));
+            foreach (var button in new[] { "btFirmwareUpdate", "btUpdateInverter", "btReset" })
+            {
+                Click(entry);
+                var info = Window("DeviceInfoForm");
+                shown.Add(OnGui(() => info.Text + ": " + Field<TextBox>(info, "txtFirmwareVersion").Text + " " + Field<TextBox>(info, "txtDeviceSysInfo").Text));
+                OnGui(() => { Field<Button>(info, "btResetCounters").PerformClick(); return ""; });
+                Click(info, button);
+                shown.Add(Answer("Yes"));
+                WaitFor(() => info.Visible ? null : "", "the window to close after " + button);
+            }
+            SelectSlot();
+            return shown.ToArray();
+        }
+
+        /// <summary>
+        /// Help > Plug-ins: the number of plug-ins the program loaded, then the overview's rows
+        /// (group, name, signed, validated).
+        /// </summary>
+        public string[] PluginOverview()
+        {
+            Click(Menu("plugInsToolStripMenuItem"));
+            var overview = Window("PluginOverview");
+            var rows = OnGui(() => Field<ListView>(overview, "lvPlugins").Items.Cast<ListViewItem>().Select(i => $"{i.Group?.Header}|{i.Text}|{i.SubItems[4].Text}|{i.SubItems[5].Text}").ToArray());
+            Close(overview);
+            var loaded = new IPluginInfo[][] { PluginManager.BackupPlugins, PluginManager.BMSPlugins, PluginManager.PrintPlugins, PluginManager.OutputPlugins, PluginManager.MeasurementPlugins, PluginManager.DriverPlugins }.Sum(p => p.Length);
+            return new[] { loaded.ToString() }.Concat(rows).ToArray();
+        }
+
+        /// <summary>
+        /// Help > About (its labels) and Help > Support (its system information, once gathered).
+        /// </summary>
+        public string[] AboutAndSupport()
+        {
+            Click(Menu("aboutBatteryAnalyserToolStripMenuItem"));
+            var about = Window("AboutForm");
+            var version = OnGui(() => string.Join(" ", about.Controls.OfType<Label>().Select(l => l.Text)));
+            Close(about);
+
+            Click(Menu("supportToolStripMenuItem"));
+            var support = Window("SupportInformation");
+            var info = WaitFor(() => Field<Button>(support, "btCopyAll").Enabled ? Field<RichTextBox>(support, "rtbSystemInformation").Text : null, "the system information");
+            Close(support);
+            return new[] { version, info };
+        }
+
+        /// <summary>
+        /// The log window opened with Ctrl+Shift+Alt+L: what it shows of a line logged after it
+        /// opened, and whether it is still open after a click on the debug menu's Log window entry.
+        /// </summary>
+        public string[] LogWindow()
+        {
+            OnGui(() => Call(MainForm, "ProcessCmdKey", Message.Create(MainForm.Handle, 0x0100, IntPtr.Zero, IntPtr.Zero), Keys.L | Keys.Shift | Keys.Control | Keys.Alt));
+            var window = Window("LogWindow");
+            Logger.Info(Source.GUI, "Line for the log window");
+            var line = WaitFor(() => Field<RichTextBox>(window, "rtbScrollLog").Text is var t && t.Contains("Line for the log window") ? t : null, "the logged line");
+            OnGui(() => { Menu("logWindowToolStripMenuItem").PerformClick(); return ""; });
+            WaitFor(() => window.Visible ? null : "", "the log window to close");
+            return new[] { line, OnGui(() => BelnoRo.Core.GUI.LogWindow.Displayed).ToString() };
+        }
+
+        /// <summary>
+        /// Actions > Configure logger with the demo slot selected: the GUI source set to Debug
+        /// (the slot's level for it), then all sources to Error (the slot's distinct levels).
+        /// </summary>
+        public string[] LoggerConfiguration()
+        {
+            var slot = SelectSlot();
+            Click(Menu("configureLoggerToolStripMenuItem"));
+            var configurator = Window("LogConfigurator");
+            var levels = OnGui(() =>
+            {
+                var before = slot.Filter.Filter[Source.GUI];
+                configurator.Controls.OfType<ComboBox>().Single(c => Source.GUI.Equals(c.Tag)).SelectedItem = Level.Debug;
+                var one = slot.Filter.Filter[Source.GUI].ToString();
+                Field<ComboBox>(configurator, "cbAll").SelectedItem = Level.Error;
+                Field<Button>(configurator, "btAll").PerformClick();
+                var all = string.Join(",", slot.Filter.Filter.Values.Distinct());
+                Field<ComboBox>(configurator, "cbAll").SelectedItem = before;
+                Field<Button>(configurator, "btAll").PerformClick();
+                return new[] { one, all };
+            });
+            Close(configurator);
+            return levels;
+        }
+
+        /// <summary>
+        /// The system menu's Enable Debug Support (the message it sends) answered with a wrong
+        /// password: whether the debug menu is shown afterwards.
+        /// </summary>
+        public bool DebugMenuAfterWrongPassword()
+        {
+            Later(() => Call(MainForm, "WndProc", Message.Create(MainForm.Handle, 0x0112, new IntPtr(3), IntPtr.Zero)));
+            var prompt = Window("PasswordPrompt");
+            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = "wrong password"; prompt.AcceptButton.PerformClick(); return ""; });
+            WaitFor(() => prompt.Visible ? null : "", "the password prompt to close");
+            return OnGui(() => Menu("debugToolStripMenuItem").Visible);
+        }
+    }
+}
