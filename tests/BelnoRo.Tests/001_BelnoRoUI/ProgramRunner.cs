@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -22,6 +23,9 @@ namespace BelnoRo.Tests.UI
 
         public void Start()
         {
+            // a first start: no slot state of an earlier run (or of another test's demo slot) to restore
+            foreach (var file in Directory.GetFiles(BelnoRo.Logic.Preferences.Settings.SlotDataFolder, "DemoAnalyzer*"))
+                File.Delete(file);
             _thread = new Thread(() =>
             {
                 try { Program.Main(new[] { "/DEMO" }); }

@@ -96,12 +96,11 @@ namespace BelnoRo.Tests.UI.Measure
         public string ClickAndAnswer(string menuItem, DialogResult answer) => Click(menuItem) ? Answer(answer) : null;
 
         /// <summary>
-        /// Actions > Start measurement: confirms the message that no battery profile is stored (the
-        /// start then generates its parameters), fills the start dialog with the charger voltage of
-        /// its 24 V battery (29.4 V), with recharge only if asked (Change the measurement process),
-        /// and clicks its Start button; waits until it charges or discharges.
+        /// Actions > Start measurement: confirms the message that no battery profile is stored (or
+        /// clicks the basic dialog's battery-not-listed button), waits for the start dialog that
+        /// generates the parameters and enters the charger voltage of its 24 V battery (29.4 V).
         /// </summary>
-        public string StartAnalysis(bool rechargeOnly = false)
+        private Form OpenStartDialog()
         {
             LeaveReady();
             Click("startMeasurementToolStripMenuItem");
@@ -112,9 +111,21 @@ namespace BelnoRo.Tests.UI.Measure
                 Later(((Button)Descend(form).First(c => c.Name == "btBatteryNotListed")).PerformClick);
             form = WaitForForm("GenerateMeasurementProfile");
             WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the start dialog's parameters");
+            OnGui(() => ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 29.4m);
+            return form;
+        }
+
+        /// <summary>
+        /// Actions > Start measurement: confirms the message that no battery profile is stored (the
+        /// start then generates its parameters), fills the start dialog with the charger voltage of
+        /// its 24 V battery (29.4 V), with recharge only if asked (Change the measurement process),
+        /// and clicks its Start button; waits until it charges or discharges.
+        /// </summary>
+        public string StartAnalysis(bool rechargeOnly = false)
+        {
+            var form = OpenStartDialog();
             OnGui(() =>
             {
-                ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 29.4m;
                 if (rechargeOnly)
                     foreach (var box in Descend(form).OfType<CheckBox>().Where(c => c.Name == "cbChangeMeasurementProcess" || c.Name == "cbDoPreCharge" || c.Name == "cbDoDischarge").ToArray())
                         box.Checked = box.Name == "cbChangeMeasurementProcess";
@@ -176,6 +187,85 @@ namespace BelnoRo.Tests.UI.Measure
             var args = new object[1];
             return (bool)Call(MainForm, "TryGetSelectedAnalysisTab", args) ? ((RichTextBox)Field(args[0], "richTextBoxMessages")).Text : "";
         });
+
+        /// <summary>
+        /// Fills the start dialog as StartAnalysis does, leaves it as its View button does and, in
+        /// the profile editor (EditProfile) that opens, replaces the test's discharge steps in
+        /// Test... (EditTest) by the given measurement plug-ins with their default settings, loops
+        /// them if asked, switches pre-charge and recharge off and clicks Start; returns the
+        /// discharge steps that the slot runs one after the other (at most six changes, bounded).
+        /// </summary>
+        public int[] StartEditedSteps(bool loop, params string[] plugins)
+        {
+            var form = OpenStartDialog();
+            var view = typeof(Program).Assembly.GetType("BelnoRo.UI.Measurements.StartAction");
+            Later(() => { Call(form, "GenerateAnalysisParameters"); form.GetType().GetMethod("Close", new[] { typeof(DialogResult), view }).Invoke(form, new[] { DialogResult.OK, Enum.Parse(view, "View") }); });
+            var edit = WaitForForm("EditProfile");
+            Later(Descend(edit).OfType<Button>().First(b => b.Text == "Test...").PerformClick);
+            var test = WaitForForm("EditTest");
+            var steps = (DataGridView)Field(test, "dgvDischargeSteps");
+            while (OnGui(() => steps.Rows.Count) > 0)
+                OnGui(() => { steps.Rows[0].Selected = true; Call(test, "btnRemoveMeasurement_Click", test, EventArgs.Empty); return ""; });
+            foreach (var plugin in plugins)
+            {
+                var count = OnGui(() => steps.Rows.Count);
+                Later(() =>
+                {
+                    var list = (ListBox)Field(test, "lbMeasurementPlugins");
+                    list.SelectedIndex = list.Items.Cast<object>().ToList().FindIndex(p => p.ToString() == plugin);
+                    ((Button)Field(test, "btnAddMeasurement")).PerformClick();
+                });
+                var settings = WaitForForm("SettingsForm");
+                OnGui(() => settings.DialogResult = DialogResult.OK);
+                WaitFor(() => steps.Rows.Count > count ? "" : null, "the step " + plugin);
+            }
+            OnGui(() => ((CheckBox)Field(test, "cbLoopMeasurementSteps")).Checked = loop);
+            Later(((Button)Field(test, "btOk")).PerformClick);
+            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
+                Answer(DialogResult.Yes);
+            OnGui(() =>
+            {
+                foreach (var box in Descend(edit).OfType<CheckBox>().Where(c => c.Name == "cbDoPreCharge" || c.Name == "cbDoReCharge"))
+                    box.Checked = false;
+                return "";
+            });
+            Later(Descend(edit).OfType<Button>().First(b => b.Text == "Start").PerformClick);
+            WaitState(60000, GuiBatteryState.Discharging);
+            var run = new System.Collections.Generic.List<int>();
+            var watch = Stopwatch.StartNew();
+            while (run.Count < 6 && watch.ElapsedMilliseconds < 60000 && OnGui(() => Slot.CurrentGUIState) == GuiBatteryState.Discharging)
+            {
+                var step = OnGui(() => Slot.DischargeLogic?.DischargeStepQueue?.CurrentStep ?? -1);
+                if (step >= 0 && (run.Count == 0 || run[run.Count - 1] != step))
+                    run.Add(step);
+                Thread.Sleep(50);
+            }
+            return run.ToArray();
+        }
+
+        /// <summary>
+        /// Picks the single measurement of the start dialog's test type panel (its radio button),
+        /// switches pre-charge and recharge off (Change the measurement process) and clicks Start;
+        /// returns the offered measurements and the state the slot ends in (bounded).
+        /// </summary>
+        public string[] RunSingleMeasurement(string name)
+        {
+            var form = OpenStartDialog();
+            var offered = OnGui(() =>
+            {
+                var radios = Descend((Control)Field(form, "gbTestType")).OfType<RadioButton>().ToArray();
+                radios.First(r => ((BelnoRo.Core.Plugins.ISingleMeasurementPlugin)r.Tag).Name == name).Checked = true;
+                var capacity = (NumericUpDown)Field(form, "numRatedCapacity");
+                capacity.Value = Math.Max(capacity.Minimum, capacity.Value / 4);
+                foreach (var box in Descend(form).OfType<CheckBox>().Where(c => c.Name == "cbChangeMeasurementProcess" || c.Name == "cbDoPreCharge" || c.Name == "cbDoReCharge"))
+                    box.Checked = box.Name == "cbChangeMeasurementProcess";
+                return radios.Select(r => ((BelnoRo.Core.Plugins.ISingleMeasurementPlugin)r.Tag).Name).ToArray();
+            });
+            Later(((Button)Field(form, "btStart")).PerformClick);
+            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : Slot.CurrentGUIState == GuiBatteryState.Discharging ? "" : null, "the discharge") == "box")
+                Answer(DialogResult.Yes);
+            return offered.Concat(new[] { WaitState(600000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
+        }
 
         private static System.Collections.Generic.IEnumerable<Control> Descend(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descend(x)));
 

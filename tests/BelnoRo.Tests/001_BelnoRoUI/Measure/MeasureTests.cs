@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using BelnoRo.Logic.StateMachine;
 using BelnoRo.Text;
@@ -120,6 +121,37 @@ namespace BelnoRo.Tests.UI.Measure
                 Assert.Equal(Strings.ForceStateDone, _run.ClickInContextMenu("chargeDoneToolStripMenuItem", DialogResult.Yes));
                 Assert.Equal("AnalysisComplete", _run.WaitState(60000, GuiBatteryState.AnalysisComplete));
                 Assert.Contains("User Enforced State Done", _run.Messages());
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void AProfileWithLoopedMeasurementStepsEditedInTheTestEditorRunsItsStepsAgainFromTheFirst()
+        {
+            try
+            {
+                var steps = _run.StartEditedSteps(true, "Constant Current", "Delay");
+
+                Assert.Equal(new[] { 0, 1, 0 }, steps.Take(3));
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void ASingleMeasurementPickedInTheStartDialogsTestTypePanelRunsToItsEnd()
+        {
+            try
+            {
+                var run = _run.RunSingleMeasurement("Constant Current with Resistance");
+
+                Assert.Equal("AnalysisComplete", run.Last());
+                Assert.True(run.Length > 2, string.Join(", ", run));
             }
             finally
             {

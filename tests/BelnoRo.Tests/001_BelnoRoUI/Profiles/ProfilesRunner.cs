@@ -87,6 +87,9 @@ namespace BelnoRo.Tests.UI.Profiles
             if (on)
                 Answer(answer);
             WaitFor(() => OpenForm("MessageBoxForm") == null ? "" : null, "the confirmation to close");
+            // the click's handler goes on once the closed box's Show has returned
+            var mode = on && answer == DialogResult.Yes;
+            WaitFor(() => ((ToolStripMenuItem)Field(MainForm, "administratorModeToolStripMenuItem")).Checked == mode ? "" : null, "the mode to change");
             return OnGui(() => new[] { ((ToolStripMenuItem)Field(MainForm, "administratorModeToolStripMenuItem")).Checked, ((ToolStripItem)Field(MainForm, "manageBatteryProfilesToolStripMenuItem")).Enabled });
         }
 
