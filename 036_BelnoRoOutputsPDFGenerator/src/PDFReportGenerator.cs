@@ -117,6 +117,7 @@ namespace BelnoRo.Outputs.PDFGenerator
         {
             Document document = new Document(PageSize.A4, 50, 50, 75, 50);
             PdfWriter writer = null;
+            FileStream stream = null;
 
             _logger = logger;
             _results = results;
@@ -134,7 +135,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                 var dictifyCache = new DictifyCache();
 
                 // Setup output file for pdf generator's
-                writer = PdfWriter.GetInstance(document, new FileStream(filepath, FileMode.Create));
+                writer = PdfWriter.GetInstance(document, stream = new FileStream(filepath, FileMode.Create));
                 writer.ExtraCatalog.Put(PdfName.Lang, new PdfString(System.Windows.Forms.Application.CurrentCulture.Name));
 
                 SetDocumentMetaData(document);
@@ -179,6 +180,8 @@ namespace BelnoRo.Outputs.PDFGenerator
                 // against the auto-print page limit.
                 _numberOfPages = writer?.PageNumber ?? 0;
                 document.Close();
+                // The served iTextSharp leaves the file open after Close.
+                stream?.Dispose();
             }
             // This runs only when generation succeeded; after an exception the measurement list is
             // left as it is and the exception is rethrown to the caller.

@@ -28,7 +28,8 @@ namespace BelnoRo.UI.Helpers
             ControlBox = MaximizeBox = MinimizeBox = ShowInTaskbar = false;
             ClientSize = new Size(360, canCancel ? 96 : 64);
             _progress = new ProgressRow(title) { Location = new Point(12, 12), Width = 336 };
-            _progress.Closed += (sender, args) => this.RunOnGuiAsync(Close);
+            // A modal window ends through its DialogResult: Mono drops Close() while another modal box disables it.
+            _progress.Closed += (sender, args) => this.RunOnGuiAsync(() => { if (Modal) DialogResult = DialogResult.OK; else Close(); });
             Controls.Add(_progress);
             if (canCancel)
             {

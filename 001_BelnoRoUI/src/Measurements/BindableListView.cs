@@ -52,7 +52,8 @@ namespace BelnoRo.UI.Measurements
         public void SetDataBinding()
         {
             var list = ListBindingHelper.GetList(_dataSource, DataMember) as IEnumerable;
-            var properties = ListBindingHelper.GetListItemProperties(_dataSource, DataMember, null)
+            // The properties of the list's items (Mono implements no overload with a data member).
+            var properties = ListBindingHelper.GetListItemProperties(list)
                 .Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).ToArray();
 
             BeginUpdate();
