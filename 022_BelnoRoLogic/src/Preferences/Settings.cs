@@ -49,7 +49,7 @@ namespace BelnoRo.Logic.Preferences
 
         /// <summary>
         /// The named folder in the shared application data. Mono's (/usr/share) is writable by root
-        /// alone: for another user, the user's own application data stands in.
+        /// alone: where the folder can't be written, the user's own application data stands in.
         /// </summary>
         static string SharedApplicationFolder(string name)
         {
@@ -57,6 +57,8 @@ namespace BelnoRo.Logic.Preferences
             try
             {
                 Directory.CreateDirectory(folder);
+                // a folder that root made refuses another user's files
+                using (File.Create(Path.Combine(folder, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose)) { }
                 return folder;
             }
             catch (System.UnauthorizedAccessException)
