@@ -20,25 +20,8 @@ namespace BelnoRo.Tests.UI.Devices
     /// Works in the application domain of the demo program: runs the jobs of the BMS, device, help
     /// and debug menus on the main window's GUI thread and returns what their windows show.
     /// </summary>
-    public class DevicesRunner : MarshalByRefObject
+    public class DevicesRunner : GuiRunner
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        public override object InitializeLifetimeService() => null;
-
-        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
-
-        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Any).GetValue(owner);
-
-        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
-
-        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
-
-        /// <summary>
-        /// Runs the action later on the GUI thread, for clicks that open a modal window.
-        /// </summary>
-        private static void Later(Action action) => MainForm.BeginInvoke(action);
-
         private static void Click(ToolStripItem item) => Later(item.PerformClick);
 
         private static void Click(Form form, string button) => Later(Field<Button>(form, button).PerformClick);
@@ -60,7 +43,7 @@ namespace BelnoRo.Tests.UI.Devices
             throw new TimeoutException("Waited in vain for " + what + " (slot: " + _state + ") among " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name))));
         }
 
-        private static Form Window(string typeName) => WaitFor(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible), typeName);
+        private static Form Window(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
 
         private static void Close(Form form)
         {

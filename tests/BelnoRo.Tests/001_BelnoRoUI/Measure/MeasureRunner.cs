@@ -14,22 +14,8 @@ namespace BelnoRo.Tests.UI.Measure
     /// the main window's Actions menu items on its GUI thread, answers the dialogs they open and
     /// reads the slot's result tab.
     /// </summary>
-    public class MeasureRunner : MarshalByRefObject
+    public class MeasureRunner : GuiRunner
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        public override object InitializeLifetimeService() => null;
-
-        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
-
-        private static object Field(object owner, string name) => owner.GetType().GetField(name, Any).GetValue(owner);
-
-        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
-
-        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
-
-        private static void Later(Action action) => MainForm.BeginInvoke(action);
-
         private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
         {
             var watch = Stopwatch.StartNew();
@@ -42,8 +28,6 @@ namespace BelnoRo.Tests.UI.Measure
             }
             throw new TimeoutException("Waited in vain for " + what + "; the slot is " + OnGui(() => Slot.CurrentGUIState.ToString()));
         }
-
-        private static Form OpenForm(string typeName) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible);
 
         private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
 

@@ -20,25 +20,8 @@ namespace BelnoRo.Tests.UI.Profiles
     /// Works in the application domain of the program that ProgramRunner started: clicks the Options
     /// menu's items on the main window's GUI thread and answers the dialogs they open.
     /// </summary>
-    public class ProfilesRunner : MarshalByRefObject
+    public class ProfilesRunner : GuiRunner
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        public override object InitializeLifetimeService() => null;
-
-        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
-
-        private static object Field(object owner, string name) => owner.GetType().GetField(name, Any).GetValue(owner);
-
-        private static object Call(object owner, string name, params object[] args) => owner.GetType().GetMethod(name, Any).Invoke(owner, args);
-
-        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
-
-        /// <summary>
-        /// Queues an action on the GUI thread, for clicks that open a modal dialog.
-        /// </summary>
-        private static void Later(Action action) => MainForm.BeginInvoke(action);
-
         private static T WaitFor<T>(Func<T> read, string what) where T : class
         {
             var watch = Stopwatch.StartNew();
@@ -51,8 +34,6 @@ namespace BelnoRo.Tests.UI.Profiles
             }
             throw new TimeoutException("Waited in vain for " + what);
         }
-
-        private static Form OpenForm(string typeName) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible);
 
         private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
 

@@ -15,26 +15,8 @@ namespace BelnoRo.Tests.UI.Results
     /// Works in the application domain of the program that ProgramRunner started: clicks the main
     /// window's menu items on its GUI thread and answers the dialogs they open, as a user does.
     /// </summary>
-    public class ResultsRunner : MarshalByRefObject
+    public class ResultsRunner : GuiRunner
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        public override object InitializeLifetimeService() => null;
-
-        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", Any).GetValue(null);
-
-        private static object Field(object owner, string name)
-        {
-            var type = owner.GetType();
-            while (type.GetField(name, Any) == null)
-                type = type.BaseType;
-            return type.GetField(name, Any).GetValue(owner);
-        }
-
-        private static T OnGui<T>(Func<T> action) => (T)MainForm.Invoke(action);
-
-        private static void OnGui(Action action) => MainForm.Invoke(action);
-
         /// <summary>
         /// Waits until what is read on the GUI thread is not null, or throws after the bound.
         /// </summary>
@@ -50,8 +32,6 @@ namespace BelnoRo.Tests.UI.Results
             } while (watch.ElapsedMilliseconds < timeoutMs);
             throw new TimeoutException("Waited in vain for " + what + "; open: " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text))));
         }
-
-        private static Form OpenForm(string typeName) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible);
 
         /// <summary>
         /// Clicks a menu item of the main window once it is enabled; the click runs after this returns,
