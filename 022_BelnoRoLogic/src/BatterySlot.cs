@@ -1183,6 +1183,8 @@ namespace BelnoRo.Logic
                     // This gives milliseconds since DateTime.MinValue, in UTC.
                     return new TimeSpan(DateTime.UtcNow.Ticks).TotalMilliseconds;
 
+                // the plug-ins' dynamic data (BMS tracking) is stamped with its place in the analysis
+                case DynamicDataTypes.TimeStamp:
                 case DynamicDataTypes.TimeSpan:
                     // While a restore correction is pending, the raw total duration is reported.
                     // Once FinishBMSTimeCorrection has run, the gap measured between restore and

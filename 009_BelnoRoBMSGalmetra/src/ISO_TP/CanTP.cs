@@ -47,9 +47,8 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
             };
             _active_callback.Set(cb);
             // The request is sent only once the converter FIFO has been reset, so stale received
-            // frames are cleared before the reply is read.
-            _channel.SendResetFIFO(CallbackResetFIFO);
-            return true;
+            // frames are cleared before the reply is read; a reset that can't be sent starts nothing.
+            return _channel.SendResetFIFO(CallbackResetFIFO);
         }
 
         private void CallbackResetFIFO(object arg1, IBMSResponse arg2)

@@ -34,6 +34,8 @@ namespace BelnoRo.Logic.StateMachine.BlockingActions
                 if (eventLog?.EventLog != null && plugin.TranslateBMSEventLog(eventLog) && path != null)
                 {
                     var lines = eventLog.EventLog.Select(item => string.Join(";", item.ReportColumns ?? new string[0]));
+                    // the default path is on the desktop, which a new user under Mono may not have yet
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                     File.WriteAllLines(path, new[] { string.Join(";", plugin.EventLogColumnHeaders ?? new string[0]) }.Concat(lines));
                     UI?.LogLine($"{eventLog.EventLog.Count} events written to {path}");
                 }

@@ -57,7 +57,7 @@ namespace BelnoRo.Logic.StateMachine.BlockingActions
             else
             {
                 _found++;
-                UI?.LogLine($"  found {data.ManufacturerName} {data.DeviceName} (serial {data.SerialNumber}, chemistry {data.DeviceChemistry}, {data.DesignVoltage} V, {data.DesignCapacity} {(data.IsmACapacity ? "mAh" : "mWh")}, {data.CycleCount} cycles)");
+                UI?.LogLine($"  found {data.ManufacturerName} {data.DeviceName} (serial {data.SerialNumber}, chemistry {data.DeviceChemistry}, {data.DesignVoltage} V, {data.DesignCapacity} {(data.IsmACapacity ? "Ah" : "Wh")}, {data.CycleCount} cycles)");
             }
 
             ScanNext();
