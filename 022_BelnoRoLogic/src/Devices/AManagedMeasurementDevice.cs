@@ -167,10 +167,10 @@ namespace BelnoRo.Logic.Devices
 		public abstract double VRefCorrection { get; set; }
 
 		/// <summary>
-		/// Sorts devices by name; a null Name throws.
+		/// Sorts devices by name; a device without one (the default) comes first.
 		/// </summary>
-		public int CompareTo(AManagedMeasurementDevice other) =>Name.CompareTo(other.Name);
-		public int CompareTo(IMeasurementDevice other) => Name.CompareTo(other.Name);
+		public int CompareTo(AManagedMeasurementDevice other) => string.Compare(Name, other.Name);
+		public int CompareTo(IMeasurementDevice other) => string.Compare(Name, other.Name);
 
 		public void Debug(Source source, string format, params object[] args) => _device.LogDebug(source, format, args);
 

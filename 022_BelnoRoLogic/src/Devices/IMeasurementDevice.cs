@@ -11,9 +11,9 @@ namespace BelnoRo.Logic.Devices
 {
     /// <summary>
     /// An analyzer as the slots and the UI see it, with one battery slot per measurement channel
-    /// (AManagedMeasurementDevice).
+    /// (AManagedMeasurementDevice); analyzers sort by name (the support information lists them so).
     /// </summary>
-    public interface IMeasurementDevice : ILogger
+    public interface IMeasurementDevice : ILogger, IComparable<IMeasurementDevice>
     {
         IBatterySlot[] BatterySlots { get; }
 

@@ -23,8 +23,8 @@ namespace BelnoRo.Tests.UI
 
         public void Start()
         {
-            // a first start: no slot state of an earlier run (or of another test's demo slot) to restore
-            foreach (var file in Directory.GetFiles(BelnoRo.Logic.Preferences.Settings.SlotDataFolder, "DemoAnalyzer*"))
+            // a first start: no slot state of an earlier run (or of another test's demo slots) to restore
+            foreach (var file in Directory.GetFiles(BelnoRo.Logic.Preferences.Settings.SlotDataFolder, "Demo*"))
                 File.Delete(file);
             _thread = new Thread(() =>
             {

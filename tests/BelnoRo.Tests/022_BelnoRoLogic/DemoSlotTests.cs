@@ -42,7 +42,7 @@ namespace BelnoRo.Tests.Logic
                 File.Delete(file);
             MeasurementSlotManager.Initialize(null, true);
             BatterySlot slot = null;
-            Wait(() => (slot = MeasurementSlotManager.ConnectedBatterySlots.OfType<BatterySlot>().SingleOrDefault())?.CurrentGUIState == GuiBatteryState.ReadyForAnalysis);
+            Wait(() => (slot = MeasurementSlotManager.ConnectedBatterySlots.OfType<BatterySlot>().SingleOrDefault(s => s.Name == "DemoAnalyzer A"))?.CurrentGUIState == GuiBatteryState.ReadyForAnalysis);
 
             slot.StartAnalysis(BatterySlotTests.Parameters(AnalysisMode.DO_DISCHARGE, "ConstantCurrentMeasurement"));
             Wait(() => slot.CurrentGUIState == GuiBatteryState.AnalysisComplete);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -30,10 +31,10 @@ namespace BelnoRo.Tests.UI.Devices
 
         private static ToolStripItem Menu(string name) => Field<ToolStripItem>(MainForm, name);
 
-        private static T WaitFor<T>(Func<T> read, string what) where T : class
+        private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
         {
             var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 60000)
+            while (watch.ElapsedMilliseconds < timeoutMs)
             {
                 var value = OnGui(read);
                 if (value != null)
@@ -67,17 +68,20 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         /// <summary>
-        /// Selects the demo slot in the device list, as the user's click does, once it can start a
-        /// blocking action (it is idle).
+        /// Selects the slot in the device list (the demo analyzer's unless named), as the user's click
+        /// does, once it can start a blocking action (it is idle).
         /// </summary>
-        private static BatterySlot SelectSlot() => WaitFor(() =>
+        private static BatterySlot SelectSlot(string name = "DemoAnalyzer A") => WaitFor(() =>
         {
-            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
+            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
+                .FirstOrDefault(i => i.GetType().Name == "MeasurementSlotListItem" && ((BatterySlot)i.GetType().GetProperty("BatterySlot", Any).GetValue(i))?.Name == name);
+            if (item == null)
+                return null;
             item.Selected = true;
             var slot = (BatterySlot)item.GetType().GetProperty("BatterySlot", Any).GetValue(item);
             _state = slot.CurrentGUIState + " " + slot.AllowedCommands?.AllowedCommands;
             return slot.AllowedCommands?.CanStartBlockingAction == true ? slot : null;
-        }, "the demo slot to be idle");
+        }, "the slot " + name + " to be idle");
 
         private static string _state;
 
@@ -136,6 +140,148 @@ namespace BelnoRo.Tests.UI.Devices
             SelectSlot();
             return shown.ToArray();
         }
+        private const string StandIn = "DemoBmsAnalyzer A";
+
+        /// <summary>
+        /// A profile of a small battery whose BMS chip names the FENRETO plug-in, with a 2 A discharge
+        /// that tracks the BMS; stored while the job runs.
+        /// </summary>
+        private static T WithFenretoProfile<T>(Func<BatteryParameters, T> job)
+        {
+            var profile = BatteryParameters.FromXml(@"<BatteryParameters><DataVersion>9</DataVersion><Brand>Test</Brand>
+                <ModelName>Devices test FENRETO " + Process.GetCurrentProcess().Id + @"</ModelName><NominalVoltage>36</NominalVoltage><RatedCapicity>1</RatedCapicity>
+                <RatedEnergy>36</RatedEnergy><MinimumVoltage>30</MinimumVoltage><BMSChip>FENRETO</BMSChip>
+                <AvailableChargers><ChargerParameters><ModelName>Test charger 42V 2A</ModelName><RatedCurrent>2</RatedCurrent><NominalVoltage>36</NominalVoltage>
+                  <OutputVoltage>42</OutputVoltage><SaveMaxiumChargeDuration>180000000000</SaveMaxiumChargeDuration></ChargerParameters></AvailableChargers>
+                <AvailableMeasurements><MeasurementParameters><Name>Discharge 2 A</Name><AnalysisMode>DO_DISCHARGE</AnalysisMode><TrackBatteryBMS>true</TrackBatteryBMS>
+                  <DischargePluginProfile><DischargePluginPoint><PluginGuid>BFD8D3C2-121B-4F5B-9C67-B329840ACA65</PluginGuid>
+                    <PluginSettings>&lt;ConstantCurrentSettings&gt;&lt;Duration&gt;10800000&lt;/Duration&gt;&lt;dSetCurrent&gt;2&lt;/dSetCurrent&gt;&lt;/ConstantCurrentSettings&gt;</PluginSettings>
+                  </DischargePluginPoint></DischargePluginProfile></MeasurementParameters></AvailableMeasurements></BatteryParameters>");
+            try
+            {
+                profile.FileSave(true, true);
+                WaitFor(() => BatteryDB.GetAllProfilesSupporting<IBMSEventLogPlugin>().Any(p => p.ToString() == profile.ToString()) ? "" : null, "the FENRETO profile");
+                return job(profile);
+            }
+            finally
+            {
+                File.Delete(profile.FullPath());
+            }
+        }
+
+        private static Control Find(Control owner, string name) => owner.Controls.Find(name, true).Single();
+
+        private static void Choose(Control owner, BatteryParameters profile) => OnGui(() =>
+        {
+            var list = (ComboBox)Find(owner, "cbStartArguments");
+            return list.SelectedItem = list.Items.Cast<object>().First(p => p.ToString() == profile.ToString());
+        });
+
+        /// <summary>
+        /// Actions > BMS scanner on the stand-in's slot, started: the scanner's log once it has finished.
+        /// </summary>
+        public string ScanStandIn()
+        {
+            SelectSlot(StandIn);
+            Handler("bMSScannerToolStripMenuItem_Click");
+            var scanner = Window("BlockingActionUI");
+            Click(scanner, "btStart");
+            var log = WaitFor(() => Field<RichTextBox>(scanner, "rtbLog").Text is var t && t.Contains("Scan finished") ? t : null, "the scan to finish");
+            Close(scanner);
+            SelectSlot();
+            return log;
+        }
+
+        /// <summary>
+        /// Actions > Read BMS on the stand-in's slot with a FENRETO profile: the listed registers
+        /// (name=value), and the slot's battery voltage beside them.
+        /// </summary>
+        public string[] ReadStandIn() => WithFenretoProfile(profile =>
+        {
+            var slot = SelectSlot(StandIn);
+            Handler("readBMSToolStripMenuItem_Click");
+            var reader = Window("BlockingActionUI");
+            Choose(reader, profile);
+            Click(reader, "btStart");
+            var rows = WaitFor(() =>
+            {
+                var items = Field<ListView>(reader, "lviewRegisters").Items.Cast<ListViewItem>().Select(i => i.Text + "=" + i.SubItems[1].Text).ToArray();
+                return items.Any(r => r.StartsWith("Voltage=")) ? items : null;
+            }, "the registers");
+            Close(reader);
+            SelectSlot();
+            return rows.Concat(new[] { "slot=" + OnGui(() => slot.GetCurrentVoltage()).ToString(CultureInfo.InvariantCulture) }).ToArray();
+        });
+
+        /// <summary>
+        /// Actions > Read BMS event log on the stand-in's slot with a FENRETO profile: the CSV that
+        /// Read Event Log writes, the slot's report of the clock command (Update BMS Time), and what
+        /// Erase Event Log, a password-protected command, answers to a wrong password.
+        /// </summary>
+        public string[] EventLogOfStandIn(string csv) => WithFenretoProfile(profile =>
+        {
+            var slot = SelectSlot(StandIn);
+            Handler("readBMSEventLogToolStripMenuItem1_Click");
+            var form = Window("EventLogReaderFormUI");
+            Choose(form, profile);
+            var read = Find(form, "btStart");
+            WaitFor(() => read.Enabled ? "" : null, "the identification of the BMS");
+            OnGui(() => Find(form, "txtSavePath").Text = csv);
+            Later(((Button)read).PerformClick);
+            var lines = WaitFor(() => File.Exists(csv) ? File.ReadAllLines(csv) : null, "the event log's CSV").ToList();
+
+            // each command starts once the slot has left the readout (a blocking action) before it
+            SelectSlot(StandIn);
+            var before = SlotMessages(slot).Length;
+            WaitFor(() => Find(form, "btSetTime").Enabled ? "" : null, "the commands");
+            Later(((Button)Find(form, "btSetTime")).PerformClick);
+            lines.Add(WaitFor(() => SlotMessages(slot).Skip(before).LastOrDefault(m => m.Contains("BMS time")), "the clock command"));
+
+            SelectSlot(StandIn);
+            WaitFor(() => Find(form, "btEraseLog").Enabled ? "" : null, "the commands");
+            Later(((Button)Find(form, "btEraseLog")).PerformClick);
+            var prompt = Window("PasswordPrompt");
+            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = "wrong password"; prompt.AcceptButton.PerformClick(); return ""; });
+            lines.Add(Answer("OK"));
+            Close(form);
+            SelectSlot();
+            return lines.ToArray();
+        });
+
+        /// <summary>
+        /// Actions > Start measurement on the stand-in's slot: the FENRETO profile's discharge with
+        /// BMS tracking, started from the start dialog, until its report is written. Returns the
+        /// lowest and highest voltage of the BMS tracking in the result, the manufacturer of its BMS
+        /// readouts and the report's file; the slot is left ready again.
+        /// </summary>
+        public string[] MeasureStandIn() => WithFenretoProfile(profile =>
+        {
+            var slot = SelectSlot(StandIn);
+            var before = slot.LastFileName;
+            Handler("startMeasurementToolStripMenuItem_Click");
+            var form = Window("BasicMeasurement");
+            OnGui(() =>
+            {
+                ((TextBox)Find(form, "tbBatteryIdentification")).Text = "BMS-TRACKED";
+                var batteries = (ListBox)Find(form, "lboxBatteries");
+                batteries.SelectedItem = batteries.Items.Cast<object>().First(p => p.ToString() == profile.ToString());
+                var tests = (ListBox)Find(form, "lboxTestTypes");
+                tests.SelectedItem = tests.Items.Cast<object>().First(t => t.ToString() == "Discharge 2 A");
+                return "";
+            });
+            Click(form, "btStart");
+            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before ? slot.LastFileName : null, "the report of the measurement", 240000);
+            var results = slot.AnalysisResults;
+            var bmsVoltages = results.GetDynamicData().Where(d => d.Description.YFullDescription.StartsWith("BMS Voltage")).Select(d => d.YValue).ToArray();
+            var manufacturer = results.GetMeasurementData().Select(m => m.Dictify(null, null, ReadMode.All, new DictifyCache())).First(d => d.ContainsKey("Manufacturer"))["Manufacturer"].Value;
+            // Actions > Reset slot state, confirmed: the slot is ready again
+            Handler("resetSlotStateToolStripMenuItem_Click");
+            Answer("Yes");
+            SelectSlot(StandIn);
+            SelectSlot();
+            return new[] { bmsVoltages.Min().ToString(CultureInfo.InvariantCulture), bmsVoltages.Max().ToString(CultureInfo.InvariantCulture), manufacturer, Path.ChangeExtension(file, ".pdf") };
+        });
+
         /// <summary>
         /// Devices > the demo analyzer: its information window (title, firmware, system information),
         /// Reset counters, then Update firmware, Update inverter and Reset device, each confirmed

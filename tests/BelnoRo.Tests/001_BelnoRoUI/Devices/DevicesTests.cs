@@ -1,10 +1,14 @@
+using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Xunit;
 
 namespace BelnoRo.Tests.UI.Devices
 {
     /// <summary>
-    /// The BMS, device, help and debug jobs of the main window's menus on the demo analyzer.
+    /// The BMS, device, help and debug jobs of the main window's menus on the demo analyzer, and the
+    /// BMS jobs on the stand-in analyzer with a battery BMS (DemoBmsAnalyzer A).
     /// </summary>
     [Collection("Demo program")]
     public class DevicesTests
@@ -27,6 +31,60 @@ namespace BelnoRo.Tests.UI.Devices
             Assert.Contains("Devices test BMS", shown[7]);
             Assert.EndsWith(": " + NoBmsAccess, shown[8]);
             Assert.EndsWith(": " + NoBmsAccess, shown[9]);
+        }
+
+        [Fact]
+        public void TheBmsScannerFindsTheStandInsFenretoChip()
+        {
+            var log = _run.ScanStandIn();
+
+            Assert.Contains("Scanning with FENRETO Reader", log);
+            Assert.Contains("found Northwind Labs Demo pack (serial 1001, chemistry LION, ", log);
+            Assert.Contains("no answer", log);
+        }
+
+        [Fact]
+        public void ReadBmsListsTheStandInsIdentificationAndItsReadingsOfTheSimulatedBattery()
+        {
+            var rows = _run.ReadStandIn();
+
+            Assert.Contains("Manufacturer=Northwind Labs", rows);
+            Assert.Contains("Vendor ID=1", rows);
+            Assert.Contains("BMS state=Discharging", rows);
+            // the chip measures the battery that the demo channel simulates
+            var voltage = double.Parse(rows.Single(r => r.StartsWith("Voltage=")).Split('=', ' ')[1], CultureInfo.InvariantCulture);
+            Assert.Equal(double.Parse(rows.Last().Substring("slot=".Length), CultureInfo.InvariantCulture), voltage, 2);
+        }
+
+        [Fact]
+        public void TheBmsEventLogIsReadIntoACsvItsClockIsSetAndErasingItNeedsThePassword()
+        {
+            var csv = Path.Combine(Path.GetTempPath(), "BelnoRo event log " + Guid.NewGuid().ToString("N"), "log.csv");
+            try
+            {
+                var shown = _run.EventLogOfStandIn(csv);
+
+                Assert.Equal("Date;Event;Extra info", shown[0]);
+                Assert.Contains(shown, line => line.Contains(";Event 0x0001;"));
+                Assert.StartsWith("BMS time set to ", shown[shown.Length - 2]);
+                Assert.Equal("The password is invalid.", shown.Last());
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(csv), true);
+            }
+        }
+
+        [Fact]
+        public void AMeasurementWithTheFenretoProfileTracksTheBmsIntoTheResultAndItsReport()
+        {
+            var shown = _run.MeasureStandIn();
+
+            // the tracked BMS voltage follows the discharge from the charged battery to its end voltage
+            Assert.InRange(double.Parse(shown[0], CultureInfo.InvariantCulture), 25, 31);
+            Assert.InRange(double.Parse(shown[1], CultureInfo.InvariantCulture), 40, 43);
+            Assert.Equal("Northwind Labs", shown[2]);
+            Assert.True(File.Exists(shown[3]));
         }
 
         [Fact]
