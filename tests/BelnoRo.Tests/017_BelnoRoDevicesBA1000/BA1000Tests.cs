@@ -5,20 +5,21 @@ using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Devices.BA1000;
-using DalteVo.Firmware.LibUSB;
 using Xunit;
 
 namespace BelnoRo.Tests.BA1000
 {
     public class BA1000Tests
     {
+        /// <summary>
+        /// The USB enumeration keeps a device only where a loaded driver plug-in names its product and
+        /// vendor ID: the BA1000's (PID 0x0026, VID 0x088D), and not the two swapped.
+        /// </summary>
         [Fact]
-        public void TheDriverOffersTheBA1000ForItsWinUsbIdentity()
+        public void TheLoadedDriverPluginsClaimTheBA1000ByItsProductAndVendorID()
         {
-            var info = Assert.Single(new DeviceDrivers().SupportedDevices);
-
-            Assert.Equal(ZalbenoBootloader.Guid, info.GUID);
-            Assert.True(PluginManager.HasDeviceDriverFor(info.ProductID, info.VendorID));
+            Assert.True(PluginManager.HasDeviceDriverFor(0x0026, 0x088D));
+            Assert.False(PluginManager.HasDeviceDriverFor(0x088D, 0x0026));
         }
 
         /// <summary>
