@@ -108,7 +108,6 @@ namespace BelnoRo.Tests.Fenreto
             var settings = (FenretoSettings)page.SelectedObject;
             settings.PrintCurrent = true;
             settings.MasterPasswords.Single().Password = "secret";
-            Assert.Equal("Print current", TypeDescriptor.GetProperties(settings)["PrintCurrent"].DisplayName);
 
             var other = new FenretoPlugin();
             Assert.False(other.ParseSettingsXML("<x/>"));

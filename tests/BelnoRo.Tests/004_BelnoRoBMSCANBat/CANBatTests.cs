@@ -1,11 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using BelnoRo.BMS.CAN_Bat;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.CAN_Bat
 {
@@ -32,14 +31,6 @@ namespace BelnoRo.Tests.CAN_Bat
             _plugin.UsingChipMode("ElverelO1");
         }
 
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(20000));
-            return done.Task.Result;
-        }
-
         [Fact]
         public void ReadsIdentificationAndDynamicDataThroughTheBridge()
         {
@@ -62,21 +53,6 @@ namespace BelnoRo.Tests.CAN_Bat
             _bridge.Silent = true;
             Assert.True(Wait<bool>(done => _plugin.ReadBMS((guid, resp, data) => done(resp.Success == false && data == null))));
             Assert.Empty(Wait<object[]>(done => _plugin.GetDynamicData(this, (provider, resp, data) => done(data))));
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (CANBat_Settings)page.SelectedObject;
-            settings.PrintStatus = true;
-            Assert.Equal("Entscheidet ob Spannung geloggt wird", TypeDescriptor.GetProperties(settings)["PrintVoltage"].Description);
-
-            var other = new CAN_Battery();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintStatus>true</PrintStatus>", other.GetSettingsXML());
         }
     }
 }

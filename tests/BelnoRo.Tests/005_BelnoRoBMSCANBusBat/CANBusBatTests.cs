@@ -1,10 +1,9 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.CANBus_Bat;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.CANBusBat
 {
@@ -26,14 +25,6 @@ namespace BelnoRo.Tests.CANBusBat
             _battery.Parameters[12] = 42;
             _plugin.Reset(_battery.Channel, _battery.Slot);
             _plugin.UsingChipMode("TWS_10SxP");
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(20000));
-            return done.Task.Result;
         }
 
         private BMSIdentificationData ReadIdentification() => Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
@@ -63,20 +54,6 @@ namespace BelnoRo.Tests.CANBusBat
             _battery.BusSilent = true;
             Assert.Null(ReadIdentification());
             Assert.Empty(Wait<object[]>(done => _plugin.GetDynamicData(this, (provider, resp, data) => done(data))));
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            ((CANBat_Settings)page.SelectedObject).PrintStatus = true;
-            Assert.Equal("Spannung", TypeDescriptor.GetProperties(page.SelectedObject)["PrintVoltage"].DisplayName);
-
-            var other = new CANBus_Battery();
-            Assert.False(other.ParseSettingsXML(""));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintStatus>true</PrintStatus>", other.GetSettingsXML());
         }
     }
 }

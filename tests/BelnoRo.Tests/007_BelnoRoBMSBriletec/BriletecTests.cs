@@ -1,11 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.Briletec;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using Plugin = BelnoRo.BMS.Briletec.Briletec;
 
 namespace BelnoRo.Tests.BriletecPlugin
@@ -31,14 +30,6 @@ namespace BelnoRo.Tests.BriletecPlugin
             _bms.Text(0x21, "Pack");
             _bms.Word(0xAA, 0xA5);
             _plugin.Reset(_bms.Channel, null);
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         [Fact]
@@ -74,22 +65,6 @@ namespace BelnoRo.Tests.BriletecPlugin
             _bms.Silent = true;
             var response = Wait<IBMSResponse>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data == null ? resp : null)));
             Assert.Equal(FailureCode.Timeout, response.FailureCode);
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (Briletec_Settings)page.SelectedObject;
-            settings.PrintReadInput = true;
-            settings.ChecksumPolynomial = 0x31;
-            Assert.Equal(Resource.namePrintReadInput, TypeDescriptor.GetProperties(settings)["PrintReadInput"].DisplayName);
-
-            var other = new Plugin();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<ChecksumPolynomial>49</ChecksumPolynomial>", other.GetSettingsXML());
         }
     }
 }

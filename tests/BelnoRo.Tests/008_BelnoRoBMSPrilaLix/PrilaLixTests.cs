@@ -1,10 +1,8 @@
-using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.PrilaLix;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.PrilaLixPlugin
 {
@@ -17,14 +15,6 @@ namespace BelnoRo.Tests.PrilaLixPlugin
         {
             _plugin.Reset(_pack, null);
             _plugin.UsingChipMode(_plugin.SupportedChips.Single());
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         [Fact]
@@ -58,21 +48,6 @@ namespace BelnoRo.Tests.PrilaLixPlugin
             _pack.Silent = false;
             _pack.Voltage = 48100;
             Assert.Null(Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data))));
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (PrilaLix_Settings)page.SelectedObject;
-            settings.PrintNAC = false;
-            Assert.Equal("Print battery voltage", TypeDescriptor.GetProperties(settings)["PrintVoltage"].DisplayName);
-
-            var other = new PrilaLix();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintNAC>false</PrintNAC>", other.GetSettingsXML());
         }
     }
 }

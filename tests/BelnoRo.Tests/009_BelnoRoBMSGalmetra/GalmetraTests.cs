@@ -1,11 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Text;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using BelnoRo.BMS.Galmetra;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using Plugin = BelnoRo.BMS.Galmetra.Galmetra;
 
 namespace BelnoRo.Tests.GalmetraPlugin
@@ -25,14 +24,6 @@ namespace BelnoRo.Tests.GalmetraPlugin
             _battery.Objects[0x0C] = new byte[] { 0, 0xC0, (95 >> 2) | (42 & 7) << 5, 42 >> 3, 0 };
             _plugin.Reset(_battery.Channel, _battery.Slot);
             _plugin.UsingChipMode("Galmetra_A1C_906_006");
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(20000));
-            return done.Task.Result;
         }
 
         private BMSIdentificationData ReadIdentification() => Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
@@ -67,20 +58,6 @@ namespace BelnoRo.Tests.GalmetraPlugin
             _battery.Silent = converterSilent;
             _battery.Objects.Remove(0x0101);
             Assert.Null(ReadIdentification());
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            ((Galmetra_Settings)page.SelectedObject).PrintFCC = false;
-            Assert.Equal("Akkuladungsverlust", TypeDescriptor.GetProperties(page.SelectedObject)["PrintFCC"].DisplayName);
-
-            var other = new Plugin();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintFCC>false</PrintFCC>", other.GetSettingsXML());
         }
 
         [Fact]

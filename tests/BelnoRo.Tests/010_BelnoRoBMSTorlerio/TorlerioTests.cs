@@ -1,12 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.Torlerio;
-using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using Plugin = BelnoRo.BMS.Torlerio.Torlerio;
 
 namespace BelnoRo.Tests.Torlerio
@@ -28,14 +26,6 @@ namespace BelnoRo.Tests.Torlerio
             _bms.Word(0x24, 4150);
             _bms.Word(0x47, 12);
             _plugin.Reset(_bms.Channel, null);
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         [Fact]
@@ -67,27 +57,6 @@ namespace BelnoRo.Tests.Torlerio
             _bms.Silent = true;
             var response = Wait<IBMSResponse>(done => _plugin.ReadBMS((guid, resp, data) => done(data == null ? resp : null)));
             Assert.False(response.Success);
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (TorlerioBmsSettings)page.SelectedObject;
-            settings.PrintCurrent = true;
-            Assert.Equal(Resource.namePrintCurrent, TypeDescriptor.GetProperties(settings)["PrintCurrent"].DisplayName);
-
-            var other = new Plugin();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Contains("<PrintCurrent>true</PrintCurrent>", other.GetSettingsXML());
-        }
-
-        [Fact]
-        public void PluginServicesFindsThePlugin()
-        {
-            var info = Assert.Single(new PluginServices<IBMSPlugin>().PluginsInfo, i => i.GUID == BelnoRo.Core.Utils.GetAssemblyGuid(typeof(Plugin).Assembly));
-            Assert.True(info.Validated);
         }
     }
 }

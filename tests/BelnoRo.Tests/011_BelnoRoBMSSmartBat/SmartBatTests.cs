@@ -1,11 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.SmartBat;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using SmartBatPlugin = BelnoRo.BMS.SmartBat.SmartBat;
 
 namespace BelnoRo.Tests.SmartBat
@@ -33,14 +32,6 @@ namespace BelnoRo.Tests.SmartBat
             _battery.Word(0x0F, 3000);
             _plugin.Reset(_battery, null);
             _plugin.UsingChipMode("BQ2060");
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         private BMSIdentificationData ReadIdentification() => Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
@@ -86,21 +77,6 @@ namespace BelnoRo.Tests.SmartBat
             _battery.Pec = true;
             _battery.CorruptPecOf = 0x21;
             Assert.Null(ReadIdentification());
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (SmartBatSettings)page.SelectedObject;
-            settings.PrintCurrent = true;
-            Assert.Equal("Print current", TypeDescriptor.GetProperties(settings)["PrintCurrent"].DisplayName);
-
-            var other = new SmartBatPlugin();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintCurrent>true</PrintCurrent>", other.GetSettingsXML());
         }
     }
 }

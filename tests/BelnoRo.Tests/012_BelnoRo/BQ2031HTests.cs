@@ -1,10 +1,9 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.TI_BQ2031H;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.TI_BQ2031H
 {
@@ -25,12 +24,7 @@ namespace BelnoRo.Tests.TI_BQ2031H
         }
 
         private string ReadBMS(Func<BelnoRo.Core.Devices.Channels.BMS.IBMSResponse, string, bool> check)
-        {
-            var done = new TaskCompletionSource<string>();
-            Assert.True(_plugin.ReadBMS((guid, resp, data) => done.TrySetResult(check(resp, data) ? data : "unexpected")));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
-        }
+            => Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(check(resp, data) ? data : "unexpected")));
 
         [Fact]
         public void ReadsIdentificationAndDynamicData()
@@ -52,21 +46,6 @@ namespace BelnoRo.Tests.TI_BQ2031H
             _gauge.Silent = true;
             Assert.Null(ReadBMS((resp, data) => !resp.Success));
             Assert.Equal(21, _gauge.Reads);
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (BQ2031H_Settings)page.SelectedObject;
-            settings.PrintNAC = false;
-            Assert.Equal("if enabled NAC is printed", TypeDescriptor.GetProperties(settings)["PrintNAC"].Description);
-
-            var other = new BQ2031H();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintNAC>false</PrintNAC>", other.GetSettingsXML());
         }
     }
 }

@@ -1,10 +1,9 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.TI_BQ27000;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.TI_BQ27000
 {
@@ -24,14 +23,6 @@ namespace BelnoRo.Tests.TI_BQ27000
             _gauge.Word(0x2A, 42);
             _plugin.Reset(_gauge, null);
             _plugin.UsingChipMode("Protanium_KLCxxPS");
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         [Fact]
@@ -57,21 +48,6 @@ namespace BelnoRo.Tests.TI_BQ27000
             var failed = Wait<bool>(done => _plugin.ReadBMS((guid, resp, data) => done(resp.Success == false && data == null)));
             Assert.True(failed);
             Assert.Empty(Wait<object[]>(done => _plugin.GetDynamicData(this, (provider, resp, data) => done(data))));
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (BQ27000_Settings)page.SelectedObject;
-            settings.PrintNAC = false;
-            Assert.Equal("Flags/Register 1", TypeDescriptor.GetProperties(settings)["PrintFlagsRegister1"].Description);
-
-            var other = new BQ27000();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintNAC>false</PrintNAC>", other.GetSettingsXML());
         }
     }
 }

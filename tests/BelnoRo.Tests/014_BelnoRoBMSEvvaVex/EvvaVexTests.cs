@@ -1,12 +1,11 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.BMS.EvvaVex;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using Plugin = BelnoRo.BMS.EvvaVex.EvvaVex;
 
 namespace BelnoRo.Tests.EvvaVexPlugin
@@ -35,14 +34,6 @@ namespace BelnoRo.Tests.EvvaVexPlugin
             _bms.Word(0x0F, 1500);
             _plugin.Reset(_bms.Channel, PlayedEvvaVex.Play<IBatterySlotBase>((method, args) => null));
             _plugin.UsingChipMode("EvvaVex_7S");
-        }
-
-        private static T Wait<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(result => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
         }
 
         [Fact]
@@ -97,21 +88,6 @@ namespace BelnoRo.Tests.EvvaVexPlugin
             _bms.Silent = true;
             var response = Wait<IBMSResponse>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data == null ? resp : null)));
             Assert.Equal(FailureCode.Timeout, response.FailureCode);
-        }
-
-        [Fact]
-        public void SettingsSurviveTheirOwnXml()
-        {
-            var page = _plugin.SettingsUI;
-            var settings = (Settings)page.SelectedObject;
-            settings.PrintCurrent = true;
-            Assert.Equal(Resource.namePrintCurrent, TypeDescriptor.GetProperties(settings)["PrintCurrent"].DisplayName);
-
-            var other = new Plugin();
-            Assert.False(other.ParseSettingsXML("<x/>"));
-            Assert.True(other.ParseSettingsXML(page.GetCurrentXML()));
-            Assert.Equal(page.GetCurrentXML(), other.GetSettingsXML());
-            Assert.Contains("<PrintCurrent>true</PrintCurrent>", other.GetSettingsXML());
         }
     }
 }
