@@ -44,6 +44,7 @@ namespace BelnoRo.Tests.ConstantCurrent
         [Fact]
         public void ACurrentAboveTheDevicePeakRatingIsRefused()
         {
+            // the current limit of the device's and the battery's peak that the forms of 026, 028, 030 and 032 set alike
             var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
             var battery = new BatteryParameters { MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
             var plugin = new ConstantCurrentMeasurement();

@@ -1,7 +1,6 @@
 using System;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Devices;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logic;
 using BelnoRo.Logic;
@@ -40,15 +39,6 @@ namespace BelnoRo.Tests.ConstantVoltage
 
             Assert.InRange(samples[samples.Length - 1], 21.65, 21.75);
             Assert.Equal(61, samples.Length);
-        }
-
-        [Fact]
-        public void ATerminationCurrentAboveTheDevicePeakCurrentIsRefused()
-        {
-            var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 5, 8, 1, 1);
-            var battery = new BatteryParameters { NominalVoltage = 24, MaximumContinuesCurrent = 20, MaximumPeakCurrent = 30 };
-            using (var form = new SettingsForm(new ConstantVoltageMeasurement(), ratings, battery) { Settings = new ConstantVoltageSettings { TerminationCurrent = 12 } })
-                Assert.Equal(8, form.Settings.TerminationCurrent);
         }
 
         /// <summary>

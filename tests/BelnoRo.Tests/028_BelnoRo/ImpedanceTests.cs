@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Devices;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
-using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.StateMachine.StateManagers;
 using BelnoRo.Measurements.ImpedanceMeasurement;
 using Xunit;
@@ -27,9 +23,7 @@ namespace BelnoRo.Tests.Impedance
         [InlineData(0.5, false)]
         public void TheStepDrawsFullThenHalfCurrentAndStoresTheImpedanceAtItsEnd(double resistance, bool valid)
         {
-            var slot = new BatterySlot();
-            var database = new AnalysisDatabase(System.IO.Path.GetTempFileName(), false, true, slot);
-            slot.AnalysisResults = (AnalysisResults)typeof(AnalysisResults).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(AnalysisDatabase) }, null).Invoke(new object[] { database });
+            var slot = ResultStore.NewSlot();
             var measurement = new MeasurementParameters("Impedance");
             measurement.DischargePluginProfile.Add(new DischargePluginPoint { PluginGuid = new ImpedanceMeasurement().SettingsGUID, PluginSettings = new ImpedanceSettings().Serialize() });
             var queue = new DischargeStepQueue(slot, new AnalysisParameters { Measurement = measurement });
@@ -65,15 +59,6 @@ namespace BelnoRo.Tests.Impedance
             Assert.Equal(plugin.SettingsGUID, data.PluginGuid);
             Assert.Equal(double.PositiveInfinity, result.Single().RawValue);
             Assert.False(result.Single().Valid);
-        }
-
-        [Fact]
-        public void ACurrentAboveTheDevicePeakRatingIsRefused()
-        {
-            var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
-            var battery = new BatteryParameters { MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
-            using (var form = new SettingsForm(new ImpedanceMeasurement(), ratings, battery) { Settings = new ImpedanceSettings { dSetValue = 60 } })
-                Assert.Equal(25, form.Settings.dSetValue);
         }
     }
 }

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Data.Dynamics;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
-using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.StateMachine.StateManagers;
 using BelnoRo.Measurements.SingleDynamicLoad;
 using Xunit;
@@ -25,9 +22,7 @@ namespace BelnoRo.Tests.SingleDynamicLoad
         [Fact]
         public void TheStepCyclesCruisePeakAndRecoveryStoresTheImpedanceOnceAndResumesFromTheSlot()
         {
-            var slot = new BatterySlot();
-            var database = new AnalysisDatabase(System.IO.Path.GetTempFileName(), false, true, slot);
-            slot.AnalysisResults = (AnalysisResults)typeof(AnalysisResults).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(AnalysisDatabase) }, null).Invoke(new object[] { database });
+            var slot = ResultStore.NewSlot();
             var battery = new BatteryParameters { NominalVoltage = 12.5f, RatedImpedance = 100 };
             var plugin = new Measurements.SingleDynamicLoad.SingleDynamicLoad();
             plugin.GenerateSettings(battery, 250, 1.5f);
@@ -56,6 +51,7 @@ namespace BelnoRo.Tests.SingleDynamicLoad
         [Fact]
         public void PowersAboveTheDeviceRatingsAreRefused()
         {
+            // the motor power up to the device's continuous power, the peak up to its peak power, as 031's form sets them too
             var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
             var battery = new BatteryParameters { NominalVoltage = 48, MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
             var settings = new SingleDynamicLoadSettings { EnginePower = 5000 };

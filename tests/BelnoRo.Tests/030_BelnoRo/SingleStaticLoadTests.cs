@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Devices;
-using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
-using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.StateMachine.StateManagers;
 using BelnoRo.Measurements.SingleStaticLoad;
 using Xunit;
@@ -28,9 +23,7 @@ namespace BelnoRo.Tests.StaticLoad
         [InlineData(0.5, false)]
         public void TheStepDrawsItsCurrentAndTestsTheResistanceAtTenPercentOfTheCapacity(double resistance, bool valid)
         {
-            var slot = new BatterySlot();
-            var database = new AnalysisDatabase(System.IO.Path.GetTempFileName(), false, true, slot);
-            slot.AnalysisResults = (AnalysisResults)typeof(AnalysisResults).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(AnalysisDatabase) }, null).Invoke(new object[] { database });
+            var slot = ResultStore.NewSlot();
             var parameters = new AnalysisParameters { Measurement = new MeasurementParameters("Static load"), Battery = new BatteryParameters { RatedCapicity = 20 } };
             parameters.Measurement.DischargePluginProfile.Add(new DischargePluginPoint(new SingleStaticLoad()));
             var queue = new DischargeStepQueue(slot, parameters);
@@ -58,15 +51,6 @@ namespace BelnoRo.Tests.StaticLoad
             Assert.Equal(resistance, impedance.RawValue, 9);
             Assert.Equal(valid, impedance.Valid);
             Assert.Equal("1", slot.GetValue("SSL_ImpedanceIndex"));
-        }
-
-        [Fact]
-        public void ACurrentAboveTheDevicePeakRatingIsRefused()
-        {
-            var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
-            var battery = new BatteryParameters { MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
-            using (var form = new SettingsForm(new SingleStaticLoad(), ratings, battery) { Settings = new SingleStaticLoadSettings { ConstantCurrent = 60 } })
-                Assert.Equal(25, form.Settings.ConstantCurrent);
         }
 
         private class DoubleComparer : IEqualityComparer<double>

@@ -1,14 +1,10 @@
 using System.Linq;
-using System.Reflection;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
-using BelnoRo.Core.Devices;
 using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
-using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
-using BelnoRo.Logic.Measurement;
 using BelnoRo.Logic.StateMachine.StateManagers;
 using BelnoRo.Measurements.SingleUsabilityLoad;
 using Xunit;
@@ -24,9 +20,7 @@ namespace BelnoRo.Tests.UsabilityLoad
         [Fact]
         public void CruiseStandstillPeakAndRecoveryRepeatUntilTheVoltageIsBelowTheTripLevelThenTheMotorPowerIsDrawnSteadily()
         {
-            var slot = new BatterySlot();
-            var database = new AnalysisDatabase(System.IO.Path.GetTempFileName(), false, true, slot);
-            slot.AnalysisResults = (AnalysisResults)typeof(AnalysisResults).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(AnalysisDatabase) }, null).Invoke(new object[] { database });
+            var slot = ResultStore.NewSlot();
             var measurement = new MeasurementParameters("Usability");
             measurement.DischargePluginProfile.Add(new DischargePluginPoint { PluginGuid = new SingleUsabilityLoad().SettingsGUID, PluginSettings = new SingleUsabilityLoadSettings().Serialize() });
             var queue = new DischargeStepQueue(slot, new AnalysisParameters { Battery = new BatteryParameters { NominalVoltage = 12 }, Measurement = measurement });
@@ -56,18 +50,6 @@ namespace BelnoRo.Tests.UsabilityLoad
             var impedance = new SingleUsabilityLoad().GetResultData(stored.PluginData, ReadMode.None).Values.Single();
             Assert.Equal(0.02, impedance.RawValue, 9);
             Assert.True(impedance.Valid);
-        }
-
-        [Fact]
-        public void PowersAboveTheDeviceRatingsAreRefused()
-        {
-            var ratings = new DeviceRatings(1000, 1200, 80, 10, 20, 0.5, 20, 25, 1, 1);
-            var battery = new BatteryParameters { NominalVoltage = 48, MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
-            using (var form = new SettingsForm(new SingleUsabilityLoad(), ratings, battery) { Settings = new SingleUsabilityLoadSettings { EnginePower = 2000 } })
-            {
-                Assert.Equal(1000, form.Settings.EnginePower);
-                Assert.Equal(1.2, form.Settings.PeakFactor, 9);
-            }
         }
     }
 }

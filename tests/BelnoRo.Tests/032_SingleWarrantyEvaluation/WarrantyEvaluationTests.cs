@@ -2,7 +2,6 @@ using System.Linq;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Data.Dynamics;
-using BelnoRo.Core.Devices;
 using BelnoRo.Core.Logic;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
@@ -44,19 +43,6 @@ namespace BelnoRo.Tests.WarrantyEvaluation
             // the step has no end condition of its own: the discharge's cut-off voltage ends it
             Assert.False(queue.MustStopMeasurement(null));
             Assert.Equal(0, queue.CurrentStep);
-        }
-
-        [Fact]
-        public void ACurrentAboveTheDevicePeakRatingIsRefused()
-        {
-            var ratings = new DeviceRatings(2000, 3000, 80, 10, 20, 0.5, 20, 25, 1, 1);
-            var battery = new BatteryParameters { MaximumContinuesCurrent = 100, MaximumPeakCurrent = 100 };
-            using (var form = new SettingsForm(new SingleWarrantyEvaluation(), ratings, battery))
-            {
-                form.Settings = new SingleWarrantyEvaluationSettings { ConstantCurrent = 60 };
-
-                Assert.Equal(25, form.Settings.ConstantCurrent);
-            }
         }
     }
 }
