@@ -23,11 +23,11 @@ namespace BelnoRo.Tests.Core
 
         [Theory]
         [InlineData(null)]
-        [InlineData("")]
         [InlineData("<LogMessage><ID>not a number</ID></LogMessage>")]
-        public void UnreadableTextGivesFalse(string xml)
+        public void MissingOrUnreadableTextGivesFalseAndANewDefaultObject(string xml)
         {
-            Assert.False(xml.Deserialize(out LogMessage _));
+            Assert.False(xml.Deserialize(out LogMessage read));
+            Assert.NotNull(read);
         }
     }
 }

@@ -20,10 +20,9 @@ namespace BelnoRo.Tests.DemoAnalyzer
         private ICombinedChannel _channel;
 
         /// <summary>
-        /// As MeasurementSlotManager.Initialize(monitor, demoOnly: true) calls DeviceManager; returns
-        /// the type of the device that connected.
+        /// As MeasurementSlotManager.Initialize(monitor, demoOnly: true) calls DeviceManager.
         /// </summary>
-        public string StartAsDemo()
+        public void StartAsDemo()
         {
             var connected = new BlockingCollection<IDevice>();
             DeviceManager.OverrideMessageCatcher = parser => { };
@@ -32,7 +31,6 @@ namespace BelnoRo.Tests.DemoAnalyzer
             if (!connected.TryTake(out var demo, 10000)) throw new TimeoutException("no device connected");
             _channel = (ICombinedChannel)demo.MeasurmentChannels.Single();
             _channel.Initialize(this);
-            return demo.DeviceTypeName;
         }
 
         /// <summary>
