@@ -4,11 +4,12 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
-namespace BelnoRo.Tests.CSVOutput
+namespace BelnoRo.Tests
 {
     /// <summary>
-    /// Test double of an interface handed to the plug-in by the program: a member answers the value
-    /// given under its name (a Func is called with the arguments), any other member its default.
+    /// Test double of an interface handed to an output plug-in by the program (034, 035, 036): a member
+    /// answers the value given under its name (a Func is called with the arguments), any other member
+    /// its default.
     /// </summary>
     public class Fake<T> : RealProxy
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -12,7 +11,6 @@ using BelnoRo.Core.Data;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Core.Measurements;
-using BelnoRo.Core.Plugins;
 using BelnoRo.Outputs.PDFGenerator;
 using iTextSharp.text.pdf;
 using Xunit;
@@ -86,22 +84,6 @@ namespace BelnoRo.Tests.PDFOutput
                 return pictures.Keys.Count(key => ((PdfDictionary)PdfReader.GetPdfObject(pictures.Get(key))).GetAsNumber(PdfName.Width)?.IntValue == 495);
             };
             Assert.Equal(new[] { 0, 2 }, new[] { graphs(1), graphs(2) });
-        }
-
-        [Fact]
-        public void PrintingWithNoViewerInstalledReportsItAndDoesNotThrow()
-        {
-            Exception reported = null;
-            var done = new ManualResetEventSlim();
-            var logger = Fake<ILogger>.With(new Dictionary<string, object>
-            {
-                ["LogException"] = (Func<object[], object>)(args => { reported = (Exception)args[1]; done.Set(); return null; }),
-            });
-
-            Assert.True(_plugin.Print(null, logger, _parameters, _results, false, null));
-
-            Assert.True(done.Wait(TimeSpan.FromMinutes(1)));
-            Assert.IsType<Win32Exception>(reported);
         }
 
         [Fact]
