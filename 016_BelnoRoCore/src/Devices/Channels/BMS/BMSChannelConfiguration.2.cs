@@ -3,7 +3,7 @@ namespace BelnoRo.Core.Devices.Channels.BMS
     /// <summary>
     /// Used to serialize the bms channel configuration.
     /// </summary>
-    public class BMSChannelConfiguration
+    public partial class BMSChannelConfiguration
     {
         /// <summary>
         /// The bms device address

@@ -2,7 +2,7 @@ using BelnoRo.Core.Devices.Channels.BMS.Framers;
 
 namespace BelnoRo.Core.Devices.Channels.BMS
 {
-	public class BMSChannelConfiguration
+	public partial class BMSChannelConfiguration
 	{
 		/// <summary>
 		/// I2C with repeated start, the Smart Battery bus read.
