@@ -3,7 +3,6 @@ using System.Linq;
 
 namespace BelnoRo.BMS.Galmetra.Battery
 {
-#if false // a second copy of BatteryReadInfo; Battery/IBatteryRead.cs holds the one built
     /// <summary>
     /// Value type, so copies held in arrays and fields are independent of one another.
     /// </summary>
@@ -15,7 +14,6 @@ namespace BelnoRo.BMS.Galmetra.Battery
         public bool HasFinishedReceiving;
         public byte ReadLength;
     }
-#endif
     
     /// <summary>
     /// Configure the reading order from the battery to build the batt state

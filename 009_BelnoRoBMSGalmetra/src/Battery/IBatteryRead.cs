@@ -30,6 +30,7 @@ namespace BelnoRo.BMS.Galmetra.Battery
         bool Reset();
     }
 
+#if false // a second copy of BatteryReadInfo with three of its five fields; Battery/BatteryImplementations.cs holds the one built
     /// <summary>
     /// Serves as a utility struct to get next read action
     /// </summary>
@@ -48,4 +49,5 @@ namespace BelnoRo.BMS.Galmetra.Battery
         /// </summary>
         public byte ReadLength;
     }
+#endif
 }

@@ -3,8 +3,9 @@ using BelnoRo.BMS.Galmetra.ConverterDevice;
 
 namespace BelnoRo.BMS.Galmetra.ISO_TP
 {
-    class CanISOTpMessage : CanMessage
+    partial class CanISOTpMessage : CanMessage
     {
+#if false // a second copy of these members; ISO_TP/CanISOTpMessage.2.cs holds the ones built, with FlowControl's NotReady and Overflow
         #region Members
 
         public MessageType MsgType { get; set; }
@@ -43,6 +44,7 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
         }
 
         #endregion
+#endif
 
         public static CanISOTpMessage Decode(CanMessage message)
         {
