@@ -847,14 +847,14 @@ namespace BelnoRo.UI
                 // If slot will reset BMS
                 if (MessageBox.Show(Strings.OnStopSlotWillReset,
                     Strings.Confirmation, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error) == DialogResult.Yes)
-                    item.BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
+                    item.BatterySlot.StopAnalysis(StateExitCode.UserStopped);
             }
             else if (!item.BatterySlot.IsBusy || MessageBox.Show(
                 Core.Utils.Format(Strings.StopMeasurementQuestion, item.AnalysisName),
                 Strings.Confirmation,
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button2) == DialogResult.Yes)
-                item.BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
+                item.BatterySlot.StopAnalysis(StateExitCode.UserStopped);
         }
 
         /// <summary>

@@ -244,7 +244,7 @@ namespace BelnoRo.UI
             if (exception is OutOfMemoryException)
             {
                 // Just in case someone is in a measurement
-                MeasurementSlotManager.StopAllMeasurements(StateExitCode.OutOfMemory, null);
+                MeasurementSlotManager.StopAllMeasurements(StateExitCode.Failed, null);
                 MessageBox.Show(this, Strings.OutOfMemory, exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

@@ -2214,7 +2214,7 @@ namespace BelnoRo.UI.Measurements
             case ErrorSolutionResponse.StopTest: return;
             }
             IAnalysisParameters parameters = BatterySlot.Parameters;
-            BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
+            BatterySlot.StopAnalysis(StateExitCode.UserRequested);
             try
             {
                 BatterySlot.StartAnalysis(parameters);

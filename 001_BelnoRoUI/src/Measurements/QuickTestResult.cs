@@ -134,7 +134,7 @@ namespace BelnoRo.UI.Measurements
         {
             // This runs on every close path: the close button, the title bar and Escape through
             // CancelButton. Each one stops the slot's analysis as UserCancelled.
-            _slot.StopAnalysis(StateExitCode.UserInterrupted);
+            _slot.StopAnalysis(StateExitCode.UserCancelled);
             base.OnClosed(e);
         }
 
