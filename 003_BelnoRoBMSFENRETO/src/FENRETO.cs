@@ -651,6 +651,11 @@ namespace BelnoRo.BMS.FENRETO
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)
         {
             Dictionary<string, ValidatableValue> dict = new Dictionary<string, ValidatableValue>();
+            // Debug display of FENRETO data also enables the generic Debug columns.
+            if (displayMode == ReadMode.FenretoDebug)
+            {
+                displayMode = ReadMode.Debug | ReadMode.FenretoDebug;
+            }
             Exporter exporter = new Exporter(new BmsRegisterSet(this));
             exporter.Deserialize(serializedData);
             exporter.AddToDictionary(ref dict, _settings, displayMode);

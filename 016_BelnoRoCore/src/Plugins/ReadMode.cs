@@ -30,6 +30,16 @@ namespace BelnoRo.Core.Plugins
 
 		ReqBATID = 1 << 1,
 
-		ReqComplete = 1 << 2
+		ReqComplete = 1 << 2,
+
+		/// <summary>
+		/// The debug display: registers read and shown only for debugging.
+		/// </summary>
+		Debug = 1 << 8,
+
+		/// <summary>
+		/// The debug display of FENRETO's data; its plug-in adds Debug to it.
+		/// </summary>
+		FenretoDebug = 1 << 9
 	}
 }
