@@ -253,8 +253,8 @@ namespace BelnoRo.UI
 				return;
 			}
 			MeasurementSlotListItem measurementSlotListItem = listViewDevices.SelectedItems[0] as MeasurementSlotListItem;
-			// Confirming the end of charging is only offered while the slot is in Cooldown or
-			// Optional.
+			// Confirming the end of charging is only offered while the slot waits before its
+			// recharge or recharges.
 			chargeDoneToolStripMenuItem.Enabled = (measurementSlotListItem.CurrentState == GuiBatteryState.DelayBeforeRecharge || measurementSlotListItem.CurrentState == GuiBatteryState.ReCharging);
 		}
 

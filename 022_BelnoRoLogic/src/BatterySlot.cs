@@ -1795,8 +1795,8 @@ namespace BelnoRo.Logic
 
             try
             {
-                // This wait pairs with the Set just above and the Set in RunThread's finally. The
-                // worker wakes, runs one heartbeat and signals back, and the tick blocks here
+                // The Set just above wakes the worker; this waits for _heartbeatDone, which RunThread
+                // sets in its finally once the worker has run one heartbeat, and the tick blocks here
                 // until then. So heartbeats run once per tick and never overlap the BMS tracking
                 // tick or the cable poll that follow. Without a running worker nothing answers.
                 if (_isRunning && !_threadStopped)
@@ -2243,7 +2243,7 @@ namespace BelnoRo.Logic
             get
             {
                 // Each read that finds the discharge done also switches the BMS logic state to
-                // Cooldown.
+                // StoppingDischarge.
                 var discharged = _discharger?.IsDone() ?? true;
                 if(discharged)
                     LogicStateChange(LogicState.StoppingDischarge);

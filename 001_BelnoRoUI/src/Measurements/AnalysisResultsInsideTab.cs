@@ -1306,7 +1306,7 @@ namespace BelnoRo.UI.Measurements
         }
 
         /// <summary>
-        /// Phase and Calibration are accepted here but not by the other two lookups.
+        /// Frequency and Time are accepted here but not by the other two lookups.
         /// </summary>
         internal static double GetDynamicTypeStepSize(DynamicDataTypes type)
         {

@@ -444,7 +444,7 @@ namespace BelnoRo.UI.Measurements
 	#region Update from interface BatterySlotState
 
 		/// <summary>
-		/// Clears the local warning and resets the highest message level to Verbose, so later
+		/// Clears the local warning and resets the highest message level to Debug, so later
 		/// warnings raise the icon again. If the slot reports it could not clear its last warning,
 		/// the state is redrawn.
 		/// </summary>

@@ -196,8 +196,8 @@ namespace BelnoRo.UI.Measurements {
 
             if (this._parameters == null || this._resultData == null) { return; }
 
-            // runningCycle means more cycles follow. On the final cycle a stage counts as done
-            // only up to PreChargingDone, while in earlier cycles it stays done up to AnalyseDone.
+            // runningCycle means more cycles follow. In every cycle a stage counts as done once
+            // the state is past it, up to AnalysisComplete, the last state of an analysis.
             var runningCycle = this._resultData.AnalysisCount < this._parameters.MeasurementParams.TimesRepeatAnalysis;
             var lastCycle = this._resultData.AnalysisCount == this._parameters.MeasurementParams.TimesRepeatAnalysis;
 
@@ -213,7 +213,7 @@ namespace BelnoRo.UI.Measurements {
             SetProgressBar(this.cooldownProgressBar, state == GuiBatteryState.DelayBeforeRecharge || state == GuiBatteryState.DelayBeforePrecharge);
 
             // This can be true only on the final cycle, once the state is past both cooldown
-            // states and no later than PreChargingDone.
+            // states and no later than AnalysisComplete.
             this.CooldownDone = state > GuiBatteryState.DelayBeforeRecharge && state > GuiBatteryState.DelayBeforePrecharge && !runningCycle
                                 && (state < GuiBatteryState.AnalysisComplete && runningCycle ||
                                     state <= GuiBatteryState.AnalysisComplete && !runningCycle);

@@ -119,7 +119,7 @@ namespace BelnoRo.UI.Profiles
             var profile = AnalysisMode.NONE;
             // While repeats are on, the mode boxes are disabled but still counted, because
             // UpdateMeasurementPosibilities forces both checked. Example: both checked with
-            // recharge 80 gives Charge | Discharge | ChargeCycle.
+            // recharge 80 gives DO_PRE_CHARGE | DO_DISCHARGE | DO_POST_CHARGE.
             if ((cbAnalysisRepeats.Checked) || (cbPreCharging.Enabled))
             {
                 if (cbPreCharging.Checked)
@@ -134,7 +134,7 @@ namespace BelnoRo.UI.Profiles
                     profile |= AnalysisMode.DO_DISCHARGE;
                 }
             }
-            // ChargeCycle depends only on the recharge level, not on the boxes above. A level of 0
+            // DO_POST_CHARGE depends only on the recharge level, not on the boxes above. A level of 0
             // leaves it out.
             if (numChargePercentage.Value > 0)
             {

@@ -101,7 +101,7 @@ namespace BelnoRo.BMS.EvvaVex.RegisterSets {
 			AverageTimeToFull = new Int16Register(bms, Registers.AverageTimeToFull, ReadMode.BatteryIdentification | ReadMode.All, Resource.AverageTimeToFull);
 
 			// The registers below hold values such as design data, identity strings and cycle
-			// count, which may be served from cache instead of re-read.
+			// count.
 			ChargingCurrent = new AmpereRegister(bms, Registers.ChargingCurrent, ReadMode.BatteryIdentification | ReadMode.All,
 				Resource.AdvicedChargeCurrent);
 			ChargingVoltage = new VoltageRegister(bms, Registers.ChargingVoltage, ReadMode.BatteryIdentification | ReadMode.All,

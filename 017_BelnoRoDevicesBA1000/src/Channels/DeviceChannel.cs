@@ -1872,7 +1872,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 		public override void SetLedState(LedState state, LedColor color)
 		{
 			// Off gives no LED bits at all. For every other state the color bits are combined with
-			// the pattern bits, and Steady adds no pattern bit.
+			// the pattern bits, and Constant adds no pattern bit.
 			LedRegister reg = LedRegister.Off;
 			if (state != LedState.Off)
 			{

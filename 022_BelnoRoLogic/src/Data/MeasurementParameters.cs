@@ -198,7 +198,7 @@ namespace BelnoRo.Logic.Data
         [System.Xml.Serialization.XmlIgnore]
         public bool MustPreCharge
         {
-            // This reads the same MeasureCharge flag that MustCharge tests, so pre-charge and the
+            // This reads the same DO_PRE_CHARGE flag that MustCharge tests, so pre-charge and the
             // charge test share one bit of the analysis mode.
             get => analysisMode.HasFlag(AnalysisMode.DO_PRE_CHARGE);
             set
@@ -232,7 +232,7 @@ namespace BelnoRo.Logic.Data
             get => analysisMode.HasFlag(AnalysisMode.DO_DISCHARGE);
             set
             {
-                // Only the MeasureDischarge bit changes; the other step flags keep their values.
+                // Only the DO_DISCHARGE bit changes; the other step flags keep their values.
                 if (value) //add flag to analysis mode
                     analysisMode |= AnalysisMode.DO_DISCHARGE;
                 else //remove flag from analysis mode
@@ -248,7 +248,7 @@ namespace BelnoRo.Logic.Data
             get => analysisMode.HasFlag(AnalysisMode.DO_POST_CHARGE);
             set
             {
-                // Only the MeasureRecharge bit changes; the other step flags keep their values.
+                // Only the DO_POST_CHARGE bit changes; the other step flags keep their values.
                 if (value) //add flag to analysis mode
                     analysisMode |= AnalysisMode.DO_POST_CHARGE;
                 else //remove flag from analysis mode
