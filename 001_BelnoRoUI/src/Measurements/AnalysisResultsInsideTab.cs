@@ -1306,7 +1306,7 @@ namespace BelnoRo.UI.Measurements
         }
 
         /// <summary>
-        /// Phase and Calibration are accepted here but not by the other two lookups.
+        /// Frequency and Time are accepted here but not by the other two lookups.
         /// </summary>
         internal static double GetDynamicTypeStepSize(DynamicDataTypes type)
         {
@@ -2214,7 +2214,7 @@ namespace BelnoRo.UI.Measurements
             case ErrorSolutionResponse.StopTest: return;
             }
             IAnalysisParameters parameters = BatterySlot.Parameters;
-            BatterySlot.StopAnalysis(StateExitCode.UserInterrupted);
+            BatterySlot.StopAnalysis(StateExitCode.UserRequested);
             try
             {
                 BatterySlot.StartAnalysis(parameters);
