@@ -1485,6 +1485,13 @@ namespace BelnoRo.UI.Measurements
         /// </summary>
         private void UpdateCurrentShownGraph()
         {
+            // ZedGraph makes each graph's window in its constructor, before the page has its own. Windows
+            // moves them all into the page when the page's window is made; Mono moves only those visible
+            // when the page is first shown, so all stay visible until then (the page's VisibleChanged).
+            if(!graphTabPage.Created)
+            {
+                return;
+            }
             chargerGraph.Visible = ActiveGraph == GraphView.ChargeOverTime;
             capacityDischargeGraph.Visible = ActiveGraph == GraphView.DischargeOverCapacity;
             timeDischargeGraph.Visible = ActiveGraph == GraphView.DischargeOverTime;
@@ -1493,6 +1500,7 @@ namespace BelnoRo.UI.Measurements
 
         private void InitializeGraphs()
         {
+            graphTabPage.VisibleChanged += (sender, args) => UpdateCurrentShownGraph();
             CreateTimeDischargeGraph();
             CreateCapacityDischargeGraph();
             CreateChargeGraph();
