@@ -2,6 +2,7 @@ using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Logic;
 using BelnoRo.Text;
+using System;
 using System.Windows.Forms;
 
 namespace BelnoRo.UI.Measurements
@@ -20,7 +21,9 @@ namespace BelnoRo.UI.Measurements
             SetValue(DischargeTableRows.AverageCurrent, results.GetAverageDischargeCurrent().ToString("0.00"));
             SetValue(DischargeTableRows.Capacity, results.MeasuredDischargeCapacity.ToString("0.00"));
             SetValue(DischargeTableRows.Energy, results.MeasuredDischargeEnergy.ToString("0.00"));
-            SetValue(DischargeTableRows.Duration, Core.Utils.GetDurationString(results.DischargeDuration));
+            // The point's own time, as in the charge tables: DischargeDuration holds the last
+            // kept point only once the discharge has finished.
+            SetValue(DischargeTableRows.Duration, Core.Utils.GetDurationString(TimeSpan.FromMilliseconds(data.TimeMS)));
         }
 
         /// <summary>

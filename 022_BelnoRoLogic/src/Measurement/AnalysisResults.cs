@@ -1016,10 +1016,7 @@ namespace BelnoRo.Logic.Measurement
                     _cutOffVoltageDetector.DischageStopped();
                     StoreLastNotStoredData();
 
-                    if (lastData == null)
-                    {
-                        ObjectPool.Swap(_lastDischargeData, _dischargeFilter.LastSendData);
-                    }
+                    ObjectPool.Swap(_lastDischargeData, lastData ?? _dischargeFilter.LastSendData);
                 }
                 catch(InvalidOperationException)
                 {

@@ -68,6 +68,11 @@ namespace BelnoRo.Tests.Logic
             var (slot, channel) = ConnectReadySlot();
             slot.StartAnalysis(Parameters(AnalysisMode.DO_DISCHARGE | AnalysisMode.DO_POST_CHARGE, "ConstantCurrentMeasurement"));
             Assert.True(Run(channel, () => slot.AnalysisResults.GetDischargerData().Count >= 3));
+            // the battery holds its voltage for the point that comes with the stop: the results
+            // hold that point back, and the stop stores it as the discharge's last
+            var voltage = channel.Voltage;
+            channel.Step(StepMs);
+            channel.Voltage = voltage;
 
             var kept = slot.AnalysisResults.GetDischargerData().Select(d => d.VBatLoad).ToArray();
             slot.StopAnalysis(StateExitCode.UserInterrupted);
@@ -78,6 +83,7 @@ namespace BelnoRo.Tests.Logic
             Assert.False(channel.IsDischarging || channel.IsCharging);
             Assert.Equal(StateExitCode.UserInterrupted, slot.AnalysisResults.ExitCode);
             Assert.Equal(kept, slot.AnalysisResults.GetDischargerData().Select(d => d.VBatLoad).Take(kept.Length));
+            Assert.Equal(TimeSpan.FromMilliseconds(slot.AnalysisResults.GetDischargerData().Last().TimeMS), slot.AnalysisResults.DischargeDuration);
             Assert.Empty(slot.AnalysisResults.GetChargerData());
         }
 

@@ -164,6 +164,19 @@ namespace BelnoRo.Tests.UI.Measure
         });
 
         /// <summary>
+        /// The discharge duration that the result tab's Values table shows, and the time of the
+        /// last discharge point that the slot stored.
+        /// </summary>
+        public string[] DischargeDuration() => OnGui(() =>
+        {
+            var args = new object[1];
+            Call(MainForm, "TryGetSelectedAnalysisTab", args);
+            var table = (System.Data.DataTable)((DataGridView)Field(args[0], "dataGridViewResultsBatteryDischarge")).DataSource;
+            var shown = table.Rows.Cast<System.Data.DataRow>().Single(row => (string)row["Attribute"] == "Discharge duration")["Value"];
+            return new[] { (string)shown, BelnoRo.Core.Utils.GetDurationString(TimeSpan.FromMilliseconds(Slot.AnalysisResults.GetDischargerData().Last().TimeMS)) };
+        });
+
+        /// <summary>
         /// The text of the slot's progress log.
         /// </summary>
         public string Messages() => OnGui(() =>

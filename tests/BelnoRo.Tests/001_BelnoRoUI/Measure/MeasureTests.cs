@@ -152,6 +152,8 @@ namespace BelnoRo.Tests.UI.Measure
 
                 Assert.Equal("AnalysisComplete", run.Last());
                 Assert.True(run.Length > 2, string.Join(", ", run));
+                var duration = _run.DischargeDuration();
+                Assert.Equal(duration[1], duration[0]);
             }
             finally
             {
