@@ -1,3 +1,5 @@
+// Stands in for the client of the release service, which tells whether a newer version of the
+// program is required or offered; with no such server to reach it always answers "unknown".
 using System;
 using BelnoRo.Core;
 
