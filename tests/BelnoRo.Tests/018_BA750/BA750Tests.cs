@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Devices.Channels;
@@ -50,31 +51,72 @@ namespace BelnoRo.Tests.BA750
             var device = NewDevice();
             var handlers = device.MeasurmentChannels.Select(channel => { var handler = new RecordingHandler(); channel.Initialize(handler); return handler; }).ToArray();
 
-            // 100 samples a report (10 ms of the sample clock), reference 3103 counts, battery A at
-            // 2590 counts (48 V), B at 1295 counts (24 V); discharger on neither channel
-            for (int n = 0; n < 250; n++)
-            {
-                var report = Report(0x01, 1, (byte)n);
-                report[7] = 0xFF;
-                report[8] = report[9] = 100;
-                BitConverter.GetBytes((uint)(3103.0303 * 32768)).CopyTo(report, 16);
-                BitConverter.GetBytes(2590u * 2590u * 100u).CopyTo(report, 38);
-                BitConverter.GetBytes(1295u * 1295u * 100u).CopyTo(report, 50);
-                device.OnUsbDataReceived(new DataRecievedEventArgs(report));
-            }
+            PlayChannelReports(device, 250);
 
             Assert.Equal(48.0, handlers[0].VBat.Last(), 1);
             Assert.Equal(24.0, handlers[1].VBat.Last(), 1);
         }
 
+        /// <summary>
+        /// The device's inverter check as the V3 inverter answers it once it has flashed itself
+        /// (Updated), and as the inverter found after that restart answers it.
+        /// </summary>
+        [Fact]
+        public void AFlashedInverterServesNoDischargeUntilItPassedTheCheckAgain()
+        {
+            var device = NewDevice();
+            var handler = new RecordingHandler();
+            device.MeasurmentChannels[0].Initialize(handler);
+            var check = typeof(Device).GetMethod("InverterAuthenticated", BindingFlags.NonPublic | BindingFlags.Instance);
+            var driver = typeof(Device).GetField("_inverter", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            // a V3 inverter on powered rails: the device makes its driver, which starts the check
+            device.OnUsbDataReceived(new DataRecievedEventArgs(Report(0x03, 10, (byte)DischargerVersion.V3)));
+            PlayChannelReports(device, 250);
+            var flashed = driver.GetValue(device);
+            Assert.NotNull(flashed);
+
+            check.Invoke(device, new object[] { AuthenticationResult.Updated });
+            Assert.False(handler.DischargerAvailable.Last());
+
+            PlayChannelReports(device, 1);
+            Assert.NotSame(flashed, driver.GetValue(device));
+            check.Invoke(device, new object[] { AuthenticationResult.Successful });
+            Assert.True(handler.DischargerAvailable.Last());
+        }
+
+        /// <summary>
+        /// 100 samples a report (10 ms of the sample clock), reference 3103 counts, battery A at
+        /// 2590 counts (48 V), B at 1295 counts (24 V), the inverter rails at 10 V and 3.2 V;
+        /// discharger on neither channel.
+        /// </summary>
+        private static void PlayChannelReports(Device device, int count)
+        {
+            for (int n = 0; n < count; n++)
+            {
+                var report = Report(0x01, 1, (byte)n);
+                report[7] = 0xFF;
+                report[8] = report[9] = 100;
+                BitConverter.GetBytes((uint)(3103.0303 * 32768)).CopyTo(report, 16);
+                BitConverter.GetBytes((ushort)2000).CopyTo(report, 20);
+                BitConverter.GetBytes((ushort)2500).CopyTo(report, 22);
+                BitConverter.GetBytes(2590u * 2590u * 100u).CopyTo(report, 38);
+                BitConverter.GetBytes(1295u * 1295u * 100u).CopyTo(report, 50);
+                device.OnUsbDataReceived(new DataRecievedEventArgs(report));
+            }
+        }
+
         private class RecordingHandler : IMeasurementHandler
         {
             internal readonly List<double> VBat = new List<double>();
+            internal readonly List<bool> DischargerAvailable = new List<bool>();
 
             public void IdleEvent(IdleEvents evt, EventArgs args)
             {
                 if (args is IdleDataEventArgs idle)
                     VBat.Add(idle.Data.VBat);
+                else if (evt == IdleEvents.DischargerAvailable)
+                    DischargerAvailable.Add(((IdleAvailabilityEventArgs)args).Available);
             }
 
             public void Tick(int msPassed) { }

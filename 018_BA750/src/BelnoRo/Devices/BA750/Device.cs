@@ -462,18 +462,31 @@ namespace BelnoRo.Devices.BA750
 			}
 
 			_inverter.ValidationError += message => Warning(Source.InverterCommunication, message);
-			_inverter.Authenticate(result =>
+			_inverter.Authenticate(InverterAuthenticated);
+		}
+
+		/// <summary>
+		/// Only an inverter that passed the check serves discharges. One that the check has flashed
+		/// (Updated) restarted into its new firmware and is checked again: it is dropped, and the
+		/// next channel report looks for the inverter anew with a new driver.
+		/// </summary>
+		private void InverterAuthenticated(AuthenticationResult result)
+		{
+			_inverterAuthenticated = result == AuthenticationResult.Successful;
+			if (result == AuthenticationResult.Updated)
 			{
-				_inverterAuthenticated = result == AuthenticationResult.Successful || result == AuthenticationResult.Updated;
-				if (!_inverterAuthenticated)
-				{
-					Error(Source.InverterCommunication, "Inverter refused: {0}", result);
-				}
-				foreach (var channel in _channels)
-				{
-					channel.UpdateDischargerAvailability();
-				}
-			});
+				Info(Source.InverterCommunication, "Inverter updated, checking it again");
+				_inverter.Offline();
+				_inverter = null;
+			}
+			else if (!_inverterAuthenticated)
+			{
+				Error(Source.InverterCommunication, "Inverter refused: {0}", result);
+			}
+			foreach (var channel in _channels)
+			{
+				channel.UpdateDischargerAvailability();
+			}
 		}
 
 		/// <summary>
@@ -485,7 +498,7 @@ namespace BelnoRo.Devices.BA750
 			var packet = new InverterDataPacket(type, report[1], report[2], report.Skip(DataOffset).Take(report[3]).ToArray());
 			if (_inverterComm?.IsSanit(packet) == true)
 			{
-				_inverter.ProcessData(packet);
+				_inverter?.ProcessData(packet);
 			}
 		}
 
