@@ -237,6 +237,13 @@ namespace BelnoRo.UI.Helpers
 
 			OnClose?.Invoke(this, new CloseEventArgs(SelectedIndex));
 			this.TabPages.Remove(tabPage);
+			// Windows selects and shows the first page once the selected one is removed; Mono keeps
+			// the index, which then names a page that it doesn't show.
+			if (SelectedTab?.Visible == false)
+			{
+				SelectedIndex = -1;
+				SelectedIndex = 0;
+			}
 		}
 
 		#endregion

@@ -193,6 +193,17 @@ namespace BelnoRo.UI.Measurements
             Dispose();
         }
 
+        /// <summary>
+        /// A call made while the page disposes (from its inside control's Disposed event or the tab
+        /// control's ControlRemoved) returns at once, as on Windows; Mono's Control.Dispose would
+        /// dispose the page again, and with it the inside control, until the stack overflows.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Disposing) return;
+            base.Dispose(disposing);
+        }
+
         /// <inheritdoc />
         public override void OnClosePressed()
         {
