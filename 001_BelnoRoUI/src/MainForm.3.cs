@@ -64,7 +64,11 @@ namespace BelnoRo.UI
 
                 if (string.Compare(tab.BatterySlot.Name, tabPage.BatterySlot.Name, StringComparison.Ordinal) > 0)
                 {
+                    // The selected page stays selected, as on Windows; Mono keeps the selected index,
+                    // which then names the new page without showing it.
+                    var selected = tabControl.SelectedTab;
                     tabControl.TabPages.Insert(index, tabPage);
+                    tabControl.SelectedTab = selected;
                     return;
                 }
             }

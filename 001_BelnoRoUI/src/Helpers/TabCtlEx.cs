@@ -73,8 +73,10 @@ namespace BelnoRo.UI.Helpers
 
 		protected override void OnSelecting(TabControlCancelEventArgs e)
 		{
-			// A disabled page cannot be selected; the selection change is cancelled.
-			if (e.TabPage?.Enabled == false)
+			// A disabled page cannot be selected; the selection change is cancelled. A form that a
+			// modal dialog disables leaves its pages selectable, as on Windows (Mono clears the
+			// form's Enabled, which its pages then report; Windows disables only its window).
+			if (e.TabPage?.Enabled == false && FindForm()?.Enabled != false)
 			{
 				e.Cancel = true;
 				return;
