@@ -225,6 +225,36 @@ namespace BelnoRo.Tests.UI.Results
         }
 
         /// <summary>
+        /// Whether the selected tab's page shows, its text (null: no tab is selected) and the number of tabs.
+        /// </summary>
+        public (bool Shown, string Text, int Count) SelectedTab() => OnGui(() =>
+        {
+            var tabs = (TabControl)Field(MainForm, "tabControl");
+            return (tabs.SelectedTab?.Visible ?? false, tabs.SelectedTab?.Text.TrimEnd(), tabs.TabCount);
+        });
+
+        /// <summary>
+        /// Moves the mouse onto the close button of the selected tab and presses it, as a user does.
+        /// </summary>
+        public void CloseSelectedTab()
+        {
+            var tabs = (TabControl)Field(MainForm, "tabControl");
+            var tab = OnGui(() => tabs.SelectedTab);
+            // the button's place is known once the tab has been drawn
+            var button = (System.Drawing.Rectangle)WaitFor(() =>
+            {
+                var place = tab.GetType().GetProperty("CloseButtonLocation", Any).GetValue(tab);
+                return ((System.Drawing.Rectangle)place).IsEmpty ? null : place;
+            }, 10000, "the close button");
+            var click = new MouseEventArgs(MouseButtons.Left, 1, button.X + button.Width / 2, button.Y + button.Height / 2, 0);
+            OnGui(() =>
+            {
+                Call(tabs, "OnMouseMove", click);
+                Call(tabs, "OnMouseDown", click);
+            });
+        }
+
+        /// <summary>
         /// Clicks a File menu item that asks for a target file (Save as..., Make PDF) on the selected
         /// tab, answers the dialog with the target and the message box that may follow; returns its text.
         /// </summary>

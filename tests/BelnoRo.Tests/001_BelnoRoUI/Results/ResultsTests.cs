@@ -78,6 +78,20 @@ namespace BelnoRo.Tests.UI.Results
         }
 
         [Fact]
+        public void TheOpenedResultShowsInItsTabAndClosingTheTabLeavesTheProgramRunning()
+        {
+            _runner.OpenResult(_resultFile);
+            var opened = _runner.SelectedTab();
+
+            _runner.CloseSelectedTab();
+
+            Assert.True(opened.Shown, opened.Text);
+            var after = _runner.SelectedTab();
+            Assert.Equal(opened.Count - 1, after.Count);
+            Assert.True(after.Text == null || after.Shown, after.Text);
+        }
+
+        [Fact]
         public void SaveAsStoresTheOpenedResultUnderTheNewName()
         {
             var target = Temp("saved" + Path.GetExtension(_resultFile));
