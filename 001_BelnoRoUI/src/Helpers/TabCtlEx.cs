@@ -73,8 +73,10 @@ namespace BelnoRo.UI.Helpers
 
 		protected override void OnSelecting(TabControlCancelEventArgs e)
 		{
-			// A disabled page cannot be selected; the selection change is cancelled.
-			if (e.TabPage?.Enabled == false)
+			// A disabled page cannot be selected; the selection change is cancelled. A form that a
+			// modal dialog disables leaves its pages selectable, as on Windows (Mono clears the
+			// form's Enabled, which its pages then report; Windows disables only its window).
+			if (e.TabPage?.Enabled == false && FindForm()?.Enabled != false)
 			{
 				e.Cancel = true;
 				return;
@@ -237,6 +239,13 @@ namespace BelnoRo.UI.Helpers
 
 			OnClose?.Invoke(this, new CloseEventArgs(SelectedIndex));
 			this.TabPages.Remove(tabPage);
+			// Windows selects and shows the first page once the selected one is removed; Mono keeps
+			// the index, which then names a page that it doesn't show.
+			if (SelectedTab?.Visible == false)
+			{
+				SelectedIndex = -1;
+				SelectedIndex = 0;
+			}
 		}
 
 		#endregion
