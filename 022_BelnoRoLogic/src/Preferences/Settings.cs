@@ -27,8 +27,8 @@ namespace BelnoRo.Logic.Preferences
             AutoCompletionPathForBikes = Path.Combine(ApplicationSettingsPath, "bikes.xml");
             AutoCompletionPathForCustomers = Path.Combine(ApplicationSettingsPath, "customers.xml");
             AutoCompletionPathForDealers = Path.Combine(ApplicationSettingsPath, "dealers.xml");
-            WebStorageFile = Path.Combine(ApplicationSettingsPath, WebstorageFilename);
-            ProfileUpdateFile = Path.Combine(ApplicationSettingsPath, ProfileStorageFilename);
+            WebStorageFile = SettingsOrShippedFile(WebstorageFilename);
+            ProfileUpdateFile = SettingsOrShippedFile(ProfileStorageFilename);
 
             if (!Directory.Exists(ApplicationSettingsPath))
             {
@@ -65,6 +65,17 @@ namespace BelnoRo.Logic.Preferences
             {
                 return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), name);
             }
+        }
+
+        /// <summary>
+        /// The named file of the settings folder; where that holds none, the one shipped beside the
+        /// program stands in.
+        /// </summary>
+        static string SettingsOrShippedFile(string name)
+        {
+            string file = Path.Combine(ApplicationSettingsPath, name);
+            string shipped = Path.Combine(Utils.ApplicationPath, name);
+            return File.Exists(file) || !File.Exists(shipped) ? file : shipped;
         }
 
         static bool UpdatePluginSettings()
