@@ -173,58 +173,65 @@ namespace BelnoRo.Tests.UI.Measure
         });
 
         /// <summary>
-        /// Fills the start dialog as StartAnalysis does, leaves it as its View button does and, in
-        /// the profile editor (EditProfile) that opens, replaces the test's discharge steps in
-        /// Test... (EditTest) by the given measurement plug-ins with their default settings, loops
-        /// them if asked, switches pre-charge and recharge off and clicks Start; returns the
-        /// discharge steps that the slot runs one after the other (at most six changes, bounded).
+        /// Picks a stored battery profile in the dialog that lists them (BasicMeasurement, the start
+        /// dialog and the quick test's): the voltage range of the profile, then the profile, whose
+        /// only test type and charger the dialog selects; waits until the profile store holds it.
         /// </summary>
-        public int[] StartEditedSteps(bool loop, params string[] plugins)
+        private static void PickStoredProfile(Form form, string profile) => WaitFor(() =>
         {
-            var form = OpenStartDialog();
-            var view = typeof(Program).Assembly.GetType("BelnoRo.UI.Measurements.StartAction");
-            Later(() => { Call(form, "GenerateAnalysisParameters"); form.GetType().GetMethod("Close", new[] { typeof(DialogResult), view }).Invoke(form, new[] { DialogResult.OK, Enum.Parse(view, "View") }); });
-            var edit = WaitForForm("EditProfile");
-            Later(Descend(edit).OfType<Button>().First(b => b.Text == "Test...").PerformClick);
-            var test = WaitForForm("EditTest");
-            var steps = (DataGridView)Field(test, "dgvDischargeSteps");
-            while (OnGui(() => steps.Rows.Count) > 0)
-                OnGui(() => { steps.Rows[0].Selected = true; Call(test, "btnRemoveMeasurement_Click", test, EventArgs.Empty); return ""; });
-            foreach (var plugin in plugins)
-            {
-                var count = OnGui(() => steps.Rows.Count);
-                Later(() =>
-                {
-                    var list = (ListBox)Field(test, "lbMeasurementPlugins");
-                    list.SelectedIndex = list.Items.Cast<object>().ToList().FindIndex(p => p.ToString() == plugin);
-                    ((Button)Field(test, "btnAddMeasurement")).PerformClick();
-                });
-                var settings = WaitForForm("SettingsForm");
-                OnGui(() => settings.DialogResult = DialogResult.OK);
-                WaitFor(() => steps.Rows.Count > count ? "" : null, "the step " + plugin);
-            }
-            OnGui(() => ((CheckBox)Field(test, "cbLoopMeasurementSteps")).Checked = loop);
-            Later(((Button)Field(test, "btOk")).PerformClick);
-            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
-                Answer(DialogResult.Yes);
-            OnGui(() =>
-            {
-                foreach (var box in Descend(edit).OfType<CheckBox>().Where(c => c.Name == "cbDoPreCharge" || c.Name == "cbDoReCharge"))
-                    box.Checked = false;
-                return "";
-            });
-            Later(Descend(edit).OfType<Button>().First(b => b.Text == "Start").PerformClick);
+            var stored = BatteryDB.GetAll().FirstOrDefault(b => b.ModelName == profile);
+            if (stored == null)
+                return null;
+            var voltages = (ComboBox)Field(form, "cbNominalVoltage");
+            voltages.SelectedItem = voltages.Items.Cast<BelnoRo.Core.Data.VoltageRange>().First(r => r.StartVoltage <= stored.NominalVoltage && stored.NominalVoltage <= r.StopVoltage);
+            var batteries = (ListBox)Field(Field(form, "simpleMeasurementProfileSelectionPanel1"), "lboxBatteries");
+            return batteries.SelectedItem = batteries.Items.Cast<object>().First(b => b.ToString() == profile);
+        }, "the stored profile " + profile);
+
+        /// <summary>
+        /// Actions > Start measurement: picks the stored profile in the start dialog and clicks Start;
+        /// returns the discharge steps that the slot runs one after the other until the discharge
+        /// ends (bounded), then the state the slot ends in.
+        /// </summary>
+        public string[] StartStoredProfile(string profile)
+        {
+            LeaveReady();
+            Click("startMeasurementToolStripMenuItem");
+            var form = WaitForForm("BasicMeasurement");
+            PickStoredProfile(form, profile);
+            Later(((Button)Field(form, "btStart")).PerformClick);
             WaitState(60000, GuiBatteryState.Discharging);
             var run = new System.Collections.Generic.List<int>();
             var watch = Stopwatch.StartNew();
-            while (run.Count < 6 && watch.ElapsedMilliseconds < 60000 && OnGui(() => Slot.CurrentGUIState) == GuiBatteryState.Discharging)
+            while (watch.ElapsedMilliseconds < 120000 && OnGui(() => Slot.CurrentGUIState) == GuiBatteryState.Discharging)
             {
                 var step = OnGui(() => Slot.DischargeLogic?.DischargeStepQueue?.CurrentStep ?? -1);
                 if (step >= 0 && (run.Count == 0 || run[run.Count - 1] != step))
                     run.Add(step);
                 Thread.Sleep(50);
             }
-            return run.ToArray();
+            return run.Select(s => s.ToString()).Concat(new[] { WaitState(60000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
+        }
+
+        /// <summary>
+        /// Actions > Quick test: picks the stored profile in the quick test's dialog and clicks Start;
+        /// waits for the result dialog (QuickTestResult) and returns its overall result and internal
+        /// resistance, then closes it.
+        /// </summary>
+        public string[] RunQuickTest(string profile)
+        {
+            LeaveReady();
+            Click("quickTestToolStripMenuItem1");
+            var form = WaitForForm("BasicMeasurement");
+            PickStoredProfile(form, profile);
+            Later(((Button)Field(form, "btStart")).PerformClick);
+            var result = WaitFor(() => OpenForm("QuickTestResult"), "the quick test's result", 120000);
+            return OnGui(() =>
+            {
+                var shown = new[] { ((Label)Field(result, "lbOverallResult")).Text, ((Label)Field(result, "rtlbInternalResistance")).Text };
+                result.Close();
+                return shown;
+            });
         }
 
         /// <summary>

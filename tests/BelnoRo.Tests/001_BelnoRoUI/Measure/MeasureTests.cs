@@ -8,7 +8,8 @@ namespace BelnoRo.Tests.UI.Measure
 {
     /// <summary>
     /// The Actions menu's jobs on the demo analyzer's slot: start, watch and stop an analysis,
-    /// charge (battery recovery), charge done, clear warning and reset slot state.
+    /// charge (battery recovery), charge done, clear warning, reset slot state, a shipped profile's
+    /// measurement steps and the quick test.
     /// Each test leaves the slot stopped and ready for analysis.
     /// </summary>
     [Collection("Demo program")]
@@ -129,13 +130,31 @@ namespace BelnoRo.Tests.UI.Measure
         }
 
         [Fact]
-        public void AProfileWithLoopedMeasurementStepsEditedInTheTestEditorRunsItsStepsAgainFromTheFirst()
+        public void TheShippedProfileWithLoopedMeasurementStepsRunsThemInOrderAgainFromTheFirstUntilItsStopStep()
         {
             try
             {
-                var steps = _run.StartEditedSteps(true, "Constant Current", "Delay");
+                var run = _run.StartStoredProfile("Demo 36V 10Ah steps");
 
-                Assert.Equal(new[] { 0, 1, 0 }, steps.Take(3));
+                // the Stop step (3) lasts one sample and may pass unseen between two reads
+                Assert.Equal(new[] { "0", "1", "2", "0", "1", "2", "AnalysisComplete" }, run.Where(step => step != "3"));
+                Assert.Contains(Strings.StopDischargingByDischargeModule, _run.Messages());
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
+        public void TheQuickTestOfAStoredProfileEndsInItsResultDialogWithTheMeasuredResistance()
+        {
+            try
+            {
+                var result = _run.RunQuickTest("Demo 36V 10Ah");
+
+                // the demo battery's resistance is a quarter of the profile's rated impedance (150 mOhm)
+                Assert.Equal(new[] { "Passed", "0.038 Ω" }, result);
             }
             finally
             {
