@@ -134,7 +134,7 @@ namespace BelnoRo.Tests.UI.Measure
         {
             try
             {
-                var run = _run.StartStoredProfile("Demo 36V 10Ah steps");
+                var run = _run.StartStoredProfile("Demo 24V 10Ah steps");
 
                 // the Stop step (3) lasts one sample and may pass unseen between two reads
                 Assert.Equal(new[] { "0", "1", "2", "0", "1", "2", "AnalysisComplete" }, run.Where(step => step != "3"));
@@ -151,7 +151,7 @@ namespace BelnoRo.Tests.UI.Measure
         {
             try
             {
-                var result = _run.RunQuickTest("Demo 36V 10Ah");
+                var result = _run.RunQuickTest("Demo 24V 10Ah");
 
                 // the demo battery's resistance is a quarter of the profile's rated impedance (150 mOhm)
                 Assert.Equal(new[] { "Passed", "0.038 Ω" }, result);
