@@ -263,6 +263,8 @@ namespace BelnoRo.Tests.UI.Devices
             OnGui(() =>
             {
                 ((TextBox)Find(form, "tbBatteryIdentification")).Text = "BMS-TRACKED";
+                var voltages = (ComboBox)Find(form, "cbNominalVoltage");
+                voltages.SelectedItem = voltages.Items.Cast<BelnoRo.Core.Data.VoltageRange>().First(r => r.StartVoltage <= profile.NominalVoltage && profile.NominalVoltage <= r.StopVoltage);
                 var batteries = (ListBox)Find(form, "lboxBatteries");
                 batteries.SelectedItem = batteries.Items.Cast<object>().First(p => p.ToString() == profile.ToString());
                 var tests = (ListBox)Find(form, "lboxTestTypes");
