@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -14,12 +13,10 @@ namespace BelnoRo.Tests.UI
     /// device manager starts once per process) and reads its main window through the window's
     /// own controls.
     /// </summary>
-    public class ProgramRunner : MarshalByRefObject
+    public class ProgramRunner : GuiRunner
     {
         private Thread _thread;
         private string _error;
-
-        public override object InitializeLifetimeService() => null;
 
         public void Start()
         {
@@ -35,45 +32,24 @@ namespace BelnoRo.Tests.UI
             _thread.Start();
         }
 
-        private static Form MainForm => (Form)typeof(Program).GetProperty("MainForm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-        private T OnMainForm<T>(Func<Form, T> read, int timeoutMs)
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < timeoutMs)
-            {
-                if (_error != null)
-                    throw new InvalidOperationException(_error);
-                var form = MainForm;
-                if (form != null && form.IsHandleCreated)
-                {
-                    var value = (T)form.Invoke(new Func<T>(() => read(form)));
-                    if (value != null)
-                        return value;
-                }
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("The main window did not show what was waited for");
-        }
-
         /// <summary>
         /// Waits until the device list shows the demo analyzer; returns the rows' texts.
         /// </summary>
-        public string[] WaitForDemoDevice(int timeoutMs) => OnMainForm(form =>
+        public string[] WaitForDemoDevice(int timeoutMs) => WaitFor(() =>
         {
-            var rows = ((ListView)form.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
+            var rows = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
                 .Select(item => string.Join(" | ", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
             return rows.Any(r => r.Contains("Demo")) ? rows : null;
-        }, timeoutMs);
+        }, "the demo analyzer in the device list", timeoutMs);
 
         /// <summary>
         /// The main menu: each top menu's name with the names (or texts) of its entries; a top menu
         /// that is hidden is listed with "(hidden)" after its name.
         /// </summary>
-        public Dictionary<string, string[]> Menus() => OnMainForm(form =>
-            ((MenuStrip)form.Controls.Find("menuStrip", true).Single()).Items.Cast<ToolStripItem>().ToDictionary(
+        public Dictionary<string, string[]> Menus() => OnGui(() =>
+            ((MenuStrip)MainForm.Controls.Find("menuStrip", true).Single()).Items.Cast<ToolStripItem>().ToDictionary(
                 top => top.Name + (top.Available ? "" : " (hidden)"),
-                top => ((ToolStripMenuItem)top).DropDownItems.Cast<ToolStripItem>().Select(i => string.IsNullOrEmpty(i.Name) ? i.Text : i.Name).ToArray()), 10000);
+                top => ((ToolStripMenuItem)top).DropDownItems.Cast<ToolStripItem>().Select(i => string.IsNullOrEmpty(i.Name) ? i.Text : i.Name).ToArray()));
 
         /// <summary>
         /// Waits until the main window has been shown and closes the start-up prompt for the company
@@ -81,14 +57,22 @@ namespace BelnoRo.Tests.UI
         /// </summary>
         public void WaitForMainWindow()
         {
-            OnMainForm(form => (bool)form.GetType().GetField("_formShown", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) ? "" : null, 90000);
+            var watch = Stopwatch.StartNew();
+            while (!(MainForm?.IsHandleCreated == true && OnGui(() => Field<bool>(MainForm, "_formShown"))))
+            {
+                if (_error != null)
+                    throw new InvalidOperationException(_error);
+                if (watch.ElapsedMilliseconds > 90000)
+                    throw new TimeoutException("The main window did not show");
+                Thread.Sleep(200);
+            }
             if (!new BelnoRo.Logic.CompanyInfo(true).FullInfoProvided)
-                OnMainForm(form =>
+                WaitFor(() =>
                 {
-                    var prompt = Application.OpenForms.OfType<BelnoRo.UI.Preferences.CompanyLogo>().FirstOrDefault();
+                    var prompt = OpenForm("CompanyLogo");
                     prompt?.Close();
                     return prompt == null ? null : "";
-                }, 30000);
+                }, "the company information prompt", 30000);
         }
     }
 }

@@ -1,13 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Devices.DemoBmsAnalyzer;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 using FenretoPlugin = BelnoRo.BMS.FENRETO.FENRETO;
 using FenretoSettings = BelnoRo.BMS.FENRETO.Settings.Settings;
 
@@ -23,10 +23,7 @@ namespace BelnoRo.Tests.Fenreto
             // the stand-in analyzer's channel with its battery's FENRETO chip on the BMS bus
             var device = new DemoBmsAnalyzerDeviceDriver().SupportedDevices[0].CreateDriverInstance(null);
             _plugin.Reset((IBMSChannel)device.MeasurmentChannels[0], null);
-            var done = new TaskCompletionSource<string>();
-            Assert.True(_plugin.ReadBMS((guid, resp, data) => done.TrySetResult(data)));
-            Assert.True(done.Task.Wait(10000));
-            var xml = done.Task.Result;
+            var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
 
             var all = _plugin.GetResultData(xml, ReadMode.All);
             Assert.Equal("Northwind Labs", all["Manufacturer"].Value);

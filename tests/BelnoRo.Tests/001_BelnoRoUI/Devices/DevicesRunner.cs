@@ -31,21 +31,6 @@ namespace BelnoRo.Tests.UI.Devices
 
         private static ToolStripItem Menu(string name) => Field<ToolStripItem>(MainForm, name);
 
-        private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < timeoutMs)
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("Waited in vain for " + what + " (slot: " + _state + ") among " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name))));
-        }
-
-        private static Form Window(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
-
         private static void Close(Form form)
         {
             OnGui(() => { form.Close(); return ""; });
@@ -53,37 +38,10 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         /// <summary>
-        /// Clicks the button in the message box that is open; returns the box's message.
-        /// </summary>
-        private static string Answer(string button)
-        {
-            var box = Window("MessageBoxForm");
-            var text = OnGui(() =>
-            {
-                box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
-                return Field<string>(box, "msgbox_text");
-            });
-            WaitFor(() => box.Visible ? null : "", "the message box to close");
-            return text;
-        }
-
-        /// <summary>
         /// Selects the slot in the device list (the demo analyzer's unless named), as the user's click
         /// does, once it can start a blocking action (it is idle).
         /// </summary>
-        private static BatterySlot SelectSlot(string name = "DemoAnalyzer A") => WaitFor(() =>
-        {
-            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
-                .FirstOrDefault(i => i.GetType().Name == "MeasurementSlotListItem" && ((BatterySlot)i.GetType().GetProperty("BatterySlot", Any).GetValue(i))?.Name == name);
-            if (item == null)
-                return null;
-            item.Selected = true;
-            var slot = (BatterySlot)item.GetType().GetProperty("BatterySlot", Any).GetValue(item);
-            _state = slot.CurrentGUIState + " " + slot.AllowedCommands?.AllowedCommands;
-            return slot.AllowedCommands?.CanStartBlockingAction == true ? slot : null;
-        }, "the slot " + name + " to be idle");
-
-        private static string _state;
+        private static BatterySlot SelectSlot(string name = DemoSlot) => WaitFor(() => ClickSlot(name) is var slot && slot?.AllowedCommands?.CanStartBlockingAction == true ? slot : null, "the slot " + name + " to be idle");
 
         private static string[] SlotMessages(BatterySlot slot) => ((IEnumerable)slot.Results.GetType().GetProperty("SlotMessageLog").GetValue(slot.Results)).Cast<LogMessage>().Select(m => m.Message).ToArray();
 
@@ -260,19 +218,16 @@ namespace BelnoRo.Tests.UI.Devices
             var before = slot.LastFileName;
             Handler("startMeasurementToolStripMenuItem_Click");
             var form = Window("BasicMeasurement");
+            OnGui(() => Find(form, "tbBatteryIdentification").Text = "BMS-TRACKED");
+            PickStoredProfile(form, profile.ModelName);
+            // a profile with a BMS chip offers a BMS readout beside its discharge
             OnGui(() =>
             {
-                ((TextBox)Find(form, "tbBatteryIdentification")).Text = "BMS-TRACKED";
-                var voltages = (ComboBox)Find(form, "cbNominalVoltage");
-                voltages.SelectedItem = voltages.Items.Cast<BelnoRo.Core.Data.VoltageRange>().First(r => r.StartVoltage <= profile.NominalVoltage && profile.NominalVoltage <= r.StopVoltage);
-                var batteries = (ListBox)Find(form, "lboxBatteries");
-                batteries.SelectedItem = batteries.Items.Cast<object>().First(p => p.ToString() == profile.ToString());
                 var tests = (ListBox)Find(form, "lboxTestTypes");
-                tests.SelectedItem = tests.Items.Cast<object>().First(t => t.ToString() == "Discharge 2 A");
-                return "";
+                return tests.SelectedItem = tests.Items.Cast<object>().First(t => t.ToString() == "Discharge 2 A");
             });
             Click(form, "btStart");
-            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before ? slot.LastFileName : null, "the report of the measurement", 240000);
+            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before && Finished(slot) ? slot.LastFileName : null, "the report of the measurement", 240000);
             var results = slot.AnalysisResults;
             var bmsVoltages = results.GetDynamicData().Where(d => d.Description.YFullDescription.StartsWith("BMS Voltage")).Select(d => d.YValue).ToArray();
             var manufacturer = results.GetMeasurementData().Select(m => m.Dictify(null, null, ReadMode.All, new DictifyCache())).First(d => d.ContainsKey("Manufacturer"))["Manufacturer"].Value;

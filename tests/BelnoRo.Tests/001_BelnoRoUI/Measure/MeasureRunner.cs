@@ -16,50 +16,17 @@ namespace BelnoRo.Tests.UI.Measure
     /// </summary>
     public class MeasureRunner : GuiRunner
     {
-        private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < timeoutMs)
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("Waited in vain for " + what + "; the slot is " + OnGui(() => Slot.CurrentGUIState.ToString()));
-        }
-
-        private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
-
-        /// <summary>
-        /// Answers the open message box; returns its message.
-        /// </summary>
-        private static string Answer(DialogResult result)
-        {
-            var box = WaitForForm("MessageBoxForm");
-            return OnGui(() =>
-            {
-                var text = (string)Field(box, "msgbox_text");
-                box.DialogResult = result;
-                return text;
-            });
-        }
-
-        private static ListViewItem SlotItem => ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
-
-        private static BatterySlot Slot => (BatterySlot)SlotItem.GetType().GetProperty("BatterySlot", Any).GetValue(SlotItem);
-
         /// <summary>
         /// Selects the demo slot in the device list, as the user's click does.
         /// </summary>
-        public void SelectSlot() => WaitFor(() => { SlotItem.Selected = true; return ""; }, "the demo slot");
+        public void SelectSlot() => WaitFor(() => ClickSlot(), "the demo slot");
 
-        public string State => OnGui(() => Slot.CurrentGUIState.ToString());
+        public string State => OnGui(() => Slot().CurrentGUIState.ToString());
 
         /// <summary>
         /// Waits until the slot is in one of the given states; returns it.
         /// </summary>
-        public string WaitState(int timeoutMs, params GuiBatteryState[] states) => WaitFor(() => states.Contains(Slot.CurrentGUIState) ? Slot.CurrentGUIState.ToString() : null, string.Join(" or ", states), timeoutMs);
+        public string WaitState(int timeoutMs, params GuiBatteryState[] states) => WaitFor(() => states.Contains(Slot().CurrentGUIState) ? Slot().CurrentGUIState.ToString() : null, string.Join(" or ", states), timeoutMs);
 
         /// <summary>
         /// Clicks a menu item of the main window (by its field name); false when it is disabled.
@@ -77,7 +44,7 @@ namespace BelnoRo.Tests.UI.Measure
         /// <summary>
         /// Clicks the menu item and answers the confirmation it asks for; returns the question.
         /// </summary>
-        public string ClickAndAnswer(string menuItem, DialogResult answer) => Click(menuItem) ? Answer(answer) : null;
+        public string ClickAndAnswer(string menuItem, DialogResult answer) => Click(menuItem) ? Answer(answer.ToString()) : null;
 
         /// <summary>
         /// Actions > Start measurement: confirms the message that no battery profile is stored (or
@@ -90,10 +57,10 @@ namespace BelnoRo.Tests.UI.Measure
             Click("startMeasurementToolStripMenuItem");
             var form = WaitFor(() => OpenForm("GenerateMeasurementProfile") ?? OpenForm("BasicMeasurement") ?? OpenForm("MessageBoxForm"), "the start dialog");
             if (form.GetType().Name == "MessageBoxForm")
-                Answer(DialogResult.OK);
+                Answer("OK");
             else if (form.GetType().Name == "BasicMeasurement")
                 Later(((Button)Descend(form).First(c => c.Name == "btBatteryNotListed")).PerformClick);
-            form = WaitForForm("GenerateMeasurementProfile");
+            form = Window("GenerateMeasurementProfile");
             WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the start dialog's parameters");
             OnGui(() => ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 29.4m);
             return form;
@@ -136,10 +103,10 @@ namespace BelnoRo.Tests.UI.Measure
             if (!OnGui(() => item.Enabled))
                 return null;
             Later(item.PerformClick);
-            return Answer(answer);
+            return Answer(answer.ToString());
         }
 
-        public bool HasWarning => OnGui(() => Slot.HasWarning);
+        public bool HasWarning => OnGui(() => Slot().HasWarning);
 
         /// <summary>
         /// Waits until the result tab's charge graph holds the given number of points; returns
@@ -173,7 +140,7 @@ namespace BelnoRo.Tests.UI.Measure
             Call(MainForm, "TryGetSelectedAnalysisTab", args);
             var table = (System.Data.DataTable)((DataGridView)Field(args[0], "dataGridViewResultsBatteryDischarge")).DataSource;
             var shown = table.Rows.Cast<System.Data.DataRow>().Single(row => (string)row["Attribute"] == "Discharge duration")["Value"];
-            return new[] { (string)shown, BelnoRo.Core.Utils.GetDurationString(TimeSpan.FromMilliseconds(Slot.AnalysisResults.GetDischargerData().Last().TimeMS)) };
+            return new[] { (string)shown, BelnoRo.Core.Utils.GetDurationString(TimeSpan.FromMilliseconds(Slot().AnalysisResults.GetDischargerData().Last().TimeMS)) };
         });
 
         /// <summary>
@@ -186,22 +153,6 @@ namespace BelnoRo.Tests.UI.Measure
         });
 
         /// <summary>
-        /// Picks a stored battery profile in the dialog that lists them (BasicMeasurement, the start
-        /// dialog and the quick test's): the voltage range of the profile, then the profile, whose
-        /// only test type and charger the dialog selects; waits until the profile store holds it.
-        /// </summary>
-        private static void PickStoredProfile(Form form, string profile) => WaitFor(() =>
-        {
-            var stored = BatteryDB.GetAll().FirstOrDefault(b => b.ModelName == profile);
-            if (stored == null)
-                return null;
-            var voltages = (ComboBox)Field(form, "cbNominalVoltage");
-            voltages.SelectedItem = voltages.Items.Cast<BelnoRo.Core.Data.VoltageRange>().First(r => r.StartVoltage <= stored.NominalVoltage && stored.NominalVoltage <= r.StopVoltage);
-            var batteries = (ListBox)Field(Field(form, "simpleMeasurementProfileSelectionPanel1"), "lboxBatteries");
-            return batteries.SelectedItem = batteries.Items.Cast<object>().First(b => b.ToString() == profile);
-        }, "the stored profile " + profile);
-
-        /// <summary>
         /// Actions > Start measurement: picks the stored profile in the start dialog and clicks Start;
         /// returns the discharge steps that the slot runs one after the other until the discharge
         /// ends (bounded), then the state the slot ends in.
@@ -210,18 +161,20 @@ namespace BelnoRo.Tests.UI.Measure
         {
             LeaveReady();
             Click("startMeasurementToolStripMenuItem");
-            var form = WaitForForm("BasicMeasurement");
+            var form = Window("BasicMeasurement");
             PickStoredProfile(form, profile);
             Later(((Button)Field(form, "btStart")).PerformClick);
             WaitState(60000, GuiBatteryState.Discharging);
             var run = new System.Collections.Generic.List<int>();
             var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 120000 && OnGui(() => Slot.CurrentGUIState) == GuiBatteryState.Discharging)
+            // read off the GUI thread, which a busy machine holds up longer than a step lasts
+            var slot = OnGui(() => Slot());
+            while (watch.ElapsedMilliseconds < 120000 && slot.CurrentGUIState == GuiBatteryState.Discharging)
             {
-                var step = OnGui(() => Slot.DischargeLogic?.DischargeStepQueue?.CurrentStep ?? -1);
+                var step = slot.DischargeLogic?.DischargeStepQueue?.CurrentStep ?? -1;
                 if (step >= 0 && (run.Count == 0 || run[run.Count - 1] != step))
                     run.Add(step);
-                Thread.Sleep(50);
+                Thread.Sleep(10);
             }
             return run.Select(s => s.ToString()).Concat(new[] { WaitState(60000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
         }
@@ -235,7 +188,7 @@ namespace BelnoRo.Tests.UI.Measure
         {
             LeaveReady();
             Click("quickTestToolStripMenuItem1");
-            var form = WaitForForm("BasicMeasurement");
+            var form = Window("BasicMeasurement");
             PickStoredProfile(form, profile);
             Later(((Button)Field(form, "btStart")).PerformClick);
             var result = WaitFor(() => OpenForm("QuickTestResult"), "the quick test's result", 120000);
@@ -266,8 +219,8 @@ namespace BelnoRo.Tests.UI.Measure
                 return radios.Select(r => ((BelnoRo.Core.Plugins.ISingleMeasurementPlugin)r.Tag).Name).ToArray();
             });
             Later(((Button)Field(form, "btStart")).PerformClick);
-            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : Slot.CurrentGUIState == GuiBatteryState.Discharging ? "" : null, "the discharge") == "box")
-                Answer(DialogResult.Yes);
+            while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : Slot().CurrentGUIState == GuiBatteryState.Discharging ? "" : null, "the discharge") == "box")
+                Answer("Yes");
             return offered.Concat(new[] { WaitState(600000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
         }
 
@@ -281,12 +234,12 @@ namespace BelnoRo.Tests.UI.Measure
         {
             foreach (var name in new[] { "MessageBoxForm", "GenerateMeasurementProfile", "BasicMeasurement" })
                 OnGui(() => { OpenForm(name)?.Close(); return ""; });
-            if (OnGui(() => Slot.AllowedCommands.CanStop && Slot.IsBusy))
+            if (OnGui(() => Slot().AllowedCommands.CanStop && Slot().IsBusy))
                 ClickAndAnswer("stopMeasurementToolStripMenuItem", DialogResult.Yes);
-            if (OnGui(() => Slot.CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
+            if (OnGui(() => Slot().CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
             {
                 Thread.Sleep(1000);
-                if (OnGui(() => Slot.CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
+                if (OnGui(() => Slot().CurrentGUIState) != GuiBatteryState.ReadyForAnalysis)
                     ClickAndAnswer("resetSlotStateToolStripMenuItem1", DialogResult.Yes);
             }
             WaitState(60000, GuiBatteryState.ReadyForAnalysis);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,36 +21,7 @@ namespace BelnoRo.Tests.UI.Profiles
     /// </summary>
     public class ProfilesRunner : GuiRunner
     {
-        private static T WaitFor<T>(Func<T> read, string what) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 30000)
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("Waited in vain for " + what);
-        }
-
-        private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
-
         private static void WaitClosed(Form form) => WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
-
-        /// <summary>
-        /// Answers the message box that is open; returns its message.
-        /// </summary>
-        private static string Answer(DialogResult result)
-        {
-            var box = WaitForForm("MessageBoxForm");
-            return OnGui(() =>
-            {
-                var text = (string)Field(box, "msgbox_text");
-                box.DialogResult = result;
-                return text;
-            });
-        }
 
         private static void Click(string menuItem) => Later(((ToolStripItem)Field(MainForm, menuItem)).PerformClick);
 
@@ -66,7 +36,7 @@ namespace BelnoRo.Tests.UI.Profiles
             var on = !Program.AdministratorMode;
             Click("administratorModeToolStripMenuItem");
             if (on)
-                Answer(answer);
+                Answer(answer.ToString());
             WaitFor(() => OpenForm("MessageBoxForm") == null ? "" : null, "the confirmation to close");
             // the click's handler goes on once the closed box's Show has returned
             var mode = on && answer == DialogResult.Yes;
@@ -82,10 +52,10 @@ namespace BelnoRo.Tests.UI.Profiles
         public string[] EnterLicence(string menuItem, string username, string licence)
         {
             Click(menuItem);
-            var form = WaitForForm("ProfileLicenseManager");
+            var form = Window("ProfileLicenseManager");
             OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; return ""; });
             Click(form, "OK");
-            var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer(DialogResult.OK) : null;
+            var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer("OK") : null;
             var stillOpen = OnGui(() => form.Visible);
             if (stillOpen)
                 Click(form, "Cancel");
@@ -111,11 +81,11 @@ namespace BelnoRo.Tests.UI.Profiles
         /// </summary>
         public string AddProfile(string name)
         {
-            Click(WaitForForm("ManageProfiles"), "Add...");
-            var form = WaitForForm("GenerateMeasurementProfile");
+            Click(Window("ManageProfiles"), "Add...");
+            var form = Window("GenerateMeasurementProfile");
             WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the profile dialog");
             Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
-            var refusal = Answer(DialogResult.OK);
+            var refusal = Answer("OK");
             OnGui(() =>
             {
                 ((TextBox)Field(form, "txtBatteryIdentification")).Text = name;
@@ -124,7 +94,7 @@ namespace BelnoRo.Tests.UI.Profiles
             });
             Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "saving the profile") == "box")
-                Answer(DialogResult.Yes);
+                Answer("Yes");
             WaitFor(() => ListedProfiles().Contains(name) ? "" : null, "the new profile in the list");
             return refusal;
         }
@@ -135,16 +105,16 @@ namespace BelnoRo.Tests.UI.Profiles
         /// </summary>
         public int EditProfilePause(string name, int pause)
         {
-            var manage = WaitForForm("ManageProfiles");
+            var manage = Window("ManageProfiles");
             Select(manage, name);
             Click(manage, "Edit...");
-            var edit = WaitForForm("EditProfile");
+            var edit = Window("EditProfile");
             Click(edit, "Test...");
-            var test = WaitForForm("EditTest");
+            var test = Window("EditTest");
             OnGui(() => ((NumericUpDown)Field(test, "numPauseBetweenDischargeAndCharge")).Value = pause);
             Later(((Button)Field(test, "btOk")).PerformClick);
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
-                Answer(DialogResult.Yes);
+                Answer("Yes");
             Click(edit, "OK");
             WaitClosed(edit);
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
@@ -160,11 +130,11 @@ namespace BelnoRo.Tests.UI.Profiles
         /// </summary>
         public bool DeleteProfile(string name)
         {
-            var manage = WaitForForm("ManageProfiles");
+            var manage = Window("ManageProfiles");
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
             Select(manage, name);
             Click(manage, "Delete");
-            Answer(DialogResult.Yes);
+            Answer("Yes");
             WaitFor(() => ListedProfiles().Contains(name) ? null : "", "the profile to leave the list");
             Click(manage, "OK");
             WaitClosed(manage);
@@ -179,7 +149,7 @@ namespace BelnoRo.Tests.UI.Profiles
         public string[][] ChangeEverySettingsPage(bool undo)
         {
             Click("toolStripMenuItemPreferences");
-            var form = WaitForForm("ApplicationPreferences");
+            var form = Window("ApplicationPreferences");
             var pages = OnGui(() =>
             {
                 var settingUIs = (IDictionary)Field(form, "_settingUIs");
@@ -231,7 +201,7 @@ namespace BelnoRo.Tests.UI.Profiles
         public string[] SaveCompanyInformation(string name, string email, string website, string logo)
         {
             Click("companyLogoToolStripMenuItem");
-            var form = WaitForForm("CompanyLogo");
+            var form = Window("CompanyLogo");
             OnGui(() =>
             {
                 foreach (var (box, text) in new[] { ("tbCompanyName", name), ("tbCompanyEmail", email), ("tbCompanyWebsite", website) })
@@ -246,7 +216,7 @@ namespace BelnoRo.Tests.UI.Profiles
             Later(((Button)Field(form, "btSave")).PerformClick);
             WaitClosed(form);
             Click("companyLogoToolStripMenuItem");
-            form = WaitForForm("CompanyLogo");
+            form = Window("CompanyLogo");
             var shown = OnGui(() => new[] { ((TextBox)Field(form, "tbCompanyName")).Text, ((TextBox)Field(form, "tbCompanyEmail")).Text, ((TextBox)Field(form, "tbCompanyWebsite")).Text,
                 (((PictureBox)Field(form, "picBoxAdditionalImage")).Image != null).ToString(), new CompanyInfo(true).FullInfoProvided.ToString() });
             Later(((Button)Field(form, "btCancel")).PerformClick);

@@ -18,46 +18,14 @@ namespace BelnoRo.Tests.UI.Results
     public class ResultsRunner : GuiRunner
     {
         /// <summary>
-        /// Waits until what is read on the GUI thread is not null, or throws after the bound.
-        /// </summary>
-        private static T WaitFor<T>(Func<T> read, int timeoutMs, string what) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            do
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(250);
-            } while (watch.ElapsedMilliseconds < timeoutMs);
-            throw new TimeoutException("Waited in vain for " + what + "; open: " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text))));
-        }
-
-        /// <summary>
         /// Clicks a menu item of the main window once it is enabled; the click runs after this returns,
         /// so the dialogs it opens can be answered.
         /// </summary>
         public void Click(string menuItem)
         {
             var item = (ToolStripItem)Field(MainForm, menuItem);
-            WaitFor(() => item.Enabled ? item : null, 30000, menuItem + " enabled");
-            MainForm.BeginInvoke(new Action(item.PerformClick));
-        }
-
-        /// <summary>
-        /// Answers the message box that opens within the bound; returns its text, or null if none came.
-        /// </summary>
-        public string Answer(DialogResult answer, int timeoutMs)
-        {
-            try
-            {
-                var box = WaitFor(() => OpenForm("MessageBoxForm"), timeoutMs, "a message box");
-                return OnGui(() => { box.DialogResult = answer; return box.Text + ": " + Field(box, "msgbox_text"); });
-            }
-            catch (TimeoutException)
-            {
-                return null;
-            }
+            WaitFor(() => item.Enabled ? item : null, menuItem + " enabled", 30000);
+            Later(item.PerformClick);
         }
 
         /// <summary>
@@ -67,7 +35,7 @@ namespace BelnoRo.Tests.UI.Results
         public void AnswerFileDialog(string dialog, string path)
         {
             var fileDialog = (FileDialog)Field(MainForm, dialog);
-            WaitFor(() => ((Form)Field(fileDialog, "form")).Visible ? fileDialog : null, 30000, dialog);
+            WaitFor(() => ((Form)Field(fileDialog, "form")).Visible ? fileDialog : null, dialog, 30000);
             OnGui(() =>
             {
                 ((ComboBox)Field(fileDialog, "fileNameComboBox")).Text = path;
@@ -110,25 +78,23 @@ namespace BelnoRo.Tests.UI.Results
             var slot = SelectSlot();
             var before = slot.LastFileName;
             Click("startMeasurementToolStripMenuItem");
-            var form = WaitFor(() => OpenForm("GenerateMeasurementProfile"), 30000, "the start dialog");
+            var form = WaitFor(() => OpenForm("GenerateMeasurementProfile"), "the start dialog", 30000);
             OnGui(() =>
             {
                 ((NumericUpDown)Field(form, "numRatedCapacity")).Value = 1;
                 ((NumericUpDown)Field(form, "numRatedChargeVoltage")).Value = 29.4m;
-                ((Button)Field(form, "btStart")).PerformClick();
             });
-            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before ? slot.LastFileName : null, timeoutMs, "the finished measurement");
+            // a question that Start opens fails the run by the bound instead of blocking the GUI call
+            Later(((Button)Field(form, "btStart")).PerformClick);
+            // the slot's state machine finishes the analysis once the report is written: a click
+            // before that (Stop below) meets its lock while it updates the window, and both wait
+            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before && Finished(slot) ? slot.LastFileName : null, "the finished measurement", timeoutMs);
             // the slot is left ready for the next test, as it was found
             MakeReady();
             return file;
         }
 
-        private static BatterySlot SelectSlot() => OnGui(() =>
-        {
-            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
-            item.Selected = true;
-            return (BatterySlot)item.GetType().GetProperty("BatterySlot").GetValue(item);
-        });
+        private static BatterySlot SelectSlot() => OnGui(() => ClickSlot());
 
         /// <summary>
         /// Stops a slot that is running or complete, as a user does, and resets one that then is
@@ -139,12 +105,12 @@ namespace BelnoRo.Tests.UI.Results
             if (SlotAllows(c => c.CanStop && !c.CanStartAnalysis, 5000))
             {
                 Click("stopMeasurementToolStripMenuItem");
-                Answer(DialogResult.Yes, 2000);
+                Answer("Yes", 2000);
             }
             if (SlotAllows(c => c.CanStartAnalysis, 60000))
                 return;
             Click("resetSlotStateToolStripMenuItem");
-            Answer(DialogResult.Yes, 5000);
+            Answer("Yes", 5000);
             if (!SlotAllows(c => c.CanStartAnalysis, 60000))
                 throw new TimeoutException("The slot is not ready after its reset: " + OnGui(() => SelectSlot().CurrentGUIState.ToString()));
         }
@@ -170,7 +136,7 @@ namespace BelnoRo.Tests.UI.Results
             var tab = ((TabControl)Field(MainForm, "tabControl")).SelectedTab;
             var slot = (IBatterySlot)tab?.GetType().GetProperty("BatterySlot")?.GetValue(tab);
             return slot?.ResultFile != null && Path.GetFileName(slot.ResultFile) == fileName ? slot.ResultFile : null;
-        }, 60000, "the tab of " + fileName);
+        }, "the tab of " + fileName);
 
         /// <summary>
         /// The line of the program's log file that holds the text, once it is written.
@@ -201,7 +167,7 @@ namespace BelnoRo.Tests.UI.Results
                 return null;
             var rows = ((ListView)Field(Field(tab, "_control"), "measurementListView")).Items.Cast<ListViewItem>();
             return rows.Select(i => (string)i.Tag.GetType().GetProperty("FilePath").GetValue(i.Tag)).ToArray();
-        }, 60000, "the all-measurements list");
+        }, "the all-measurements list");
 
         /// <summary>
         /// The entries of File > Recent files, once they hold the given file.
@@ -210,7 +176,7 @@ namespace BelnoRo.Tests.UI.Results
         {
             var files = ((ToolStripMenuItem)Field(MainForm, "recentFileToolStripMenuItem")).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
             return files.Contains(file) ? files : null;
-        }, 10000, file + " in the recent files");
+        }, file + " in the recent files", 10000);
 
         /// <summary>
         /// File > Open with the given result file; waits for its tab to be selected.
@@ -220,7 +186,7 @@ namespace BelnoRo.Tests.UI.Results
             Click("openToolStripMenuItem");
             AnswerFileDialog("openResultDialog", file);
             // a file opened before keeps its tab: the new one is selected once loading is done
-            WaitFor(() => OpenForm("PleaseWait") == null ? "" : null, 60000, "the file to load");
+            WaitFor(() => OpenForm("PleaseWait") == null ? "" : null, "the file to load");
             return SelectedResult(Path.GetFileName(file));
         }
 
@@ -245,7 +211,7 @@ namespace BelnoRo.Tests.UI.Results
             {
                 var place = tab.GetType().GetProperty("CloseButtonLocation", Any).GetValue(tab);
                 return ((System.Drawing.Rectangle)place).IsEmpty ? null : place;
-            }, 10000, "the close button");
+            }, "the close button", 10000);
             var click = new MouseEventArgs(MouseButtons.Left, 1, button.X + button.Width / 2, button.Y + button.Height / 2, 0);
             OnGui(() =>
             {
@@ -262,7 +228,7 @@ namespace BelnoRo.Tests.UI.Results
         {
             Click(menuItem);
             AnswerFileDialog(dialog, target);
-            return Answer(answer, 5000);
+            return Answer(answer.ToString(), 5000);
         }
 
         /// <summary>
@@ -328,9 +294,9 @@ namespace BelnoRo.Tests.UI.Results
         public string Upload()
         {
             Click("uploadToManufacturerToolStripMenuItem");
-            var dialog = WaitFor(() => OpenForm("SelectCloudStorage"), 30000, "the storage profile dialog");
+            var dialog = WaitFor(() => OpenForm("SelectCloudStorage"), "the storage profile dialog", 30000);
             OnGui(() => dialog.AcceptButton.PerformClick());
-            return Answer(DialogResult.OK, 60000);
+            return Answer("OK");
         }
 
         public string[] CompanyInformation(string[] replace)
