@@ -241,8 +241,8 @@ namespace BelnoRo.Tests.UI.Devices
 
         /// <summary>
         /// Devices > the demo analyzer: its information window (title, firmware, system information),
-        /// Reset counters, then Update firmware, Update inverter and Reset device, each confirmed
-        /// with Yes (the question is returned), after which the window closes.
+        /// then Update firmware, Update inverter and Reset device, each confirmed with Yes (the
+        /// question is returned), after which the window closes.
         /// </summary>
         public string[] DeviceInfo()
         {
@@ -253,13 +253,39 @@ namespace BelnoRo.Tests.UI.Devices
                 Click(entry);
                 var info = Window("DeviceInfoForm");
                 shown.Add(OnGui(() => info.Text + ": " + Field<TextBox>(info, "txtFirmwareVersion").Text + " " + Field<TextBox>(info, "txtDeviceSysInfo").Text));
-                OnGui(() => { Field<Button>(info, "btResetCounters").PerformClick(); return ""; });
                 Click(info, button);
                 shown.Add(Answer("Yes"));
                 WaitFor(() => info.Visible ? null : "", "the window to close after " + button);
             }
             SelectSlot();
             return shown.ToArray();
+        }
+
+        /// <summary>
+        /// Devices > the stand-in analyzer: the BMS transfers that its information window counts
+        /// (BMS A, Processed), then the count it shows once Reset counters has been clicked. The
+        /// stand-in's bus counts on meanwhile, so both are read at once, as the window's tick reads them.
+        /// </summary>
+        public string[] ResetCounters()
+        {
+            Click(OnGui(() => ((ToolStripMenuItem)Menu("devicesToolStripMenuItem")).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "DemoBmsAnalyzer")));
+            var info = Window("DeviceInfoForm");
+            var stats = Field<BelnoRo.UI.Helpers.StatisticsListView>(info, "bmsStatsA");
+            string Processed()
+            {
+                stats.UpdateStats();
+                return stats.Manager.ListViewItems.Single(i => i.Text == "Processed").SubItems[1].Text;
+            }
+            var counted = WaitFor(() =>
+            {
+                var before = Processed();
+                if (before == "0")
+                    return null;
+                Field<Button>(info, "btResetCounters").PerformClick();
+                return new[] { before, Processed() };
+            }, "counted BMS transfers");
+            Close(info);
+            return counted;
         }
 
         /// <summary>
@@ -333,17 +359,30 @@ namespace BelnoRo.Tests.UI.Devices
             return levels;
         }
 
+        private static void EnableDebugSupport() => Later(() => Call(MainForm, "WndProc", Message.Create(MainForm.Handle, 0x0112, new IntPtr(3), IntPtr.Zero)));
+
         /// <summary>
         /// The system menu's Enable Debug Support (the message it sends) answered with a wrong
-        /// password: whether the debug menu is shown afterwards.
+        /// password or with the program's own: whether the debug menu is shown afterwards.
         /// </summary>
-        public bool DebugMenuAfterWrongPassword()
+        public bool DebugMenuAfterPassword(bool right)
         {
-            Later(() => Call(MainForm, "WndProc", Message.Create(MainForm.Handle, 0x0112, new IntPtr(3), IntPtr.Zero)));
+            EnableDebugSupport();
             var prompt = Window("PasswordPrompt");
-            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = "wrong password"; prompt.AcceptButton.PerformClick(); return ""; });
+            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = right ? Field<string>(MainForm, "DebugMenuPassword") : "wrong password"; prompt.AcceptButton.PerformClick(); });
             WaitFor(() => prompt.Visible ? null : "", "the password prompt to close");
             return OnGui(() => Menu("debugToolStripMenuItem").Visible);
+        }
+
+        /// <summary>
+        /// Enable Debug Support while the debug menu shows: hides it, asking nothing.
+        /// </summary>
+        public void HideDebugMenu()
+        {
+            if (!OnGui(() => Menu("debugToolStripMenuItem").Visible))
+                return;
+            EnableDebugSupport();
+            WaitFor(() => Menu("debugToolStripMenuItem").Visible ? null : "", "the debug menu to hide");
         }
     }
 }

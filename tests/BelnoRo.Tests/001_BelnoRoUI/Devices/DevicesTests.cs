@@ -98,6 +98,14 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
+        public void ResetCountersStartsTheDeviceInformationsCountsAfresh()
+        {
+            var counted = _run.ResetCounters();
+
+            Assert.True(long.Parse(counted[1]) < long.Parse(counted[0]), string.Join(" then ", counted));
+        }
+
+        [Fact]
         public void ThePluginOverviewListsEveryLoadedPluginAsSignedAndValidated()
         {
             var shown = _run.PluginOverview();
@@ -136,9 +144,17 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
-        public void TheDebugMenuStaysHiddenAfterAWrongPassword()
+        public void TheDebugMenuShowsOnlyAfterItsPassword()
         {
-            Assert.False(_run.DebugMenuAfterWrongPassword());
+            try
+            {
+                Assert.False(_run.DebugMenuAfterPassword(false));
+                Assert.True(_run.DebugMenuAfterPassword(true));
+            }
+            finally
+            {
+                _run.HideDebugMenu();
+            }
         }
     }
 }

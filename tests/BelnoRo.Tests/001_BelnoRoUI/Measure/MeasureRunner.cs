@@ -203,12 +203,12 @@ namespace BelnoRo.Tests.UI.Measure
         /// <summary>
         /// Picks the single measurement of the start dialog's test type panel (its radio button),
         /// switches pre-charge and recharge off (Change the measurement process) and clicks Start;
-        /// returns the offered measurements and the state the slot ends in (bounded).
+        /// returns the measurement that the slot runs and the state it ends in (bounded).
         /// </summary>
         public string[] RunSingleMeasurement(string name)
         {
             var form = OpenStartDialog();
-            var offered = OnGui(() =>
+            OnGui(() =>
             {
                 var radios = Descend((Control)Field(form, "gbTestType")).OfType<RadioButton>().ToArray();
                 radios.First(r => ((BelnoRo.Core.Plugins.ISingleMeasurementPlugin)r.Tag).Name == name).Checked = true;
@@ -216,12 +216,11 @@ namespace BelnoRo.Tests.UI.Measure
                 capacity.Value = Math.Max(capacity.Minimum, capacity.Value / 4);
                 foreach (var box in Descend(form).OfType<CheckBox>().Where(c => c.Name == "cbChangeMeasurementProcess" || c.Name == "cbDoPreCharge" || c.Name == "cbDoReCharge"))
                     box.Checked = box.Name == "cbChangeMeasurementProcess";
-                return radios.Select(r => ((BelnoRo.Core.Plugins.ISingleMeasurementPlugin)r.Tag).Name).ToArray();
             });
             Later(((Button)Field(form, "btStart")).PerformClick);
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : Slot().CurrentGUIState == GuiBatteryState.Discharging ? "" : null, "the discharge") == "box")
                 Answer("Yes");
-            return offered.Concat(new[] { WaitState(600000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
+            return new[] { OnGui(() => Slot().AnalysisParameters.Measurement.Name), WaitState(600000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) };
         }
 
         private static System.Collections.Generic.IEnumerable<Control> Descend(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descend(x)));

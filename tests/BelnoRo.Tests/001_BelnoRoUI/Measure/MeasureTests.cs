@@ -169,8 +169,7 @@ namespace BelnoRo.Tests.UI.Measure
             {
                 var run = _run.RunSingleMeasurement("Constant Current with Resistance");
 
-                Assert.Equal("AnalysisComplete", run.Last());
-                Assert.True(run.Length > 2, string.Join(", ", run));
+                Assert.Equal(new[] { "Constant Current with Resistance", "AnalysisComplete" }, run);
                 var duration = _run.DischargeDuration();
                 Assert.Equal(duration[1], duration[0]);
             }

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Serialization;
+using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.UISupport;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
@@ -45,23 +47,37 @@ namespace BelnoRo.Tests.UI.Profiles
         }
 
         /// <summary>
-        /// Clicks the menu item, waits for the licence dialog, enters the licence and clicks OK. Returns
-        /// the message shown (null when the dialog closed), then cancels an open dialog; the last entry
-        /// tells whether Manage battery profiles opened.
+        /// Clicks Options > Profile licence manager..., enters the licence and clicks OK. Returns the
+        /// message shown (null when the dialog closed), then cancels an open dialog; then whether it
+        /// stayed open and whether a licence is valid.
         /// </summary>
-        public string[] EnterLicence(string menuItem, string username, string licence)
+        public string[] EnterLicence(string username, string licence)
         {
-            Click(menuItem);
+            Click("profileLicenseManagerToolStripMenuItem");
             var form = Window("ProfileLicenseManager");
-            OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; return ""; });
+            OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; });
             Click(form, "OK");
             var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer("OK") : null;
             var stillOpen = OnGui(() => form.Visible);
             if (stillOpen)
                 Click(form, "Cancel");
             WaitClosed(form);
+            return new[] { message, stillOpen.ToString(), ProfileLicense.HasValidLicense.ToString() };
+        }
+
+        /// <summary>
+        /// Clicks Options > Manage battery profiles: the window that opens (the licence dialog while
+        /// no licence is valid), which is closed as its Cancel closes it; then whether Manage battery
+        /// profiles opened after all.
+        /// </summary>
+        public string[] ClickManageBatteryProfiles()
+        {
+            Click("manageBatteryProfilesToolStripMenuItem");
+            var form = WaitFor(() => OpenForm("ProfileLicenseManager") ?? OpenForm("ManageProfiles"), "the licence dialog");
+            OnGui(form.Close);
+            WaitClosed(form);
             Thread.Sleep(500);
-            return new[] { message, stillOpen.ToString(), ProfileLicense.HasValidLicense.ToString(), OnGui(() => OpenForm("ManageProfiles") != null).ToString() };
+            return new[] { form.GetType().Name, OnGui(() => OpenForm("ManageProfiles") != null).ToString() };
         }
 
         /// <summary>
@@ -143,8 +159,9 @@ namespace BelnoRo.Tests.UI.Profiles
 
         /// <summary>
         /// Opens Options > Preferences and, on every page of its tree (selected as a click does),
-        /// changes one value (undo: takes it back); returns each page's name with its values before
-        /// and after, then clicks Save.
+        /// changes one value (undo: takes it back); then clicks Save. Returns each page's name with
+        /// its values before and after the change, and the values that the saved settings file gives
+        /// a new start (the program's own, or those stored under the plug-in's settings GUID).
         /// </summary>
         public string[][] ChangeEverySettingsPage(bool undo)
         {
@@ -153,23 +170,33 @@ namespace BelnoRo.Tests.UI.Profiles
             var pages = OnGui(() =>
             {
                 var settingUIs = (IDictionary)Field(form, "_settingUIs");
-                var nodes = settingUIs.Keys.Cast<TreeNode>().ToArray();
-                var objects = nodes.Select(node =>
+                return settingUIs.Keys.Cast<TreeNode>().Select(node =>
                 {
                     Call(form, "ChangePropertiesTo", node);
                     var settings = settingUIs[node];
-                    return ((ISettingsUI)settings.GetType().GetProperty("UI").GetValue(settings)).SelectedObject;
+                    return (Node: node.FullPath, Guid: (string)settings.GetType().GetProperty("GUID").GetValue(settings),
+                        Object: ((ISettingsUI)settings.GetType().GetProperty("UI").GetValue(settings)).SelectedObject);
                 }).ToArray();
-                var before = objects.Select(Values).ToArray();
+            });
+            var before = OnGui(() =>
+            {
+                var values = pages.Select(page => Values(page.Object)).ToArray();
                 // a plug-in that is an output and a printer shows one settings object on both pages
-                foreach (var settings in objects.Distinct())
+                foreach (var settings in pages.Select(page => page.Object).Distinct())
                     Change(settings, undo);
-                return nodes.Select((node, i) => new[] { node.FullPath, before[i], Values(objects[i]) }).ToArray();
+                return values;
             });
             Later(((Button)Field(form, "btSave")).PerformClick);
             WaitClosed(form);
-            return pages;
+            var saved = SavedSettings();
+            return pages.Select((page, i) => new[] { page.Node, before[i], Values(page.Object),
+                Values(page.Guid == null ? saved : new XmlSerializer(page.Object.GetType()).Deserialize(new StringReader(saved.GetPluginSettings(page.Guid)))) }).ToArray();
         }
+
+        /// <summary>
+        /// The settings as the settings file holds them, which the next start reads.
+        /// </summary>
+        private static ApplicationSettings SavedSettings() => Path.Combine(Settings.ApplicationSettingsPath, "settings.xml").DeserializesFromFile<ApplicationSettings>(FileMode.Open);
 
         private static IEnumerable<PropertyDescriptor> Properties(object settings) => TypeDescriptor.GetProperties(settings).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable);
 

@@ -29,14 +29,13 @@ namespace BelnoRo.Tests.UI.Profiles
         [Fact]
         public void TheLicenceManagerRefusesAWrongLicenceAndProfileManagementStaysBehindIt()
         {
-            var refused = _run.EnterLicence("profileLicenseManagerToolStripMenuItem", "workshop-user-01", "0123456789abcdef0123456789abcdef");
-            Assert.Equal(new[] { Strings.InvalidPasswordMessage, "True", "False", "False" }, refused);
+            var refused = _run.EnterLicence("workshop-user-01", "0123456789abcdef0123456789abcdef");
+            Assert.Equal(new[] { Strings.InvalidPasswordMessage, "True", "False" }, refused);
 
             _run.ClickAdministratorMode(DialogResult.Yes);
             try
             {
-                var behind = _run.EnterLicence("manageBatteryProfilesToolStripMenuItem", "workshop-user-01", "not a licence");
-                Assert.Equal(new[] { Strings.InvalidPasswordMessage, "True", "False", "False" }, behind);
+                Assert.Equal(new[] { "ProfileLicenseManager", "False" }, _run.ClickManageBatteryProfiles());
             }
             finally
             {
@@ -63,7 +62,12 @@ namespace BelnoRo.Tests.UI.Profiles
             string[][] restored;
             try
             {
-                Assert.All(changed, page => Assert.NotEqual(page[1], page[2]));
+                // the saved settings file holds each page's changed values
+                Assert.All(changed, page =>
+                {
+                    Assert.Equal(page[2], page[3]);
+                    Assert.NotEqual(page[1], page[3]);
+                });
                 Assert.Contains(changed, page => page[0].EndsWith("CSV Generator"));
                 Assert.Contains(changed, page => page[0].EndsWith("Torlerio"));
                 Assert.Contains(changed, page => page[0].EndsWith("File Copier"));
@@ -73,8 +77,8 @@ namespace BelnoRo.Tests.UI.Profiles
                 restored = _run.ChangeEverySettingsPage(true);
             }
 
+            // reopened, each page shows the saved values
             Assert.Equal(changed.Select(page => page[2]), restored.Select(page => page[1]));
-            Assert.Equal(changed.Select(page => page[1]), restored.Select(page => page[2]));
         }
 
         [Fact]
