@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -116,10 +117,11 @@ namespace BelnoRo.Tests.UI.Profiles
         }
 
         /// <summary>
-        /// Selects the profile, clicks Edit..., sets the pause of its test in Test... and closes both
-        /// dialogs with OK; returns the pause stored in the profile file.
+        /// Selects the profile, clicks Edit..., sets the pause of its test in Test... and the current
+        /// of its charger in Charger..., and closes the dialogs with OK; waits until the profile file
+        /// holds both and returns them.
         /// </summary>
-        public int EditProfilePause(string name, int pause)
+        public string[] EditProfile(string name, int pause, decimal current)
         {
             var manage = Window("ManageProfiles");
             Select(manage, name);
@@ -131,13 +133,21 @@ namespace BelnoRo.Tests.UI.Profiles
             Later(((Button)Field(test, "btOk")).PerformClick);
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
                 Answer("Yes");
+            Click(edit, "Charger...");
+            var charger = Window("EditCharger");
+            OnGui(() => ((NumericUpDown)Field(charger, "numNominalCurrent")).Value = current);
+            Later(((Button)Field(charger, "btOk")).PerformClick);
+            WaitClosed(charger);
             Click(edit, "OK");
             WaitClosed(edit);
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
             // Edit...'s handler saves the profile once the closed dialog's ShowDialog has returned.
-            var stored = 0;
-            WaitFor(() => (stored = BatteryParameters.FileLoad(file, false).AvailableMeasurements[0].PauseBetweenDischargeAndCharge) == pause ? "" : null, "the profile to be saved");
-            return stored;
+            return WaitFor(() =>
+            {
+                var stored = BatteryParameters.FileLoad(file, false);
+                var values = new[] { stored.AvailableMeasurements[0].PauseBetweenDischargeAndCharge.ToString(), stored.AvailableChargers[0].RatedCurrent.ToString(CultureInfo.InvariantCulture) };
+                return values[0] == pause.ToString() ? values : null;
+            }, "the profile to be saved");
         }
 
         /// <summary>
@@ -155,6 +165,18 @@ namespace BelnoRo.Tests.UI.Profiles
             Click(manage, "OK");
             WaitClosed(manage);
             return File.Exists(file);
+        }
+
+        /// <summary>
+        /// Deletes the stored copy of a shipped profile and clicks Options > Update battery profiles;
+        /// returns the message it shows and whether the profile's file is there again.
+        /// </summary>
+        public string[] UpdateBatteryProfiles(string shipped)
+        {
+            var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == shipped).FullPath());
+            File.Delete(file);
+            Click("updateBatteryProfiles");
+            return new[] { Answer("OK"), File.Exists(file).ToString() };
         }
 
         /// <summary>
@@ -197,6 +219,34 @@ namespace BelnoRo.Tests.UI.Profiles
         /// The settings as the settings file holds them, which the next start reads.
         /// </summary>
         private static ApplicationSettings SavedSettings() => Path.Combine(Settings.ApplicationSettingsPath, "settings.xml").DeserializesFromFile<ApplicationSettings>(FileMode.Open);
+
+        /// <summary>
+        /// Switches administrator mode on, saves the administrator mode and the profile selection of
+        /// the settings away from their defaults and clicks Options > Reset to default mode; returns
+        /// whether administrator mode is then on (the menu item checked, Manage battery profiles
+        /// enabled) and the two values that the saved settings hold. Puts the settings back.
+        /// </summary>
+        public string[] ResetToDefaultMode()
+        {
+            ClickAdministratorMode(DialogResult.Yes);
+            var before = (Settings.Current.AdministratorMode, Settings.Current.ProfileSelectionType);
+            try
+            {
+                Settings.Current.AdministratorMode = true;
+                Settings.Current.ProfileSelectionType = ProfileSelectionType.BySerialOrBarcode;
+                Settings.Save();
+                Click("toolStripMenuItem1");
+                WaitFor(() => Program.AdministratorMode ? null : "", "administrator mode to end");
+                var saved = SavedSettings();
+                return OnGui(() => new[] { ((ToolStripMenuItem)Field(MainForm, "administratorModeToolStripMenuItem")).Checked.ToString(),
+                    ((ToolStripItem)Field(MainForm, "manageBatteryProfilesToolStripMenuItem")).Enabled.ToString(), saved.AdministratorMode.ToString(), saved.ProfileSelectionType.ToString() });
+            }
+            finally
+            {
+                (Settings.Current.AdministratorMode, Settings.Current.ProfileSelectionType) = before;
+                Settings.Save();
+            }
+        }
 
         private static IEnumerable<PropertyDescriptor> Properties(object settings) => TypeDescriptor.GetProperties(settings).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable);
 

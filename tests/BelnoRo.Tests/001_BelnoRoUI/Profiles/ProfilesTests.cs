@@ -27,6 +27,12 @@ namespace BelnoRo.Tests.UI.Profiles
         }
 
         [Fact]
+        public void ResetToDefaultModeEndsAdministratorModeAndSavesTheDefaultProfileSelection()
+        {
+            Assert.Equal(new[] { "False", "False", "False", "StandardTest" }, _run.ResetToDefaultMode());
+        }
+
+        [Fact]
         public void TheLicenceManagerRefusesAWrongLicenceAndProfileManagementStaysBehindIt()
         {
             var refused = _run.EnterLicence("workshop-user-01", "0123456789abcdef0123456789abcdef");
@@ -51,8 +57,14 @@ namespace BelnoRo.Tests.UI.Profiles
 
             Assert.Equal(Strings.NoBatteryNameProvided, _run.AddProfile(name));
             Assert.Contains(name, _run.ListedProfiles());
-            Assert.Equal(30, _run.EditProfilePause(name, 30));
+            Assert.Equal(new[] { "30", "3.5" }, _run.EditProfile(name, 30, 3.5m));
             Assert.False(_run.DeleteProfile(name));
+        }
+
+        [Fact]
+        public void UpdateBatteryProfilesInstallsAShippedProfileThatIsNotStored()
+        {
+            Assert.Equal(new[] { Strings.NewProfilesInstalled, "True" }, _run.UpdateBatteryProfiles("Demo 24V 10Ah FENRETO"));
         }
 
         [Fact]
