@@ -90,7 +90,15 @@ namespace BelnoRo.Tests.UI.Profiles
 
         public string[] ListedProfiles() => OnGui(() => ProfileList(OpenForm("ManageProfiles")).Items.Cast<object>().Select(o => o.ToString()).ToArray());
 
-        private static void Select(Form manage, string name) => OnGui(() => ProfileList(manage).SelectedItem = ProfileList(manage).Items.Cast<object>().First(o => o.ToString() == name));
+        /// <summary>
+        /// Selects the profile in the list and clicks the button in one step on the GUI thread: the
+        /// list refills when a profile file changes, which drops a selection made before.
+        /// </summary>
+        private static void ClickFor(Form manage, string name, string buttonText) => Later(() =>
+        {
+            ProfileList(manage).SelectedItem = ProfileList(manage).Items.Cast<object>().FirstOrDefault(o => o.ToString() == name);
+            manage.Controls.OfType<Button>().Single(b => b.Text == buttonText).PerformClick();
+        });
 
         /// <summary>
         /// Clicks Add..., first saves with an empty name (returns the refusal), then with the given
@@ -124,8 +132,7 @@ namespace BelnoRo.Tests.UI.Profiles
         public string[] EditProfile(string name, int pause, decimal current)
         {
             var manage = Window("ManageProfiles");
-            Select(manage, name);
-            Click(manage, "Edit...");
+            ClickFor(manage, name, "Edit...");
             var edit = Window("EditProfile");
             Click(edit, "Test...");
             var test = Window("EditTest");
@@ -158,8 +165,7 @@ namespace BelnoRo.Tests.UI.Profiles
         {
             var manage = Window("ManageProfiles");
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
-            Select(manage, name);
-            Click(manage, "Delete");
+            ClickFor(manage, name, "Delete");
             Answer("Yes");
             WaitFor(() => ListedProfiles().Contains(name) ? null : "", "the profile to leave the list");
             Click(manage, "OK");
