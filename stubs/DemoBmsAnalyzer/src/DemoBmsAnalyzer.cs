@@ -1,4 +1,4 @@
-// Stand-in for an analyzer with BMS access: 019's demo analyzer whose channel also has a BMS bus
+// Stand-in for an analyzer with BMS access: 019's demo analyzer whose channels also have a BMS bus
 // with a battery on it. No hardware is rebuilt; the charge and discharge simulation is the demo's.
 using System;
 using BelnoRo.Core.Communication;
@@ -11,7 +11,8 @@ using BelnoRo.Core.LowLevelInterface;
 namespace BelnoRo.Devices.DemoBmsAnalyzer
 {
     /// <summary>
-    /// The demo analyzer with DemoBmsChannel channels. As the analyzer's firmware does, it passes
+    /// The demo analyzer with two DemoBmsChannel channels: on A the battery is on the BMS bus, on B
+    /// it sits behind a cable adapter. As the analyzer's firmware does, it passes
     /// each BMS transfer of a channel's BMSCommunication to that channel's bus, whose answer goes back
     /// to the BMSCommunication as a report.
     /// </summary>
@@ -24,7 +25,7 @@ namespace BelnoRo.Devices.DemoBmsAnalyzer
         public DemoBmsAnalyzer(DeviceInfo deviceInfo)
             : base(deviceInfo)
         {
-            _channels = new[] { new DemoBmsChannel(0, this) };
+            _channels = new[] { new DemoBmsChannel(0, this, false), new DemoBmsChannel(1, this, true) };
         }
 
         public override string DeviceTypeName => TypeName;

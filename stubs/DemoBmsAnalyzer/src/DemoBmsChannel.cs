@@ -1,6 +1,6 @@
 // Stand-in for an analyzer channel with BMS access: 019's demo channel, whose charge and discharge
 // simulation stays as it is, with a BMS bus (over Core's BMSCommunication) that reaches the battery's
-// BMS chip. No hardware is rebuilt.
+// BMS chip and bootloader, directly or through a cable adapter. No hardware is rebuilt.
 using System;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Devices.Channels;
@@ -13,24 +13,42 @@ using BelnoRo.Devices.DemoAnalyzer.Channels;
 namespace BelnoRo.Devices.DemoBmsAnalyzer
 {
     /// <summary>
-    /// The demo channel with the battery's FENRETO chip on its BMS bus. The chip takes its readings
-    /// from the simulation's data on the way to the slot.
+    /// The demo channel with the battery's FENRETO chip and its bootloader on its BMS bus, or with
+    /// a cable adapter on the bus and the battery behind it. The chip takes its readings from the
+    /// simulation's data on the way to the slot.
     /// </summary>
     public class DemoBmsChannel : DemoChannel, IBMSChannel, IDemoChannel
     {
         private const int BmsRetryCount = 2;
         private const int BmsTimeoutMs = 500;
 
-        public DemoBmsChannel(int id, DemoBmsAnalyzer device)
+        public DemoBmsChannel(int id, DemoBmsAnalyzer device, bool behindCable)
             : base(id, device)
         {
             Communication = new BMSCommunication(BmsRetryCount, BmsTimeoutMs, device);
-            Bus.Attach(Battery);
+            if (behindCable)
+            {
+                Cable = new DemoCableAdapter();
+                Bus.Attach(Cable);
+                Bus.Attach(Cable.Behind(Battery, BatteryBootloader));
+            }
+            else
+            {
+                Bus.Attach(Battery);
+                Bus.Attach(BatteryBootloader);
+            }
         }
 
         public DemoBmsBus Bus { get; } = new DemoBmsBus();
 
         public DemoFenretoChip Battery { get; } = new DemoFenretoChip();
+
+        public DemoBootloader BatteryBootloader { get; } = new DemoBootloader(DemoFenretoChip.VendorId, DemoFenretoChip.ProductId, 256, 8, 20, DemoFenretoChip.SerialNumber);
+
+        /// <summary>
+        /// The cable adapter between the bus and the battery, or null.
+        /// </summary>
+        public DemoCableAdapter Cable { get; }
 
         internal BMSCommunication Communication { get; }
 

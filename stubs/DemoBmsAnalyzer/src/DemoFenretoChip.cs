@@ -29,13 +29,13 @@ namespace BelnoRo.Devices.DemoBmsAnalyzer
         private const string ManufacturerName = "Northwind Labs";
         private const string DeviceName = "Demo pack";
         private const string DeviceChemistry = "LION";
-        private const ushort SerialNumber = 1001;
+        internal const ushort SerialNumber = 1001;
         private static readonly DateTime ManufactureDate = new DateTime(2023, 3, 14);
         /// <summary>
         /// The vendor of the plug-in's vendor table, whose service commands are password-protected.
         /// </summary>
-        private const ushort VendorId = 0x0001;
-        private const ushort ProductId = 0x0007;
+        internal const ushort VendorId = 0x0001;
+        internal const ushort ProductId = 0x0007;
         /// <summary>
         /// Smart Battery 1.1 with packet error code.
         /// </summary>
