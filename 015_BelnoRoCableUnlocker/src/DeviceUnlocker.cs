@@ -122,7 +122,8 @@ namespace BelnoRo.CableUnlocker
         private readonly AtomicObject<IOperatorQuestion> _updateFirmwareDialog = new AtomicObject<IOperatorQuestion>();
         private readonly AtomicObject<GenericBattery> _batteryBase = new AtomicObject<GenericBattery>();
         private readonly AtomicBool _unlocked = new AtomicBool();
-        private readonly Bootloader _bootloader = new Bootloader(true);
+        // the library claims the channel itself, which CheckUpdate hands back to it for the update
+        private readonly Bootloader _bootloader = new Bootloader(false);
 
         public DeviceUnlocker(IBatterySlotBase batterySlot)
         {

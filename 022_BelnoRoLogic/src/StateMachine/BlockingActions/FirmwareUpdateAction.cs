@@ -9,8 +9,9 @@ using BelnoRo.Core.Plugins;
 namespace BelnoRo.Logic.StateMachine.BlockingActions
 {
     /// <summary>
-    /// Updates the firmware of the battery's BMS (through a BMS plug-in that can update) or of the
-    /// cable adapter (through the BMS firmware update library on the slot's BMS channel). The
+    /// Updates the firmware of the battery's BMS (through a BMS plug-in that can update, else through
+    /// the BMS firmware update library on the slot's BMS channel, which a connected cable adapter
+    /// leads to the battery) or of the cable adapter (through the library on the base channel). The
     /// argument is the firmware file to write, a battery profile whose plug-in updates the BMS, or
     /// nothing (or the device itself) for the newest firmware found for the device.
     /// </summary>
@@ -44,16 +45,18 @@ namespace BelnoRo.Logic.StateMachine.BlockingActions
             var file = arguments.OfType<string>().FirstOrDefault();
             _progress = Slot.CreateProgressMonitor(Name);
 
-            if (_device == BootloadDevice.Cable)
+            IFirmwareUpdate plugin = null;
+            if (_device == BootloadDevice.Cable || !TryGetPlugin(arguments, out plugin) && !TryGetPlugin(new object[] { (Slot as BatterySlot)?.BMSPlugin }, out plugin))
             {
-                var bootloader = new Bootloader(true);
+                // the library claims the channel itself: the cable's BMS channel to the battery, or
+                // the base channel beneath it to the cable
+                var bootloader = new Bootloader(false);
+                var channel = _device == BootloadDevice.Cable ? Slot.BMSChannel.BaseChannel : Slot.BMSChannel;
                 return file == null
-                    ? bootloader.Update(Slot.BMSChannel, _progress, Updated)
-                    : bootloader.Update(Slot.BMSChannel, file, _progress, Updated);
+                    ? bootloader.Update(channel, _progress, Updated)
+                    : bootloader.Update(channel, file, _progress, Updated);
             }
 
-            if (!TryGetPlugin(arguments, out IFirmwareUpdate plugin) && !TryGetPlugin(new object[] { (Slot as BatterySlot)?.BMSPlugin }, out plugin))
-                return false;
             return file == null
                 ? plugin.Update(_device, _progress, Updated)
                 : plugin.Update(_device, file, _progress, Updated);
