@@ -34,8 +34,8 @@ namespace BelnoRo.Devices.DemoBmsAnalyzer
         /// <summary>
         /// The vendor of the plug-in's vendor table, whose service commands are password-protected.
         /// </summary>
-        internal const ushort VendorId = 0x0001;
-        internal const ushort ProductId = 0x0007;
+        public const ushort VendorId = 0x0001;
+        public const ushort ProductId = 0x0007;
         /// <summary>
         /// Smart Battery 1.1 with packet error code.
         /// </summary>

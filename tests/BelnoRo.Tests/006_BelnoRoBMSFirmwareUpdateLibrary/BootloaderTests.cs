@@ -1,63 +1,35 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Threading.Tasks;
 using BelnoRo.BMS.FirmwareUpdateLibrary;
 using BelnoRo.Core;
 using BelnoRo.Core.Plugins;
+using BelnoRo.Devices.DemoBmsAnalyzer;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.BmsFirmwareUpdate
 {
-    public class BootloaderTests : IDisposable
+    public class BootloaderTests
     {
-        private readonly byte[] _image = new byte[PlayedBms.ApplicationSize];
-        private readonly PlayedBms _bms = new PlayedBms();
-        private readonly Bootloader _bootloader = new Bootloader(true);
-        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-        private const string FirmwareFile = "VID0042_PID0042_RevA_V015.bctbin";
-
-        public BootloaderTests()
-        {
-            // the firmware folder beside the program, here a folder of the test's own
-            typeof(Bootloader).GetField("FirmwareLocation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, _dir);
-            new Random(7).NextBytes(_image);
-            File.WriteAllBytes(Path.Combine(_dir, FirmwareFile), _image);
-        }
-
-        public void Dispose() => Directory.Delete(_dir, true);
-
-        private static BMSPrepeareResult Run(Func<Action<BMSPrepeareResult, ResultInformation>, bool> start)
-        {
-            var done = new TaskCompletionSource<BMSPrepeareResult>();
-            Assert.True(start((result, info) => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(20000));
-            return done.Task.Result;
-        }
-
         [Fact]
-        public void UpdateWritesTheWholeImage()
+        public void DownloadReadsTheStandInBatterysApplicationIntoAFile()
         {
-            // version 14 on the device, version 15 in the firmware folder
-            Assert.Equal(BMSPrepeareResult.Success, Run(done => _bootloader.Update(_bms, new QuietMonitor(), done)));
-            Assert.Equal(_image, _bms.Application);
-            Assert.Equal(1, _bms.State);
-        }
-
-        [Fact]
-        public void UpdateFailsWhenTheBootloaderRefusesToErase()
-        {
-            _bms.RefusedCommand = 1;
-            Assert.Equal(BMSPrepeareResult.ProgrammingFailure, Run(done => _bootloader.Update(_bms, FirmwareFile, new QuietMonitor(), done)));
-        }
-
-        [Fact]
-        public void DownloadReadsTheApplicationIntoAFile()
-        {
-            _image.CopyTo(_bms.Application, 0);
-            var target = Path.Combine(_dir, "read.bin");
-            Assert.Equal(BMSPrepeareResult.Success, Run(done => _bootloader.Download(_bms, target, new QuietMonitor(), done)));
-            Assert.Equal(_image, File.ReadAllBytes(target + ".enc"));
+            // the stand-in analyzer's channel with the battery's bootloader on its BMS bus
+            var channel = (DemoBmsChannel)new DemoBmsAnalyzerDeviceDriver().SupportedDevices[0].CreateDriverInstance(null).MeasurmentChannels[0];
+            var target = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bin");
+            try
+            {
+                var monitor = Fake<IProgressMonitor>.With(new Dictionary<string, object>());
+                Assert.Equal(BMSPrepeareResult.Success, Wait<BMSPrepeareResult>(done => new Bootloader(false).Download(channel, target, monitor, (result, info) => done(result))));
+                Assert.Equal(channel.BatteryBootloader.Application, File.ReadAllBytes(target + ".enc"));
+                Assert.True(channel.BatteryBootloader.Running);
+            }
+            finally
+            {
+                File.Delete(target);
+                File.Delete(target + ".enc");
+            }
         }
     }
 }

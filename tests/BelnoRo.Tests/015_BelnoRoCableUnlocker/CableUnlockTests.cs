@@ -1,60 +1,31 @@
-using System;
-using System.Threading.Tasks;
+using System.Collections.Generic;
 using BelnoRo.CableUnlocker;
 using BelnoRo.Core.Logic;
+using BelnoRo.Devices.DemoBmsAnalyzer;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.CableUnlocker
 {
     public class CableUnlockTests
     {
-        /// <summary>
-        /// The unlocker as BatterySlot creates it, for an idle slot with the cable on its channel.
-        /// </summary>
-        private static DeviceUnlocker UnlockerFor(PlayedCable cable)
-            => new DeviceUnlocker(PlayedCable.Play<IBatterySlotBase>((method, args) => method == "get_DeviceChannel" ? cable.Channel : null));
-
-        private static T Run<T>(Func<Action<T>, bool> start)
-        {
-            var done = new TaskCompletionSource<T>();
-            Assert.True(start(done.SetResult));
-            Assert.True(done.Task.Wait(10000));
-            return done.Task.Result;
-        }
-
         [Fact]
-        public void UnlockAuthenticatesThePlayedCableWhichThenPollsUnlockedUntilLocked()
+        public void AnAdapterWhoseEncodedDeviceIdDoesNotMatchItsDeviceIdIsNotUnlocked()
         {
-            var cable = new PlayedCable(PlayedCable.Key);
-            var unlocker = UnlockerFor(cable);
+            // the stand-in's channel behind the cable adapter, with an adapter in its place whose
+            // device ID was encoded with another key than the one it holds
+            var channel = (DemoBmsChannel)new DemoBmsAnalyzerDeviceDriver().SupportedDevices[0].CreateDriverInstance(null).MeasurmentChannels[1];
+            var adapter = new DemoCableAdapter(new byte[64]);
+            channel.Bus.Attach(adapter);
+            // the unlocker as BatterySlot creates it, for an idle slot on that channel
+            var unlocker = new DeviceUnlocker(Fake<IBatterySlotBase>.With(new Dictionary<string, object> { ["DeviceChannel"] = channel }));
 
-            var info = Run<CableUnlockInformation>(done => unlocker.Unlock(cable.Channel, done));
-
-            Assert.True(info.Success);
-            Assert.True(unlocker.Unlocked);
-            Assert.True(cable.Unlocked);
-            Assert.Equal((ushort)0x088D, info.FirmwareInformation.VendorID);
-            Assert.True(info.HsiStatus.Stable);
-            Assert.True(Run<CableUnlockInformation>(done => unlocker.PollState(cable.Channel, done)).Success);
-
-            Run<object>(done => unlocker.Lock(args => done(args)));
-            Assert.False(cable.Unlocked);
-            Assert.False(unlocker.Unlocked);
-        }
-
-        [Fact]
-        public void AWrongAuthenticationAnswerLeavesTheCableLocked()
-        {
-            // the cable's encoded device ID was made with another key than the one it holds
-            var cable = new PlayedCable(new byte[64]);
-            var unlocker = UnlockerFor(cable);
-
-            var info = Run<CableUnlockInformation>(done => unlocker.Unlock(cable.Channel, done));
+            var info = Wait<CableUnlockInformation>(done => unlocker.Unlock(channel, done));
 
             Assert.False(info.Success);
             Assert.False(unlocker.Unlocked);
-            Assert.Equal(0, cable.UnlockWrites);
-            Assert.False(unlocker.PollState(cable.Channel, i => { }));
+            Assert.False(adapter.Unlocked);
+            Assert.False(unlocker.PollState(channel, i => { }));
         }
     }
 }

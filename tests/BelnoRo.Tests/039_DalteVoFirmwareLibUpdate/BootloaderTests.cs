@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using DalteVo.Firmware.LibFiles.Data;
 using DalteVo.Firmware.LibUpdate;
 using Xunit;
+using static BelnoRo.Tests.Callback;
 
 namespace BelnoRo.Tests.LibUpdate
 {
@@ -39,13 +39,7 @@ namespace BelnoRo.Tests.LibUpdate
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        private static UpdateResult Run(Func<Action<UpdateResult, ResultInformation>, bool> start)
-        {
-            var done = new TaskCompletionSource<UpdateResult>();
-            Assert.True(start((result, info) => done.TrySetResult(result)));
-            Assert.True(done.Task.Wait(20000));
-            return done.Task.Result;
-        }
+        private static UpdateResult Run(Func<Action<UpdateResult, ResultInformation>, bool> start) => Wait<UpdateResult>(done => start((result, info) => done(result)));
 
         [Fact]
         public void UpdateWritesTheWholeImage()
@@ -60,15 +54,6 @@ namespace BelnoRo.Tests.LibUpdate
         {
             _device.RefusedCommand = 1;
             Assert.Equal(UpdateResult.ProgrammingFailure, Run(done => _device.Update(_device.AvailableFirmwareFiles.Single(), null, done)));
-        }
-
-        [Fact]
-        public void DownloadReadsTheApplicationIntoAFile()
-        {
-            _image.CopyTo(_device.Flash, PlayedBootloader.StartAddress);
-            var target = Path.Combine(_dir, "read.bin");
-            Assert.Equal(UpdateResult.Success, Run(done => _device.Download(target, null, done)));
-            Assert.Equal(_image, File.ReadAllBytes(target + ".enc"));
         }
     }
 }

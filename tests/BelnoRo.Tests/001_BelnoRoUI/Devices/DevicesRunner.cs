@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -11,9 +12,12 @@ using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Plugins;
+using BelnoRo.Devices.DemoBmsAnalyzer;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.Preferences;
+using DalteVo.Firmware.LibFiles.Data.LayoutDescription;
+using DalteVo.Firmware.LibFiles.HashEngines;
 
 namespace BelnoRo.Tests.UI.Devices
 {
@@ -282,6 +286,140 @@ namespace BelnoRo.Tests.UI.Devices
             return new[] { bmsVoltages.Min().ToString(CultureInfo.InvariantCulture), bmsVoltages.Max().ToString(CultureInfo.InvariantCulture), manufacturer, Path.ChangeExtension(file, ".pdf") };
         });
 
+        private const string CableSlot = "DemoBmsAnalyzer B";
+
+        /// <summary>
+        /// The stand-in's slot whose battery sits behind the cable adapter, selected once it is idle
+        /// and its cable is unlocked, and that channel of the stand-in.
+        /// </summary>
+        private static BatterySlot SelectCableSlot(out DemoBmsChannel channel)
+        {
+            var slot = SelectSlot(CableSlot);
+            var cable = channel = (DemoBmsChannel)slot.DeviceChannel;
+            WaitFor(() => slot.AdapterCableDetected && cable.Cable.Unlocked ? "" : null, "the cable to be unlocked");
+            return SelectSlot(CableSlot);
+        }
+
+        /// <summary>
+        /// A firmware file as the installer puts it into the firmware folder beside the program: an
+        /// application image whose first byte is its version and whose last four bytes are 041's
+        /// checksum slot. Returns the image.
+        /// </summary>
+        private static byte[] InstallFirmware(ushort vendorId, ushort productId, byte version, int length, out string file)
+        {
+            var image = new byte[length];
+            new Random(version).NextBytes(image);
+            image[0] = version;
+            new RegionDescription(0, image).UpdateChecksum(new HashStCRC32(), null, (uint)length);
+            var folder = Directory.CreateDirectory(Path.Combine(BelnoRo.Core.Utils.ApplicationPath, SystemSettings.FirmwareFileLocation)).FullName;
+            File.WriteAllBytes(file = Path.Combine(folder, $"VID{vendorId:X4}_PID{productId:X4}_RevA_V{version:000}.bctbin"), image);
+            return image;
+        }
+
+        /// <summary>
+        /// The Actions menu's item, clicked once the menu shows it enabled for the selected slot:
+        /// what the slot reports of the update it runs.
+        /// </summary>
+        private static string UpdateFromMenu(BatterySlot slot, string item)
+        {
+            var before = SlotMessages(slot).Length;
+            WaitFor(() => { Call(MainForm, "UpdateInterfaceActions"); return Menu(item).Enabled ? "" : null; }, item + " to be enabled");
+            Click(Menu(item));
+            // the update's report is the slot's last message before it leaves the blocking action
+            return WaitFor(() =>
+            {
+                var messages = SlotMessages(slot).Skip(before).ToList();
+                var start = messages.IndexOf("Entering state Blocking action");
+                var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.StartsWith("Entering state"));
+                return end > start + 1 ? messages[end - 1] : null;
+            }, "the report of " + item);
+        }
+
+        /// <summary>
+        /// Actions > Cable unlock on the stand-in's slot behind the cable, with the slot's own cable
+        /// poll (Disable cable poll in the slot's debug controls) off while it is open: the cable's
+        /// vendor ID that the form reads, then for Lock and Unlock what the form reports and whether
+        /// the stand-in's adapter is unlocked afterwards.
+        /// </summary>
+        public string[] CableUnlockForm()
+        {
+            var slot = SelectCableSlot(out var channel);
+            slot.DebugSettings.DisableCableAdapterPoll = true;
+            try
+            {
+                WaitFor(() => { Call(MainForm, "UpdateInterfaceActions"); return Menu("cableUnlockFormToolStripMenuItem").Enabled ? "" : null; }, "Cable unlock to be enabled");
+                Click(Menu("cableUnlockFormToolStripMenuItem"));
+                var form = Window("UpdateSelectionUI");
+                var shown = new List<string> { WaitFor(() => Field<TextBox>(form, "txtVendorID").Text is var t && t.Length == 4 ? t : null, "the cable's firmware information") };
+                foreach (var button in new[] { "btLock", "btUnlock" })
+                {
+                    Later(((Button)Find(form, button)).PerformClick);
+                    shown.Add(Answer("OK"));
+                    shown.Add(channel.Cable.Unlocked.ToString());
+                }
+                Close(form);
+                return shown.ToArray();
+            }
+            finally
+            {
+                slot.DebugSettings.DisableCableAdapterPoll = false;
+                SelectSlot();
+            }
+        }
+
+        /// <summary>
+        /// Actions > Update converter firmware on the stand-in's slot behind the cable, with a newer
+        /// cable firmware installed: the slot's report, and whether the adapter then runs that
+        /// firmware (its version and image).
+        /// </summary>
+        public string[] UpdateConverterFirmware()
+        {
+            var slot = SelectCableSlot(out var channel);
+            var version = (byte)(channel.Cable.FirmwareVersion + 1);
+            var image = InstallFirmware(DemoCableAdapter.VendorId, DemoCableAdapter.ProductId, version, channel.Cable.Application.Length, out var file);
+            try
+            {
+                var report = UpdateFromMenu(slot, "updateConverterFirmwareToolStripMenuItem");
+                WaitFor(() => channel.Cable.Running ? "" : null, "the cable's application");
+                return new[] { report, (channel.Cable.FirmwareVersion == version).ToString(), channel.Cable.Application.SequenceEqual(image).ToString() };
+            }
+            finally
+            {
+                File.Delete(file);
+                SelectCableSlot(out _);
+                SelectSlot();
+            }
+        }
+
+        /// <summary>
+        /// Actions > Update BMS firmware on the stand-in's slot behind the cable, which has loaded no
+        /// BMS plug-in, with a newer battery firmware installed: the slot's report while the
+        /// battery's flash is write-protected (its erase is refused), then its report without the
+        /// protection, and whether the battery then runs that firmware (its version and image).
+        /// </summary>
+        public string[] UpdateBmsFirmware()
+        {
+            var slot = SelectCableSlot(out var channel);
+            var battery = channel.BatteryBootloader;
+            var version = (byte)(battery.FirmwareVersion + 1);
+            var image = InstallFirmware(DemoFenretoChip.VendorId, DemoFenretoChip.ProductId, version, battery.Application.Length, out var file);
+            try
+            {
+                battery.WriteProtected = true;
+                var refused = UpdateFromMenu(slot, "updateBMSFirmwareToolStripMenuItem");
+                battery.WriteProtected = false;
+                slot = SelectCableSlot(out _);
+                var updated = UpdateFromMenu(slot, "updateBMSFirmwareToolStripMenuItem");
+                return new[] { refused, updated, (battery.Running && battery.FirmwareVersion == version).ToString(), battery.Application.SequenceEqual(image).ToString() };
+            }
+            finally
+            {
+                battery.WriteProtected = false;
+                File.Delete(file);
+                SelectSlot();
+            }
+        }
+
         /// <summary>
         /// Devices > the demo analyzer: its information window (title, firmware, system information),
         /// Reset counters, then Update firmware, Update inverter and Reset device, each confirmed
@@ -289,7 +427,7 @@ namespace BelnoRo.Tests.UI.Devices
         /// </summary>
         public string[] DeviceInfo()
         {
-            var shown = new System.Collections.Generic.List<string>();
+            var shown = new List<string>();
             var entry = OnGui(() => ((ToolStripMenuItem)Menu("devicesToolStripMenuItem")).DropDownItems.Cast<ToolStripItem>().First(i => i.GetType().Name == "DeviceMenuButton"));
             foreach (var button in new[] { "btFirmwareUpdate", "btUpdateInverter", "btReset" })
             {

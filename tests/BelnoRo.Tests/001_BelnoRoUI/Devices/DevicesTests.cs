@@ -7,8 +7,9 @@ using Xunit;
 namespace BelnoRo.Tests.UI.Devices
 {
     /// <summary>
-    /// The BMS, device, help and debug jobs of the main window's menus on the demo analyzer, and the
-    /// BMS jobs on the stand-in analyzer with a battery BMS (DemoBmsAnalyzer A).
+    /// The BMS, device, help and debug jobs of the main window's menus on the demo analyzer, the BMS
+    /// jobs on the stand-in analyzer with a battery BMS (DemoBmsAnalyzer A), and the cable and
+    /// firmware jobs on its slot whose battery sits behind a cable adapter (DemoBmsAnalyzer B).
     /// </summary>
     [Collection("Demo program")]
     public class DevicesTests
@@ -85,6 +86,33 @@ namespace BelnoRo.Tests.UI.Devices
             Assert.InRange(double.Parse(shown[1], CultureInfo.InvariantCulture), 40, 43);
             Assert.Equal("Northwind Labs", shown[2]);
             Assert.True(File.Exists(shown[3]));
+        }
+
+        [Fact]
+        public void TheCableUnlockFormLocksAndUnlocksTheStandInsCableAdapter()
+        {
+            var shown = _run.CableUnlockForm();
+
+            Assert.Equal(new[] { "088D", "The cable adapter is locked.", "False", "The cable adapter is unlocked.", "True" }, shown);
+        }
+
+        [Fact]
+        public void UpdateConverterFirmwareWritesTheNewestCableFirmwareIntoTheStandInsAdapter()
+        {
+            var shown = _run.UpdateConverterFirmware();
+
+            Assert.StartsWith("Device updated successfully", shown[0]);
+            Assert.Equal(new[] { "True", "True" }, shown.Skip(1));
+        }
+
+        [Fact]
+        public void UpdateBmsFirmwareWritesTheNewestBatteryFirmwareThroughTheCableAndARefusedEraseFails()
+        {
+            var shown = _run.UpdateBmsFirmware();
+
+            Assert.StartsWith("failed to erase page", shown[0]);
+            Assert.StartsWith("Device updated successfully", shown[1]);
+            Assert.Equal(new[] { "True", "True" }, shown.Skip(2));
         }
 
         [Fact]

@@ -45,7 +45,8 @@ namespace BelnoRo.Tests.UI.Measure
             });
         }
 
-        private static ListViewItem SlotItem => ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
+        private static ListViewItem SlotItem => ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
+            .First(i => i.GetType().Name == "MeasurementSlotListItem" && ((BatterySlot)i.GetType().GetProperty("BatterySlot", Any).GetValue(i)).Name == "DemoAnalyzer A");
 
         private static BatterySlot Slot => (BatterySlot)SlotItem.GetType().GetProperty("BatterySlot", Any).GetValue(SlotItem);
 

@@ -125,7 +125,8 @@ namespace BelnoRo.Tests.UI.Results
 
         private static BatterySlot SelectSlot() => OnGui(() =>
         {
-            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>().First(i => i.GetType().Name == "MeasurementSlotListItem");
+            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
+                .First(i => i.GetType().Name == "MeasurementSlotListItem" && ((BatterySlot)i.GetType().GetProperty("BatterySlot").GetValue(i)).Name == "DemoAnalyzer A");
             item.Selected = true;
             return (BatterySlot)item.GetType().GetProperty("BatterySlot").GetValue(item);
         });
