@@ -45,6 +45,7 @@ namespace BelnoRo.Logic.StateMachine.BlockingActions
             var file = arguments.OfType<string>().FirstOrDefault();
             _progress = Slot.CreateProgressMonitor(Name);
 
+            bool started;
             IFirmwareUpdate plugin = null;
             if (_device == BootloadDevice.Cable || !TryGetPlugin(arguments, out plugin) && !TryGetPlugin(new object[] { (Slot as BatterySlot)?.BMSPlugin }, out plugin))
             {
@@ -52,19 +53,35 @@ namespace BelnoRo.Logic.StateMachine.BlockingActions
                 // the base channel beneath it to the cable
                 var bootloader = new Bootloader(false);
                 var channel = _device == BootloadDevice.Cable ? Slot.BMSChannel.BaseChannel : Slot.BMSChannel;
-                return file == null
+                started = file == null
                     ? bootloader.Update(channel, _progress, Updated)
                     : bootloader.Update(channel, file, _progress, Updated);
             }
+            else
+            {
+                started = file == null
+                    ? plugin.Update(_device, _progress, Updated)
+                    : plugin.Update(_device, file, _progress, Updated);
+            }
 
-            return file == null
-                ? plugin.Update(_device, _progress, Updated)
-                : plugin.Update(_device, file, _progress, Updated);
+            if (!started)
+                CloseProgress();
+            return started;
+        }
+
+        /// <summary>
+        /// The slot takes no commands while its monitor is open, and only a monitor that was shown
+        /// closes; one that the update never showed (nothing to update, or no start) is shown to close.
+        /// </summary>
+        private void CloseProgress()
+        {
+            _progress?.ShowMonitor();
+            _progress?.Done();
         }
 
         private void Updated(BMSPrepeareResult result, ResultInformation information)
         {
-            _progress?.Done();
+            CloseProgress();
             Finish(information?.Type ?? (result == BMSPrepeareResult.Success ? MessageType.Info : MessageType.Error),
                 information?.Message ?? "Firmware update: " + result);
         }
