@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using BelnoRo.Core;
 using BelnoRo.Core.Data;
 using BelnoRo.Core.Logging;
+using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Devices.DemoBmsAnalyzer;
 using BelnoRo.Logic;
@@ -89,7 +90,9 @@ namespace BelnoRo.Tests.UI.Devices
 
         private static string _state;
 
-        private static string[] SlotMessages(BatterySlot slot) => ((IEnumerable)slot.Results.GetType().GetProperty("SlotMessageLog").GetValue(slot.Results)).Cast<LogMessage>().Select(m => m.Message).ToArray();
+        private static LogMessage[] SlotLog(BatterySlot slot) => ((IEnumerable)slot.Results.GetType().GetProperty("SlotMessageLog").GetValue(slot.Results)).Cast<LogMessage>().ToArray();
+
+        private static string[] SlotMessages(BatterySlot slot) => SlotLog(slot).Select(m => m.Message).ToArray();
 
         /// <summary>
         /// The BMS items of the Actions menu with the demo slot selected: whether each is enabled,
@@ -325,13 +328,13 @@ namespace BelnoRo.Tests.UI.Devices
             var before = SlotMessages(slot).Length;
             WaitFor(() => { Call(MainForm, "UpdateInterfaceActions"); return Menu(item).Enabled ? "" : null; }, item + " to be enabled");
             Click(Menu(item));
-            // the update's report is the slot's last message before it leaves the blocking action
+            // the update's report is the slot's last message (not a debug one) before it leaves the blocking action
             return WaitFor(() =>
             {
-                var messages = SlotMessages(slot).Skip(before).ToList();
-                var start = messages.IndexOf("Entering state Blocking action");
-                var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.StartsWith("Entering state"));
-                return end > start + 1 ? messages[end - 1] : null;
+                var messages = SlotLog(slot).Skip(before).ToList();
+                var start = messages.FindIndex(m => m.Message == "Entering state Blocking action");
+                var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.Message.StartsWith("Entering state"));
+                return end < 0 ? null : messages.Take(end).Skip(start + 1).LastOrDefault(m => m.Type != MessageType.Debug)?.Message;
             }, "the report of " + item);
         }
 
@@ -393,13 +396,16 @@ namespace BelnoRo.Tests.UI.Devices
 
         /// <summary>
         /// Actions > Update BMS firmware on the stand-in's slot behind the cable, which has loaded no
-        /// BMS plug-in, with a newer battery firmware installed: the slot's report while the
-        /// battery's flash is write-protected (its erase is refused), then its report without the
-        /// protection, and whether the battery then runs that firmware (its version and image).
+        /// BMS plug-in: the slot's report without a newer battery firmware; then, with one installed,
+        /// its report while the battery's flash is write-protected (its erase is refused), its report
+        /// without the protection, and whether the battery then runs that firmware (its version and
+        /// image). The slot takes commands again after each.
         /// </summary>
         public string[] UpdateBmsFirmware()
         {
             var slot = SelectCableSlot(out var channel);
+            var current = UpdateFromMenu(slot, "updateBMSFirmwareToolStripMenuItem");
+            slot = SelectCableSlot(out _);
             var battery = channel.BatteryBootloader;
             var version = (byte)(battery.FirmwareVersion + 1);
             var image = InstallFirmware(DemoFenretoChip.VendorId, DemoFenretoChip.ProductId, version, battery.Application.Length, out var file);
@@ -410,7 +416,8 @@ namespace BelnoRo.Tests.UI.Devices
                 battery.WriteProtected = false;
                 slot = SelectCableSlot(out _);
                 var updated = UpdateFromMenu(slot, "updateBMSFirmwareToolStripMenuItem");
-                return new[] { refused, updated, (battery.Running && battery.FirmwareVersion == version).ToString(), battery.Application.SequenceEqual(image).ToString() };
+                SelectCableSlot(out _);
+                return new[] { current, refused, updated, (battery.Running && battery.FirmwareVersion == version).ToString(), battery.Application.SequenceEqual(image).ToString() };
             }
             finally
             {

@@ -110,9 +110,10 @@ namespace BelnoRo.Tests.UI.Devices
         {
             var shown = _run.UpdateBmsFirmware();
 
-            Assert.StartsWith("failed to erase page", shown[0]);
-            Assert.StartsWith("Device updated successfully", shown[1]);
-            Assert.Equal(new[] { "True", "True" }, shown.Skip(2));
+            Assert.Equal("device is up-to-date", shown[0]);
+            Assert.StartsWith("failed to erase page", shown[1]);
+            Assert.StartsWith("Device updated successfully", shown[2]);
+            Assert.Equal(new[] { "True", "True" }, shown.Skip(3));
         }
 
         [Fact]
