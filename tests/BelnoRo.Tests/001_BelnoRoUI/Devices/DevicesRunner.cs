@@ -292,7 +292,7 @@ namespace BelnoRo.Tests.UI.Devices
                 var start = messages.FindIndex(m => m.Message == "Entering state Blocking action");
                 var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.Message.StartsWith("Entering state"));
                 return end < 0 ? null : messages.Take(end).Skip(start + 1).LastOrDefault(m => m.Type != MessageType.Debug)?.Message;
-            }, "the report of " + item);
+            }, "the report of " + item, 240000);
         }
 
         /// <summary>
