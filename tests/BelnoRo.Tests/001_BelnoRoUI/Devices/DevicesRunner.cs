@@ -36,21 +36,6 @@ namespace BelnoRo.Tests.UI.Devices
 
         private static ToolStripItem Menu(string name) => Field<ToolStripItem>(MainForm, name);
 
-        private static T WaitFor<T>(Func<T> read, string what, int timeoutMs = 60000) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < timeoutMs)
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("Waited in vain for " + what + " (slot: " + _state + ") among " + OnGui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name))));
-        }
-
-        private static Form Window(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
-
         private static void Close(Form form)
         {
             OnGui(() => { form.Close(); return ""; });
@@ -58,37 +43,10 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         /// <summary>
-        /// Clicks the button in the message box that is open; returns the box's message.
-        /// </summary>
-        private static string Answer(string button)
-        {
-            var box = Window("MessageBoxForm");
-            var text = OnGui(() =>
-            {
-                box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
-                return Field<string>(box, "msgbox_text");
-            });
-            WaitFor(() => box.Visible ? null : "", "the message box to close");
-            return text;
-        }
-
-        /// <summary>
         /// Selects the slot in the device list (the demo analyzer's unless named), as the user's click
         /// does, once it can start a blocking action (it is idle).
         /// </summary>
-        private static BatterySlot SelectSlot(string name = "DemoAnalyzer A") => WaitFor(() =>
-        {
-            var item = ((ListView)MainForm.Controls.Find("listViewDevices", true).Single()).Items.Cast<ListViewItem>()
-                .FirstOrDefault(i => i.GetType().Name == "MeasurementSlotListItem" && ((BatterySlot)i.GetType().GetProperty("BatterySlot", Any).GetValue(i))?.Name == name);
-            if (item == null)
-                return null;
-            item.Selected = true;
-            var slot = (BatterySlot)item.GetType().GetProperty("BatterySlot", Any).GetValue(item);
-            _state = slot.CurrentGUIState + " " + slot.AllowedCommands?.AllowedCommands;
-            return slot.AllowedCommands?.CanStartBlockingAction == true ? slot : null;
-        }, "the slot " + name + " to be idle");
-
-        private static string _state;
+        private static BatterySlot SelectSlot(string name = DemoSlot) => WaitFor(() => ClickSlot(name) is var slot && slot?.AllowedCommands?.CanStartBlockingAction == true ? slot : null, "the slot " + name + " to be idle");
 
         private static LogMessage[] SlotLog(BatterySlot slot) => ((IEnumerable)slot.Results.GetType().GetProperty("SlotMessageLog").GetValue(slot.Results)).Cast<LogMessage>().ToArray();
 
@@ -267,19 +225,16 @@ namespace BelnoRo.Tests.UI.Devices
             var before = slot.LastFileName;
             Handler("startMeasurementToolStripMenuItem_Click");
             var form = Window("BasicMeasurement");
+            OnGui(() => Find(form, "tbBatteryIdentification").Text = "BMS-TRACKED");
+            PickStoredProfile(form, profile.ModelName);
+            // a profile with a BMS chip offers a BMS readout beside its discharge
             OnGui(() =>
             {
-                ((TextBox)Find(form, "tbBatteryIdentification")).Text = "BMS-TRACKED";
-                var voltages = (ComboBox)Find(form, "cbNominalVoltage");
-                voltages.SelectedItem = voltages.Items.Cast<BelnoRo.Core.Data.VoltageRange>().First(r => r.StartVoltage <= profile.NominalVoltage && profile.NominalVoltage <= r.StopVoltage);
-                var batteries = (ListBox)Find(form, "lboxBatteries");
-                batteries.SelectedItem = batteries.Items.Cast<object>().First(p => p.ToString() == profile.ToString());
                 var tests = (ListBox)Find(form, "lboxTestTypes");
-                tests.SelectedItem = tests.Items.Cast<object>().First(t => t.ToString() == "Discharge 2 A");
-                return "";
+                return tests.SelectedItem = tests.Items.Cast<object>().First(t => t.ToString() == "Discharge 2 A");
             });
             Click(form, "btStart");
-            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before ? slot.LastFileName : null, "the report of the measurement", 240000);
+            var file = WaitFor(() => slot.ReportFinished && slot.LastFileName != null && slot.LastFileName != before && Finished(slot) ? slot.LastFileName : null, "the report of the measurement", 240000);
             var results = slot.AnalysisResults;
             var bmsVoltages = results.GetDynamicData().Where(d => d.Description.YFullDescription.StartsWith("BMS Voltage")).Select(d => d.YValue).ToArray();
             var manufacturer = results.GetMeasurementData().Select(m => m.Dictify(null, null, ReadMode.All, new DictifyCache())).First(d => d.ContainsKey("Manufacturer"))["Manufacturer"].Value;
@@ -337,7 +292,7 @@ namespace BelnoRo.Tests.UI.Devices
                 var start = messages.FindIndex(m => m.Message == "Entering state Blocking action");
                 var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.Message.StartsWith("Entering state"));
                 return end < 0 ? null : messages.Take(end).Skip(start + 1).LastOrDefault(m => m.Type != MessageType.Debug)?.Message;
-            }, "the report of " + item);
+            }, "the report of " + item, 240000);
         }
 
         /// <summary>
@@ -431,8 +386,8 @@ namespace BelnoRo.Tests.UI.Devices
 
         /// <summary>
         /// Devices > the demo analyzer: its information window (title, firmware, system information),
-        /// Reset counters, then Update firmware, Update inverter and Reset device, each confirmed
-        /// with Yes (the question is returned), after which the window closes.
+        /// then Update firmware, Update inverter and Reset device, each confirmed with Yes (the
+        /// question is returned), after which the window closes.
         /// </summary>
         public string[] DeviceInfo()
         {
@@ -443,13 +398,39 @@ namespace BelnoRo.Tests.UI.Devices
                 Click(entry);
                 var info = Window("DeviceInfoForm");
                 shown.Add(OnGui(() => info.Text + ": " + Field<TextBox>(info, "txtFirmwareVersion").Text + " " + Field<TextBox>(info, "txtDeviceSysInfo").Text));
-                OnGui(() => { Field<Button>(info, "btResetCounters").PerformClick(); return ""; });
                 Click(info, button);
                 shown.Add(Answer("Yes"));
                 WaitFor(() => info.Visible ? null : "", "the window to close after " + button);
             }
             SelectSlot();
             return shown.ToArray();
+        }
+
+        /// <summary>
+        /// Devices > the stand-in analyzer: the BMS transfers that its information window counts
+        /// (BMS A, Processed), then the count it shows once Reset counters has been clicked. The
+        /// stand-in's bus counts on meanwhile, so both are read at once, as the window's tick reads them.
+        /// </summary>
+        public string[] ResetCounters()
+        {
+            Click(OnGui(() => ((ToolStripMenuItem)Menu("devicesToolStripMenuItem")).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "DemoBmsAnalyzer")));
+            var info = Window("DeviceInfoForm");
+            var stats = Field<BelnoRo.UI.Helpers.StatisticsListView>(info, "bmsStatsA");
+            string Processed()
+            {
+                stats.UpdateStats();
+                return stats.Manager.ListViewItems.Single(i => i.Text == "Processed").SubItems[1].Text;
+            }
+            var counted = WaitFor(() =>
+            {
+                var before = Processed();
+                if (before == "0")
+                    return null;
+                Field<Button>(info, "btResetCounters").PerformClick();
+                return new[] { before, Processed() };
+            }, "counted BMS transfers");
+            Close(info);
+            return counted;
         }
 
         /// <summary>
@@ -523,17 +504,30 @@ namespace BelnoRo.Tests.UI.Devices
             return levels;
         }
 
+        private static void EnableDebugSupport() => Later(() => Call(MainForm, "WndProc", Message.Create(MainForm.Handle, 0x0112, new IntPtr(3), IntPtr.Zero)));
+
         /// <summary>
         /// The system menu's Enable Debug Support (the message it sends) answered with a wrong
-        /// password: whether the debug menu is shown afterwards.
+        /// password or with the program's own: whether the debug menu is shown afterwards.
         /// </summary>
-        public bool DebugMenuAfterWrongPassword()
+        public bool DebugMenuAfterPassword(bool right)
         {
-            Later(() => Call(MainForm, "WndProc", Message.Create(MainForm.Handle, 0x0112, new IntPtr(3), IntPtr.Zero)));
+            EnableDebugSupport();
             var prompt = Window("PasswordPrompt");
-            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = "wrong password"; prompt.AcceptButton.PerformClick(); return ""; });
+            OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = right ? Field<string>(MainForm, "DebugMenuPassword") : "wrong password"; prompt.AcceptButton.PerformClick(); });
             WaitFor(() => prompt.Visible ? null : "", "the password prompt to close");
             return OnGui(() => Menu("debugToolStripMenuItem").Visible);
+        }
+
+        /// <summary>
+        /// Enable Debug Support while the debug menu shows: hides it, asking nothing.
+        /// </summary>
+        public void HideDebugMenu()
+        {
+            if (!OnGui(() => Menu("debugToolStripMenuItem").Visible))
+                return;
+            EnableDebugSupport();
+            WaitFor(() => Menu("debugToolStripMenuItem").Visible ? null : "", "the debug menu to hide");
         }
     }
 }

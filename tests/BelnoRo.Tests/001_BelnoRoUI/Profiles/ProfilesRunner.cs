@@ -2,12 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Serialization;
+using BelnoRo.Core.GUI.Extensions;
 using BelnoRo.Core.UISupport;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
@@ -22,36 +24,7 @@ namespace BelnoRo.Tests.UI.Profiles
     /// </summary>
     public class ProfilesRunner : GuiRunner
     {
-        private static T WaitFor<T>(Func<T> read, string what) where T : class
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 30000)
-            {
-                var value = OnGui(read);
-                if (value != null)
-                    return value;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("Waited in vain for " + what);
-        }
-
-        private static Form WaitForForm(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
-
         private static void WaitClosed(Form form) => WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
-
-        /// <summary>
-        /// Answers the message box that is open; returns its message.
-        /// </summary>
-        private static string Answer(DialogResult result)
-        {
-            var box = WaitForForm("MessageBoxForm");
-            return OnGui(() =>
-            {
-                var text = (string)Field(box, "msgbox_text");
-                box.DialogResult = result;
-                return text;
-            });
-        }
 
         private static void Click(string menuItem) => Later(((ToolStripItem)Field(MainForm, menuItem)).PerformClick);
 
@@ -66,7 +39,7 @@ namespace BelnoRo.Tests.UI.Profiles
             var on = !Program.AdministratorMode;
             Click("administratorModeToolStripMenuItem");
             if (on)
-                Answer(answer);
+                Answer(answer.ToString());
             WaitFor(() => OpenForm("MessageBoxForm") == null ? "" : null, "the confirmation to close");
             // the click's handler goes on once the closed box's Show has returned
             var mode = on && answer == DialogResult.Yes;
@@ -75,23 +48,37 @@ namespace BelnoRo.Tests.UI.Profiles
         }
 
         /// <summary>
-        /// Clicks the menu item, waits for the licence dialog, enters the licence and clicks OK. Returns
-        /// the message shown (null when the dialog closed), then cancels an open dialog; the last entry
-        /// tells whether Manage battery profiles opened.
+        /// Clicks Options > Profile licence manager..., enters the licence and clicks OK. Returns the
+        /// message shown (null when the dialog closed), then cancels an open dialog; then whether it
+        /// stayed open and whether a licence is valid.
         /// </summary>
-        public string[] EnterLicence(string menuItem, string username, string licence)
+        public string[] EnterLicence(string username, string licence)
         {
-            Click(menuItem);
-            var form = WaitForForm("ProfileLicenseManager");
-            OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; return ""; });
+            Click("profileLicenseManagerToolStripMenuItem");
+            var form = Window("ProfileLicenseManager");
+            OnGui(() => { ((TextBox)Field(form, "_tbUsername")).Text = username; ((TextBox)Field(form, "_tbLicense")).Text = licence; });
             Click(form, "OK");
-            var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer(DialogResult.OK) : null;
+            var message = WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "the licence check") == "box" ? Answer("OK") : null;
             var stillOpen = OnGui(() => form.Visible);
             if (stillOpen)
                 Click(form, "Cancel");
             WaitClosed(form);
+            return new[] { message, stillOpen.ToString(), ProfileLicense.HasValidLicense.ToString() };
+        }
+
+        /// <summary>
+        /// Clicks Options > Manage battery profiles: the window that opens (the licence dialog while
+        /// no licence is valid), which is closed as its Cancel closes it; then whether Manage battery
+        /// profiles opened after all.
+        /// </summary>
+        public string[] ClickManageBatteryProfiles()
+        {
+            Click("manageBatteryProfilesToolStripMenuItem");
+            var form = WaitFor(() => OpenForm("ProfileLicenseManager") ?? OpenForm("ManageProfiles"), "the licence dialog");
+            OnGui(form.Close);
+            WaitClosed(form);
             Thread.Sleep(500);
-            return new[] { message, stillOpen.ToString(), ProfileLicense.HasValidLicense.ToString(), OnGui(() => OpenForm("ManageProfiles") != null).ToString() };
+            return new[] { form.GetType().Name, OnGui(() => OpenForm("ManageProfiles") != null).ToString() };
         }
 
         /// <summary>
@@ -103,7 +90,15 @@ namespace BelnoRo.Tests.UI.Profiles
 
         public string[] ListedProfiles() => OnGui(() => ProfileList(OpenForm("ManageProfiles")).Items.Cast<object>().Select(o => o.ToString()).ToArray());
 
-        private static void Select(Form manage, string name) => OnGui(() => ProfileList(manage).SelectedItem = ProfileList(manage).Items.Cast<object>().First(o => o.ToString() == name));
+        /// <summary>
+        /// Selects the profile in the list and clicks the button in one step on the GUI thread: the
+        /// list refills when a profile file changes, which drops a selection made before.
+        /// </summary>
+        private static void ClickFor(Form manage, string name, string buttonText) => Later(() =>
+        {
+            ProfileList(manage).SelectedItem = ProfileList(manage).Items.Cast<object>().FirstOrDefault(o => o.ToString() == name);
+            manage.Controls.OfType<Button>().Single(b => b.Text == buttonText).PerformClick();
+        });
 
         /// <summary>
         /// Clicks Add..., first saves with an empty name (returns the refusal), then with the given
@@ -111,11 +106,11 @@ namespace BelnoRo.Tests.UI.Profiles
         /// </summary>
         public string AddProfile(string name)
         {
-            Click(WaitForForm("ManageProfiles"), "Add...");
-            var form = WaitForForm("GenerateMeasurementProfile");
+            Click(Window("ManageProfiles"), "Add...");
+            var form = Window("GenerateMeasurementProfile");
             WaitFor(() => form.GetType().GetProperty("AnalysisParameters").GetValue(form), "the profile dialog");
             Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
-            var refusal = Answer(DialogResult.OK);
+            var refusal = Answer("OK");
             OnGui(() =>
             {
                 ((TextBox)Field(form, "txtBatteryIdentification")).Text = name;
@@ -124,34 +119,42 @@ namespace BelnoRo.Tests.UI.Profiles
             });
             Later(() => Call(form, "btStart_Click", form, EventArgs.Empty));
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : form.Visible ? null : "closed", "saving the profile") == "box")
-                Answer(DialogResult.Yes);
+                Answer("Yes");
             WaitFor(() => ListedProfiles().Contains(name) ? "" : null, "the new profile in the list");
             return refusal;
         }
 
         /// <summary>
-        /// Selects the profile, clicks Edit..., sets the pause of its test in Test... and closes both
-        /// dialogs with OK; returns the pause stored in the profile file.
+        /// Selects the profile, clicks Edit..., sets the pause of its test in Test... and the current
+        /// of its charger in Charger..., and closes the dialogs with OK; waits until the profile file
+        /// holds both and returns them.
         /// </summary>
-        public int EditProfilePause(string name, int pause)
+        public string[] EditProfile(string name, int pause, decimal current)
         {
-            var manage = WaitForForm("ManageProfiles");
-            Select(manage, name);
-            Click(manage, "Edit...");
-            var edit = WaitForForm("EditProfile");
+            var manage = Window("ManageProfiles");
+            ClickFor(manage, name, "Edit...");
+            var edit = Window("EditProfile");
             Click(edit, "Test...");
-            var test = WaitForForm("EditTest");
+            var test = Window("EditTest");
             OnGui(() => ((NumericUpDown)Field(test, "numPauseBetweenDischargeAndCharge")).Value = pause);
             Later(((Button)Field(test, "btOk")).PerformClick);
             while (WaitFor(() => OpenForm("MessageBoxForm") != null ? "box" : test.Visible ? null : "closed", "the test dialog to close") == "box")
-                Answer(DialogResult.Yes);
+                Answer("Yes");
+            Click(edit, "Charger...");
+            var charger = Window("EditCharger");
+            OnGui(() => ((NumericUpDown)Field(charger, "numNominalCurrent")).Value = current);
+            Later(((Button)Field(charger, "btOk")).PerformClick);
+            WaitClosed(charger);
             Click(edit, "OK");
             WaitClosed(edit);
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
             // Edit...'s handler saves the profile once the closed dialog's ShowDialog has returned.
-            var stored = 0;
-            WaitFor(() => (stored = BatteryParameters.FileLoad(file, false).AvailableMeasurements[0].PauseBetweenDischargeAndCharge) == pause ? "" : null, "the profile to be saved");
-            return stored;
+            return WaitFor(() =>
+            {
+                var stored = BatteryParameters.FileLoad(file, false);
+                var values = new[] { stored.AvailableMeasurements[0].PauseBetweenDischargeAndCharge.ToString(), stored.AvailableChargers[0].RatedCurrent.ToString(CultureInfo.InvariantCulture) };
+                return values[0] == pause.ToString() ? values : null;
+            }, "the profile to be saved");
         }
 
         /// <summary>
@@ -160,11 +163,10 @@ namespace BelnoRo.Tests.UI.Profiles
         /// </summary>
         public bool DeleteProfile(string name)
         {
-            var manage = WaitForForm("ManageProfiles");
+            var manage = Window("ManageProfiles");
             var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == name).FullPath());
-            Select(manage, name);
-            Click(manage, "Delete");
-            Answer(DialogResult.Yes);
+            ClickFor(manage, name, "Delete");
+            Answer("Yes");
             WaitFor(() => ListedProfiles().Contains(name) ? null : "", "the profile to leave the list");
             Click(manage, "OK");
             WaitClosed(manage);
@@ -172,33 +174,84 @@ namespace BelnoRo.Tests.UI.Profiles
         }
 
         /// <summary>
+        /// Deletes the stored copy of a shipped profile and clicks Options > Update battery profiles;
+        /// returns the message it shows and whether the profile's file is there again.
+        /// </summary>
+        public string[] UpdateBatteryProfiles(string shipped)
+        {
+            var file = OnGui(() => BatteryDB.GetAll().First(b => b.ModelName == shipped).FullPath());
+            File.Delete(file);
+            Click("updateBatteryProfiles");
+            return new[] { Answer("OK"), File.Exists(file).ToString() };
+        }
+
+        /// <summary>
         /// Opens Options > Preferences and, on every page of its tree (selected as a click does),
-        /// changes one value (undo: takes it back); returns each page's name with its values before
-        /// and after, then clicks Save.
+        /// changes one value (undo: takes it back); then clicks Save. Returns each page's name with
+        /// its values before and after the change, and the values that the saved settings file gives
+        /// a new start (the program's own, or those stored under the plug-in's settings GUID).
         /// </summary>
         public string[][] ChangeEverySettingsPage(bool undo)
         {
             Click("toolStripMenuItemPreferences");
-            var form = WaitForForm("ApplicationPreferences");
+            var form = Window("ApplicationPreferences");
             var pages = OnGui(() =>
             {
                 var settingUIs = (IDictionary)Field(form, "_settingUIs");
-                var nodes = settingUIs.Keys.Cast<TreeNode>().ToArray();
-                var objects = nodes.Select(node =>
+                return settingUIs.Keys.Cast<TreeNode>().Select(node =>
                 {
                     Call(form, "ChangePropertiesTo", node);
                     var settings = settingUIs[node];
-                    return ((ISettingsUI)settings.GetType().GetProperty("UI").GetValue(settings)).SelectedObject;
+                    return (Node: node.FullPath, Guid: (string)settings.GetType().GetProperty("GUID").GetValue(settings),
+                        Object: ((ISettingsUI)settings.GetType().GetProperty("UI").GetValue(settings)).SelectedObject);
                 }).ToArray();
-                var before = objects.Select(Values).ToArray();
+            });
+            var before = OnGui(() =>
+            {
+                var values = pages.Select(page => Values(page.Object)).ToArray();
                 // a plug-in that is an output and a printer shows one settings object on both pages
-                foreach (var settings in objects.Distinct())
+                foreach (var settings in pages.Select(page => page.Object).Distinct())
                     Change(settings, undo);
-                return nodes.Select((node, i) => new[] { node.FullPath, before[i], Values(objects[i]) }).ToArray();
+                return values;
             });
             Later(((Button)Field(form, "btSave")).PerformClick);
             WaitClosed(form);
-            return pages;
+            var saved = SavedSettings();
+            return pages.Select((page, i) => new[] { page.Node, before[i], Values(page.Object),
+                Values(page.Guid == null ? saved : new XmlSerializer(page.Object.GetType()).Deserialize(new StringReader(saved.GetPluginSettings(page.Guid)))) }).ToArray();
+        }
+
+        /// <summary>
+        /// The settings as the settings file holds them, which the next start reads.
+        /// </summary>
+        private static ApplicationSettings SavedSettings() => Path.Combine(Settings.ApplicationSettingsPath, "settings.xml").DeserializesFromFile<ApplicationSettings>(FileMode.Open);
+
+        /// <summary>
+        /// Switches administrator mode on, saves the administrator mode and the profile selection of
+        /// the settings away from their defaults and clicks Options > Reset to default mode; returns
+        /// whether administrator mode is then on (the menu item checked, Manage battery profiles
+        /// enabled) and the two values that the saved settings hold. Puts the settings back.
+        /// </summary>
+        public string[] ResetToDefaultMode()
+        {
+            ClickAdministratorMode(DialogResult.Yes);
+            var before = (Settings.Current.AdministratorMode, Settings.Current.ProfileSelectionType);
+            try
+            {
+                Settings.Current.AdministratorMode = true;
+                Settings.Current.ProfileSelectionType = ProfileSelectionType.BySerialOrBarcode;
+                Settings.Save();
+                Click("toolStripMenuItem1");
+                WaitFor(() => Program.AdministratorMode ? null : "", "administrator mode to end");
+                var saved = SavedSettings();
+                return OnGui(() => new[] { ((ToolStripMenuItem)Field(MainForm, "administratorModeToolStripMenuItem")).Checked.ToString(),
+                    ((ToolStripItem)Field(MainForm, "manageBatteryProfilesToolStripMenuItem")).Enabled.ToString(), saved.AdministratorMode.ToString(), saved.ProfileSelectionType.ToString() });
+            }
+            finally
+            {
+                (Settings.Current.AdministratorMode, Settings.Current.ProfileSelectionType) = before;
+                Settings.Save();
+            }
         }
 
         private static IEnumerable<PropertyDescriptor> Properties(object settings) => TypeDescriptor.GetProperties(settings).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable);
@@ -231,7 +284,7 @@ namespace BelnoRo.Tests.UI.Profiles
         public string[] SaveCompanyInformation(string name, string email, string website, string logo)
         {
             Click("companyLogoToolStripMenuItem");
-            var form = WaitForForm("CompanyLogo");
+            var form = Window("CompanyLogo");
             OnGui(() =>
             {
                 foreach (var (box, text) in new[] { ("tbCompanyName", name), ("tbCompanyEmail", email), ("tbCompanyWebsite", website) })
@@ -246,7 +299,7 @@ namespace BelnoRo.Tests.UI.Profiles
             Later(((Button)Field(form, "btSave")).PerformClick);
             WaitClosed(form);
             Click("companyLogoToolStripMenuItem");
-            form = WaitForForm("CompanyLogo");
+            form = Window("CompanyLogo");
             var shown = OnGui(() => new[] { ((TextBox)Field(form, "tbCompanyName")).Text, ((TextBox)Field(form, "tbCompanyEmail")).Text, ((TextBox)Field(form, "tbCompanyWebsite")).Text,
                 (((PictureBox)Field(form, "picBoxAdditionalImage")).Image != null).ToString(), new CompanyInfo(true).FullInfoProvided.ToString() });
             Later(((Button)Field(form, "btCancel")).PerformClick);
