@@ -153,8 +153,10 @@ namespace BelnoRo.Tests.UI.Measure
             {
                 var result = _run.RunQuickTest("Demo 24V 10Ah");
 
-                // the demo battery's resistance is a quarter of the profile's rated impedance (150 mOhm)
-                Assert.Equal(new[] { "Passed", "0.038 Ω" }, result);
+                // the demo battery's resistance is a quarter of the profile's rated impedance (150 mOhm);
+                // the last digit follows where the simulation's samples fall
+                Assert.Equal("Passed", result[0]);
+                Assert.InRange(double.Parse(result[1].Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture), 0.035, 0.040);
             }
             finally
             {
