@@ -183,10 +183,12 @@ namespace BelnoRo.Tests.UI.Results
         /// </summary>
         public string OpenResult(string file)
         {
+            var tabs = (TabControl)Field(MainForm, "tabControl");
+            var before = OnGui(() => tabs.TabPages.Cast<TabPage>().ToArray());
             Click("openToolStripMenuItem");
             AnswerFileDialog("openResultDialog", file);
             // a file opened before keeps its tab: the new one is selected once loading is done
-            WaitFor(() => OpenForm("PleaseWait") == null ? "" : null, "the file to load");
+            WaitFor(() => before.Contains(tabs.SelectedTab) ? null : "", "the new tab of " + file);
             return SelectedResult(Path.GetFileName(file));
         }
 
@@ -206,30 +208,18 @@ namespace BelnoRo.Tests.UI.Results
         {
             var tabs = (TabControl)Field(MainForm, "tabControl");
             var tab = OnGui(() => tabs.SelectedTab);
-            for (var tries = 1; ; tries++)
+            // the button's place is known once the tab has been drawn
+            var button = (System.Drawing.Rectangle)WaitFor(() =>
             {
-                // the button's place is known once the tab has been drawn; a busy machine may draw the
-                // tabs anew (the button moves) just after it is read, and the user clicks again
-                var button = (System.Drawing.Rectangle)WaitFor(() =>
-                {
-                    var place = tab.GetType().GetProperty("CloseButtonLocation", Any).GetValue(tab);
-                    return ((System.Drawing.Rectangle)place).IsEmpty ? null : place;
-                }, "the close button", 10000);
-                var click = new MouseEventArgs(MouseButtons.Left, 1, button.X + button.Width / 2, button.Y + button.Height / 2, 0);
-                OnGui(() =>
-                {
-                    Call(tabs, "OnMouseMove", click);
-                    Call(tabs, "OnMouseDown", click);
-                });
-                try
-                {
-                    WaitFor(() => tabs.TabPages.Contains(tab) ? null : "", "the tab to close", 5000);
-                    return;
-                }
-                catch (TimeoutException) when (tries < 3)
-                {
-                }
-            }
+                var place = tab.GetType().GetProperty("CloseButtonLocation", Any).GetValue(tab);
+                return ((System.Drawing.Rectangle)place).IsEmpty ? null : place;
+            }, "the close button", 10000);
+            var click = new MouseEventArgs(MouseButtons.Left, 1, button.X + button.Width / 2, button.Y + button.Height / 2, 0);
+            OnGui(() =>
+            {
+                Call(tabs, "OnMouseMove", click);
+                Call(tabs, "OnMouseDown", click);
+            });
         }
 
         /// <summary>
