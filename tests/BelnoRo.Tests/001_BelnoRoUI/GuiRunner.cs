@@ -75,6 +75,8 @@ namespace BelnoRo.Tests.UI
 
         protected static Form Window(string typeName) => WaitFor(() => OpenForm(typeName), typeName);
 
+        protected static void WaitClosed(Form form) => WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
+
         /// <summary>
         /// Clicks the button of the message box that opens within the bound and waits until the box
         /// has closed; returns its message, or null when none opened.
@@ -95,7 +97,7 @@ namespace BelnoRo.Tests.UI
                 box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
                 return Field<string>(box, "msgbox_text");
             });
-            WaitFor(() => box.Visible ? null : "", "the message box to close");
+            WaitClosed(box);
             return text;
         }
 

@@ -39,7 +39,7 @@ namespace BelnoRo.Tests.UI.Devices
         private static void Close(Form form)
         {
             OnGui(() => { form.Close(); return ""; });
-            WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
+            WaitClosed(form);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace BelnoRo.Tests.UI.Devices
 
         /// <summary>
         /// The BMS items of the Actions menu with the demo slot selected: whether each is enabled,
-        /// then what the scanner, the reader (started with a profile whose chip a BMS plug-in
+        /// then what the scanner, the reader (started with a FENRETO profile, whose chip a BMS plug-in
         /// supports), the event log reader and the BMS and converter firmware updates report when
         /// their handlers run all the same.
         /// </summary>
@@ -64,12 +64,8 @@ namespace BelnoRo.Tests.UI.Devices
             var shown = OnGui(() => new[] { "bMSScannerToolStripMenuItem", "readBMSToolStripMenuItem", "readBMSEventLogToolStripMenuItem1", "updateBMSFirmwareToolStripMenuItem", "updateConverterFirmwareToolStripMenuItem" }
                 .Select(n => n + "=" + Menu(n).Enabled)).ToList();
 
-            var profile = new BatteryParameters { ModelName = "Devices test BMS " + Process.GetCurrentProcess().Id, BMSChip = PluginManager.GetBMSPlugins(Settings.Current.GetNewSettingsHandler()).OfType<IBMSEventLogPlugin>().First().SupportedChips.First() };
-            try
+            WithFenretoProfile(profile =>
             {
-                profile.FileSave(true, true);
-                WaitFor(() => BatteryDB.GetAllProfilesSupporting<IBMSPlugin>().Any(p => p.ToString() == profile.ToString()) ? "" : null, "the profile with a BMS chip");
-
                 Handler("bMSScannerToolStripMenuItem_Click");
                 var scanner = Window("BlockingActionUI");
                 Click(scanner, "btStart");
@@ -79,7 +75,7 @@ namespace BelnoRo.Tests.UI.Devices
 
                 Handler("readBMSToolStripMenuItem_Click");
                 var reader = Window("BlockingActionUI");
-                OnGui(() => { var list = Field<ComboBox>(reader, "cbStartArguments"); return list.SelectedItem = list.Items.Cast<object>().First(p => p.ToString() == profile.ToString()); });
+                Choose(reader, profile);
                 Click(reader, "btStart");
                 shown.Add(reader.Text + ": " + Answer("OK"));
                 Close(reader);
@@ -97,14 +93,12 @@ namespace BelnoRo.Tests.UI.Devices
                     Handler(update);
                     shown.Add(update + ": " + WaitFor(() => SlotMessages(slot).Skip(before).LastOrDefault(m => m.Contains("support BMS")), "the report of " + update));
                 }
-            }
-            finally
-            {
-                File.Delete(profile.FullPath());
-            }
+                return "";
+            });
             SelectSlot();
             return shown.ToArray();
         }
+
         private const string StandIn = "DemoBmsAnalyzer A";
 
         /// <summary>
@@ -400,7 +394,7 @@ namespace BelnoRo.Tests.UI.Devices
                 shown.Add(OnGui(() => info.Text + ": " + Field<TextBox>(info, "txtFirmwareVersion").Text + " " + Field<TextBox>(info, "txtDeviceSysInfo").Text));
                 Click(info, button);
                 shown.Add(Answer("Yes"));
-                WaitFor(() => info.Visible ? null : "", "the window to close after " + button);
+                WaitClosed(info);
             }
             SelectSlot();
             return shown.ToArray();
@@ -475,7 +469,7 @@ namespace BelnoRo.Tests.UI.Devices
             Logger.Info(Source.GUI, "Line for the log window");
             var line = WaitFor(() => Field<RichTextBox>(window, "rtbScrollLog").Text is var t && t.Contains("Line for the log window") ? t : null, "the logged line");
             OnGui(() => { Menu("logWindowToolStripMenuItem").PerformClick(); return ""; });
-            WaitFor(() => window.Visible ? null : "", "the log window to close");
+            WaitClosed(window);
             return new[] { line, OnGui(() => BelnoRo.Core.GUI.LogWindow.Displayed).ToString() };
         }
 
@@ -515,7 +509,7 @@ namespace BelnoRo.Tests.UI.Devices
             EnableDebugSupport();
             var prompt = Window("PasswordPrompt");
             OnGui(() => { Field<TextBox>(prompt, "_tbPassword").Text = right ? Field<string>(MainForm, "DebugMenuPassword") : "wrong password"; prompt.AcceptButton.PerformClick(); });
-            WaitFor(() => prompt.Visible ? null : "", "the password prompt to close");
+            WaitClosed(prompt);
             return OnGui(() => Menu("debugToolStripMenuItem").Visible);
         }
 

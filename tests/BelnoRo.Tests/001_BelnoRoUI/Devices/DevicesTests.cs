@@ -29,7 +29,7 @@ namespace BelnoRo.Tests.UI.Devices
             Assert.Equal("BMS scanner - (DemoAnalyzer A): " + NoBmsAccess, shown[5]);
             Assert.Equal("BMS reader - (DemoAnalyzer A): " + NoBmsAccess, shown[6]);
             Assert.StartsWith("BMS event log reader - (DemoAnalyzer A): ", shown[7]);
-            Assert.Contains("Devices test BMS", shown[7]);
+            Assert.Contains("Devices test FENRETO", shown[7]);
             Assert.EndsWith(": " + NoBmsAccess, shown[8]);
             Assert.EndsWith(": " + NoBmsAccess, shown[9]);
         }

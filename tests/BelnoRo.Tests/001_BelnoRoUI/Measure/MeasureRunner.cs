@@ -153,17 +153,26 @@ namespace BelnoRo.Tests.UI.Measure
         });
 
         /// <summary>
+        /// The menu item's start dialog (the one that lists the stored profiles), from a ready slot:
+        /// picks the stored profile and clicks Start.
+        /// </summary>
+        private void StartFromDialog(string menuItem, string profile)
+        {
+            LeaveReady();
+            Click(menuItem);
+            var form = Window("BasicMeasurement");
+            PickStoredProfile(form, profile);
+            Later(((Button)Field(form, "btStart")).PerformClick);
+        }
+
+        /// <summary>
         /// Actions > Start measurement: picks the stored profile in the start dialog and clicks Start;
         /// returns the discharge steps that the slot runs one after the other until the discharge
         /// ends (bounded), then the state the slot ends in.
         /// </summary>
         public string[] StartStoredProfile(string profile)
         {
-            LeaveReady();
-            Click("startMeasurementToolStripMenuItem");
-            var form = Window("BasicMeasurement");
-            PickStoredProfile(form, profile);
-            Later(((Button)Field(form, "btStart")).PerformClick);
+            StartFromDialog("startMeasurementToolStripMenuItem", profile);
             WaitState(60000, GuiBatteryState.Discharging);
             var run = new System.Collections.Generic.List<int>();
             var watch = Stopwatch.StartNew();
@@ -186,11 +195,7 @@ namespace BelnoRo.Tests.UI.Measure
         /// </summary>
         public string[] RunQuickTest(string profile)
         {
-            LeaveReady();
-            Click("quickTestToolStripMenuItem1");
-            var form = Window("BasicMeasurement");
-            PickStoredProfile(form, profile);
-            Later(((Button)Field(form, "btStart")).PerformClick);
+            StartFromDialog("quickTestToolStripMenuItem1", profile);
             var result = WaitFor(() => OpenForm("QuickTestResult"), "the quick test's result", 120000);
             return OnGui(() =>
             {

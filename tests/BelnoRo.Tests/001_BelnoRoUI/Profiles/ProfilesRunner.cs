@@ -24,8 +24,6 @@ namespace BelnoRo.Tests.UI.Profiles
     /// </summary>
     public class ProfilesRunner : GuiRunner
     {
-        private static void WaitClosed(Form form) => WaitFor(() => form.Visible ? null : "", "closing " + form.GetType().Name);
-
         private static void Click(string menuItem) => Later(((ToolStripItem)Field(MainForm, menuItem)).PerformClick);
 
         private static void Click(Form form, string buttonText) => Later(form.Controls.OfType<Button>().Single(b => b.Text == buttonText).PerformClick);
