@@ -247,8 +247,6 @@ namespace BelnoRo.Tests.UI.Measure
                     ClickAndAnswer("resetSlotStateToolStripMenuItem1", DialogResult.Yes);
             }
             WaitState(60000, GuiBatteryState.ReadyForAnalysis);
-            // the demo analyzer's channel takes a start only once it has left its last charge or discharge
-            WaitFor(() => ((BelnoRo.Core.Devices.Channels.IMeasurementChannel)Slot().DeviceChannel).IsBusy ? null : "", "the demo channel to be idle");
         }
     }
 }
