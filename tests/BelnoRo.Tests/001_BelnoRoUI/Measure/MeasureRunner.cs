@@ -168,23 +168,32 @@ namespace BelnoRo.Tests.UI.Measure
         /// <summary>
         /// Actions > Start measurement: picks the stored profile in the start dialog and clicks Start;
         /// returns the discharge steps that the slot runs one after the other until the discharge
-        /// ends (bounded), then the state the slot ends in.
+        /// ends (bounded), then the state the slot ends in; runTimes gets the longest run time (ms)
+        /// seen of each of those steps.
         /// </summary>
-        public string[] StartStoredProfile(string profile)
+        public string[] StartStoredProfile(string profile, out double[] runTimes)
         {
             StartFromDialog("startMeasurementToolStripMenuItem", profile);
             WaitState(60000, GuiBatteryState.Discharging);
             var run = new System.Collections.Generic.List<int>();
+            var times = new System.Collections.Generic.List<double>();
             var watch = Stopwatch.StartNew();
             // read off the GUI thread, which a busy machine holds up longer than a step lasts
             var slot = OnGui(() => Slot());
             while (watch.ElapsedMilliseconds < 120000 && slot.CurrentGUIState == GuiBatteryState.Discharging)
             {
-                var step = slot.DischargeLogic?.DischargeStepQueue?.CurrentStep ?? -1;
+                var queue = slot.DischargeLogic?.DischargeStepQueue;
+                var step = queue?.CurrentStep ?? -1;
                 if (step >= 0 && (run.Count == 0 || run[run.Count - 1] != step))
+                {
                     run.Add(step);
+                    times.Add(0);
+                }
+                if (step >= 0)
+                    times[times.Count - 1] = Math.Max(times[times.Count - 1], queue.StepRunTime);
                 Thread.Sleep(10);
             }
+            runTimes = times.ToArray();
             return run.Select(s => s.ToString()).Concat(new[] { WaitState(60000, GuiBatteryState.AnalysisComplete, GuiBatteryState.Error) }).ToArray();
         }
 

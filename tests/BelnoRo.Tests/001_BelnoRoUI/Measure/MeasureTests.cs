@@ -134,10 +134,12 @@ namespace BelnoRo.Tests.UI.Measure
         {
             try
             {
-                var run = _run.StartStoredProfile("Demo 24V 10Ah steps");
+                var run = _run.StartStoredProfile("Demo 24V 10Ah steps", out var runTimes);
 
                 // the Stop step (3) lasts one sample and may pass unseen between two reads
                 Assert.Equal(new[] { "0", "1", "2", "0", "1", "2", "AnalysisComplete" }, run.Where(step => step != "3"));
+                // the Delay (step 1) holds its whole minute on each pass, the second too
+                Assert.All(runTimes.Where((time, i) => run[i] == "1"), time => Assert.True(time >= 60000, $"Delay ran {time} ms"));
                 Assert.Contains(Strings.StopDischargingByDischargeModule, _run.Messages());
             }
             finally

@@ -134,6 +134,7 @@ namespace BelnoRo.Measurements.DelayMeasurement
 			MeasurementPlugin.LogLine logCallback)
 		{
 			DataStoreCallBack = callBack;
+			_sendFinish = false;
 		}
 
         public void SetVariableStore(IVariableStore store)
@@ -155,8 +156,6 @@ namespace BelnoRo.Measurements.DelayMeasurement
 			// ends when timer ticks
 			if (_mySettings.Duration.TotalMilliseconds <= msRunTime)
 			{
-				// _sendFinish is never cleared, so a reused instance would finish at once on the
-				// next run.
 				_sendFinish = true;
 				return MeasurementAction.ContinueMeasurement;
 			}
