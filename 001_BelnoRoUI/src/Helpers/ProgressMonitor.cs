@@ -210,8 +210,9 @@ namespace BelnoRo.UI.Helpers
         public void Done()
         {
             // Both timers stop before closing, so neither the close button nor the timeout
-            // callback is triggered by a monitor that is already done.
-            backupTimeoutTimer.Stop();
+            // callback is triggered by a monitor that is already done. The form's timer is
+            // stopped on the GUI thread, as Done is called from an update's thread.
+            this.RunOnGuiAsync(backupTimeoutTimer.Stop);
             StopTimeoutTimer();
             Close();
         }
