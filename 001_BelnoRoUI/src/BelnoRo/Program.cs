@@ -276,9 +276,11 @@ namespace BelnoRo
         private static void RenameResultFile(string fileName)
         {
             // Replaces the last extension with the configured one. For example, "a\b.results"
-            // becomes "a\b" plus AnalysisResultExtension. File.Move throws if the target file
-            // already exists.
-            File.Move(fileName, Core.Utils.Format("{0}{1}", fileName.Substring(0, fileName.LastIndexOf('.')), Settings.Current.AnalysisResultExtension));
+            // becomes "a\b." plus AnalysisResultExtension. A file whose target file already
+            // exists is left as it is.
+            var target = Core.Utils.Format("{0}.{1}", fileName.Substring(0, fileName.LastIndexOf('.')), Settings.Current.AnalysisResultExtension);
+            if (File.Exists(target)) return;
+            File.Move(fileName, target);
         }
 
         internal class PubDirs
