@@ -54,13 +54,13 @@ namespace BelnoRo.UI.Helpers
 		}
 
 		/// <summary>
-		/// Positions come from the clip rectangle, not the client area, so during a partial repaint
-		/// the button is placed and hit-tested against that region's right and top edges.
+		/// Positions come from the client area, not the clip rectangle, so during a partial repaint
+		/// the button is still placed and hit-tested against the label's right and top edges.
 		/// </summary>
 		private void DrawCloseButton( PaintEventArgs e)
 		{
 			// Create close button rectangle
-			_closeButtonRectangle = new Rectangle(e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin, e.ClipRectangle.Top + CloseButtonMargin, CloseButtonSize, CloseButtonSize);
+			_closeButtonRectangle = new Rectangle(ClientRectangle.Right - CloseButtonSize - CloseButtonMargin, ClientRectangle.Top + CloseButtonMargin, CloseButtonSize, CloseButtonSize);
 
 			// Fill background
 			var buttonBrush = new LinearGradientBrush(_closeButtonRectangle, CloseButtonColor, ControlPaint.LightLight(CloseButtonColor), LinearGradientMode.Vertical);
@@ -69,32 +69,37 @@ namespace BelnoRo.UI.Helpers
 			// Border
 			var borderPen = new Pen(Color.DarkGray, CloseButtonBorderWidth);
 			// The border is drawn one pixel outside the filled square on every side.
-			e.Graphics.DrawRectangle(borderPen, e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin - CloseButtonBorderWidth, e.ClipRectangle.Top + CloseButtonMargin - CloseButtonBorderWidth, CloseButtonSize + CloseButtonBorderWidth, CloseButtonSize + CloseButtonBorderWidth);
+			e.Graphics.DrawRectangle(borderPen, ClientRectangle.Right - CloseButtonSize - CloseButtonMargin - CloseButtonBorderWidth, ClientRectangle.Top + CloseButtonMargin - CloseButtonBorderWidth, CloseButtonSize + CloseButtonBorderWidth, CloseButtonSize + CloseButtonBorderWidth);
 
 			// White
 			var whitePen = new Pen(Color.White, CloseButtonLineWidth);
-			e.Graphics.DrawRectangle(whitePen, e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth, e.ClipRectangle.Top + CloseButtonMargin + CloseButtonLineMargin, CloseButtonSize - CloseButtonLineWidth - 2, CloseButtonSize - CloseButtonLineWidth - 2);
+			e.Graphics.DrawRectangle(whitePen, ClientRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth, ClientRectangle.Top + CloseButtonMargin + CloseButtonLineMargin, CloseButtonSize - CloseButtonLineWidth - 2, CloseButtonSize - CloseButtonLineWidth - 2);
 
 			// Cross
 			var crossPen = new Pen(Color.White, CloseButtonCrossLineWidth);
 
 			// Backslash
-			e.Graphics.DrawLine(crossPen, e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, e.ClipRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2, e.ClipRectangle.Right - CloseButtonMargin - 4, e.ClipRectangle.Top + CloseButtonSize + CloseButtonLineMargin);
+			e.Graphics.DrawLine(crossPen, ClientRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, ClientRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2, ClientRectangle.Right - CloseButtonMargin - 4, ClientRectangle.Top + CloseButtonSize + CloseButtonLineMargin);
 
 			// Slash
-			e.Graphics.DrawLine(crossPen, e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, e.ClipRectangle.Top + CloseButtonSize + CloseButtonLineMargin, e.ClipRectangle.Right - CloseButtonMargin - 4, e.ClipRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2);
+			e.Graphics.DrawLine(crossPen, ClientRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, ClientRectangle.Top + CloseButtonSize + CloseButtonLineMargin, ClientRectangle.Right - CloseButtonMargin - 4, ClientRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2);
 
 			// Tune Backslash
-			e.Graphics.FillRectangle(buttonBrush, e.ClipRectangle.Right - CloseButtonMargin - 4, e.ClipRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2, CloseButtonCrossLineWidth - 1,
+			e.Graphics.FillRectangle(buttonBrush, ClientRectangle.Right - CloseButtonMargin - 4, ClientRectangle.Top + CloseButtonMargin + CloseButtonLineMargin + 2, CloseButtonCrossLineWidth - 1,
 				CloseButtonCrossLineWidth - 1);
 
 			// Tune Slash right
-			e.Graphics.FillRectangle(buttonBrush, e.ClipRectangle.Right - CloseButtonMargin - 4, e.ClipRectangle.Top + CloseButtonSize + CloseButtonLineMargin, CloseButtonCrossLineWidth - 1,
+			e.Graphics.FillRectangle(buttonBrush, ClientRectangle.Right - CloseButtonMargin - 4, ClientRectangle.Top + CloseButtonSize + CloseButtonLineMargin, CloseButtonCrossLineWidth - 1,
 				CloseButtonCrossLineWidth - 1);
 
 			// Tune Slash left
-			e.Graphics.FillRectangle(buttonBrush, e.ClipRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, e.ClipRectangle.Top + CloseButtonSize + CloseButtonLineMargin,
+			e.Graphics.FillRectangle(buttonBrush, ClientRectangle.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, ClientRectangle.Top + CloseButtonSize + CloseButtonLineMargin,
 				CloseButtonCrossLineWidth - 1, CloseButtonCrossLineWidth - 1);
+
+			crossPen.Dispose();
+			whitePen.Dispose();
+			borderPen.Dispose();
+			buttonBrush.Dispose();
 		}
 
 		#region Event Handlers
@@ -132,7 +137,7 @@ namespace BelnoRo.UI.Helpers
 		internal bool UpdateMouseOverClose(Point location)
 		{
 			var oldState = CloseButtonState;
-			CloseButtonState = _closeButtonRectangle.Contains(location) ? TabCloseState.MouseOver : TabCloseState.Normal;
+			CloseButtonState = ShowCloseButton && _closeButtonRectangle.Contains(location) ? TabCloseState.MouseOver : TabCloseState.Normal;
 			return oldState != CloseButtonState;
 		}
 
