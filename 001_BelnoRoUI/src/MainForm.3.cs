@@ -85,7 +85,8 @@ namespace BelnoRo.UI
         private void tabPage_Disposed(object sender, EventArgs args)
         {
             if (!(sender is AnalysisResultTabPage page)) return;
-            _tabPages.TryRemove(page.UniqueIdentifier, out page);
+            if (_tabPages.TryGetValue(page.UniqueIdentifier, out var registered) && registered == page)
+                _tabPages.TryRemove(page.UniqueIdentifier, out _);
 
             if (page.IsFileView)
                 page.BatterySlot.Dispose();
@@ -380,10 +381,15 @@ namespace BelnoRo.UI
             // Repeated close requests land here instead of starting another save.
             if (_forceCloseApplication)
             {
-                // The cancel state left by the earlier close is kept. The form closes here only
+                // A refused forced close cancels this close. The form closes here only
                 // when the user confirms the forced close, and only once.
-                if (_forcingClose || !AskUserToForceClose())
+                if (_forcingClose)
                 {
+                    return;
+                }
+                if (!AskUserToForceClose())
+                {
+                    e.Cancel = true;
                     return;
                 }
                 _forcingClose = true;
