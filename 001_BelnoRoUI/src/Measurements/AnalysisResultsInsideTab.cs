@@ -2476,6 +2476,10 @@ namespace BelnoRo.UI.Measurements
 
         protected override void Dispose(bool disposing)
         {
+            if(disposing)
+            {
+                MainForm.SecretsChanged -= MainFormOnSecretsChanged;
+            }
             if(disposing && components != null)
             {
                 components.Dispose();
