@@ -108,7 +108,7 @@ namespace BelnoRo.UI.Measurements
                 decimal dec;
 
                 // An unparsable string leaves the control unchanged.
-                if (Decimal.TryParse(stringValue, out dec))
+                if (Decimal.TryParse(stringValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out dec))
                 {
                     control.Value = dec;
                 }
