@@ -189,7 +189,7 @@ namespace BelnoRo.UI.Measurements
         {
             get
             {
-                return this.measurmentFileInfoBindingSource.Current as MeasurmentFileInfo;
+                return this.Items.FirstOrDefault();
             }
         }
 
