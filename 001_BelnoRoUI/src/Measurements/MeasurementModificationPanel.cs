@@ -110,7 +110,7 @@ namespace BelnoRo.UI.Measurements
             // them. This reads _measurement, so UpdateParameters must have supplied one.
             if (numCycleCount.Value == 1)
             {
-                cbDoPreCharge.Checked = _measurement.MustPreCharge;
+                cbDoPreCharge.Checked = _measurement.MustPreCharge && Settings.Current.DefaultDoPreCharge;
                 cbDoDischarge.Checked = _measurement.MustDischarge;
             }
             else
