@@ -176,7 +176,8 @@ namespace BelnoRo.UI.Measurements
             // first because Parent is null after removal.
             UnHook();
             parent?.Controls.Remove(this);
-            OrderAllPanelsAndActivate(parent);
+            if (parent != null)
+                OrderAllPanelsAndActivate(parent);
             OnClosed();
             PanelClosed?.Invoke(this, EventArgs.Empty);
         }
