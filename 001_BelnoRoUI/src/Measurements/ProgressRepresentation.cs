@@ -153,7 +153,10 @@ namespace BelnoRo.UI.Measurements {
             this.SuspendLayout();
 
             if (analysisParameters == null || analysisParameters != this._parameters) { this.Reset(); }
-            else { return; }
+            else {
+                this.ResumeLayout();
+                return;
+            }
 
             if (analysisParameters != null) {
                 // These fields are assigned before the Enabled setters below run, so those setters
