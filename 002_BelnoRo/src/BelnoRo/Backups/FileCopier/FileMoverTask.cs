@@ -19,7 +19,7 @@ namespace BelnoRo.Backups.FileCopier
 		private readonly FileAction _action;
 		private readonly FileMover _fileMover;
 		private readonly AtomicBool _running = new AtomicBool();
-		private readonly Thread _worker;
+		private Thread _worker;
 		public int Interval { get; set; } = 10;
 
 		public FileMoverTask( string dst, string src, DateTime lastSuccess, FileAction action )
@@ -33,9 +33,13 @@ namespace BelnoRo.Backups.FileCopier
 		public void Start()
 		{
 			if( !_running )
+			{
 				_running.Set( true );
-			// The thread is started each call, so calling Start a second time throws.
-			_worker.Start();
+				// A thread that has already run cannot be started again, so a fresh one is made after a Stop.
+				if( _worker.ThreadState != ThreadState.Unstarted )
+					_worker = Utils.CreateGlobalThread( Run, "File mover background thread", true );
+				_worker.Start();
+			}
 		}
 
 		/// <summary>
