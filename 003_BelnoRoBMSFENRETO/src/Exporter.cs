@@ -57,9 +57,9 @@ namespace BelnoRo.BMS.FENRETO
 
             // Builds a regex from the tag format: the "{0}" in the opening tag captures the index
             // as group 1, the content is group 2, and "\1" makes the closing tag repeat the same
-            // index. For example, "Set{0}" becomes \<Set([0-9]+)\>(.+)\<\/Set\1\>. Because "."
-            // skips newlines here, a block only matches when its content is on one line.
-            _dynamicDeserializerFormat = @"\<" +
+            // index. For example, "Set{0}" becomes \<Set([0-9]+)\>(.+)\<\/Set\1\>. The "(?s)"
+            // option lets "." match newlines, so a block's content may span several lines.
+            _dynamicDeserializerFormat = @"(?s)\<" +
                 drs.DynamicTagFormat.Replace(@"{0}", @"([0-9]+)") +
                     @"\>(.+)\<\/" +
                 drs.DynamicTagFormat.Replace(@"{0}", @"\1") +
@@ -211,25 +211,12 @@ namespace BelnoRo.BMS.FENRETO
         /// <param name="value">xml formatted string</param>
         private bool DynamicDeserialize(string value)
         {
-            XmlDocument xml = new XmlDocument();
-            xml.LoadXml("<root>" + value + "</root>");
+            IRegisterSet[] regs =
+                ReflectionUtils.GetCustomRegisterSets(_registerSet);
+            string[] sets = GetDynamicRegisterSets(value);
 
-            XmlElement root = xml["root"];
-            foreach (XmlElement entry in root)
-            {
-                BmsRegister reg =
-                    _properties
-                        .First(fi => fi.Name == entry.Name)
-                        .GetValue(_registerSet) as BmsRegister;
-
-                if (reg == null)
-                    continue;
-
-                if (reg is IRegisterSet)
-                    reg.Deserialize(entry.InnerXml);
-                else
-                    reg.Deserialize(entry.InnerText);
-            }
+            for (int i = 0; i < sets.Length && i < regs.Length; i++)
+                DeSerialize(regs[i], sets[i]);
 
             return true;
         }
@@ -299,6 +286,8 @@ namespace BelnoRo.BMS.FENRETO
                 _properties.Where(fi => fi.Name[0] != '_'))
             {
                 BmsRegister reg = fi.GetValue(_registerSet) as BmsRegister;
+                if (reg == null)
+                    continue;
 
                 PrintSettingsPropertyAttribute ca =
                     fi.GetCustomAttributes(
