@@ -257,7 +257,7 @@ namespace BelnoRo.BMS.FENRETO
             }
 
             // Check here, since we only want to run with an activated charger
-            _chargeDetected.Set(state >= BmsMode.Error_Over_Charge && state <= BmsMode.Energy_Destruction);
+            _chargeDetected.Set(_chargeDetected || (state >= BmsMode.Error_Over_Charge && state <= BmsMode.Energy_Destruction));
 
             // Debounce this state until a certain timeout in the charging state occurs
             if (pluginData.FullyCharged.Value || state == BmsMode.Discharging)
