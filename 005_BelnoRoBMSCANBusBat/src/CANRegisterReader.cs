@@ -109,7 +109,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
             // Empfangene Daten überprüfen 
             // Checksumme ungültig !
-            if (!CRCBufferCalculator.ValidateChecksum(data))
+            if (!data.Success || !CRCBufferCalculator.ValidateChecksum(data))
             {
                 if (OnReadError != null)
                 {
