@@ -54,6 +54,8 @@ namespace BelnoRo.BMS.CANBus_Bat
 
             // The bytes before index are checksummed with a zero seed and compared with the byte
             // at index, so BusData must hold at least index + 1 bytes.
+            if (index >= response.BusData.Length)
+                return false;
             byte expectedCRC = CANBus_Battery.CRC8.Calculate(0x00, response.BusData.Take(index).ToArray());
             if (expectedCRC != response.BusData[index])
             {
