@@ -161,12 +161,11 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
         /// <returns>Whether or not the channel is claimed.</returns>
         bool ClaimChannel(IBMSChannel channel, int timmeout)
         {
-            // The busy flag is set before any check, so every failed claim must still go through
-            // ReleaseChannel to clear it. The timeout argument is not used.
+            // The busy flag is set only once the claim succeeded, so a failed claim leaves it as
+            // it was. The timeout argument is not used.
+            if (!_disableInternalLocking && (channel == null || !channel.ClaimChannel(this)))  return false;
             _isBusy.Set();
-            if (_disableInternalLocking)  return true;
-            if (channel == null)  return false;
-            return channel.ClaimChannel(this);
+            return true;
         }
 
         /// <summary>
@@ -283,7 +282,8 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
         /// </summary>
         public static bool HasUpdate(ushort vid, ushort pid, char hwRev, int curVersion)
         {
-            var fileName = string.Format(FileFormat, vid.ToString("X4"), pid.ToString("X4"), hwRev, curVersion.ToString("000"));
+            var filePid = new ushort[] {0x0001, 0x0005}.Contains(pid) ? (ushort)0x0004 : pid;
+            var fileName = string.Format(FileFormat, vid.ToString("X4"), filePid.ToString("X4"), hwRev, curVersion.ToString("000"));
 
             var availableFiles = GetAvailableFiles(vid, pid, hwRev, curVersion).ToList();
             if(!availableFiles.Contains(fileName)) availableFiles.Add(fileName);
@@ -291,8 +291,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
 
             var fileIndex = availableFiles.IndexOf(fileName);
 
-            // Ordinal sort of the names only compares versions when the lookup uses the same
-            // product; for remapped products the PID part dominates the order.
+            // The current name uses the same product as the lookup, so the sort compares versions.
             return fileIndex >= 0 && fileIndex < availableFiles.Count - 1;
         }
 
