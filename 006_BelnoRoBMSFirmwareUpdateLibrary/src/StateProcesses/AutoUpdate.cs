@@ -34,10 +34,12 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
         private void ReceivedFirmwareInformation(object sender, IFirmwareInformation info, ResultInformation result)
         {
-            // A missing application is thrown as an exception instead of being reported through
-            // the callback.
+            // A missing application is reported through the callback as a failure.
             if (info is null)
-                throw new NotImplementedException("No application detected, please program the latest firmware into the device");
+            {
+                this._callback.InvokeAndClear(BMSPrepeareResult.ProgrammingFailure, ResultInformation.Failure("No application detected, please program the latest firmware into the device"));
+                return;
+            }
             if (!info.HasUpdate)
             {
                 this._callback.InvokeAndClear(BMSPrepeareResult.Success, ResultInformation.FinishedSuccessful("device is up-to-date"));
