@@ -403,9 +403,10 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
             {
                 // If the bootloader asks again for the block just sent, that block is resent
                 // unchanged from _sendBuffer. The block just read from the file is not sent, so
-                // the file position is one block ahead.
+                // the file position is moved back by that block.
                 if (currentLocation - _totalProgrammed == -_bootloader.DataRegister.Length)
                 {
+                    _file.Seek(-bytesRead, SeekOrigin.Current);
                     WriteCurrentBuffer();
                     return;
                 }
@@ -561,6 +562,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
                     {
                         _retriedTeabVersion = true;
                         _progressMonitor.SetStepCount(_totalProgressSteps*2);
+                        StopTimeoutTimer();
                         DetermendTeabVersion(true);
                     }
                     else
