@@ -134,17 +134,16 @@ namespace BelnoRo.BMS.Briletec
             var xdoc = new XmlDocument();
             xdoc.LoadXml("<root>" + value + "</root>");
             var xmlEl = xdoc["root"];
+            var dynregs = ReflectionUtils.GetCustomRegisterSets(_registerSet);
             foreach (XmlElement el in xmlEl)
             {
-                var reg = _properties.First(fi => fi.Name == el.Name).GetValue(_registerSet) as BmsRegister;
-                // only handle real elements.
-                if (reg == null)
+                // Each tag carries the index of its dynamic set; the content goes to that set.
+                var match = Regex.Match(el.OuterXml, "^" + _dynamicDeserializerFormat + "$", RegexOptions.Singleline);
+                if (!match.Success)
                     continue;
-                // check if it is a XML element. If try XML deserialize, other wise asume it is serialized string.
-                if (reg is IRegisterSet)
-                    reg.Deserialize(el.InnerXml);
-                else
-                    reg.Deserialize(el.InnerText);
+                var index = int.Parse(match.Groups[1].Value);
+                if (index < dynregs.Length)
+                    DeSerialize(dynregs[index], match.Groups[2].Value);
             }
 
             return true;
