@@ -129,22 +129,11 @@ namespace BelnoRo.BMS.PrilaLix
 
 		private bool DynamicDeserialize(string value)
 		{
-			var doc = new XmlDocument();
-			doc.LoadXml("<root>" + value + "</root>");
-			foreach (XmlElement xel in doc["root"])
+			var ds = ReflectionUtils.GetCustomRegisterSets(this._registerSet);
+			var parts = this.GetDynamicRegisterSets(value);
+			for (int i = 0; i < ds.Length && i < parts.Length; i++)
 			{
-				var register =
-					this._properties
-					    .First(fi => fi.Name == xel.Name)
-					    .GetValue(this._registerSet) as BmsRegister;
-				if (register == null)
-					continue;
-				if (register is IRegisterSet)
-				{
-					register.Deserialize(xel.InnerXml);
-					continue;
-				}
-				register.Deserialize(xel.InnerText);
+				DeSerialize(ds[i], parts[i]);
 			}
 			return true;
 		}
@@ -153,7 +142,7 @@ namespace BelnoRo.BMS.PrilaLix
 		{
 			// Returns the content of each indexed tag in document order; an empty array when
 			// nothing matches.
-			return Regex.Matches(xml, this._dynamicDeserializerFormat).Cast<Match>().Select(m => m.Groups[2].Value).ToArray();
+			return Regex.Matches(xml, this._dynamicDeserializerFormat, RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[2].Value).ToArray();
 		}
 
 		public bool AddToDictionary(ref Dictionary<string, ValidatableValue> ret, PrilaLix_Settings settings, ReadMode displayMode)
@@ -169,6 +158,8 @@ namespace BelnoRo.BMS.PrilaLix
 			foreach (FieldInfo fi in this._properties.Where(fi => fi.Name[0] != '_'))
 			{
 				var register = fi.GetValue(this._registerSet) as BmsRegister;
+				if (register == null)
+					continue;
 				var attr =
 					fi
 					.GetCustomAttributes(typeof (PrintSettingsPropertyAttribute), true)
