@@ -239,9 +239,12 @@ namespace BelnoRo.BMS.Galmetra
                             // Each completed object starts the read of the next one with this same
                             // handler, so the objects of one readout are fetched strictly one
                             // after another.
-                            if (!_readBatteryType.GetNextReadAction(out targetAddressingmode, out nextObjectIdentifier, out nextlocalMsgObjectHandle))
-                                return;
-                            _TrProtocol.StartReadObject(targetAddressingmode, nextObjectIdentifier, nextlocalMsgObjectHandle, datacallback);
+                            if (!_readBatteryType.GetNextReadAction(out targetAddressingmode, out nextObjectIdentifier, out nextlocalMsgObjectHandle)
+                                || !_TrProtocol.StartReadObject(targetAddressingmode, nextObjectIdentifier, nextlocalMsgObjectHandle, datacallback))
+                            {
+                                _state = TransactionState.Ready;
+                                StoreBMSMeasurement(resp, null);
+                            }
                         }
                         break;
                 }
