@@ -129,6 +129,11 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
             if (response != null)
             {
                 CanISOTpMessage decodedmsg = CanISOTpMessage.Decode(response.Msg);
+                if (decodedmsg == null)
+                {
+                    this.SendErrorCallback(data);
+                    return;
+                }
 
                 if (decodedmsg.MsgType == CanISOTpMessage.MessageType.First)
                 {
@@ -160,8 +165,8 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
 
                     // ReadMultiFrame
                     var result = bufferCombine.DecodeBuffer(decodedmsg);
-                    // When the combiner is not yet full nothing is issued here, so further
-                    // consecutive frames must be read by another path.
+                    // When the combiner is not yet full, a new flow control is sent and the next
+                    // consecutive frame is read through DataSendCallback.
                     if (result)
                     {
                         _active_callback.Reset()?.Invoke(
@@ -169,6 +174,11 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
                             error: false,
                             activeObjectID: _activeTransfer.ObjectID,
                             data: bufferCombine.GetBuffer());
+                    }
+                    else
+                    {
+                        var msg_fc = CanMessageGenerator.CanTP_GenerateFlowControlMessage(0x400, CanISOTpMessage.FlowControl.Ready, 1, 10);
+                        this.SendCanMessage(msg_fc, DataSendCallback);
                     }
                 }
 
