@@ -44,9 +44,13 @@ namespace BelnoRo.BMS.Galmetra.RegisterSets
         #endregion
 
         #region Methods
+        // The model's parser names it here; being internal, it is not written by XmlSerializer,
+        // which ReadBmsDataCallback runs on the base type.
+        internal string ModelName = "";
+
         public virtual string GetDeviceName()
         {
-            return "";
+            return ModelName;
         }
 
         /// <summary>
@@ -99,9 +103,8 @@ namespace BelnoRo.BMS.Galmetra.RegisterSets
         #region Methods
         public static GalmetraRegisterSet ParseRegisterSet(Galmetra bms, Dictionary<uint, byte[]> Data)
         {
-            // Both parsers build the base type, so DeviceName on the result is always empty rather
-            // than the model name.
-            var set = new GalmetraRegisterSet();
+            // Both parsers build the base type, which serializes, and give it the model name.
+            var set = new GalmetraRegisterSet { ModelName = "BxC.906.061" };
             if (Data.ContainsKey(0x12))
             {
                 var buffer = Data[0x12];
@@ -142,7 +145,7 @@ namespace BelnoRo.BMS.Galmetra.RegisterSets
         #region Methods
         public static GalmetraRegisterSet ParseRegisterSet(Galmetra bms, Dictionary<uint, byte[]> Data)
         {
-            var set = new GalmetraRegisterSet();
+            var set = new GalmetraRegisterSet { ModelName = "A1C.906.006" };
             if (Data.ContainsKey(0x0101))
             {
                 var buffer = Data[0x0101];
