@@ -194,7 +194,7 @@ namespace BelnoRo.BMS.Torlerio
 
         private string[] GetDynamicRegisterSets(string xml)
         {
-            return Regex.Matches(xml, _dynamicDeserializerFormat) // Use regex matches with the dynamic deserialization
+            return Regex.Matches(xml, _dynamicDeserializerFormat, RegexOptions.Singleline) // Use regex matches with the dynamic deserialization
                 .Cast<Match>().Select(m => m.Groups[2].Value) // Get the group containing the inner resulting xml values
                 .ToArray(); // Fetch all user registerset results
         }
