@@ -429,7 +429,7 @@ namespace BelnoRo.BMS.SmartBat
                 {
                     switch (reg)
                     {
-                        case 0x00: BatteryMode = ParseUInt16(inp); break;
+                        case 0x03: BatteryMode = ParseUInt16(inp); break;
                         case 0x05: MinutesTillFull = (ushort)ParseInt16(inp); break;
                         case 0x06: MinutesTillEmpty = (ushort)ParseInt16(inp); break;
                         case 0x08: Temperature = ParseTemperature(inp); break;
