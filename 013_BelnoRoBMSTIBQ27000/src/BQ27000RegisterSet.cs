@@ -59,7 +59,7 @@ namespace BelnoRo.BMS.TI_BQ27000 {
                          CYCT = Utils.MakeU16(raw[43], raw[42]),
                          TEMP = Utils.MakeU16(raw[7], raw[6])
                     };
-               } catch (ArgumentOutOfRangeException e) {
+               } catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentOutOfRangeException) {
                     // A failed parse is logged and reported as null instead of throwing, so
                     // callers must handle a null register set.
                     bms.BatterySlot.LogWarning(Source.BMSCommunication, $"TI_BQ2700 readout failed: {e.Message}");
