@@ -187,9 +187,9 @@ namespace BelnoRo.BMS.EvvaVex.EventLog
 					{
 						_progress?.Step(string.Format("Reading event log item {0} of {1}", bmsEvent.CurrentRecord, bmsEvent.TotalRecords), -1);
 					}
-					// Finishing needs the last record number and a record that directly follows
-					// the previous one. _lastEvent is null until one record has been stored.
-					if (bmsEvent.CurrentRecord >= bmsEvent.TotalRecords && bmsEvent.CurrentRecord == _lastEvent.Index + 1)
+					// Finishing needs the last record number and, when a record was stored before,
+					// one that directly follows it. _lastEvent is null until one record has been stored.
+					if (bmsEvent.CurrentRecord >= bmsEvent.TotalRecords && (_lastEvent == null || bmsEvent.CurrentRecord == _lastEvent.Index + 1))
 					{
 						_readoutState.Set(ReadoutState.LeaveFactoryMode);
 						_progress?.Done();
