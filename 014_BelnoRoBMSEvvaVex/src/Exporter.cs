@@ -154,7 +154,7 @@ namespace BelnoRo.BMS.EvvaVex
         /// </summary>
         private string[] GetDynamicRegisterSets(string xml)
         {
-            var regex = Regex.Matches(xml, _dynamicDeserializerFormat);
+            var regex = Regex.Matches(xml, _dynamicDeserializerFormat, RegexOptions.Singleline);
             return regex.Cast<Match>().Select(m => m.Groups[2].Value).ToArray();
         }
 
