@@ -261,9 +261,6 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
             if (!sbsresp.ValidPEC)
             {
-				// The dialog is modal and blocks this callback until the user closes it; the retry
-				// runs only afterwards.
-				_ = MessageBox.Show($"bms read invalid CRC - {data}", "Communication Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.RetryBMSRead($"bms read invalid CRC - {data}", data);
                 return;
             }
@@ -367,8 +364,6 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
             if (data.Success) { this.BMSWrite_StartReadCanMessage(data); }
             else
             {
-				// The dialog blocks this callback until dismissed, so the retry waits on the user.
-				_ = MessageBox.Show("BMSWrite_WriteCallbackToStartReading", "Communication Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.RetryBMSWrite("BMSWrite_WriteCallbackToStartReading");
             }
         }
@@ -409,7 +404,6 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
             var debugLog = this.Config.DebugTransactions;
             if (!data.Success)
             {
-				_ = MessageBox.Show($"BMSWrite_ReceivedBytes_ReadCanMessage: invalid response - {data}", "Communication Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.RetryBMSWrite($"BMSWrite_ReceivedBytes_ReadCanMessage: invalid response - {data}", data);
                 return;
             }
@@ -417,7 +411,6 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
             var sbsresp = (ISBSResponse)data;
             if (!sbsresp.ValidPEC)
             {
-				_ = MessageBox.Show($"bms write CRC invalid - {data}", "Communication Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.RetryBMSWrite($"bms write CRC invalid - {data}", data);
                 return;
             }
