@@ -19,7 +19,9 @@ namespace BelnoRo.CableUnlocker.RegisterTypes.CableRegisters
         /// </summary>
         protected override CanConnectorType _TryParse(byte[] data)
         {
-            return (CanConnectorType) BitConverter.ToUInt16(data, 0);
+            var type = (CanConnectorType) BitConverter.ToUInt16(data, 0);
+            AppliedConnectorType = type;
+            return type;
         }
 
         protected override byte[] Compose(CanConnectorType value)
@@ -45,7 +47,7 @@ namespace BelnoRo.CableUnlocker.RegisterTypes.CableRegisters
 
         public override string ToString()
         {
-            return $"0x{Value:X4}";
+            return $"0x{(ushort) Value:X4}";
         }
     }
 }
