@@ -19,6 +19,7 @@ namespace BelnoRo.Core
         private readonly StringBuilder _stderr = new StringBuilder();
         private readonly StringBuilder _stdmixed = new StringBuilder();
         private Process _compiler;
+        private bool _started;
 
         private AdminApplicationExecuter(string application, IEnumerable<string> args)
         {
@@ -75,6 +76,7 @@ namespace BelnoRo.Core
                 // A Win32Exception here also covers the user declining the elevation prompt.
                 if (_compiler.Start())
                 {
+                    _started = true;
                     return;
                 }
             } catch (Win32Exception exception) { TrySendErrorMessage(Strings.FailedToStartUpdateApplication + "\r\n\r\n" + exception.GetType().Name + "\r\n" + exception.Message, Strings.UpdateFailed); }
@@ -92,8 +94,8 @@ namespace BelnoRo.Core
         public static void Execute(string application, string[] args)
         {
             var app = new AdminApplicationExecuter(application, args);
-            // WaitForExit is called even when start failed.
-            app._compiler.WaitForExit();
+            // WaitForExit is only called when the process was started.
+            if (app._started) { app._compiler.WaitForExit(); }
         }
     }
 }
