@@ -32,14 +32,14 @@ namespace BelnoRo.Core.Atomics
         }, true);
 
         /// <summary>
-        /// Bitwise OR on the enum type itself; Expression.Or accepts enum operands whose underlying
-        /// type is integral.
+        /// Bitwise OR on the value widened to long and converted back; Expression.Or defines no
+        /// operator for enum operands.
         /// </summary>
         private static readonly Lazy<Func<TEnum, TEnum, TEnum>> EnumOr = new Lazy<Func<TEnum, TEnum, TEnum>>(() =>
         {
             var xParameter = Expression.Parameter(typeof(TEnum));
             var yParameter = Expression.Parameter(typeof(TEnum));
-            var innerCast = Expression.Or(xParameter, yParameter);
+            var innerCast = Expression.Convert(Expression.Or(Expression.Convert(xParameter, typeof(long)), Expression.Convert(yParameter, typeof(long))), typeof(TEnum));
             var lambda = Expression.Lambda<Func<TEnum, TEnum, TEnum>>(innerCast, xParameter, yParameter);
             return lambda.Compile();
         }, true);
@@ -48,20 +48,19 @@ namespace BelnoRo.Core.Atomics
         {
             var xParameter = Expression.Parameter(typeof(TEnum));
             var yParameter = Expression.Parameter(typeof(TEnum));
-            var innerCast = Expression.And(xParameter, yParameter);
+            var innerCast = Expression.Convert(Expression.And(Expression.Convert(xParameter, typeof(long)), Expression.Convert(yParameter, typeof(long))), typeof(TEnum));
             var lambda = Expression.Lambda<Func<TEnum, TEnum, TEnum>>(innerCast, xParameter, yParameter);
             return lambda.Compile();
         }, true);
 
         /// <summary>
-        /// This is arithmetic negation, not bitwise complement. For flag 4 it gives -4 (…11111100),
-        /// which masks bit 2 as intended. For a combined value such as 6 it gives …11111010, which
-        /// clears bit 2 but keeps bit 1.
+        /// This is bitwise complement, computed on the value widened to long and converted back, so
+        /// the resulting mask clears exactly the bits set in the value.
         /// </summary>
         private static readonly Lazy<Func<TEnum, TEnum>> EnumNeg = new Lazy<Func<TEnum, TEnum>>(() =>
         {
             var xParameter = Expression.Parameter(typeof(TEnum));
-            var innerCast = Expression.Negate(xParameter);
+            var innerCast = Expression.Convert(Expression.Not(Expression.Convert(xParameter, typeof(long))), typeof(TEnum));
             var lambda = Expression.Lambda<Func<TEnum, TEnum>>(innerCast, xParameter);
             return lambda.Compile();
         }, true);
