@@ -61,7 +61,7 @@ namespace BelnoRo.Core.Atomics
                     // below catches it.
                     localVal = this._value;
                     newCur = func(localVal);
-                } while (localVal != Interlocked.CompareExchange(ref this._value, newCur, localVal));
+                } while (!localVal.Equals(Interlocked.CompareExchange(ref this._value, newCur, localVal)));
                 // Returns the new value, unlike Set, which returns the old one.
                 return newCur;
             });
