@@ -33,14 +33,14 @@ namespace BelnoRo.Core.Atomics
         #region Delegate invocation
 
         /// <summary>
-        /// Value is read twice, so a Set on another thread between the check and the call can
-        /// change what runs or leave null to be invoked.
+        /// Value is read once, so the delegate that was checked is the one that runs.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public T Invoke()
         {
-            if (Value != null)
-                return Value();
+            var tmp = Value;
+            if (tmp != null)
+                return tmp();
 
             // With no delegate stored, the caller gets default(T) rather than an exception.
             return default(T);
@@ -147,9 +147,10 @@ namespace BelnoRo.Core.Atomics
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public T Invoke(T1 a1)
         {
-            // Two separate reads of Value; a concurrent Set between them can cause a null call.
-            if (Value != null)
-                return Value(a1);
+            // Value is read once, so the checked delegate is the one called.
+            var tmp = Value;
+            if (tmp != null)
+                return tmp(a1);
 
             return default(T);
         }
@@ -249,9 +250,10 @@ namespace BelnoRo.Core.Atomics
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public T Invoke(T1 a1, T2 a2)
         {
-            // Value is read twice; a concurrent clear between the reads can lead to calling null.
-            if (Value != null)
-                return Value(a1, a2);
+            // Value is read once, so the checked delegate is the one called.
+            var tmp = Value;
+            if (tmp != null)
+                return tmp(a1, a2);
 
             return default(T);
         }
@@ -350,10 +352,10 @@ namespace BelnoRo.Core.Atomics
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public T Invoke(T1 a1, T2 a2, T3 a3)
         {
-            // Value is read twice; a concurrent change between the check and the call can alter
-            // the result.
-            if (Value != null)
-                return Value(a1, a2, a3);
+            // Value is read once, so the checked delegate is the one called.
+            var tmp = Value;
+            if (tmp != null)
+                return tmp(a1, a2, a3);
 
             return default(T);
         }
