@@ -16,7 +16,7 @@ namespace BelnoRo.Core.Checksums
         /// its own.
         /// </summary>
         public const ushort PolynominalStandard = 0xA001;
-        public const ushort PolynominalCcittKermit = 0x8A08;
+        public const ushort PolynominalCcittKermit = 0x8408;
         public const ushort PolynominalCan = 0xC86C;
 
         /// <summary>
