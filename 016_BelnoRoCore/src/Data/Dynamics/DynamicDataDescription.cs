@@ -111,13 +111,13 @@ namespace BelnoRo.Core.Data.Dynamics
         public bool XMustBeSetByApplication
         {
             get { return _xSyncByApplication; }
-            set { _xSyncByApplication = true; }
+            set { _xSyncByApplication = value; }
         }
 
         public bool YMustBeSetByApplication
         {
             get { return _ySyncByApplication; }
-            set { _ySyncByApplication = true; }
+            set { _ySyncByApplication = value; }
         }
 
         /// <summary>
