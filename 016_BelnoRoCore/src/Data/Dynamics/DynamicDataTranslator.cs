@@ -31,6 +31,7 @@ namespace BelnoRo.Core.Data.Dynamics
                 case DynamicDataTypes.Resistance:
                 case DynamicDataTypes.Temperature:
                 case DynamicDataTypes.Capacity:
+                case DynamicDataTypes.Energy:
                 case DynamicDataTypes.Percentage:
                     return 1000;
 
@@ -179,6 +180,7 @@ namespace BelnoRo.Core.Data.Dynamics
                 case DynamicDataTypes.Resistance:
                 case DynamicDataTypes.Temperature:
                 case DynamicDataTypes.Capacity:
+                case DynamicDataTypes.Energy:
                 case DynamicDataTypes.Percentage:
                     return typeof (double);
 
