@@ -170,7 +170,31 @@ namespace BelnoRo.Core.Data.Queue
 
                 // Takes into account that 255 can be problematic
                 _expectedPacketCounter.Set(packet.OrderCounter + 1);
+
+                // Past the wrap the remaining keys move back into the raw index range
+                if (idx > _maxValue)
+                {
+                    RebaseWrapped();
+                    idx -= _maxValue + 1;
+                }
             }
+        }
+
+        /// <summary>
+        /// Moves queued keys beyond the index range and the maximum counter back by one cycle
+        /// </summary>
+        private void RebaseWrapped()
+        {
+            int offset = _maxValue + 1;
+            foreach (int key in _dataQueue.Keys)
+            {
+                if (key > _maxValue && _dataQueue.TryRemove(key, out T item))
+                {
+                    _dataQueue[key - offset] = item;
+                }
+            }
+
+            _maxPacketCounter.Set(_maxPacketCounter - offset);
         }
 
         /// <summary>
