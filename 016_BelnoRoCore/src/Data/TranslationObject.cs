@@ -51,7 +51,7 @@ namespace BelnoRo.Core.Data
 			this.LanguageTag = g.Value;
 			// Enum.TryParse is case-sensitive here, so LANG, Lang and lang are three distinct
 			// formats.
-			if (!Enum.TryParse(this.LanguageTagFormat, out TranslationFormat format))
+			if (!Enum.TryParse(this.LanguageTagFormat.Substring(this.LanguageTagFormat.IndexOf(':') + 1), out TranslationFormat format))
 			{
 				throw new ArgumentException("Unknown translation format, use (" + string.Join(" / ", Enum.GetNames(typeof(TranslationFormat))) + ")", nameof(str));
 			}
@@ -67,9 +67,8 @@ namespace BelnoRo.Core.Data
 					return ietf.ToUpperInvariant();
 
 				case TranslationFormat.Lang:
-					// ToUpper follows the current culture, unlike LANG, which is
-					// culture-invariant.
-					return ietf.ToUpper();
+					// Only the first letter is upper-cased, culture-invariant like LANG.
+					return ietf.Length > 0 ? char.ToUpperInvariant(ietf[0]) + ietf.Substring(1) : ietf;
 
 				case TranslationFormat.lang:
 					return ietf.ToLowerInvariant();
