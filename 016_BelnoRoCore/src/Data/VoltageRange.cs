@@ -12,7 +12,7 @@ namespace BelnoRo.Core.Data
 	public class VoltageRange
 	{
 		private RangePeakPeak _minMax;
-		private readonly float _startVoltage;
+		private float _startVoltage;
 		private float _stopVoltage;
 		private SerialCells[] _cells;
 
@@ -46,7 +46,7 @@ namespace BelnoRo.Core.Data
 		public float StartVoltage
 		{
 			get { return _startVoltage; }
-			set { _stopVoltage = value; }
+			set { _startVoltage = value; }
 		}
 
 		public float StopVoltage
