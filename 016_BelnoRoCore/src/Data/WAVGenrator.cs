@@ -44,8 +44,8 @@ namespace BelnoRo.Core.Data
             myHeader.ByteRate = (uint)((sampleRate * channels * myHeader.BitsPerSample) / 8);
             myHeader.BlockAlign = (ushort)((channels * myHeader.BitsPerSample) / 8);
             myHeader.Subchunk2ID = 0x61746164u; // "data"
-            // The data size comes from NUMBER_OF_SAMPLES when the header is written, not from the
-            // samples added later.
+            // The data size comes from NUMBER_OF_SAMPLES when the header is written, and Close
+            // replaces it with the size of the samples added.
             myHeader.Subchunk2Size = NUMBER_OF_SAMPLES * channels * myHeader.BitsPerSample / 8;
             // This is 36 bytes plus the data size: 4 for "WAVE", 8 + 16 for the fmt chunk, and 8
             // for the data chunk header.
@@ -55,6 +55,14 @@ namespace BelnoRo.Core.Data
         }
         public void Close()
         {
+            if (_writer != null)
+            {
+                uint dataSize = (uint)(SamplesAdded * Channels * 2);
+                _writer.Seek(4, SeekOrigin.Begin);
+                _writer.Write(36u + dataSize);
+                _writer.Seek(40, SeekOrigin.Begin);
+                _writer.Write(dataSize);
+            }
             _writer?.Close();
             _writer = null;
         }
