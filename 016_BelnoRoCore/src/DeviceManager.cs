@@ -281,6 +281,7 @@ namespace BelnoRo.Core
                 }
 
                 device.LogError(Source.DeviceManager, errorMessage);
+                UninitializedDevices.TryRemove(device.DeviceInfo.DevicePath, out _);
 
                 try
                 {
