@@ -223,9 +223,9 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         {
             try
             {
-                // Resetting stops the idle stopwatch, so ClaimChannel sees an elapsed time of zero
-                // until a transaction restarts it.
-                _timeoutStopwatch.Reset();
+                // Restarting keeps the idle stopwatch running from zero, so ClaimChannel can still
+                // evict a silent holder once the channel timeout has passed.
+                _timeoutStopwatch.Restart();
                 // The release only happens when the caller is the current holder; the return value
                 // tells whether that was the case.
                 var actualPlugin = Statistics.Holder.Set(null, plugin);
