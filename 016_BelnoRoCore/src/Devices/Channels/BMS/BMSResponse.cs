@@ -17,7 +17,7 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         /// Data holds one byte; failure gives length 0, so Data is empty.
         /// </summary>
         private BMSResponse(BMSChannelConfiguration config, bool success) :
-            this(null, BMSTransaction.CreateRead(LowLevelInterface.Channel.None, config, -1, 0, null), new byte[] { 0xFE }, success ? 1 : 0) { }
+            this(null, BMSTransaction.CreateRead(LowLevelInterface.Channel.None, config, -1, 1, null), new byte[] { 0xFE }, success ? 1 : 0) { }
 
         internal BMSResponse(BMSCommunication fromIface, BMSTransaction fromTransaction, byte[] data, int length)
 		{
