@@ -119,7 +119,7 @@ namespace BelnoRo.Core.Devices.Channels
         {
             // Cleared before stopping so that an exception raised during the stop is not logged
             // against a device that is being released.
-            _parent.Set(null);
+            _parent.Set(null)?.Detache(this);
             Suspend();
             try
             {
