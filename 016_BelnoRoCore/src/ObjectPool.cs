@@ -41,7 +41,7 @@ namespace BelnoRo.Core
 
         /// <summary>
         /// Two threads missing the same type at once can both create a stack; the one whose TryAdd
-        /// loses throws instead of using the stored stack.
+        /// loses uses the stored stack.
         /// </summary>
         private static ObjectStack getStack(Type type)
         {
@@ -51,7 +51,7 @@ namespace BelnoRo.Core
 
             pool = new ObjectStack(type);
             if (!Pools.TryAdd(type, pool))
-                throw new Exception("Failed to add");
+                pool = Pools[type];
 
             return pool;
         }
