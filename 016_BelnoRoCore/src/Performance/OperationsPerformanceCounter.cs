@@ -67,9 +67,11 @@ namespace BelnoRo.Core.Performance
 
 			double count = cnt - _buckets[realIndex].Value;
 
-			// Always divides by the full window length, so until the ring fills the rate reads
+			// Until the ring fills it divides by the full window length, so the rate reads
 			// low, e.g. 100 counts after 0.5 s of a 2 s window reads 50/s.
-			count /= BufferLengthInSeconds;
+			count /= _bucketCount.Value == _buckets.Length && _buckets.Length > 1
+				? (_buckets.Length - 1) * MeasurementIntervalMs / 1000.0
+				: BufferLengthInSeconds;
 			_packetsPerSecond.Set(count);
 			_averageOf.Set((int)Math.Floor(count));
 		}
