@@ -52,9 +52,9 @@ namespace BelnoRo.Core.Performance
 		public void Reset()
 		{
 			int tries = 10;
-			// The loop runs only while both processed counts are nonzero, so if either is already
+			// The loop runs while either processed count is nonzero, so if both are already
 			// 0 nothing is cleared.
-			while (ProcessedInputItems.Value != 0 && ProcessedOutputItems.Value != 0 && --tries >= 0)
+			while ((ProcessedInputItems.Value != 0 || ProcessedOutputItems.Value != 0) && --tries >= 0)
 			{
 				ProcessedInputItems.Reset();
 				ProcessedOutputItems.Reset();
