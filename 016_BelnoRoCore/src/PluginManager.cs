@@ -82,7 +82,7 @@ namespace BelnoRo.Core
                 ratings.Max(h => h.MaximumVoltage),
                 ratings.Min(h => h.MinimumVoltage),
                 ratings.Max(h => h.MaximumChargeCurrent),
-                ratings.Max(h => h.MinimumDischargeCurrent),
+                ratings.Min(h => h.MinimumDischargeCurrent),
                 ratings.Max(h => h.ContinuesDischargeCurrent),
                 ratings.Max(h => h.DischargeCurrentPeak), 1, 1);
         }
