@@ -133,7 +133,7 @@ namespace BelnoRo.Core.USB
             if (_cancellationTokenSource.IsCancellationRequested)
                 throw new NonLoggableException("Device disconnected 2");
 
-            if (retries <= 0)
+            if (retries < 0)
             {
                 _handle = IntPtr.Zero;
                 // Read the last error before any other native call can overwrite the CreateFile
@@ -384,6 +384,8 @@ namespace BelnoRo.Core.USB
                     // before the threads are aborted.
                     if (!_cancellationTokenSource.IsCancellationRequested)
                         _cancellationTokenSource.Cancel();
+
+                    _mustBlock.Set(false);
 
                     Thread.Sleep(100);
                 } while (_mustBlock.Value);
