@@ -531,7 +531,7 @@ namespace BelnoRo.Core.USB
 
                         // With ignorePidVid, the VendorId/ProductId filter is skipped and only the
                         // driver checker decides.
-                        if (ignorePidVid || devicePath.IndexOf(productVendor, StringComparison.Ordinal) >= 0)
+                        if (devicePath != null && (ignorePidVid || devicePath.IndexOf(productVendor, StringComparison.Ordinal) >= 0))
                         {
                             UsbDeviceInfo info;
                             if (GetDeviceInfo(devicePath.ToLower(), out info, true, true))
