@@ -623,13 +623,13 @@ namespace BelnoRo.Core
                 {
                     byte* ptr1 = (byte*)bmpData1.Scan0.ToPointer();
                     byte* ptr2 = (byte*)bmpData2.Scan0.ToPointer();
-                    // Assumes 3 bytes per pixel. The stride step below skips each row's padding.
-                    int width = rect.Width * 3; // for 24bpp pixel data
+                    // Row byte count follows the pixel format. The stride step below skips each row's padding.
+                    int width = (rect.Width * Image.GetPixelFormatSize(bmp1.PixelFormat) + 7) / 8; // bytes of pixel data per row
                     for (int y = 0; y < rect.Height; y++)
                     {
                         for (int x = 0; x < width; x++)
                         {
-                            if (*ptr1 - *ptr2 > 2 && *ptr2 - *ptr1 < 254)
+                            if (Math.Abs(*ptr1 - *ptr2) > 2)
                                 return false;
 
                             ptr1++;
