@@ -16,8 +16,8 @@ namespace BelnoRo.Core.Windows
             // Relative paths resolve against the current directory. The drive is taken from the
             // directory part.
             _path = Path.GetFullPath(path);
-            _driveInfo = new DriveInfo(Path.GetDirectoryName(_path));
-            _directoryInfo = new DirectoryInfo(Path.GetDirectoryName(_path));
+            _driveInfo = new DriveInfo(Path.GetDirectoryName(_path) ?? _path);
+            _directoryInfo = new DirectoryInfo(Path.GetDirectoryName(_path) ?? _path);
             _fileInfo = new FileInfo(_path);
         }
 
