@@ -78,7 +78,8 @@ namespace BelnoRo.Core.Windows
                     {
                         // opposite because there is an if before
                         inBlock = !inBlock;
-                        var success = inBlock ? NativeMethods.ShutdownBlockReasonCreate(_mainWindowHandle, "Windows can't shutdown when the test battery analyzer application is busy with a measurement") : NativeMethods.ShutdownBlockReasonDestroy(_mainWindowHandle);
+                        var block = inBlock;
+                        var success = InvokeOnWindowThread(() => block ? NativeMethods.ShutdownBlockReasonCreate(_mainWindowHandle, "Windows can't shutdown when the test battery analyzer application is busy with a measurement") : NativeMethods.ShutdownBlockReasonDestroy(_mainWindowHandle));
                         Logger.Debug(Source.Global, "ShutdownManager has {0} blocking windows shutdowns (success: {1})", inBlock ? "started" : "stopped", success);
                     }
                     // Any change takes up to 5 s to be applied.
@@ -99,10 +100,20 @@ namespace BelnoRo.Core.Windows
                 // thread.
                 if (inBlock)
                 {
-                    NativeMethods.ShutdownBlockReasonDestroy(_mainWindowHandle);
+                    InvokeOnWindowThread(() => NativeMethods.ShutdownBlockReasonDestroy(_mainWindowHandle));
                 }
                 Logger.Debug(Source.Global, "Stopped the system shutdown block thread");
             }
+        }
+
+        private static bool InvokeOnWindowThread(Func<bool> call)
+        {
+            var control = Control.FromHandle(_mainWindowHandle);
+            if (control != null && !control.IsDisposed && control.InvokeRequired)
+            {
+                return (bool)control.Invoke(call);
+            }
+            return call();
         }
 
         private class NativeMethods
