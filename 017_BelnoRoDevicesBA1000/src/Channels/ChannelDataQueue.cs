@@ -101,7 +101,7 @@ namespace BelnoRo.Devices.BA1000.Channels
                 = _nDischargeAVRCurrentTotal = _nDischargeAVRCurrentCountTotal
                 = _sqDischargeVoltLossTotal =_nDischargeVoltLossCountTotal
                 = 0;
-            _sumVRefTotal = _nVRefCount = 0.0;
+            _sumVRefTotal = _nVRefCount = _nDeviceCounters = 0.0;
 			VRefCounts = 0.0;
 			Vdda = 0.0;
             _dacOutputTotal = 0.0;
