@@ -354,6 +354,10 @@ namespace BelnoRo.Devices.BA750
 		protected override void Disconnect(string source)
 		{
 			StopScheduleTimer();
+			if (_progressMonitorHandler == null)
+			{
+				return;
+			}
 			// Runs the same exit path as a process end, chosen by the current state.
 			_compiler_Exited(this, EventArgs.Empty);
 		}
