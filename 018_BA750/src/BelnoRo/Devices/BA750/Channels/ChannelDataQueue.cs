@@ -113,6 +113,7 @@ namespace BelnoRo.Devices.BA750.Channels
             _nDischargeVoltLossCountTotal = 0;
             _sumVRefTotal = 0;
             _nVRefCount = 0;
+            _nDeviceCounters = 0;
             VRefCounts = 0;
             Vdda = 0;
             _dacOutputTotal = 0;
