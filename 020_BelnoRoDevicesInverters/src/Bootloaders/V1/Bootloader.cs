@@ -52,7 +52,7 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
             SetProgressSteps();
             _comm.Iface.QueueInverterCommand(CmdStartProgramming, ProgrammingStarted);
             // Blocks the caller until CloseBootloadHandling sets the event. That happens on a
-            // result, on a rejected reply, or on a null start reply.
+            // result, on a rejected, null or unknown reply.
             _updateFinished.WaitOne();
         }
 
@@ -87,8 +87,7 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
 
         private void ReceivedMessage(string message)
         {
-            // Any first character other than L, G or E is ignored, so the process then waits with
-            // no further command. An empty message throws.
+            // Any first character other than L, G or E closes the process. An empty message throws.
             switch (message[0])
             {
                 case RequestNextBlock:
@@ -99,6 +98,9 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
                     return;
                 case ProgrammingFailed:
                     RetryIfMay();
+                    return;
+                default:
+                    CloseBootloadHandling();
                     return;
             }
         }
@@ -125,10 +127,10 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
 
         private void BlockProgressed(object sender, IDischargerBootloader response)
         {
-            // A null reply here is ignored and the done callback does not run. Only a null start
-            // reply in ProgrammingStarted closes the process.
+            // A null reply here closes the process, as a null start reply does in ProgrammingStarted.
             if (response == null)
             {
+                CloseBootloadHandling();
                 return;
             }
             if (response.Valid)
