@@ -36,9 +36,9 @@ namespace BelnoRo.Devices.Inverters.Versions.Demo.Responses
     public ulong McuSerial { get; private set; }
     public uint CheckSum { get; private set; }
     /// <summary>
-    /// Getter-only with no initializer and never set in the constructor, so it stays false.
+    /// Getter-only, initialized to true since the fixed answer is always valid.
     /// </summary>
-    public override bool Valid { get; }
+    public override bool Valid { get; } = true;
 
     public IDischargerVersion Clone()
     {
