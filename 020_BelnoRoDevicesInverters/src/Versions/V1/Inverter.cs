@@ -162,9 +162,8 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 				}
 
 				// Firmware 6 and later is reset automatically after an AC or DC error, but only
-				// while a channel is using the inverter; Version is set by then because a used
-				// inverter has passed validation.
-				if (IsUsed && Version.Major >= 6) {
+				// while a channel is using the inverter and its version is known.
+				if (IsUsed && Version != null && Version.Major >= 6) {
 					if (status.ACErrorCode || status.DCErrorCode) {
 						// Short pause before sending the reset so the unit is not sent commands
 						// straight after its error report.
