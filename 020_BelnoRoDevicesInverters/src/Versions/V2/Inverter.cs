@@ -362,7 +362,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 						_bootloader.JumpToBootloader();
 						_bootloader.StartProgramming(callback);
 						_bootloader.JumpToApplication();
-						_updateMonitor.Done();
+						_updateMonitor?.Done();
 						_bootloader.ProgressMonitor = null;
 						break;
 					}
