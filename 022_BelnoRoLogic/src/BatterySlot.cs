@@ -3687,6 +3687,19 @@ namespace BelnoRo.Logic
 
             var database = new AnalysisDatabase(file, true, false, log);
             var slot = LoadAndUpdateSlotState(database);
+            if (slot == null)
+            {
+                try
+                {
+                    if (delete && File.Exists(file))
+                        File.Delete(file);
+                }
+                catch (Exception exception)
+                {
+                    log.Log(Source.StateProcess, exception, "Failed to delete temporary file", Level.Warning);
+                }
+                throw new InvalidOperationException("Failed to load the battery slot state from the file");
+            }
             slot.ResultFile = file;
             slot.DeleteFileOnDispose = delete;
             return slot;
