@@ -73,11 +73,11 @@ namespace BelnoRo.Logic.Data
 	public class LiFePO4 : Chemistry
 	{
 		/// <summary>
-		/// Every chemistry shown here returns the same limits, 3 V and 4.2 V per cell.
+		/// Per-cell limits are 3 V and 3.6 V.
 		/// </summary>
 		public override string Name => "LiFePO4";
 		public override double MinimumCellVoltage => 3;
-		public override double MaximumCellVoltage => 4.2;
+		public override double MaximumCellVoltage => 3.6;
 	}
 
 	/// <summary>
@@ -86,8 +86,8 @@ namespace BelnoRo.Logic.Data
 	public class NiMh : Chemistry
 	{
 		public override string Name => "NiMh";
-		public override double MinimumCellVoltage => 3;
-		public override double MaximumCellVoltage => 4.2;
+		public override double MinimumCellVoltage => 1.0;
+		public override double MaximumCellVoltage => 1.5;
 	}
 
 	/// <summary>
@@ -96,8 +96,8 @@ namespace BelnoRo.Logic.Data
 	public class NiCd : Chemistry
 	{
 		public override string Name => "NiCd";
-		public override double MinimumCellVoltage => 3;
-		public override double MaximumCellVoltage => 4.2;
+		public override double MinimumCellVoltage => 1.0;
+		public override double MaximumCellVoltage => 1.5;
 	}
 
 	/// <summary>
@@ -106,7 +106,7 @@ namespace BelnoRo.Logic.Data
 	public class Pb : Chemistry
 	{
 		public override string Name => "Pb";
-		public override double MinimumCellVoltage => 3;
-		public override double MaximumCellVoltage => 4.2;
+		public override double MinimumCellVoltage => 1.75;
+		public override double MaximumCellVoltage => 2.4;
 	}
 }
