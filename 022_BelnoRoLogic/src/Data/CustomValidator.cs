@@ -44,8 +44,8 @@ namespace BelnoRo.Logic.Data
 			if (Values == null)
 				return false;
 
-			// True if at least one value is valid, not all of them.
-			return Values.Any(v => v.Valid);
+			// True only if every value is valid.
+			return Values.All(v => v.Valid);
 		}
 
 		protected abstract ValidatableValue[] _Validate(BatterySlot slot);
