@@ -73,7 +73,7 @@ namespace BelnoRo.Logic.Helpers
 
 				PropertyInfo propertyInfo = memberExpression.Member as PropertyInfo;
 
-				if (e.PropertyName.Equals(propertyInfo.Name))
+				if (e.PropertyName == null || e.PropertyName.Equals(propertyInfo.Name))
 				{
 					handler(objectThatNotifies);
 				}
