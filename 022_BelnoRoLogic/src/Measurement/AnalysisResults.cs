@@ -67,6 +67,7 @@ namespace BelnoRo.Logic.Measurement
         private ChargerData _lastPreChargeData;
         private ChargerData _lastReChargeData;
         private ChargerData _lastChargerData;
+        private bool _chargerDataPending;
         private volatile List<LogMessage> _logMessages;
         private double _dischargeVoltageSum = 0;
         private double _dischargeCurrentSum = 0;
@@ -525,6 +526,7 @@ namespace BelnoRo.Logic.Measurement
                     // start clears it so a point from the previous phase cannot be flushed into
                     // the new one.
                     ObjectPool.Swap(ref _lastChargerData, data);
+                    _chargerDataPending = true;
                 }
 
                 ObjectPool.Swap(ref _lastReChargeData, data);
@@ -543,7 +545,7 @@ namespace BelnoRo.Logic.Measurement
 
         private void StoreLastNotStoredReChargeData()
         {
-            if (_lastChargerData == null)
+            if (_lastChargerData == null || !_chargerDataPending)
             {
                 return;
             }
@@ -601,6 +603,7 @@ namespace BelnoRo.Logic.Measurement
                 else
                 {
                     ObjectPool.Swap(ref _lastChargerData, data);
+                    _chargerDataPending = true;
                 }
 
                 ObjectPool.Swap(ref _lastPreChargeData, data);
@@ -619,7 +622,7 @@ namespace BelnoRo.Logic.Measurement
 
         private void StoreLastNotStoredPreChargeData()
         {
-            if (_lastChargerData == null)
+            if (_lastChargerData == null || !_chargerDataPending)
             {
                 return;
             }
@@ -645,6 +648,7 @@ namespace BelnoRo.Logic.Measurement
             // After this, _lastChargerData refers to the point just processed, so LastChargerData
             // reports it.
             ObjectPool.Swap(ref _lastChargerData, data as ChargerData);
+            _chargerDataPending = false;
         }
 
         private void CalculateMinMaxChargeValues(IChargerData data)
