@@ -81,7 +81,10 @@ namespace BelnoRo.Logic.Measurement.Results
                                 else
                                 {
                                     // Entries whose file is gone are dropped from the list.
-                                    Remove(f);
+                                    lock (_infoList)
+                                    {
+                                        Remove(f);
+                                    }
                                 }
                     });
                 }
