@@ -202,7 +202,8 @@ namespace BelnoRo.Logic
                 catch (Exception e)
                 {
                     //Try load the backup
-                    if (e is InvalidOperationException && e.InnerException is System.Xml.XmlException)
+                    if ((e is InvalidOperationException && e.InnerException is System.Xml.XmlException) ||
+                        e.GetType() == typeof(Exception))
                     {
                         _dict = Load(BackupVarPath);
                         // A good backup is copied over the broken main file.
