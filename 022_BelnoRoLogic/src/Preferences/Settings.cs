@@ -153,6 +153,7 @@ namespace BelnoRo.Logic.Preferences
             {
                 img.Save(stream, ImageFormat.Bmp);
             }
+            stream.Position = 0;
             return stream;
         }
 
