@@ -70,7 +70,8 @@ namespace BelnoRo.Logic.Services
            // caller, and LastErrorMessage is not updated.
            try
            {
-                _interface.Send( data );
+                using ( var client = new WebServiceInterface() )
+                { client.Send( data ); }
            }
            catch
            { }
