@@ -4367,8 +4367,9 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
             }
 
             /// <summary>
-            /// The charger initialised: charging starts if continuing is allowed, otherwise the
-            /// event is ignored.
+            /// The charger initialised: charging starts if continuing is allowed and no restore is
+            /// running. During a restore the state pops and Charging below receives
+            /// EvtRestoreComplete. Otherwise the event is ignored.
             /// </summary>
             protected internal override void
             EvtChargerInitialized(
@@ -4380,7 +4381,7 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                 // Handle all states that use the InitCharger transaction
                 //-----------------------------------------------------------
                 #region InitializingCharger -> Charging
-                if (fsm.MayContinue == true)
+                if (fsm.MayContinue == true && fsm.Restoring == false)
                 {
                     context.State.Exit(context);
 
@@ -4388,6 +4389,19 @@ public sealed class JalmetecFsmContext: statemap.FSMContext, ISerializable
                         JalmetecFsmContext.FsmDelayBeforeCharge.Charging;
 
                     context.State.Entry(context);
+                }
+                #endregion
+                //-----------------------------------------------------------
+                // Handle all states that use the InitCharger transaction
+                //-----------------------------------------------------------
+                #region InitializingCharger -> Default (restore complete)
+                else if (fsm.MayContinue == true && fsm.Restoring == true)
+                {
+                    context.State.Exit(context);
+
+                    context.PopState();
+
+                    context.EvtRestoreComplete();
                 }
                 #endregion
                 //-----------------------------------------------------------
