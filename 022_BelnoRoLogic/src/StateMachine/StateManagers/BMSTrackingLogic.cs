@@ -81,9 +81,9 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     internal void Trigger()
     {
       // Passing the remaining time plus 1000 drives the countdown to -1000 or below, so the next
-      // Tick with any non-negative value starts a readout. Example: with 300 left, Tick(-700)
-      // makes it 1000.
-      Tick(_nextReadout - 1000);
+      // Tick with any non-negative value starts a readout. Example: with 300 left, Tick(1300)
+      // makes it -1000.
+      Tick(_nextReadout + 1000);
     }
 
     /// <inheritdoc />
