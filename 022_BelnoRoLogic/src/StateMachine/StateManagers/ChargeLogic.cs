@@ -202,7 +202,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		{
 			// BMS data older than 5 minutes (300000 ms) relative to the charger sample is dropped,
 			// so the current checks fall back to charger readings only.
-			if( LastBMSData != null && (long)( data.TimeMS - LastBMSData.TimeMS ) > 300000 ) /* 5 minutes*/ {
+			if( LastBMSData != null && (long)( data.TimeMS + _applyLastChargeTime - LastBMSData.TimeMS ) > 300000 ) /* 5 minutes*/ {
 				TrySendMessage( MessageType.Info, Strings.NoNewBMSDataReceivedDroppingCheck );
 				LastBMSData = null;
 			}
@@ -307,9 +307,9 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 				}
 			}
 
-			// The record is updated only while paused; this uses data, so it assumes data is not
-			// null whenever a pause is active.
-			if (_overTemperature != null) _overTemperature.Update(BatterySlot.BMSValueTemperature, data.ChargeCurrent);
+			// The record is updated only while paused and only when a charger sample is
+			// present.
+			if (_overTemperature != null && data != null) _overTemperature.Update(BatterySlot.BMSValueTemperature, data.ChargeCurrent);
 		}
 
 		private void GetStartVoltage( IChargerData data )
