@@ -313,8 +313,11 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 			}
 
 			// UpdateOverTemperature reads data.DischargeCurrent. The IIdleData overload passes
-			// null here, so this line relies on _overTemperature being null on that path.
-			_overTemperature?.Update(BatterySlot.BMSValueTemperature, data.DischargeCurrent);
+			// null here, so the update is skipped on that path.
+			if (data != null)
+			{
+				_overTemperature?.Update(BatterySlot.BMSValueTemperature, data.DischargeCurrent);
+			}
 		}
 
 		private void UpdateDischargeCurrent(IDischargerData data)
@@ -390,7 +393,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 		    {
 			    message = Strings.MimimumAllowedCellVoltageReached;
 	        }
-		    else if (Parameters.BatteryParams.MinimumVoltageEndTest)
+		    else if (ReachedMinimumAllowedBatteryVoltage(data))
 		    {
 			    message = Utils.Format(Strings.StopDischargingByLowVoltage,
 				    data.VBatLoad,
