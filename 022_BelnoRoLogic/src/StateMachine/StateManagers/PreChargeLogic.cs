@@ -64,13 +64,13 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     }
 
     /// <summary>
-    /// Converts rated capacity over rated charger current into a per-millisecond figure. Example:
-    /// 40 Ah / 10 A = 4, then 4 / 60 / 60 / 1000 ≈ 1.11e-6 per ms. A zero RatedCurrent gives
-    /// infinity.
+    /// Converts rated charger current into ampere-hours per millisecond. Example:
+    /// 10 A, then 10 / 60 / 60 / 1000 ≈ 2.78e-6 Ah per ms. A zero RatedCurrent gives
+    /// zero.
     /// </summary>
     protected double CalculateCapacityPerMS()
     {
-      var hourToMinute = Parameters.BatteryParams.RatedCapicity / Parameters.ChargerParams.RatedCurrent;
+      var hourToMinute = Parameters.ChargerParams.RatedCurrent;
       var minute = hourToMinute / 60d;
       var second = minute / 60d;
       return second / 1000d;
