@@ -191,7 +191,7 @@ namespace BelnoRo.Logic.Threading
 		{
 			while (_tasks.Count > 0)
 			{
-				_tasks.Take();
+				_tasks.TryTake(out _);
 			}
 		}
 
