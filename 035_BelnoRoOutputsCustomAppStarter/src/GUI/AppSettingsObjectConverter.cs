@@ -88,9 +88,9 @@ namespace BelnoRo.Outputs.CustomAppStarter.GUI
                     // Splits only at the first ':', so a path with a drive letter such as
                     // "C:\x.exe" keeps its colon.
                     string path = Utils.ExecuteOrDefault(() => parts[1].Split(new[] { ':' }, 2)[1].Trim(), "");
-                    // Splitting at every ':' keeps only the text up to the next colon, so an
-                    // argument that contains ':' is cut short.
-                    string arguments = Utils.ExecuteOrDefault(() => parts[2].Split(':')[1].Trim(), "");
+                    // Splits only at the first ':', so an argument that contains ':' keeps its
+                    // colon.
+                    string arguments = Utils.ExecuteOrDefault(() => parts[2].Split(new[] { ':' }, 2)[1].Trim(), "");
 
                     // An empty argument text gives an array holding one empty string, not an empty
                     // array.
