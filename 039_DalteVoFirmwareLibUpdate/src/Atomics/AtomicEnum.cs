@@ -38,7 +38,7 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
         {
             var n = Expression.Parameter(typeof(TEnum));
             var m = Expression.Parameter(typeof(TEnum));
-            var c = Expression.Or(n, m);
+            var c = Expression.Convert(Expression.Or(Expression.Convert(n, typeof(long)), Expression.Convert(m, typeof(long))), typeof(TEnum));
             return Expression.Lambda<Func<TEnum, TEnum, TEnum>>(c, n, m).Compile();
         }, true);
 
@@ -46,18 +46,18 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
         {
             var n = Expression.Parameter(typeof(TEnum));
             var m = Expression.Parameter(typeof(TEnum));
-            var c = Expression.And(n, m);
+            var c = Expression.Convert(Expression.And(Expression.Convert(n, typeof(long)), Expression.Convert(m, typeof(long))), typeof(TEnum));
             return Expression.Lambda<Func<TEnum, TEnum, TEnum>>(c, n, m).Compile();
         }, true);
 
         /// <summary>
-        /// Expression.Negate gives the arithmetic negation of the value, not its bitwise
-        /// complement.
+        /// Expression.Not over the underlying integer gives the bitwise complement of the
+        /// value.
         /// </summary>
         private static readonly Lazy<Func<TEnum, TEnum>> EnumNeg = new Lazy<Func<TEnum, TEnum>>(() =>
         {
             var n = Expression.Parameter(typeof(TEnum));
-            var c = Expression.Negate(n);
+            var c = Expression.Convert(Expression.Not(Expression.Convert(n, typeof(long))), typeof(TEnum));
             return Expression.Lambda<Func<TEnum, TEnum>>(c, n).Compile();
         }, true);
 
@@ -94,7 +94,7 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public TEnum Clear(TEnum value)
         {
-            // Combines the current value with the negated mask through And, using the EnumNeg
+            // Combines the current value with the complemented mask through And, using the EnumNeg
             // delegate.
             return AtomicAction(cur => EnumAnd.Value(cur, EnumNeg.Value(value)));
         }
@@ -162,7 +162,7 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
 
         public static AtomicEnum<TEnum> operator ~(AtomicEnum<TEnum> obj)
         {
-            // Uses EnumNeg, so it negates the value rather than flipping its bits.
+            // Uses EnumNeg, so it flips the bits of the value.
             return new AtomicEnum<TEnum>(EnumNeg.Value(obj));
         }
 
