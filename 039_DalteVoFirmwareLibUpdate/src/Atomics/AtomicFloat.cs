@@ -72,8 +72,8 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private float AtomicAction(Func<float, float> func)
         {
-            // CompareExchange on floats compares by value, so a NaN sample never matches and the
-            // loop keeps going for as long as the field holds NaN.
+            // CompareExchange on floats compares the stored bits; the loop test uses Equals so a
+            // NaN sample still counts as a match once the exchange has taken place.
             float sample;
             float calc;
             do
@@ -81,7 +81,7 @@ namespace DalteVo.Firmware.LibUpdate.Atomics
                 Thread.MemoryBarrier();
                 sample = _value;
                 calc = func.Invoke(sample);
-            } while (sample != Interlocked.CompareExchange(ref _value, calc, sample));
+            } while (!sample.Equals(Interlocked.CompareExchange(ref _value, calc, sample)));
 
             // Returns the new value that was stored.
             return calc;
