@@ -267,9 +267,18 @@ namespace DalteVo.Firmware.LibUpdate
                 return ReturnStartInfo(AuthControl.ReadHmac((o, args, status, data) =>
                 {
                     // The signature is checked before the channel is released; if the check throws
-                    // inside the callback, the channel is not released.
-                    bool success = Signers.GetSigner(CryptoConfiguration.Config.InternAuthMethod).VerifyDeviceSignature(
-                        FirmwareInfo.DeviceIdSignature, data, ProgrammingParameters, key);
+                    // inside the callback, it counts as failed and the channel is still released.
+                    bool success;
+                    try
+                    {
+                        success = Signers.GetSigner(CryptoConfiguration.Config.InternAuthMethod).VerifyDeviceSignature(
+                            FirmwareInfo.DeviceIdSignature, data, ProgrammingParameters, key);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogDebugException(ex, "read-hmac");
+                        success = false;
+                    }
                     ReleaseChannel();
                     callback?.Invoke(o, args, status, success);
                 }));
@@ -291,11 +300,20 @@ namespace DalteVo.Firmware.LibUpdate
                 sw.Start();
                 return ReturnStartInfo(AuthControl.ReadSignature((o, args, status, data) =>
                 {
-                    ISigner signer = Signers.GetSigner(CryptoConfiguration.Config.ExternAuthMethod);
-                    // A blank public key fails without calling the signer; the key is passed as
-                    // ASCII bytes.
-                    bool success = !string.IsNullOrWhiteSpace(publicKey) && signer.VerifyDeviceSignature(
-                        FirmwareInfo.DeviceIdSignature, data, ProgrammingParameters, Encoding.ASCII.GetBytes(publicKey));
+                    bool success;
+                    try
+                    {
+                        ISigner signer = Signers.GetSigner(CryptoConfiguration.Config.ExternAuthMethod);
+                        // A blank public key fails without calling the signer; the key is passed as
+                        // ASCII bytes.
+                        success = !string.IsNullOrWhiteSpace(publicKey) && signer.VerifyDeviceSignature(
+                            FirmwareInfo.DeviceIdSignature, data, ProgrammingParameters, Encoding.ASCII.GetBytes(publicKey));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogDebugException(ex, "read-ecdsa");
+                        success = false;
+                    }
                     ReleaseChannel();
                     callback?.Invoke(o, args, status, success);
                 }));
