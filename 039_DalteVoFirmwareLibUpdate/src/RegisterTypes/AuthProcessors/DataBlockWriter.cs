@@ -52,7 +52,10 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
                 else if (status.ExpectsData)
                     res &= _dataReg.Write(_sendDataBlocks[status.DataPart], DataSend);
                 else
+                {
+                    _pollArgs = args;
                     PollStatus();
+                }
             }
 
             if (!res || _completedData)
@@ -96,11 +99,13 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
         internal AuthenticationControlRegister ControlRegister { get; }
         internal int PollInterval { get; set; }
         private bool _completedData;
+        private ICommunicationResponse _pollArgs;
         private readonly StatusWaiter waiter;
 
         void RequestStatus()
         {
-            ControlRegister.ReadStatus(StatusReceived);
+            if (!ControlRegister.ReadStatus(StatusReceived))
+                Finished(_pollArgs, AuthenticationStatus.FailureStatus);
         }
     }
 }
