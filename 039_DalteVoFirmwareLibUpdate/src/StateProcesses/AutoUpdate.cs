@@ -34,11 +34,11 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 
         private void ReceivedFirmwareInformation(Object sender, IFirmwareInformation info, ResultInformation result)
         {
-            // A missing application ends the process by throwing inside the callback rather than
-            // reporting through _callback.
+            // A missing application ends the process by reporting through _callback.
             if (info == null)
             {
-                throw new NotImplementedException("No application detected, please program the latest firmware into the device");
+                _callback.InvokeAndClear(UpdateResult.ProgrammingFailure, result ?? ResultInformation.Failure("No application detected, please program the latest firmware into the device"));
+                return;
             }
 
             if (!info.HasUpdate)
