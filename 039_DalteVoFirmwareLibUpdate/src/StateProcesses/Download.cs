@@ -150,8 +150,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
             if (_finished) return;
 
             // Ok means a block is ready. Busy and communication errors poll again. A rejected read
-            // returns the device to the application without marking the download finished or
-            // failed.
+            // fails the download.
             switch (status.Status)
             {
                 case BootloaderResponse.Ok:
@@ -164,8 +163,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
                 case BootloaderResponse.Failed:
                 case BootloaderResponse.UnexpectedParameter:
                 case BootloaderResponse.UnexpectedCommand:
-                    _progressMonitor.StartStep("Jump to the Application");
-                    _bootloader.ControlRegister.GotoApplication(GoneToApplication);
+                    DownloadFailed();
                     break;
                 default:
                     throw new NotImplementedException("BootloaderStatusMask." + status);
