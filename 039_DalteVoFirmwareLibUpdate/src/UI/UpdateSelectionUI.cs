@@ -127,8 +127,9 @@ namespace DalteVo.Firmware.LibUpdate.UI
                     btLock.Enabled = !rinfo.FlagLocked & enableUnlock;
 
                     // Key exchange and writing the secret are offered only while the device still
-                    // needs a secret. This overrides the constructor's setting for btWriteSecret.
-                    btKeyExchange.Enabled = btWriteSecret.Enabled = rinfo.FlagSecretRequired;
+                    // needs a secret. btWriteSecret also keeps the constructor's condition.
+                    btKeyExchange.Enabled = rinfo.FlagSecretRequired;
+                    btWriteSecret.Enabled = rinfo.FlagSecretRequired && _bootloader.ProgrammingParameters != null;
 
                     if (changed)
                     {
