@@ -129,7 +129,15 @@ namespace DalteVo.Firmware.LibUSB
                 // OperationCanceledException.
                 while (_queue.TryTake(out packetData, -1, _tokenSource.Token))
                 {
-                    packetData.DoCommunication(this);
+                    try
+                    {
+                        packetData.DoCommunication(this);
+                    }
+                    catch (Exception e) when (!_tokenSource.IsCancellationRequested)
+                    {
+                        ShowException(e);
+                        packetData?.Callback?.Invoke(this, new CommunicationResponse(packetData, FailureCode.DeviceConnectionLost));
+                    }
                 }
             }
             catch (NullReferenceException e)
