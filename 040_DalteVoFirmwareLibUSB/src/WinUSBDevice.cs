@@ -53,7 +53,11 @@ namespace DalteVo.Firmware.LibUSB
             
             // The read fills the caller's buffer in place; its length caps how much one read can
             // take.
-            Interfaces[0].InPipe.Read(data);
+            int bytesRead = Interfaces[0].InPipe.Read(data);
+            if (bytesRead < data.Length)
+            {
+                System.Array.Resize(ref data, bytesRead);
+            }
         }
 
         public bool CheckBulkTimeout(int timeoutValue)
