@@ -83,7 +83,7 @@ namespace DalteVo.Firmware.LibFiles.Control
                 EEPROMSection.UpdateChecksum(HashEngine);
             }
 
-            using (FileStream stream = File.OpenWrite(outputPath))
+            using (FileStream stream = new FileStream(outputPath, FileMode.Create, FileAccess.Write))
             {
                 IOutputWriter OutputWriter = OutputWriters.GetWriter(BootloaderLayout.CryptoConfiguration.FirmwareUpdateMethod);
 
