@@ -155,15 +155,12 @@ namespace DalteVo.Firmware.LibFiles.Data
       // Lets the multiplications wrap instead of throwing.
       unchecked
       {
-        var hashCode = InfoVersion;
-        hashCode = (hashCode * 397) ^ (FileName != null ? StringComparer.InvariantCulture.GetHashCode(FileName) : 0);
-        hashCode = (hashCode * 397) ^ (FilePath != null ? StringComparer.InvariantCulture.GetHashCode(FilePath) : 0);
+        var hashCode = FileName != null ? StringComparer.InvariantCulture.GetHashCode(FileName) : 0;
         hashCode = (hashCode * 397) ^ VID.GetHashCode();
         hashCode = (hashCode * 397) ^ PID.GetHashCode();
         hashCode = (hashCode * 397) ^ (FromHardware != null ? FromHardware.GetHashCode() : 0);
         hashCode = (hashCode * 397) ^ (ToHardware != null ? ToHardware.GetHashCode() : 0);
         hashCode = (hashCode * 397) ^ RawVersion.GetHashCode();
-        hashCode = (hashCode * 397) ^ CryptoHeaderLength;
         return hashCode;
       }
     }
