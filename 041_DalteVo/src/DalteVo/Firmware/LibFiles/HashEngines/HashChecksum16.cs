@@ -32,7 +32,7 @@ namespace DalteVo.Firmware.LibFiles.HashEngines
             if (key != null)
                 chsum = (ushort) key.Aggregate((ushort) 0, (current, t) => (ushort) (current + t));
 
-            chsum += (ushort) dataBuffer.Take((int) length).Where((t, idx) => idx < patchAddress || idx > patchAddress + Length)
+            chsum += (ushort) dataBuffer.Take((int) length).Where((t, idx) => idx < patchAddress || idx >= patchAddress + Length)
                 .Aggregate((ushort) 0, (current, t) => (ushort) (current + t));
 
             CheckSum = chsum;
