@@ -181,6 +181,11 @@ namespace BelnoRo.UI.Helpers
 
 			// Tune Slash left
 			e.Graphics.FillRectangle(buttonBrush, e.Bounds.Right - CloseButtonSize - CloseButtonMargin + CloseButtonLineWidth + 2, e.Bounds.Top + CloseButtonSize + CloseButtonLineMargin, CloseButtonCrossLineWidth - 1, CloseButtonCrossLineWidth - 1);
+
+			crossPen.Dispose();
+			whitePen.Dispose();
+			borderPen.Dispose();
+			buttonBrush.Dispose();
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
