@@ -427,7 +427,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
 
                     this._bootloader.Run();
                                     
-                    this._updateMonitor.Done();
+                    this._updateMonitor?.Done();
                     this._bootloader.ProgressMonitor = null;
 
                     // This pause lets the restarted bootloader settle before the next step.
@@ -444,7 +444,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                         Logger.Log(Source.BootloaderCommunication, ex);
                     }
 
-                    this._updateMonitor.Done();
+                    this._updateMonitor?.Done();
                     this._bootloader.ProgressMonitor = null;
 
                     // If were here an exception wants to reset the system.
@@ -508,7 +508,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
 
                         this._inApplication = true;
 
-                        this._updateMonitor.Done();
+                        this._updateMonitor?.Done();
                         this._bootloader.ProgressMonitor = null;
 
                         return true;
@@ -528,7 +528,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                     {
                         Logger.Log(Source.BootloaderCommunication, ex);
                     }
-                    this._updateMonitor.Done();
+                    this._updateMonitor?.Done();
                     this._bootloader.ProgressMonitor = null;
 
                     // If were here an exception wants to reset the system.
