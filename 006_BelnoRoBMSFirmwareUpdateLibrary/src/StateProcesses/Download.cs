@@ -159,14 +159,12 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
                     _bootloader.StatusRegister.Read(CheckReadStatus);
                     break;
 
-                // The bootloader refused the read, so the unit is sent back to its application. If
-                // that works, the process reports success even though the image is incomplete.
+                // The bootloader refused the read, so the download fails.
                 case BootloaderResponse.Failed:
                 case BootloaderResponse.UnexpectedCommand:
                 case BootloaderResponse.UnexpectedParameter:
 
-                    _progressMonitor.StartStep("Jump to the Application");
-                    _bootloader.ControlRegister.GotoApplication(GoneToApplication);
+                    DownloadFailed();
                     break;
 
                 default:
