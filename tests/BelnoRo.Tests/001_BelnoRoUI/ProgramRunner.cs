@@ -52,6 +52,28 @@ namespace BelnoRo.Tests.UI
                 top => ((ToolStripMenuItem)top).DropDownItems.Cast<ToolStripItem>().Select(i => string.IsNullOrEmpty(i.Name) ? i.Text : i.Name).ToArray()));
 
         /// <summary>
+        /// Runs the start's renaming of old ".results" files over a new results subfolder that holds
+        /// one beside its renamed twin; returns the subfolder's file names.
+        /// </summary>
+        public string[] RenameOldResultBesideItsTwin()
+        {
+            var settings = BelnoRo.Logic.Preferences.Settings.Current;
+            var folder = Path.Combine(settings.AnalysisResultsFolder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "SN-7.results"), "old");
+                File.WriteAllText(Path.Combine(folder, "SN-7." + settings.AnalysisResultExtension), "new");
+                typeof(Program).GetMethod("RenameResultFiles", Any).Invoke(null, null);
+                return Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
         /// Waits until the main window has been shown and closes the start-up prompt for the company
         /// information while that is incomplete.
         /// </summary>

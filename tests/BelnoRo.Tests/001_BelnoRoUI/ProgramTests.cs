@@ -63,5 +63,13 @@ namespace BelnoRo.Tests.UI
             Assert.Contains(menus["devicesToolStripMenuItem"], item => item.Contains("Demo"));
             Assert.Contains("logWindowToolStripMenuItem", menus["debugToolStripMenuItem (hidden)"]);
         }
+
+        [Fact]
+        public void AnOldResultFileWhoseRenamedTwinExistsIsLeftAndDoesNotStopTheStart()
+        {
+            var files = _program.RenameOldResultBesideItsTwin();
+
+            Assert.Equal(new[] { "SN-7.bctdata", "SN-7.results" }, files);
+        }
     }
 }
