@@ -86,6 +86,23 @@ namespace BelnoRo.Tests.BA750
         }
 
         /// <summary>
+        /// A restart of the device (a new reset count in its identity) empties the channels'
+        /// averages; the first report after it shows the inverter rails as they are.
+        /// </summary>
+        [Fact]
+        public void TheInverterRailsReadRightAgainAfterTheDeviceRestarted()
+        {
+            var device = NewDevice();
+            device.OnUsbDataReceived(new DataRecievedEventArgs(Report(0x0A, 1, Enumerable.Repeat((byte)0xFF, 33).ToArray())));
+            PlayChannelReports(device, 250);
+            Assert.Equal(DischargerVersion.Discharger, device.DischargerVersion);
+
+            device.OnUsbDataReceived(new DataRecievedEventArgs(Report(0x03, 9, 1)));
+            PlayChannelReports(device, 1);
+            Assert.Equal(DischargerVersion.Discharger, device.DischargerVersion);
+        }
+
+        /// <summary>
         /// 100 samples a report (10 ms of the sample clock), reference 3103 counts, battery A at
         /// 2590 counts (48 V), B at 1295 counts (24 V), the inverter rails at 10 V and 3.2 V;
         /// discharger on neither channel.
