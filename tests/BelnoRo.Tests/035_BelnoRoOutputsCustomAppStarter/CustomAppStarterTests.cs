@@ -5,6 +5,7 @@ using System.Threading;
 using BelnoRo.Core.Logging;
 using BelnoRo.Core.Logic;
 using BelnoRo.Outputs.CustomAppStarter;
+using BelnoRo.Outputs.CustomAppStarter.GUI;
 using BelnoRo.Outputs.CustomAppStarter.Settings;
 using Xunit;
 
@@ -62,6 +63,14 @@ namespace BelnoRo.Tests.CustomApps
         public void QuotesAndTrailingBackslashesReachTheAppInsideOneArgument()
         {
             Assert.Equal(new[] { "say \"hi\" to A", "C:\\dir\\" }, Run("say \"hi\" to {channel_id}", "C:\\dir\\"));
+        }
+
+        [Fact]
+        public void AppTextFromTheSettingsGridReadsBackArgumentsWithColons()
+        {
+            var converter = new AppSettingsObjectConverter();
+            var text = converter.ConvertToString(new AppSettings { Name = "shell", ApplicationPath = "/bin/sh", ApplicationArguments = new[] { "--log=file:/tmp/run.log", "-v" } });
+            Assert.Equal(new[] { "--log=file:/tmp/run.log", "-v" }, ((AppSettings)converter.ConvertFrom(text)).ApplicationArguments);
         }
     }
 }
