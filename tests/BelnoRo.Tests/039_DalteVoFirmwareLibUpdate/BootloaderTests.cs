@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using DalteVo.Firmware.LibFiles.Data;
 using DalteVo.Firmware.LibUpdate;
+using DalteVo.Firmware.LibUpdate.Communication;
 using Xunit;
 using static BelnoRo.Tests.Callback;
 
@@ -54,6 +55,29 @@ namespace BelnoRo.Tests.LibUpdate
         {
             _device.RefusedCommand = 1;
             Assert.Equal(UpdateResult.ProgrammingFailure, Run(done => _device.Update(_device.AvailableFirmwareFiles.Single(), null, done)));
+        }
+
+        [Fact]
+        public void UpdateReportsAFailureWhenTheDeviceDoesNotAnswer()
+        {
+            var silent = new SilentBootloader(_dir);
+            Assert.Equal(UpdateResult.ProgrammingFailure, Run(done => silent.Update(null, done)));
+        }
+
+        /// <summary>
+        /// A device that answers no register read.
+        /// </summary>
+        private class SilentBootloader : PlayedBootloader
+        {
+            internal SilentBootloader(string firmwareDirectory) : base(firmwareDirectory)
+            {
+            }
+
+            public override bool Read(IRegister reg, Action<object, ICommunicationResponse> callback)
+            {
+                callback(this, new BaseResponse(FailureCode.DeviceNak, reg.RegAddress, null, null));
+                return true;
+            }
         }
     }
 }
