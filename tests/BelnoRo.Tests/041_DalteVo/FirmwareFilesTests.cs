@@ -95,6 +95,24 @@ namespace BelnoRo.Tests.LibFiles
         }
 
         [Fact]
+        public void UpdateFileReplacesALongerOldFile()
+        {
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _dir;
+            try
+            {
+                FirmwareConverter.CreateUpdateFile(_config, false);
+                File.AppendAllText(_config.FirmwareDestinationFile, "left over from a longer file");
+                FirmwareConverter.CreateUpdateFile(_config, false);
+                Assert.Equal(1024 + 32 + 0x800, new FileInfo(_config.FirmwareDestinationFile).Length);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
         public void ProductionImageSignaturesVerifyAndATamperedImageFails()
         {
             uint[] cpuId = { 0x05DBFF30, 0x3933574D, 0x43227705 };
