@@ -151,7 +151,7 @@ namespace BelnoRo.BMS.Briletec
 
         private string[] GetDynamicRegisterSets(string xml)
         {
-            var matches = Regex.Matches(xml, _dynamicDeserializerFormat).Cast<Match>();
+            var matches = Regex.Matches(xml, _dynamicDeserializerFormat, RegexOptions.Singleline).Cast<Match>();
             // Returns only the inner content of each match, dropping the index.
             return matches.Select(m => m.Groups[2].Value).ToArray();
         }
