@@ -57,6 +57,15 @@ namespace BelnoRo.Tests.EvvaVexPlugin
         }
 
         [Fact]
+        public void ReadsAnEventLogOfASingleRecord()
+        {
+            _bms.Log.Add((0x5A, new DateTime(2021, 3, 15, 10, 20, 30), 3700));
+
+            var log = Wait<BMSEventLogData>(done => _plugin.ReadBMSEventLog((guid, resp, data, result) => done(data)));
+            Assert.Equal(new[] { 1 }, log.EventLog.Select(item => item.Index));
+        }
+
+        [Fact]
         public void ReadsIdentificationAndDynamicData()
         {
             var id = Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
