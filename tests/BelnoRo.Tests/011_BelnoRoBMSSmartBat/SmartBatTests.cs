@@ -65,6 +65,19 @@ namespace BelnoRo.Tests.SmartBat
         }
 
         [Fact]
+        public void ABatteryInWattHourModeReportsItsCapacitiesInWattHours()
+        {
+            _battery.Pec = true;
+            // BatteryMode (0x03) with CAPACITY_MODE set
+            _battery.Word(0x03, 0x8000);
+            var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
+
+            var result = _plugin.GetResultData(xml, ReadMode.All);
+            Assert.Equal("0x8000", result[Resource.BatteryMode].Value);
+            Assert.True(result.ContainsKey(Resource.DesignedCapacityWh));
+        }
+
+        [Fact]
         public void AFailedReadIsReportedWhenTheChannelDoesNotAnswer()
         {
             _battery.Silent = true;
