@@ -9,6 +9,7 @@ using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.Measurement.CustomValidators;
 using BelnoRo.Logic.StateMachine;
+using BelnoRo.Logic.StateMachine.StateManagers;
 using Xunit;
 
 namespace BelnoRo.Tests.Logic
@@ -42,6 +43,32 @@ namespace BelnoRo.Tests.Logic
                 Assert.Equal(discharged, opened.AnalysisResults.GetDischargerData().Select(d => d.VBatLoad).ToArray());
                 Assert.Equal(charged, opened.AnalysisResults.GetChargerData().Select(d => d.VBat).ToArray());
             }
+        }
+
+        [Fact]
+        public void ARechargeStoresEachOfItsPointsOnce()
+        {
+            var (slot, channel) = ConnectReadySlot();
+            slot.StartAnalysis(Parameters(AnalysisMode.DO_DISCHARGE | AnalysisMode.DO_POST_CHARGE, "ConstantCurrentMeasurement"));
+            Assert.True(Run(channel, () => slot.CurrentGUIState == GuiBatteryState.AnalysisComplete && slot.LastFileName != null));
+
+            // the played charger raises the voltage every step, so each point is stored as it comes
+            var times = slot.AnalysisResults.GetChargerData().Select(d => d.TimeMS).ToArray();
+            Assert.NotEmpty(times);
+            Assert.Equal(times.Distinct(), times);
+        }
+
+        [Fact]
+        public void APreChargeWithoutACurrentReadingCountsTheChargersRatedCurrentAsAmpereHours()
+        {
+            var (slot, channel) = Connect(48);
+            var parameters = Parameters(AnalysisMode.DO_PRE_CHARGE, "ConstantCurrentMeasurement");
+            parameters.Measurement.PreChargePercentage = 80;
+
+            var preCharge = new PreChargeLogic(slot, parameters, channel);
+
+            // the played charger's 5 A give 5 Ah an hour, 5 / 3600000 Ah a millisecond
+            Assert.Equal(5 / 3600000.0, preCharge.CapacityPerMS, 12);
         }
 
         [Fact]
