@@ -60,7 +60,7 @@ namespace BelnoRo.BMS.Galmetra.ConverterDevice
 
             int checksumIndex = 0;
             // Example: Data[0] = 8 puts the checksum at BusData[12]. BusData must be longer than
-            // that index, or the check throws.
+            // that index, or the check fails.
             if (response.Data.Length <= 3)
             {
                 // It's probably a failure code, so just get the last byte.
@@ -72,6 +72,8 @@ namespace BelnoRo.BMS.Galmetra.ConverterDevice
                 checksumIndex = 4 + response.Data[0];
             }
 
+            if (checksumIndex >= response.BusData.Length)
+                return false;
             if (Galmetra.CRC.CalculateStd(response.BusData.Take(checksumIndex).ToArray()) != response.BusData[checksumIndex])
             {
                 return false;
