@@ -400,7 +400,6 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 			{
 				return;
 			}
-			var buffer = _file.Read(_bootloader.DataRegister.Length);
 			var ticksToSkip = flashAddress - _firmwareInformation.ApplicationStartAddress;
 			// CRC error or first time writing
 			if (ticksToSkip != _totalProgrammed && _totalProgrammed > 0)
@@ -419,6 +418,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 				t += $"  -- (received address: {flashAddress:X} - error: {ticksToSkip - _totalProgrammed.Value})"; 
 				UpdateFailed(t);
 			}
+			var buffer = _file.Read(_bootloader.DataRegister.Length);
 			// Completion is judged on bytes queued, not bytes confirmed: once the count reaches
 			// the total size (application plus EEPROM when that feature is set), the next status
 			// reply triggers the CRC check instead of another write.
