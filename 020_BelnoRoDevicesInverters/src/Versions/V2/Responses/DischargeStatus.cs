@@ -71,11 +71,11 @@ namespace BelnoRo.Devices.Inverters.Versions.V2.Responses
 			if (!status._valid)
 				logger.LogError(Source.InverterCommunication, "Parsing discharger status failed: {0} - {1}", message, DischargeStatus.GetBytes(message));
 
-			// Margin runs from 100 at TemperatureAmbient down to 0 at TemperatureCritical. A raw
-			// 370 gives 1 - (370-160)/(580-160) = 0.5, which is 50.
+			// The percentage runs from 0 at TemperatureAmbient up to 100 at TemperatureCritical. A
+			// raw 370 gives 1 - (370-160)/(580-160) = 0.5, which is 50.
 			if (status._valid)
 				status.TemperaturePercentage = (int)(Math.Round((1.0 - (status.Temperature - TemperatureCritical) / (TemperatureAmbient - TemperatureCritical)), 3) * 100.0);
-			// Readings above TemperatureAmbient can give more than 100; only the low side is
+			// Readings below TemperatureCritical can give more than 100; only the low side is
 			// clamped. An invalid status keeps 0.
 			if (status.TemperaturePercentage < 0)
 				status.TemperaturePercentage = 0;
