@@ -5,7 +5,7 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
 {
     partial class CanISOTpMessage : CanMessage
     {
-#if false // a second copy of these members; ISO_TP/CanISOTpMessage.2.cs holds the ones built, with FlowControl's NotReady and Overflow
+#if false // a second copy of these members; ISO_TP/CanISOTpMessage_Fields.cs holds the ones built, with FlowControl's NotReady and Overflow
         #region Members
 
         public MessageType MsgType { get; set; }
