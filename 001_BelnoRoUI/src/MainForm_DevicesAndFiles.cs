@@ -134,12 +134,12 @@ namespace BelnoRo.UI
 			// Cuts the label at the first '<', or at the first '>' if there is none, and appends
 			// the arrows for the new state; a label with neither character gives -1 and Substring
 			// throws.
-			int num = tsbToggleDevicePanel.Text.IndexOf('<');
-			if (num < 0)
+			int arrowIndex = tsbToggleDevicePanel.Text.IndexOf('<');
+			if (arrowIndex < 0)
 			{
-				num = tsbToggleDevicePanel.Text.IndexOf('>');
+				arrowIndex = tsbToggleDevicePanel.Text.IndexOf('>');
 			}
-			tsbToggleDevicePanel.Text = tsbToggleDevicePanel.Text.Substring(0, num) + (display ? "<<<" : ">>>");
+			tsbToggleDevicePanel.Text = tsbToggleDevicePanel.Text.Substring(0, arrowIndex) + (display ? "<<<" : ">>>");
 		}
 
 		private void ShowDeviceList(bool display)
@@ -209,36 +209,36 @@ namespace BelnoRo.UI
 		private void UpdateListViewContextMenuActions()
 		{
 			MeasurementSlotListItem item;
-			bool flag = TryGetSelectedMeasurmentSlot(out item);
-			miStartAnalysis.Enabled = (newAnalysisToolStripButton.Enabled = (newAnalysisToolStripMenuItem1.Enabled = (startMeasurementToolStripMenuItem.Enabled = flag && item.CanStartAnalysis)));
-			miRecoverBattery.Enabled = (chargeBatteryToolStripMenuItem.Enabled = flag && (item.CanStartAnalysis || item.CanStartRecovery));
-			miStopAnalysis.Enabled = (stopMeasurementToolStripMenuItem.Enabled = flag && item.CanStop);
-			quickTestToolStripMenuItem.Enabled = (quickTestToolStripMenuItem1.Enabled = flag && item.CanStartQuickTest);
-			bool flag2 = flag && item.CanStartBlockingAction && item.SupportsBMS;
-			bMSScannerToolStripMenuItem.Enabled = (miBMSReader.Enabled = (readBMSToolStripMenuItem.Enabled = (readBMSEventLogToolStripMenuItem.Enabled = (readBMSEventLogToolStripMenuItem1.Enabled = flag2))));
-			miBMSScanner.Enabled = flag2;
-			bool flag3 = flag2 && item.BatterySlot.HasBootloadableBMSPlugin;
-			updateBMSFirmwareToolStripMenuItem.Enabled = (updateBMSFirmwareToolStripMenuItem1.Enabled = flag3);
+			bool hasSlot = TryGetSelectedMeasurmentSlot(out item);
+			miStartAnalysis.Enabled = (newAnalysisToolStripButton.Enabled = (newAnalysisToolStripMenuItem1.Enabled = (startMeasurementToolStripMenuItem.Enabled = hasSlot && item.CanStartAnalysis)));
+			miRecoverBattery.Enabled = (chargeBatteryToolStripMenuItem.Enabled = hasSlot && (item.CanStartAnalysis || item.CanStartRecovery));
+			miStopAnalysis.Enabled = (stopMeasurementToolStripMenuItem.Enabled = hasSlot && item.CanStop);
+			quickTestToolStripMenuItem.Enabled = (quickTestToolStripMenuItem1.Enabled = hasSlot && item.CanStartQuickTest);
+			bool bmsActionsEnabled = hasSlot && item.CanStartBlockingAction && item.SupportsBMS;
+			bMSScannerToolStripMenuItem.Enabled = (miBMSReader.Enabled = (readBMSToolStripMenuItem.Enabled = (readBMSEventLogToolStripMenuItem.Enabled = (readBMSEventLogToolStripMenuItem1.Enabled = bmsActionsEnabled))));
+			miBMSScanner.Enabled = bmsActionsEnabled;
+			bool bmsFirmwareUpdateEnabled = bmsActionsEnabled && item.BatterySlot.HasBootloadableBMSPlugin;
+			updateBMSFirmwareToolStripMenuItem.Enabled = (updateBMSFirmwareToolStripMenuItem1.Enabled = bmsFirmwareUpdateEnabled);
 			// The null-conditional guards only the HasOperatorQuestion test; the following
 			// item.BatterySlot access still needs item to be non-null.
-			bool flag4 = (flag2 || item?.BatterySlot?.HasOperatorQuestion == true) && item.BatterySlot.HasBootloadableCable;
-			updateConverterFirmwareToolStripMenuItem.Enabled = (updateConverterFirmwareToolStripMenuItem1.Enabled = flag4);
-			cableUnlockFormToolStripMenuItem.Enabled = (cableUnlockFormToolStripMenuItem1.Enabled = flag4);
-			clearWarningToolStripMenuItem1.Enabled = (clearWarningToolStripMenuItem.Enabled = flag && item.BatterySlot.HasWarning);
+			bool cableActionsEnabled = (bmsActionsEnabled || item?.BatterySlot?.HasOperatorQuestion == true) && item.BatterySlot.HasBootloadableCable;
+			updateConverterFirmwareToolStripMenuItem.Enabled = (updateConverterFirmwareToolStripMenuItem1.Enabled = cableActionsEnabled);
+			cableUnlockFormToolStripMenuItem.Enabled = (cableUnlockFormToolStripMenuItem1.Enabled = cableActionsEnabled);
+			clearWarningToolStripMenuItem1.Enabled = (clearWarningToolStripMenuItem.Enabled = hasSlot && item.BatterySlot.HasWarning);
 			actionsToolStripMenuItem.Enabled = startMeasurementToolStripMenuItem.Enabled || stopMeasurementToolStripMenuItem.Enabled || chargeBatteryToolStripMenuItem.Enabled || stopMeasurementToolStripMenuItem.Enabled || clearWarningToolStripMenuItem.Enabled;
-			actionPanel.UpdatePossibleActions(item?.BatterySlot, flag);
+			actionPanel.UpdatePossibleActions(item?.BatterySlot, hasSlot);
 		}
 
 		private void UpdateTabPageAction()
 		{
 			AnalysisResultsInsideTab tabPage;
-			bool flag = TryGetSelectedAnalysisTab(out tabPage);
+			bool hasTab = TryGetSelectedAnalysisTab(out tabPage);
 			// Set first from the tab alone and then narrowed by CanUpload a few lines below; the
 			// second assignment is the one that counts.
-			uploadToManufacturerToolStripMenuItem.Enabled = (tsbUploadToServer.Enabled = flag);
-			printReportToolStripMenuItem.Enabled = (printToolStripButton.Enabled = (savePDFToolStripButton.Enabled = (makePDFToolStripMenuItem.Enabled = (saveToolStripMenuItem.Enabled = (saveToolStripButton.Enabled = flag)))));
-			uploadToManufacturerToolStripMenuItem.Enabled = (tsbUploadToServer.Enabled = flag && tabPage.TabPage.CanUpload);
-			if (flag)
+			uploadToManufacturerToolStripMenuItem.Enabled = (tsbUploadToServer.Enabled = hasTab);
+			printReportToolStripMenuItem.Enabled = (printToolStripButton.Enabled = (savePDFToolStripButton.Enabled = (makePDFToolStripMenuItem.Enabled = (saveToolStripMenuItem.Enabled = (saveToolStripButton.Enabled = hasTab)))));
+			uploadToManufacturerToolStripMenuItem.Enabled = (tsbUploadToServer.Enabled = hasTab && tabPage.TabPage.CanUpload);
+			if (hasTab)
 			{
 				tabPage.UpdatePossibleActions(!splitContainerDevices.Panel1Collapsed);
 			}
@@ -588,23 +588,23 @@ namespace BelnoRo.UI
 			string value = "Installed";
 			if (IsProfileFile(source))
 			{
-				string text = Path.Combine(Settings.Current.BatteryParametersFolder, Path.GetFileName(source));
+				string targetFile = Path.Combine(Settings.Current.BatteryParametersFolder, Path.GetFileName(source));
 				// Dropping a file that is already in the profiles folder would copy it onto
 				// itself, so it is reported as Ignored.
-				if (text != source)
+				if (targetFile != source)
 				{
-					if (File.Exists(text))
+					if (File.Exists(targetFile))
 					{
 						value = "Updated";
 						// The old copy is read-only after a previous install, so
 						// DeleteExistingFile clears the attribute before deleting; File.Copy
 						// without overwrite would throw otherwise.
-						DeleteExistingFile(text);
+						DeleteExistingFile(targetFile);
 					}
-					File.Copy(source, text);
+					File.Copy(source, targetFile);
 					// Installed profiles are marked read-only, which the next update depends on
 					// DeleteExistingFile undoing.
-					Core.Utils.SetReadOnlyAttribute(text, true);
+					Core.Utils.SetReadOnlyAttribute(targetFile, true);
 				}
 				else
 				{

@@ -329,7 +329,7 @@ namespace BelnoRo.UI
 
             SafeNativeMethods.AppendMenu(systemMenuHandle, MF_SEPERATOR, IntPtr.Zero, String.Empty);
             // The command id 3 must match the WParam check in HandleSystemMenu.
-            SafeNativeMethods.AppendMenu(systemMenuHandle, MF_STRING, new IntPtr(3), "&Enable Debug Support");
+            SafeNativeMethods.AppendMenu(systemMenuHandle, MF_STRING, new IntPtr(_EnableDebugMenu), "&Enable Debug Support");
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace BelnoRo.UI
             // The check ignores other WM_SYSCOMMAND ids, such as move or close, so they pass
             // through.
             if (m.Msg != WM_SYSCOMMAND ||
-                (int)m.WParam != 3L)
+                (int)m.WParam != _EnableDebugMenu)
             {
                 return false;
             }

@@ -74,9 +74,9 @@ namespace BelnoRo.UI.Devices
 
     private void UpdateButtonText()
     {
-      var txdBuilder = new StringBuilder(Device.FullName);
-      AddDeviceFlags(txdBuilder);
-      Text = txdBuilder.ToString();
+      var textBuilder = new StringBuilder(Device.FullName);
+      AddDeviceFlags(textBuilder);
+      Text = textBuilder.ToString();
     }
 
     private void AddDeviceFlags(StringBuilder builder)

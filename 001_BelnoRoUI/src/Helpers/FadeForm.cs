@@ -9,7 +9,7 @@ namespace BelnoRo.UI.Helpers
 		private Timer _timer1;
 		private IContainer components;
 		private readonly bool _useInOut;
-		private bool _checkinout;
+		private bool _fadingIn;
 
 		public FadeForm() : this(false)
 		{
@@ -27,7 +27,7 @@ namespace BelnoRo.UI.Helpers
 			// The fade-in runs only when it was asked for in the constructor and never in the
 			// designer.
 			if (!this._useInOut || DesignMode) return;
-			this._checkinout = true;
+			this._fadingIn = true;
 			this.Opacity = 0.0;
 			this._timer1.Enabled = true;
 		}
@@ -38,7 +38,7 @@ namespace BelnoRo.UI.Helpers
 			// The first close is cancelled and the fade-out starts; when Opacity reaches 0 the
 			// tick handler calls Close again, and this check then lets it go through.
 			if (e.Cancel || !this._useInOut || !(this.Opacity > 0.0)) return;
-			this._checkinout = false;
+			this._fadingIn = false;
 			this._timer1.Enabled = true;
 			e.Cancel = true;
 		}
@@ -51,18 +51,18 @@ namespace BelnoRo.UI.Helpers
 			this.SuspendLayout();
 			this._timer1.Interval = 25;
 			this._timer1.Tick += new System.EventHandler(this.timer1_Tick);
-			resources.ApplyResources((object) this, "$this");
+			resources.ApplyResources(this, "$this");
 			this.Name = "FadeForm";
 			this.ResumeLayout(false);
 		}
 
 		private void timer1_Tick(object sender, EventArgs e)
 		{
-			if (!this._checkinout)
+			if (!this._fadingIn)
 			{
 				// The step is Interval/1000, so at 25 ms it is 0.025 per tick and a full fade
 				// takes about 40 ticks, roughly one second.
-				this.Opacity -= (double) this._timer1.Interval/1000.0;
+				this.Opacity -= this._timer1.Interval/1000.0;
 				if (this.Opacity > 0.0)
 				{
 					this._timer1.Enabled = true;
@@ -75,10 +75,10 @@ namespace BelnoRo.UI.Helpers
 			}
 			else
 			{
-				this.Opacity += (double) this._timer1.Interval/1000.0;
+				this.Opacity += this._timer1.Interval/1000.0;
 				this._timer1.Enabled = this.Opacity < 1.0;
 				// When fully opaque the direction flag clears, so a later tick would fade out.
-				this._checkinout = this.Opacity < 1.0;
+				this._fadingIn = this.Opacity < 1.0;
 			}
 		}
 	}

@@ -160,9 +160,9 @@ namespace BelnoRo.UI.Measurements
             var files = this.Items.ToArray();
             // The manufacturer is passed only when all selected files share it. Otherwise an empty
             // string is passed.
-            var man = files.All(i => i.Manufacturer == files[0].Manufacturer) ? files[0].Manufacturer : "";
+            var manufacturer = files.All(i => i.Manufacturer == files[0].Manufacturer) ? files[0].Manufacturer : "";
 
-            CloudStorageHandler.Upload(this.ParentForm, man, files.Select(f => f.FilePath).ToArray());
+            CloudStorageHandler.Upload(this.ParentForm, manufacturer, files.Select(f => f.FilePath).ToArray());
         }
 
         private void btOpenResultFolder_Click(object sender, EventArgs e)

@@ -172,11 +172,11 @@ namespace BelnoRo.UI.Profiles
         private void mtbMaxiumChargeDuration_Validated( object sender, EventArgs e )
         {
             var values = mtbMaxiumChargeDuration.Text.Split( ':' );
-            var hour = int.Parse( values[0] );
-            var min = int.Parse( values[1]);
-            var sec = int.Parse( values[2]);
+            var days = int.Parse( values[0] );
+            var hours = int.Parse( values[1]);
+            var minutes = int.Parse( values[2]);
 
-            _charger.MaxiumChargeDuration = new TimeSpan( hour, min, sec, 0 );
+            _charger.MaxiumChargeDuration = new TimeSpan( days, hours, minutes, 0 );
         }
 
         private void btAddImage_Click( object sender, EventArgs e )

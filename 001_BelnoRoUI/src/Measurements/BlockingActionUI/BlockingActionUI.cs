@@ -99,13 +99,13 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             {
                 cbStartArguments.BeginUpdate();
                 cbStartArguments.Items.Clear();
-                var argums = _blockingAction.GetAvailableStartArguments();
-                var tstring = _blockingAction.GetStartArgumentsTypeName();
-                if (argums != null)
+                var availableArguments = _blockingAction.GetAvailableStartArguments();
+                var argumentsTypeName = _blockingAction.GetStartArgumentsTypeName();
+                if (availableArguments != null)
                 {
                     // Index 0 is a prompt entry. CanStart blocks starting while it is selected.
-                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, tstring));
-                    cbStartArguments.Items.AddRange(argums);
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
+                    cbStartArguments.Items.AddRange(availableArguments);
                     cbStartArguments.SelectedIndex = 0;
                     cbStartArguments.Enabled = true;
                 }

@@ -76,14 +76,14 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             {
                 cbStartArguments.BeginUpdate();
                 cbStartArguments.Items.Clear();
-                var argums = _blockingAction.GetAvailableStartArguments();
-                var tstring = _blockingAction.GetStartArgumentsTypeName();
-                if (argums != null)
+                var availableArguments = _blockingAction.GetAvailableStartArguments();
+                var argumentsTypeName = _blockingAction.GetStartArgumentsTypeName();
+                if (availableArguments != null)
                 {
                     // Index 0 is a prompt entry, not an argument. CanStart refuses to start while
                     // it is selected.
-                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, tstring));
-                    cbStartArguments.Items.AddRange(argums);
+                    cbStartArguments.Items.Add(Core.Utils.Format(Strings.BlockingActionSelectArgument, argumentsTypeName));
+                    cbStartArguments.Items.AddRange(availableArguments);
                     cbStartArguments.SelectedIndex = 0;
                     cbStartArguments.Enabled = true;
                 }

@@ -41,23 +41,23 @@ namespace BelnoRo.Installer
 
             // The target is the firmware folder under the application path, keeping only the file
             // name of the argument.
-            var tempSrf = Path.Combine(Utils.ApplicationPath, "FirmwareFiles", Path.GetFileName(file));
+            var targetFile = Path.Combine(Utils.ApplicationPath, "FirmwareFiles", Path.GetFileName(file));
             var message = "Ignored";
             // A file that already sits at its own target is listed as ignored instead of being
             // copied onto itself.
-            if (tempSrf != Path.GetFullPath(file))
+            if (targetFile != Path.GetFullPath(file))
             {
                 message = "Installed";
-                if (File.Exists(tempSrf))
+                if (File.Exists(targetFile))
                 {
                     // File.Copy without overwrite throws if the target exists, so any old copy is
                     // removed first.
-                    DeleteExistingFile(tempSrf);
+                    DeleteExistingFile(targetFile);
                 }
 
-                Directory.CreateDirectory(Path.GetDirectoryName(tempSrf));
-                File.Copy(file, tempSrf);
-                Utils.SetReadOnlyAttribute(tempSrf, true);
+                Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
+                File.Copy(file, targetFile);
+                Utils.SetReadOnlyAttribute(targetFile, true);
             }
 
             builder.AppendFormat(" - {0}: {1}\r\n", message, Path.GetFileName(file));

@@ -55,10 +55,10 @@ namespace BelnoRo.Backups.FileCopier
 		{
 			if( !AllValid() )
 				return false;
-			DateTime dateTime = DateTime.Now.ToUniversalTime();
+			DateTime startTime = DateTime.Now.ToUniversalTime();
 			if( !CopyAll( new DirectoryInfo( Destination ), new DirectoryInfo( Source ), Delete ) )
 				return false;
-			LastSuccess = dateTime;
+			LastSuccess = startTime;
 			return true;
 		}
 

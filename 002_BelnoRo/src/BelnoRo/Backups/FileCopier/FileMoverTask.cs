@@ -47,9 +47,9 @@ namespace BelnoRo.Backups.FileCopier
 		/// </summary>
 		public void Stop()
 		{
-			bool tmp = _running;
+			bool wasRunning = _running;
 			_running.Reset();
-			if( tmp )
+			if( wasRunning )
 				_worker.Join();
 		}
 
