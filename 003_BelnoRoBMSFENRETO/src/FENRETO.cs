@@ -307,9 +307,9 @@ namespace BelnoRo.BMS.FENRETO
             
             // Try to disable Charge Control
             // if that fails, still try to read out the registers
-            return DisableChargeControl((o, response, arg3) =>
+            return DisableChargeControl((o, response, result) =>
             {
-                ((ILogger) Channel).LogWarning(Source.BMSCommunication, arg3.Message);
+                ((ILogger) Channel).LogWarning(Source.BMSCommunication, result.Message);
                 finalizeAction();
             });
         }

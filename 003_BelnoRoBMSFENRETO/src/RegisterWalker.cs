@@ -249,8 +249,7 @@ namespace BelnoRo.BMS.FENRETO
 
         internal static BmsRegister[] GetRegisters(IRegisterSet regset)
         {
-            var v = GetFields(regset).Select((t) => t.GetValue(regset) as BmsRegister).ToArray();
-            return v;
+            return GetFields(regset).Select((t) => t.GetValue(regset) as BmsRegister).ToArray();
         }
 
         public static IRegisterSet[] GetCustomRegisterSets(IRegisterSet regset)

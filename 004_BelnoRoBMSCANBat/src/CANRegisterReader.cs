@@ -75,14 +75,14 @@ namespace BelnoRo.BMS.CAN_Bat
 		   sendBuffer.Add((byte)subindex);
 		   sendBuffer.Add((byte)0);
 		   DebugLogging("Write data to device {0}", sendBuffer.Count());
-		   byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(2, sendBuffer.ToArray());
-		   if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, 2, buffer, IgnoredWriteCallback))
+		   byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(I2C_Can_Interface.I2C_ADDR_CAN_ADDR, sendBuffer.ToArray());
+		   if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_ADDR, buffer, IgnoredWriteCallback))
 			  return false;
 
 		   switch (mode)
            {
 			   case CanReadMode.CanReadExpress:
-					if( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_StartReadExpr))
+					if( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes_StartReadExpr))
 					{
 						DebugLogging("BMS: Can't read BMS");
 						// Raised with a null response, so handlers must allow for null.
@@ -92,7 +92,7 @@ namespace BelnoRo.BMS.CAN_Bat
 					break;
 
 			   default:
-					if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_StartReadSegmented))
+					if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes_StartReadSegmented))
 					{
 						DebugLogging("BMS: Can't read BMS");
 						OnReadError?.Invoke(null);
@@ -120,13 +120,13 @@ namespace BelnoRo.BMS.CAN_Bat
 			}
 			// Command 0x2 selects the quick read; the segmented path sends 0x3 instead and
 			// otherwise follows the same sequence.
-			byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(0, new byte[] {0x2});
-			if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, 0, buffer, IgnoredWriteCallback))
+			byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(I2C_Can_Interface.I2C_ADDR_CMD, new byte[] {0x2});
+			if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CMD, buffer, IgnoredWriteCallback))
 			{
 				OnReadError?.Invoke(data);
 				return;
 			}
-			if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_StartReadDataLength))
+			if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes_StartReadDataLength))
 			{
 				DebugLogging("BMS: Can't read BMS");
 				OnReadError?.Invoke(data);
@@ -141,13 +141,13 @@ namespace BelnoRo.BMS.CAN_Bat
 				OnReadError?.Invoke(data);
 				return;
 			}
-			byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(0, new byte[] {0x3});
-			if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, 0, buffer, IgnoredWriteCallback))
+			byte[] buffer = CRCBufferCalculator.CreateSendBufferWithCRC(I2C_Can_Interface.I2C_ADDR_CMD, new byte[] {0x3});
+			if (!_channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CMD, buffer, IgnoredWriteCallback))
 			{
 				OnReadError?.Invoke(data);
 				return;
 			}
-			if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_StartReadDataLength))
+			if (!_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes_StartReadDataLength))
 			{
                 DebugLogging("BMS: Can't read BMS");
 				OnReadError?.Invoke(data);
@@ -163,7 +163,7 @@ namespace BelnoRo.BMS.CAN_Bat
 				OnReadError?.Invoke(data);
 				return;
 			}
-			if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 7, 3, ReceivedBytes_ReadLength))
+			if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_DATALEN, 3, ReceivedBytes_ReadLength))
 			{
 				DebugLogging("BMS: Can't read BMS");
 				OnReadError?.Invoke(data);
@@ -178,7 +178,7 @@ namespace BelnoRo.BMS.CAN_Bat
 		{
 			// Replies from other registers are ignored, so only a register 7 reply moves the
 			// sequence on.
-			if (data.Register != 7)
+			if (data.Register != I2C_Can_Interface.I2C_ADDR_CAN_DATALEN)
 				return;
 			DebugLogging("ReceivedBytes_ReadLength reg {0} data {1}", data.Register, data.Data.Count());
 			if (!CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)data.Register, data.Data))
@@ -194,7 +194,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
 				// Reads the reported length plus two bytes, because the last two bytes of the
 				// reply hold the checksum; a length of 10 reads 12 bytes.
-				if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 12, (byte)(dataLength+2), ReceivedBytes_RegisterData))
+				if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_DATA, (byte)(dataLength+2), ReceivedBytes_RegisterData))
 				{
 					DebugLogging("BMS: Can't read BMS");
 					OnReadError?.Invoke(data);
@@ -211,7 +211,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
 				// If this re-read cannot be issued, no error event is raised and the read stops
 				// without notice.
-				if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 7, 3, ReceivedBytes_ReadLength))
+				if ( !_channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_DATALEN, 3, ReceivedBytes_ReadLength))
 				{
 					DebugLogging("BMS: Can't read BMS");
 				}
@@ -220,7 +220,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
 		void ReceivedBytes_RegisterData(object sender, IBMSResponse response)
 		{
-			if (response.Register != 12)
+			if (response.Register != I2C_Can_Interface.I2C_ADDR_CAN_DATA)
 				return;
 			// Strips the two trailing checksum bytes, so a 12-byte reply gives 10 data bytes.
 			int dataLen = response.Data.Count()-2;

@@ -195,7 +195,7 @@ namespace BelnoRo.BMS.CAN_Bat
     void ReceivedBytes_checkCan1Write(object sender, IBMSResponse response)
     {
       // ReSharper disable once InvertIf
-      if ((response.Register == 1)
+      if ((response.Register == I2C_Can_Interface.I2C_ADDR_STATUS)
           && CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)response.Register, response.Data) && response.Data[0] != 4
           && response.Success)
       {
@@ -208,7 +208,7 @@ namespace BelnoRo.BMS.CAN_Bat
     void ReceivedBytes(object sender, IBMSResponse response)
     {
       // ReSharper disable once InvertIf
-      if ((response.Register == 1)
+      if ((response.Register == I2C_Can_Interface.I2C_ADDR_STATUS)
           && CRCBufferCalculator.CheckCRCWithinSendBuffer((byte)response.Register, response.Data) && response.Data[0] != 4
           && response.Success)
       {
@@ -226,7 +226,7 @@ namespace BelnoRo.BMS.CAN_Bat
     void ReceivedBytes_IDRegister(object sender, IBMSResponse response)
     {
       // ReSharper disable once InvertIf
-      if (response.Register == 0)
+      if (response.Register == I2C_Can_Interface.I2C_IDADDR_START)
       {
         string sdata = "IDRegister ";
         foreach (byte bval in response.Data)
@@ -266,7 +266,7 @@ namespace BelnoRo.BMS.CAN_Bat
       switch (ReadModeState)
       {
         case EBMSReadMode_State.ReadIDRegisters:
-          if (!Channel.BMSRead(I2C_Can_Interface.IdChannelConfiguration, 0, RetryCount, ReceivedBytes_IDRegister))
+          if (!Channel.BMSRead(I2C_Can_Interface.IdChannelConfiguration, I2C_Can_Interface.I2C_IDADDR_START, RetryCount, ReceivedBytes_IDRegister))
           {
             ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
@@ -275,15 +275,15 @@ namespace BelnoRo.BMS.CAN_Bat
 
           break;
         case EBMSReadMode_State.InitializeCAN:
-          byte[] regData = CRCBufferCalculator.CreateSendBufferWithCRC(2, new byte[] { 0x13, 0x00 });
+          byte[] regData = CRCBufferCalculator.CreateSendBufferWithCRC(I2C_Can_Interface.I2C_ADDR_CAN_ADDR, new byte[] { 0x13, 0x00 });
           // start config core channel
-          if (!Channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, 2, regData, IgnoredWriteCallback))
+          if (!Channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_ADDR, regData, IgnoredWriteCallback))
           {
             Failed(resp);
             return false;
           }
 
-          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes_checkCan1Write))
+          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes_checkCan1Write))
           {
             ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
@@ -292,9 +292,9 @@ namespace BelnoRo.BMS.CAN_Bat
 
           break;
         case EBMSReadMode_State.InitializeCANWr2:
-          regData = CRCBufferCalculator.CreateSendBufferWithCRC(0, new byte[] { 1 });
+          regData = CRCBufferCalculator.CreateSendBufferWithCRC(I2C_Can_Interface.I2C_ADDR_CMD, new byte[] { 1 });
           // data configuration
-          if (!Channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, 0, regData, IgnoredWriteCallback))
+          if (!Channel.BMSWrite(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CMD, regData, IgnoredWriteCallback))
           {
             Failed(resp);
             return false;
@@ -303,7 +303,7 @@ namespace BelnoRo.BMS.CAN_Bat
           // The state moves on before the status read is issued, so later polls only re-read the
           // status and don't write the data configuration again.
           ReadModeState = EBMSReadMode_State.InitializeCANStatus;
-          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes))
+          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes))
           {
             ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't write BMS");
             Failed(resp);
@@ -312,7 +312,7 @@ namespace BelnoRo.BMS.CAN_Bat
 
           break;
         case EBMSReadMode_State.InitializeCANStatus:
-          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, 1, 3, ReceivedBytes))
+          if (!Channel.BMSRead(I2C_Can_Interface.CommandChannelConfiguration, I2C_Can_Interface.I2C_ADDR_STATUS, 3, ReceivedBytes))
           {
             ((ILogger)Channel).LogDebug(Source.BMSCommunication, "BMS: Can't read BMS");
             Failed(resp);
@@ -454,8 +454,7 @@ namespace BelnoRo.BMS.CAN_Bat
     {
       get
       {
-        IDynamicDataDescription[] descriptions = _dynamicDataDescriptions.Values.ToArray();
-        return descriptions;
+        return _dynamicDataDescriptions.Values.ToArray();
       }
     }
 
@@ -532,11 +531,11 @@ namespace BelnoRo.BMS.CAN_Bat
       }
     }
 
-    private IDynamicData Create(DynamicIdentifier identifier, double xValue)
+    private IDynamicData Create(DynamicIdentifier identifier, double yValue)
     {
       // The identifier must have been added in CreateDynamicDataDescription, or the dictionary
       // lookup throws.
-      return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], xValue);
+      return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], yValue);
     }
     public override string ToString() => "CAN BMS Reader";
 
@@ -547,7 +546,7 @@ namespace BelnoRo.BMS.CAN_Bat
     /// <summary>
     /// The CRC16 check on the ID register response uses this checksum.
     /// </summary>
-    internal static ChecksumCRC16 CRC16 = new ChecksumCRC16(0xC86C);
+    internal static ChecksumCRC16 CRC16 = new ChecksumCRC16(ChecksumCRC16.PolynominalCan);
 
     private enum DynamicIdentifier
     {

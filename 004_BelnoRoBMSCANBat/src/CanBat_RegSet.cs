@@ -732,11 +732,11 @@ namespace BelnoRo.BMS.CAN_Bat
                 result[Resource.BoardTemperature] = new ValidatableValue(BoardTemperature.ToString());
                 // Each status word becomes its hex value followed by the text of every set bit
                 // that its table lists.
-                result[Resource.SafetyStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)SafetyStatus, _regListSafetyStatus));
-                result[Resource.PermanentDisableStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)PermanentDisableStatus, _regListPermanentDisableStatus));
-                result[Resource.ChargeStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)ChargeStatus, _regListChargeStatus));
-                result[Resource.Status] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)SystemStatus, _regListSystemStatus));
-                result[Resource.FETStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)FETStatus, _regListFetStatus));
+                result[Resource.SafetyStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(SafetyStatus, _regListSafetyStatus));
+                result[Resource.PermanentDisableStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(PermanentDisableStatus, _regListPermanentDisableStatus));
+                result[Resource.ChargeStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(ChargeStatus, _regListChargeStatus));
+                result[Resource.Status] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(SystemStatus, _regListSystemStatus));
+                result[Resource.FETStatus] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(FETStatus, _regListFetStatus));
                 result[Resource.LifetimeMinPackVoltage] = new ValidatableValue(LifetimeMinPackVoltage.ToString("F3"));
                 result[Resource.LifetimeMaxPackVoltage] = new ValidatableValue(LifetimeMaxPackVoltage.ToString("F3"));
                 result[Resource.LifetimeMaxDischargeCurrent] = new ValidatableValue(LifetimeMaxDischargeCurrent.ToString());
@@ -748,7 +748,7 @@ namespace BelnoRo.BMS.CAN_Bat
                 result[Resource.LifetimeMaxCellVoltage] = new ValidatableValue(LifetimeMaxCellVoltage.ToString("F3"));
                 result[Resource.LifetimeDeliveredAh] = new ValidatableValue(LifetimeDeliveredAh.ToString());
                 result[Resource.LastDischargeAverage] = new ValidatableValue(LastDischargeAverage.ToString());
-                result[Resource.AlgorithmEnable] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray((ushort)AlgorithmEnable, _regListAlgorithmEnable));
+                result[Resource.AlgorithmEnable] = new ValidatableValue(GetHexValueAndbitsfromRegisterArray(AlgorithmEnable, _regListAlgorithmEnable));
             }
 
         }

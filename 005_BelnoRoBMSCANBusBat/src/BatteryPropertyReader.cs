@@ -200,7 +200,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
 
                 // Falsches Paket
-                if (can_MessageContainer.CanMessageID != 0x425)
+                if (can_MessageContainer.CanMessageID != CanMessages.ID_BMS_ParamResponse)
                 {
                     // With a limit of 300, the 301st unmatched frame raises OnReadTimeOut instead
                     // of another poll.

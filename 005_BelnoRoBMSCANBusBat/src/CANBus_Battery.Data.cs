@@ -347,20 +347,11 @@ namespace BelnoRo.BMS.CANBus_Bat
                     case CanMessages.ID_BMS_Temperatures:
                         // Each temperature is one signed byte in whole degrees, so 0xF6 reads as
                         // -10 and the range is -128 to 127.
-                        Int16 t1 = (sbyte)(DecodeMessage.MessageData[0]);
-                        Temperature1 = t1;
-
-                        Int16 t2 = (sbyte)DecodeMessage.MessageData[1];
-                        Temperature2 = t2;
-
-                        Int16 tmax = (sbyte)(DecodeMessage.MessageData[2]);
-                        TemperatureMax = tmax;
-
-                        Int16 tmin = (sbyte)(DecodeMessage.MessageData[3]);
-                        TemperatureMin = tmin;
-
-                        Int16 t5 = (sbyte)(DecodeMessage.MessageData[4]);
-                        PackTemperature = t5;
+                        Temperature1 = (sbyte)DecodeMessage.MessageData[0];
+                        Temperature2 = (sbyte)DecodeMessage.MessageData[1];
+                        TemperatureMax = (sbyte)DecodeMessage.MessageData[2];
+                        TemperatureMin = (sbyte)DecodeMessage.MessageData[3];
+                        PackTemperature = (sbyte)DecodeMessage.MessageData[4];
 
                         break;
                     case CanMessages.ID_BMS_DateTime:

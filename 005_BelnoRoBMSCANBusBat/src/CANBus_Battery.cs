@@ -29,7 +29,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
 
         internal static readonly ChecksumCRC8 CRC8 = new ChecksumCRC8();
-        internal static readonly ChecksumCRC16 CRC16 = new ChecksumCRC16(0xC86C);
+        internal static readonly ChecksumCRC16 CRC16 = new ChecksumCRC16(ChecksumCRC16.PolynominalCan);
 
         public enum EBMSChip
         {
@@ -379,7 +379,7 @@ namespace BelnoRo.BMS.CANBus_Bat
 
             this._ReadMode.Set(ReadMode);
 
-            this._triesLeft = 10;
+            this._triesLeft = RetryCount;
             // Both readers get the current channel before the first poll, because the channel may
             // change between reads.
             this.RegisterReader.channel = base.Channel;
@@ -673,8 +673,7 @@ namespace BelnoRo.BMS.CANBus_Bat
         {
             get
             {
-                var ret = this._dynamicDataDescriptions.Values.ToArray();
-                return ret;
+                return this._dynamicDataDescriptions.Values.ToArray();
             }
         }
 
@@ -752,9 +751,9 @@ namespace BelnoRo.BMS.CANBus_Bat
 
         }
 
-        private IDynamicData Create(DynamicIdentifier identifier, double xValue)
+        private IDynamicData Create(DynamicIdentifier identifier, double yValue)
         {
-            return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], xValue);
+            return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], yValue);
         }
         bool IDynamicDataProvider.GetDynamicData(object fromInterface, Action<IDynamicDataProvider, IBMSResponse, IDynamicData[]> callback)
         {

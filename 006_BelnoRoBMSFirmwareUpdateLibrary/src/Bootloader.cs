@@ -207,10 +207,10 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary
 
             // The callback releases the channel before notifying the caller, so the caller may
             // start a new action from inside the callback.
-            var getFirmwareVersion = new GetFirmwareVersions(this, true, (o, information, arg3) =>
+            var getFirmwareVersion = new GetFirmwareVersions(this, true, (o, information, result) =>
             {
                 ReleaseChannel(channel);
-                versionInfo(o, information, arg3);
+                versionInfo(o, information, result);
             });
 
             return ReturnStartInfo(getFirmwareVersion.Start());

@@ -43,9 +43,7 @@ namespace BelnoRo.BMS.Briletec
         {
             get
             {
-                var ret = _dynamicDataDescriptions.Values
-                                                  .ToArray();
-                return ret;
+                return _dynamicDataDescriptions.Values.ToArray();
             }
         }
 
@@ -94,9 +92,9 @@ namespace BelnoRo.BMS.Briletec
                 DynamicDataCallback.InvokeAndClear(this, resp, new IDynamicData[0]);
         }
 
-        private IDynamicData Create(DynamicIdentifier identifier, double xValue)
+        private IDynamicData Create(DynamicIdentifier identifier, double yValue)
         {
-            return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], xValue);
+            return DynamicData.CreateFromOrigin(_dynamicDataDescriptions[identifier], yValue);
         }
 
         bool IDynamicDataProvider.GetDynamicData(object fromInterface, Action<IDynamicDataProvider, IBMSResponse, IDynamicData[]> callback)

@@ -23,7 +23,7 @@ namespace BelnoRo.BMS.Briletec
         /// Shared by all instances. It uses 0x07 until settings are parsed, and is then replaced
         /// with the configured polynomial.
         /// </summary>
-        internal static ChecksumCRC8 CRC = new ChecksumCRC8(0x07);
+        internal static ChecksumCRC8 CRC = new ChecksumCRC8(ChecksumCRC8.PolynominalStandard);
 
         private readonly AtomicObject<ReadModeCallback> _readMode = new AtomicObject<ReadModeCallback>();
 

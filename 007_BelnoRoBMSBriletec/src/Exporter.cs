@@ -175,10 +175,10 @@ namespace BelnoRo.BMS.Briletec
                 if ((displayMode != ReadMode.None && (bmsReg.ReadMode & displayMode) == displayMode) ||
                     (setting != null && setting.MustPrint(prop, settings)))
                 {
-                    string type;
+                    string name;
                     string value;
-                    bmsReg.MakeReadable(out type, out value);
-                    ret.Add(type, new ValidatableValue(value));
+                    bmsReg.MakeReadable(out name, out value);
+                    ret.Add(name, new ValidatableValue(value));
                 }
 
                 // Nested register sets are flattened into the same dictionary, whether or not the

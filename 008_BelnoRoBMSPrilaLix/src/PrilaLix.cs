@@ -292,13 +292,13 @@ namespace BelnoRo.BMS.PrilaLix
 
 		public override bool ParseSettingsXML(string settings)
 		{
-			var myTemp = PrilaLix_Settings.ParseXML(settings);
+			var parsed = PrilaLix_Settings.ParseXML(settings);
 
 			// Keeps the current settings when the XML cannot be parsed.
-			if (myTemp == null)
+			if (parsed == null)
 				return false;
 
-			_settings = myTemp;
+			_settings = parsed;
 
 			return true;
 		}

@@ -59,9 +59,9 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
         /// </summary>
         internal bool Start()
         {
-            var gtF = new GetFirmwareVersions(_bootloader, true, ReceivedFirmwareInformation);
+            var getFirmwareVersions = new GetFirmwareVersions(_bootloader, true, ReceivedFirmwareInformation);
 
-            if (!gtF.Start())
+            if (!getFirmwareVersions.Start())
                 return false;
 
             _finished = false;
@@ -82,7 +82,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
                 // A non-zero state means the unit is not yet in its bootloader and must be told to
                 // jump there. Otherwise the jump is skipped.
-                if (_firmwareInformation.BMSState != 0)
+                if (_firmwareInformation.BMSState != BootloaderStateRegister.States.Bootloader)
                 {
                     _progressMonitor.StartStep("Jump to the bootloader");
                     if (!_bootloader.ControlRegister.GotoBootloader(GoneToBootloader))

@@ -288,7 +288,7 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
 
             var failures = new List<string>();
 
-            var address = (uint) response.FlashAddress;
+            var address = response.FlashAddress;
 
             if (address != 0 && expectZero)
                 failures.Add($"Flash address 0 expected, got: 0x{address:x8} {postfix}");
