@@ -280,7 +280,7 @@ namespace BelnoRo.BMS.Galmetra
         }
 
 
-        public DataSource DataSource => (DataSource)2;
+        public DataSource DataSource => DataSource.BMS;
 
         public override string GetSettingsXML()
         {

@@ -250,7 +250,7 @@ namespace BelnoRo.BMS.Torlerio
 
                 if (subset != null)
                 {
-                    var exporter = new Exporter(subset as IRegisterSet);
+                    var exporter = new Exporter(subset);
                     // The same dictionary is passed down, so nested entries are added to the
                     // caller's result.
                     exporter.AddToDictionary(ref ret, settings, displayMode);

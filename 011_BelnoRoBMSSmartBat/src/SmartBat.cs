@@ -108,7 +108,7 @@ namespace BelnoRo.BMS.SmartBat
         /// Holds the pending completion callback. It is separate from _readmode above, which
         /// selects the registers.
         /// </summary>
-        private readonly AtomicObject<ReadModeCallback> _readMode = new AtomicObject<ReadModeCallback>();
+        private readonly AtomicObject<ReadModeCallback> _readModeCallback = new AtomicObject<ReadModeCallback>();
 
         private readonly Dictionary<DynamicIdentifier, DynamicDataDescription> _dynamicDataDescriptions = new Dictionary<DynamicIdentifier, DynamicDataDescription>();
 
@@ -178,7 +178,7 @@ namespace BelnoRo.BMS.SmartBat
         protected override bool _Reset(bool wasProcessing, Action<IBMSResponse> onDone)
         {
             // The pending callback is dropped without being invoked.
-            this._readMode.Reset();
+            this._readModeCallback.Reset();
 
             return false;
         }
@@ -237,7 +237,7 @@ namespace BelnoRo.BMS.SmartBat
         {
             // The callback and counters are set before the first poll, because ReceivedBytes and
             // PollNext rely on them once a reply arrives.
-            this._readMode.Set(readMode);
+            this._readModeCallback.Set(readMode);
             this._retryCounter = 0;
             this._regIdx = 0;
 
@@ -260,7 +260,7 @@ namespace BelnoRo.BMS.SmartBat
 
         internal bool PollNext(IBMSResponse resp)
         {
-            if (this._readMode == null)
+            if (this._readModeCallback == null)
             {
                 return true;
             }
@@ -311,7 +311,7 @@ namespace BelnoRo.BMS.SmartBat
             }
 
             this._supportsPEC = true;
-            byte[] computedCRC;
+            byte[] crcInput;
             byte calculatedCRC;
 
             // For replies with more than three data bytes, Data[0] is taken as a byte count and
@@ -320,9 +320,9 @@ namespace BelnoRo.BMS.SmartBat
             // compared with BusData[14].
             int crcPos = response.Data.Length > 0x03 ? 0x04 + response.Data[0] : response.BusData.Length - 1;
 
-            computedCRC = Enumerable.ToArray(response.BusData.Take(crcPos));
+            crcInput = Enumerable.ToArray(response.BusData.Take(crcPos));
 
-            calculatedCRC = CRC.CalculateStd(computedCRC);
+            calculatedCRC = CRC.CalculateStd(crcInput);
 
             // The length test comes first so a short bus buffer fails the check before
             // BusData[crcPos] is indexed. Take(crcPos) has already tolerated the short buffer.
@@ -394,7 +394,7 @@ namespace BelnoRo.BMS.SmartBat
         {
             // Taking the callback out with Reset means a later completion or timeout finds null
             // and does not report twice.
-            var readMode = this._readMode.Reset();
+            var readMode = this._readModeCallback.Reset();
             if (readMode != null)
             {
                 // A null register set tells the caller that the read failed.
@@ -408,7 +408,7 @@ namespace BelnoRo.BMS.SmartBat
         {
             // Same single-shot rule as TimeoutReached: only the first caller to Reset invokes the
             // callback.
-            var readMode = this._readMode.Reset();
+            var readMode = this._readModeCallback.Reset();
             if (readMode != null)
             {
                 readMode.DoCallback(resp, this._regset);
@@ -434,7 +434,7 @@ namespace BelnoRo.BMS.SmartBat
                 return;
             }
 
-            this._readMode.Reset();
+            this._readModeCallback.Reset();
         }
         #endregion
 

@@ -258,18 +258,18 @@ namespace BelnoRo.BMS.SmartBat
         /// <returns>A string with the content</returns>
         private static string ParseString(byte[] data)
         {
-            var manufacturerName = "---";
+            var text = "---";
             var byteCount = data[0];
 
             //if we get a to big byte count from the read we are outside of the expected size and so we don't use it
             if (byteCount > 0x1F)
-                return manufacturerName;
+                return text;
 
             //check that the byte count can not be exceed the read _bytes
             byteCount = (byteCount > data.Length - 1) ? (byte)(data.Length - 1) : byteCount;
-            manufacturerName = Encoding.ASCII.GetString(data, 1, byteCount);
+            text = Encoding.ASCII.GetString(data, 1, byteCount);
 
-            return manufacturerName;
+            return text;
         }
 
         /// <summary>

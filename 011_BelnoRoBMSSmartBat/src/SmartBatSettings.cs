@@ -226,7 +226,7 @@ namespace BelnoRo.BMS.SmartBat
         {
             SmartBatSettings s = new SmartBatSettings();
             if (xml.Deserialize(out s))
-                return (SmartBatSettings)s;
+                return s;
             return null;
         }
     }

@@ -53,7 +53,7 @@ namespace BelnoRo.BMS.TI_BQ27000
 
         public BQ27000()
             : base("TI BQ27000 BMS Support", Utils.GetAssemblyGuid(), "Support interface to the BQ27000",
-                "Sample Devices Ltd", Utils.GetAssemblyVersion(), Battery.GetNames(typeof(Battery)))
+                "Sample Devices Ltd", Utils.GetAssemblyVersion(), Enum.GetNames(typeof(Battery)))
         {
             DebugLogging = false;
             // Subscribes once here, so every result from the reader is routed through the state

@@ -59,15 +59,15 @@ namespace BelnoRo.BMS.TI_BQ27000
           }
 
           private void BMSResultReceived(object sender, IBMSResponse response) {
-               bool b;
+               bool retried;
 
                if (!response.Success) {
                     // Retries go on while the count stays at zero or above, giving RegisterRetries
                     // + 1 attempts in all.
-                    b = --_tries >= 0;
-                    if (b)
-                         b &= ReadRegister();
-                    if (b) return;
+                    retried = --_tries >= 0;
+                    if (retried)
+                         retried &= ReadRegister();
+                    if (retried) return;
                     _channel.LogWarning(Source.BMSCommunication, $"TI_BQ27000 readout failed with: {response}");
                     // Reports failure with null data once retries run out or a retry could not be
                     // started.

@@ -34,7 +34,7 @@ namespace BelnoRo.BMS.EvvaVex
 		/// </summary>
 		internal static readonly BMSChannelConfiguration BmsChannelConfiguration = new BMSChannelConfiguration()
 		{
-			Address = (byte)0x0B,
+			Address = 0x0B,
 			Mode = BMSModeRegister.I2CUseRestart,
 			InternalNackRetryCount = 3,
 			SoftwareExtension = BMSExtensionMode.Sbs
@@ -290,7 +290,7 @@ namespace BelnoRo.BMS.EvvaVex
 				else
 				{
 					// A missing response is reported as InvalidArgument.
-					_readMode.Value.DoCallback(null, args, ResultInformation.Failure(((FailureCode)(args?.FailureCode ?? FailureCode.InvalidArgument)).ToString()));
+					_readMode.Value.DoCallback(null, args, ResultInformation.Failure((args?.FailureCode ?? FailureCode.InvalidArgument).ToString()));
 				}
 			}
 			_readMode.Set((ReadModeCallback?)null);

@@ -253,8 +253,8 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
             // The status is masked with 0x8, so Ready (0) and NotReady (1) both encode as 0, and
             // only bit 3 of the status can reach the wire.
             MessageData[0] = (byte)((HighNibbleMsgType << 4) | (((byte)fc) & 0x8));
-            MessageData[1] = (byte)BlockSize;
-            MessageData[2] = (byte)SeperationTime;
+            MessageData[1] = BlockSize;
+            MessageData[2] = SeperationTime;
         }
 
         /// <summary>

@@ -12,8 +12,7 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
         internal static BelnoRo.BMS.Galmetra.ConverterDevice.CanMessage
             CanTP_GenerateReadRequestMessage(uint MsgID, ushort ObjectID)
         {
-            CanISOTpMessage_ReadReq msg = new CanISOTpMessage_ReadReq(MsgID, ObjectID);
-            return msg;
+            return new CanISOTpMessage_ReadReq(MsgID, ObjectID);
         }
 
         /// <summary>
@@ -22,8 +21,7 @@ namespace BelnoRo.BMS.Galmetra.ISO_TP
         /// </summary>
         internal static CanMessage CanTP_GenerateFlowControlMessage(uint MsgID, FlowControl fc = FlowControl.Ready, byte BlockSize = 0, byte SeperationTime = 10)
         {
-            CanISOTpMessage_FlowControl msg = new CanISOTpMessage_FlowControl(MsgID, fc, BlockSize, SeperationTime);
-            return msg;
+            return new CanISOTpMessage_FlowControl(MsgID, fc, BlockSize, SeperationTime);
         }
     }
 }

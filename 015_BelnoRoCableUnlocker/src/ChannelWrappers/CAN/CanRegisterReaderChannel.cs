@@ -25,14 +25,14 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
         internal static readonly BMSChannelConfiguration CanBmsChannelConfiguration = new BMSChannelConfiguration
         {
-            Address = 0x50,
+            Address = CanDataAddress,
             Mode = BMSModeRegister.Hardware, 
             SoftwareExtension = BMSExtensionMode.Mode2
         };
 
         internal static readonly BMSChannelConfiguration CanBmsChannelReadConfig = new BMSChannelConfiguration
                                                                                    {
-                                                                                       Address = 0x50,
+                                                                                       Address = CanDataAddress,
                                                                                        Mode = BMSModeRegister.Hardware, 
                                                                                        InternalNackRetryCount = 10, 
                                                                                        SoftwareExtension = BMSExtensionMode.Mode2
@@ -170,7 +170,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
             // Register 0x20 on the base channel takes outgoing CAN packets and 0x10 returns the
             // 18-byte reply read in BMSRead_StartReadCanMessage.
-            if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, 0x20, buffer, this.BMSRead_WriteCallbackToStartReading))
+            if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_SND_DATA, buffer, this.BMSRead_WriteCallbackToStartReading))
             { this.SendErrorCallback("Failed to create send read packet", merger, data); }
         }
 
@@ -198,7 +198,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
             // One fixed 18-byte read of register 0x10 fetches one adapter reply per request
             // packet.
-            var isstarted = this.BaseChannel.BMSRead(CanBmsChannelConfiguration, 0x10, 18, this.BMSRead_ReceivedBytes_ReadCanMessage);
+            var isstarted = this.BaseChannel.BMSRead(CanBmsChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_RCV_DATA, 18, this.BMSRead_ReceivedBytes_ReadCanMessage);
             if (isstarted) { return; }
 
             this.BaseChannel.LogDebug(Source.BMSCommunication, "BMS: Can't read BMS");
@@ -355,7 +355,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
             this._lastSendMessage.Set(pkt);
             var buffer = pkt.GetDataBuffer();
 
-            if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, 0x20, buffer, this.BMSWrite_WriteCallbackToStartReading))
+            if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_SND_DATA, buffer, this.BMSWrite_WriteCallbackToStartReading))
             { this.SendErrorCallback("failed to start BMS write action", this._writeSplitter, data); }
         }
 
@@ -370,7 +370,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
         private void BMSWrite_StartReadCanMessage(IBMSResponse data)
         {
-            var isstarted = this.BaseChannel.BMSRead(CanBmsChannelConfiguration, 0x10, 18, this.BMSWrite_ReceivedBytes_ReadCanMessage);
+            var isstarted = this.BaseChannel.BMSRead(CanBmsChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_RCV_DATA, 18, this.BMSWrite_ReceivedBytes_ReadCanMessage);
 
             if (isstarted) { return; }
 
@@ -460,7 +460,7 @@ namespace BelnoRo.CableUnlocker.ChannelWrappers.CAN
 
                 var buffer = pkt.GetDataBuffer();
 
-                if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, 0x20, buffer, this.BMSWrite_WriteCallbackToStartReading))
+                if (!this.BaseChannel.BMSWrite(CanBmsChannelConfiguration, I2C_Can_Interface.I2C_ADDR_CAN_SND_DATA, buffer, this.BMSWrite_WriteCallbackToStartReading))
                 { this.SendErrorCallback("failed to start BMSWrite()", this._writeSplitter, data); }
             }
             catch (Exception ex)

@@ -89,11 +89,11 @@ namespace BelnoRo.BMS.TI_BQ2031H
             {
                 // With 20 retries, each register gets up to 21 attempts. The counter returns to 20
                 // after every successful read.
-                Boolean error = (--_tries >= 0);
-                if (error) error &= ReadRegister();
-                if (error) return;
+                Boolean retried = (--_tries >= 0);
+                if (retried) retried &= ReadRegister();
+                if (retried) return;
 
-                ((ILogger)Channel).LogWarning(Source.BMSPlugin, $"BQ2031 readout failed: {response}");
+                Channel.LogWarning(Source.BMSPlugin, $"BQ2031 readout failed: {response}");
                 StoreBMSMeasurement(response, null);
             } else {
                 // Restores the retry budget so that failures on one register do not use up the
@@ -103,11 +103,11 @@ namespace BelnoRo.BMS.TI_BQ2031H
                 {
                     // Incremented before the end check, so the last register's reply completes the
                     // set.
-                    int msb = Registers[_index++];
+                    int address = Registers[_index++];
                     // Pads the list so each byte lands at the index equal to its register address.
                     // For example, 0x01 goes at index 1 and 0x17 at index 23, with zeros in the
                     // gaps. The list must never already be longer than the next address.
-                    PadListTo(_result, msb);
+                    PadListTo(_result, address);
 
                     _result.AddRange(response.Data);
 
