@@ -18,7 +18,7 @@ namespace BelnoRo.Core
         private readonly StringBuilder _stdout = new StringBuilder();
         private readonly StringBuilder _stderr = new StringBuilder();
         private readonly StringBuilder _stdmixed = new StringBuilder();
-        private Process _compiler;
+        private Process _process;
         private bool _started;
 
         private AdminApplicationExecuter(string application, IEnumerable<string> args)
@@ -42,7 +42,7 @@ namespace BelnoRo.Core
         private void CreateProcess(string args)
         {
             ClearInputBuffers();
-            CreateCompiler(args);
+            CreateAndStartProcess(args);
         }
         
         private void ClearInputBuffers()
@@ -52,29 +52,29 @@ namespace BelnoRo.Core
             _stdmixed.Clear();
         }
 
-        private void CreateCompiler(string arguments)
+        private void CreateAndStartProcess(string arguments)
         {
-            _compiler = new Process();
+            _process = new Process();
             SetStartInfo(arguments);
             StartProcess();
         }
 
         private void SetStartInfo(string arguments)
         {
-            _compiler.StartInfo.FileName = _exePath;
-            _compiler.StartInfo.Arguments = arguments;
+            _process.StartInfo.FileName = _exePath;
+            _process.StartInfo.Arguments = arguments;
             // The runas verb only takes effect through the shell, so UseShellExecute must stay
             // true and output cannot be redirected.
-            _compiler.StartInfo.UseShellExecute = true;
-            _compiler.StartInfo.CreateNoWindow = true;
-            _compiler.StartInfo.Verb = "runas";
+            _process.StartInfo.UseShellExecute = true;
+            _process.StartInfo.CreateNoWindow = true;
+            _process.StartInfo.Verb = "runas";
         }
 
         private void StartProcess()
         {
             try {
                 // A Win32Exception here also covers the user declining the elevation prompt.
-                if (_compiler.Start())
+                if (_process.Start())
                 {
                     _started = true;
                     return;
@@ -95,7 +95,7 @@ namespace BelnoRo.Core
         {
             var app = new AdminApplicationExecuter(application, args);
             // WaitForExit is only called when the process was started.
-            if (app._started) { app._compiler.WaitForExit(); }
+            if (app._started) { app._process.WaitForExit(); }
         }
     }
 }

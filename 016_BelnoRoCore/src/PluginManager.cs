@@ -230,7 +230,7 @@ namespace BelnoRo.Core
             bmsPlugin = null;
             try
             {
-                bmsPlugin = SetBMSSettings(TryGetBMSPluginByGUID(guid), settings);
+                bmsPlugin = SetBMSSettings(GetBMSPluginByGUID(guid), settings);
             }
             catch (PluginNotFoundException)
             {
@@ -243,7 +243,7 @@ namespace BelnoRo.Core
             return bmsPlugin != null;
         }
 
-        private static IBMSPlugin TryGetBMSPluginByGUID(string guid)
+        private static IBMSPlugin GetBMSPluginByGUID(string guid)
         {
             try
             {
@@ -428,7 +428,7 @@ namespace BelnoRo.Core
         }
         #endregion
         #region Get OutputGenerator by GUID
-        internal static IDictifyableOutput GetMeasurementGeneratorName(Data.IMeasurementData data)
+        internal static IDictifyableOutput GetMeasurementGenerator(Data.IMeasurementData data)
         {
             IDictifyableOutput generator;
             // Settings are passed as null so the BMS plugin found here keeps its current settings

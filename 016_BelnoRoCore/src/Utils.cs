@@ -489,7 +489,7 @@ namespace BelnoRo.Core
 
             // DateTime subtraction ignores Kind, so a Local value is treated as if it were UTC.
             // Fractional seconds are truncated.
-            return (ulong)((TimeSpan)(dateTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc))).TotalSeconds;
+            return (ulong)(dateTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
         }
 
         public static DateTime FromTimestamp(long timestamp)

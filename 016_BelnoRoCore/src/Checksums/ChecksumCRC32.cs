@@ -61,13 +61,13 @@ namespace BelnoRo.Core.Checksums
                 throw new ArgumentNullException(nameof(data));
 
             // aggregate all bytes, by comparing next with the current
-            return ~data.Aggregate(~init, (current, crc) =>
+            return ~data.Aggregate(~init, (current, cur) =>
             {
                 // Only the low byte of the register is mixed with the data byte, so the index is
                 // always 0 to 255 and stays inside the table.
-                byte index = (byte)((uint)(crc & 0xff) ^ current);
+                byte index = (byte)((uint)(cur & 0xff) ^ current);
 
-                return (uint)((uint)(current >> 8) ^ CrcTable[index]);
+                return (current >> 8) ^ CrcTable[index];
             });
         }
     }

@@ -38,7 +38,7 @@ namespace BelnoRo.Core.Data
 			set
 			{
 				Validate();
-				_timeMS.Set((ulong)value);
+				_timeMS.Set(value);
 			}
 		}
 

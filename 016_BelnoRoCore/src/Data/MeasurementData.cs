@@ -55,7 +55,7 @@ namespace BelnoRo.Core.Data
 		/// <summary>
 		/// Falls back to a placeholder name when no generator is found for the GUID.
 		/// </summary>
-		public string PluginName => PluginManager.GetMeasurementGeneratorName(this)?.GeneratorName ?? "[MISSING PLUGIN]";
+		public string PluginName => PluginManager.GetMeasurementGenerator(this)?.GeneratorName ?? "[MISSING PLUGIN]";
 
 		public bool IsBatteryIdentificationProvider => PluginManager.IsGUIDPluginOfType<IBatteryIdentificationProvider>((string)_pluginGUID);
 

@@ -329,7 +329,7 @@ namespace BelnoRo.Core.DataGenerators
         {
             // Offset = 1.2248577 − 1.0 = 0.2248577. For example, the first row's 0.79549022
             // becomes about 0.5706.
-            var max = _emuValues.Last().Voltage-1.0;
+            var offset = _emuValues.Last().Voltage-1.0;
             // Starting at 1 guarantees a previous row at i − 1. A time below the first row's Time
             // therefore extrapolates from rows 0 and 1 instead of clamping.
             var i = 1;
@@ -341,14 +341,14 @@ namespace BelnoRo.Core.DataGenerators
                 // held at the last row's value.
                 if (i + 1 >= _emuValues.Length)
                 { 
-                    return _emuValues[i].Voltage - (normalize ? max : 0.0);
+                    return _emuValues[i].Voltage - (normalize ? offset : 0.0);
                 }
             }
 
             // The same offset is applied to both ends, so the interpolated result is shifted
             // consistently.
-            var v0 = _emuValues[i - 1].Voltage - (normalize ? max : 0.0);
-            var v1 = _emuValues[i].Voltage - (normalize ? max : 0.0);
+            var v0 = _emuValues[i - 1].Voltage - (normalize ? offset : 0.0);
+            var v1 = _emuValues[i].Voltage - (normalize ? offset : 0.0);
             var val = Interpolate(_emuValues[i - 1].Time, v0, _emuValues[i].Time, v1, time);
 
             return val;

@@ -30,8 +30,8 @@ namespace BelnoRo.Core.GUI
         return;
 
       // Converting through double can lose decimal precision.
-      value = Math.Min(value, (double)(Decimal)this.Maximum);
-      value = Math.Max(value, (double)(Decimal)this.Minimum);
+      value = Math.Min(value, (double)this.Maximum);
+      value = Math.Max(value, (double)this.Minimum);
 
       this.Value = (Decimal)value;
     }

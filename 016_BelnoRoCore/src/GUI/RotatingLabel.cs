@@ -32,16 +32,16 @@ namespace BelnoRo.Core.GUI
       // Normalizes negative angles too, so -90 becomes 270.
       int angle = ((RotateAngle % 360) + 360) % 360;
 
-      var sin = deg2Rad(angle);
+      var radians = deg2Rad(angle);
 
-      int opp1 = (int)Math.Ceiling(tSize.Height * Math.Sin(sin)), // y
-           adj1 = (int)Math.Ceiling(tSize.Width * Math.Cos(sin)),  // x
-           opp2 = (int)Math.Ceiling(tSize.Width * Math.Sin(sin)),  // y
-           adj2 = (int)Math.Ceiling(tSize.Height * Math.Cos(sin));  // x
+      int opp1 = (int)Math.Ceiling(tSize.Height * Math.Sin(radians)), // y
+           adj1 = (int)Math.Ceiling(tSize.Width * Math.Cos(radians)),  // x
+           opp2 = (int)Math.Ceiling(tSize.Width * Math.Sin(radians)),  // y
+           adj2 = (int)Math.Ceiling(tSize.Height * Math.Cos(radians));  // x
 
       // Bounding box of the rotated text; at 90 degrees width and height swap.
-      int w = (int)(Math.Abs(opp1) + Math.Abs(adj1)),
-          h = (int)(Math.Abs(opp2) + Math.Abs(adj2));
+      int w = Math.Abs(opp1) + Math.Abs(adj1),
+          h = Math.Abs(opp2) + Math.Abs(adj2);
 
       // Resizing inside OnPaint only holds if AutoSize is turned off.
       this.Width = w;

@@ -143,7 +143,7 @@ namespace BelnoRo.Core.Performance
 		/// </summary>
 		public void Reset()
 		{
-			_timer.Change(-1, -1);
+			_timer.Change(Timeout.Infinite, Timeout.Infinite);
 
 			int tries = 10;
 			while (_averageCount.Value != 0 && --tries >= 0)

@@ -90,7 +90,7 @@ namespace BelnoRo.Core.Performance
 		/// </summary>
 		public void Reset()
 		{
-		    _timer.Change(-1, -1);
+		    _timer.Change(Timeout.Infinite, Timeout.Infinite);
 
             int tries = 10;
 			while (_counter.Value != 0 && --tries >= 0)

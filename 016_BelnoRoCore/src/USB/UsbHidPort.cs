@@ -245,7 +245,7 @@ namespace BelnoRo.Core.USB
                 {
                     // Enumeration opens the device read-only, so it does not need write access to
                     // read the strings.
-                    hFile = CreateFile(strDevicePath, unchecked((uint)((int)(GENERIC_READ | (enumerateOnly ? 0 : GENERIC_WRITE)))),
+                    hFile = CreateFile(strDevicePath, GENERIC_READ | (enumerateOnly ? 0 : GENERIC_WRITE),
                         FILE_SHARE_READ, IntPtr.Zero, OPEN_EXISTING, FILE_FLAG_OVERLAPPED, IntPtr.Zero);
 
                     if (hFile == InvalidHandleValue)
@@ -389,7 +389,7 @@ namespace BelnoRo.Core.USB
                     // One-shot timer, 100 ms after the notification. Each new notification within
                     // that time restarts the delay, so a burst of node changes leads to a single
                     // enumeration.
-                    _enumerateTimer.Change(100, -1);
+                    _enumerateTimer.Change(100, System.Threading.Timeout.Infinite);
                     break;
 
                 default:

@@ -30,7 +30,7 @@ namespace BelnoRo.Core.Windows
             }
             _mainWindowHandle = mainWindowHandle;
             _running.Set(true);
-            _thread = Utils.StartGlobalThread(PowerManagerThread, "Shutdown Blocker Thread", false, ApartmentState.STA);
+            _thread = Utils.StartGlobalThread(ShutdownBlockerThread, "Shutdown Blocker Thread", false, ApartmentState.STA);
         }
 
         public static void StopShutdownBlocking()
@@ -61,7 +61,7 @@ namespace BelnoRo.Core.Windows
             _shutdownPreventers.TryRemove(obj, out value);
         }
 
-        private static void PowerManagerThread()
+        private static void ShutdownBlockerThread()
         {
             var inBlock = false;
             Logger.Debug(Source.Global, "Starting system shutdown block thread");

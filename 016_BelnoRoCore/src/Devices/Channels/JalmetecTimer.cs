@@ -57,7 +57,7 @@ namespace BelnoRo.Core.Devices.Channels
         {
             // Unlike Change, this has no disposed check, so calling it after Dispose reaches a
             // disposed Timer.
-            return _timer.Change(-1, -1);
+            return _timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
 

@@ -25,7 +25,7 @@ namespace BelnoRo.Core.Devices.Channels.BMS
         /// treated as lost after its last transaction could have timed out.
         /// </summary>
         public BMSCommunication(int retryCount, int timeoutTime, IBmsCommunication device)
-            : base(retryCount, timeoutTime, 2, device, Source.BMSCommunication)
+            : base(retryCount, timeoutTime, PerformanceFilterTimeSeconds, device, Source.BMSCommunication)
         {
             _timeoutStopwatch.Start();
             _channelTimeout = timeoutTime + 250;
@@ -37,8 +37,8 @@ namespace BelnoRo.Core.Devices.Channels.BMS
             {
                 // Ownership lapses only when no transaction has started for longer than the
                 // channel timeout; a silent holder is then evicted and its state is reset.
-                var powerBenchesIsMeasuring = _timeoutStopwatch.ElapsedMilliseconds > _channelTimeout;
-                if (powerBenchesIsMeasuring)
+                var holderTimedOut = _timeoutStopwatch.ElapsedMilliseconds > _channelTimeout;
+                if (holderTimedOut)
                 {
                     _timeoutStopwatch.Restart();
                     var expired = Statistics.Holder.Set(null);

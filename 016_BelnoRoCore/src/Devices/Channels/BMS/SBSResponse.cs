@@ -9,7 +9,7 @@ namespace BelnoRo.Core.Devices.Channels.BMS
 {
 	public class SBSResponse : ISBSResponse
 	{
-	    private static readonly ChecksumCRC8 CRC = new ChecksumCRC8(7);
+	    private static readonly ChecksumCRC8 CRC = new ChecksumCRC8(ChecksumCRC8.PolynominalStandard);
 	    private readonly IBMSResponse _baseResponse;
 
 		internal SBSResponse(IBMSResponse response, BMSChannelConfiguration config)

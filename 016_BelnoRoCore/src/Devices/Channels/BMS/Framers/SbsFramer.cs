@@ -6,7 +6,7 @@ namespace BelnoRo.Core.Devices.Channels.BMS.Framers
 {
     public class SbsFramer : I2CFramer
     {
-        internal static readonly ChecksumCRC8 CRC = new ChecksumCRC8(7);
+        internal static readonly ChecksumCRC8 CRC = new ChecksumCRC8(ChecksumCRC8.PolynominalStandard);
 
         public SbsFramer(BMSChannelConfiguration config)
             : base(config)
