@@ -736,8 +736,7 @@ namespace BelnoRo.Devices.BA1000
 		{
 			get
 			{
-				IMeasurementChannel[] channels = _channels;
-				return channels;
+				return _channels;
 			}
 		}
 

@@ -313,7 +313,7 @@ namespace BelnoRo.Devices.BA1000.Channels
             // If the loss is not below the unloaded voltage, the loaded voltage falls back to the
             // unloaded value rather than going to zero or negative.
             BatVoltLoad =
-                (BatDischargeVoltLoss < BatVoltUnload) ? Math.Round(BatVoltUnload - BatDischargeVoltLoss, 3) : BatVoltUnload;
+                (BatDischargeVoltLoss < BatVoltUnload) ? Math.Round(BatVoltUnload - BatDischargeVoltLoss, RoundingDigits) : BatVoltUnload;
 
             _lastPointTime = dataPoint.ReceivedTime;
 

@@ -637,8 +637,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 			_dischargeAh.Add(ah);
 			_dischargeWh.Add(wh);
 
-			data.Capacity_Ah = (double)_dischargeAh;
-			data.Energy_Wh = (double)_dischargeWh;
+			data.Capacity_Ah = _dischargeAh;
+			data.Energy_Wh = _dischargeWh;
 
 			// The new sample replaces the previous one as the reference for the next step. The
 			// pool swap manages the pooled object's lifetime, so data.Release() in the caller is
@@ -691,8 +691,8 @@ namespace BelnoRo.Devices.BA1000.Channels
 			_chargeAh.Add(ah);
 			_chargeWh.Add(wh);
 
-			data.Capacity_Ah = (double)_chargeAh;
-			data.Energy_Wh = (double)_chargeWh;
+			data.Capacity_Ah = _chargeAh;
+			data.Energy_Wh = _chargeWh;
 
 			ObjectPool.Swap(ref _lastSendChargeData, data);
 		}
@@ -1000,8 +1000,7 @@ namespace BelnoRo.Devices.BA1000.Channels
 									Error(Source.DeviceManager, "failed on set same current");
 								}
 
-								var str = Strings.StopDischargeDueToLowBatteryVoltage;
-								Debug(Source.DeviceManager, str);
+								Debug(Source.DeviceManager, Strings.StopDischargeDueToLowBatteryVoltage);
 								DoDischargeEvent(
 									temperatureAlert ? DischargeEvents.OverTemperature : DischargeEvents.InverterLowVoltageError,
 									EventArgs.Empty);

@@ -181,8 +181,8 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 
 		private void ProcessDebugLineEvent(string message)
 		{
-			var bootloaderVersion = DischargeDebugLine.ParseInverterResponse(_comm.Iface, message);
-			_comm.AsyncMessage(bootloaderVersion);
+			var debugLine = DischargeDebugLine.ParseInverterResponse(_comm.Iface, message);
+			_comm.AsyncMessage(debugLine);
 		}
 
 		private void setVersion(object sender, IDischargerVersion version)

@@ -179,7 +179,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 return;
             }
 
-            string facts = null;
+            string skippedData = null;
 
             try {
                 if(this._pendingData != null) {
@@ -213,7 +213,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 var message = Encoding.ASCII.GetString(msg).Trim('\r', '\0');
                 // Leftover bytes after the first reply are only decoded so they can be logged.
                 // They stay pending for the next parse.
-                facts = Encoding.ASCII.GetString(this._pendingData).Trim('\r', '\0');
+                skippedData = Encoding.ASCII.GetString(this._pendingData).Trim('\r', '\0');
 
                 var isError = message.StartsWith("ERROR");
 
@@ -228,20 +228,20 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                         default: throw new ArgumentOutOfRangeException($"Invalid response type: {type}");
                     }
 
-                    if (facts.Length > 0) {
+                    if (skippedData.Length > 0) {
 
-                        this._comm.Iface.LogDebug(Source.BootloaderCommunication, "Communication warning valid response for (" + this._lastCommand + ") but skipped the following data (" + facts + ")");
+                        this._comm.Iface.LogDebug(Source.BootloaderCommunication, "Communication warning valid response for (" + this._lastCommand + ") but skipped the following data (" + skippedData + ")");
                     }
                 }
                 else {
-                    this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Communication error (" + message + ") while sending command (" + this._lastCommand + ") with skipping response(" + facts + ")");
+                    this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Communication error (" + message + ") while sending command (" + this._lastCommand + ") with skipping response(" + skippedData + ")");
                     // Errors reported by the device and parse exceptions both count as invalid
                     // responses toward the communication layer.
                     this._comm.InvalidResponseReceived();
                 }
             }
             catch (Exception ex) {
-                this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Last command (" + this._lastCommand + ") generated error (" + ex.Message + ") with skipping response(" + facts + ")");
+                this._comm.Iface.LogWarning(Source.BootloaderCommunication, "Last command (" + this._lastCommand + ") generated error (" + ex.Message + ") with skipping response(" + skippedData + ")");
                 this._comm.InvalidResponseReceived();
             }
         }

@@ -288,7 +288,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				Checksum = version.CheckSum;
 				_comm.Iface.VersionChanged(version);
 			}
-			else if (Version == null) // SS-553: error message only valid when version is null
+			else if (Version == null) // error message only valid when version is null
 			{
 				SendValidationError(Format(Text.Strings.InverterCommunicationFailureOnInitialize, _comm.Iface.ScannedSerial));
 			}

@@ -48,7 +48,7 @@ namespace BelnoRo.Devices.BA750
 		private          string              _exePath;
 		private          string              _filePath;
 		private          string              _lastData;
-		private          Process             _compiler;
+		private          Process             _flasherProcess;
 		private          BootloaderProgressHandler      _progressMonitorHandler;
 		private readonly bool                _failure;
 		private          Timer               _processWatchdog;
@@ -173,7 +173,7 @@ namespace BelnoRo.Devices.BA750
 		{
 			Debug(Source.Global, "Executing commando: {0} {1}", _exePath, args);
 			ClearInputBuffers();
-			CreateCompiler(args);
+			CreateFlasherProcess(args);
 			CreateProcessWatchdog();
 		}
 
@@ -203,7 +203,7 @@ namespace BelnoRo.Devices.BA750
 		private void WatchdogElapsed(object sender)
 		{
 			DisposeWatchdog();
-			_compiler.Kill();
+			_flasherProcess.Kill();
 			_progressMonitorHandler?.Done();
 		}
 
@@ -214,9 +214,9 @@ namespace BelnoRo.Devices.BA750
 			_stdmixed.Clear();
 		}
 
-		private void CreateCompiler(string arguments)
+		private void CreateFlasherProcess(string arguments)
 		{
-			_compiler = new Process();
+			_flasherProcess = new Process();
 			SetStartInfo(arguments);
 			SetEventHandlers();
 			StartProcess();
@@ -225,24 +225,24 @@ namespace BelnoRo.Devices.BA750
 
 		private void SetStartInfo(string arguments)
 		{
-			_compiler.StartInfo.FileName               = _exePath;
-			_compiler.StartInfo.Arguments              = arguments;
-			_compiler.StartInfo.UseShellExecute        = false;
-			_compiler.StartInfo.RedirectStandardOutput = true;
-			_compiler.StartInfo.RedirectStandardError  = true;
-			_compiler.StartInfo.CreateNoWindow         = true;
+			_flasherProcess.StartInfo.FileName               = _exePath;
+			_flasherProcess.StartInfo.Arguments              = arguments;
+			_flasherProcess.StartInfo.UseShellExecute        = false;
+			_flasherProcess.StartInfo.RedirectStandardOutput = true;
+			_flasherProcess.StartInfo.RedirectStandardError  = true;
+			_flasherProcess.StartInfo.CreateNoWindow         = true;
 		}
 
 		private void SetEventHandlers()
 		{
-			_compiler.Exited                  += _compiler_Exited;
-			_compiler.ErrorDataReceived       += _compiler_OnErrorDataReceived;
-			_compiler.OutputDataReceived      += _compiler_OnOutputDataReceived;
+			_flasherProcess.Exited                  += _flasherProcess_Exited;
+			_flasherProcess.ErrorDataReceived       += _flasherProcess_OnErrorDataReceived;
+			_flasherProcess.OutputDataReceived      += _flasherProcess_OnOutputDataReceived;
 		}
 
 		private void StartProcess()
 		{
-			if (!_compiler.Start())
+			if (!_flasherProcess.Start())
 			{
 				Error(Source.Global, Strings.FailedToStartUpdateApplication);
 				TrySendErrorMessage(Strings.FailedToStartUpdateApplication, Strings.UpdateFailed);
@@ -253,12 +253,12 @@ namespace BelnoRo.Devices.BA750
 		{
 			// The process must already be started before these calls. EnableRaisingEvents is set
 			// last, and the process may have exited by then.
-			_compiler.BeginOutputReadLine();
-			_compiler.BeginErrorReadLine();
-			_compiler.EnableRaisingEvents = true;
+			_flasherProcess.BeginOutputReadLine();
+			_flasherProcess.BeginErrorReadLine();
+			_flasherProcess.EnableRaisingEvents = true;
 		}
 
-		private void _compiler_OnOutputDataReceived(object sender, DataReceivedEventArgs args)
+		private void _flasherProcess_OnOutputDataReceived(object sender, DataReceivedEventArgs args)
 		{
 			if (args.Data == null)
 			{
@@ -275,7 +275,7 @@ namespace BelnoRo.Devices.BA750
 			_lastData = args.Data;
 		}
 
-		private void _compiler_OnErrorDataReceived(object sender, DataReceivedEventArgs args)
+		private void _flasherProcess_OnErrorDataReceived(object sender, DataReceivedEventArgs args)
 		{
 			if (args.Data == null)
 			{
@@ -290,7 +290,7 @@ namespace BelnoRo.Devices.BA750
 		/// The state selects the outcome. Updating leads to a reset run, and Exiting closes the
 		/// progress monitor.
 		/// </summary>
-		private void _compiler_Exited(object sender, EventArgs args)
+		private void _flasherProcess_Exited(object sender, EventArgs args)
 		{
 			DisposeWatchdog();
 			switch (_state)
@@ -315,9 +315,9 @@ namespace BelnoRo.Devices.BA750
 			{
 				// Exit codes are read only once the process has exited. A non-zero code shows
 				// stderr to the user.
-				if ((_compiler?.HasExited ?? false) || _compiler?.WaitForExit(Timeout.Infinite) == true)
+				if ((_flasherProcess?.HasExited ?? false) || _flasherProcess?.WaitForExit(Timeout.Infinite) == true)
 				{
-					if (_compiler.ExitCode != ExitSuccess)
+					if (_flasherProcess.ExitCode != ExitSuccess)
 					{
 						TrySendErrorMessage(_stderr?.ToString(), Strings.UpdateFailed);
 					}
@@ -359,7 +359,7 @@ namespace BelnoRo.Devices.BA750
 				return;
 			}
 			// Runs the same exit path as a process end, chosen by the current state.
-			_compiler_Exited(this, EventArgs.Empty);
+			_flasherProcess_Exited(this, EventArgs.Empty);
 		}
 
 		protected override void SetSimulationMode(bool enabled)
@@ -396,7 +396,7 @@ namespace BelnoRo.Devices.BA750
 			}
 			DisposeWatchdog();
 			_scheduler?.Dispose();
-			_compiler?.Dispose();
+			_flasherProcess?.Dispose();
 		}
 
 		public override DeviceVersion DeviceVersion => DeviceVersion.CreateEmptyDeviceVersion();

@@ -225,8 +225,7 @@ namespace BelnoRo.Devices.DemoAnalyzer
             // callers see the live channel array rather than a copy.
             get 
             {
-                IMeasurementChannel[] channels = _channels;
-                return channels;
+                return _channels;
             }
         }
 

@@ -66,7 +66,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3.Responses
                 device.McuTemperature = HexToInt(s[TEMPERATURE]);
                 device.Temperature = HexToInt(s[NTC_IDX]);
                 device.FanOn = IsTrue(s[FAN_ON]);
-                device.ErrorCode = (ErrorCode)HexToInt(s[12]);
+                device.ErrorCode = (ErrorCode)HexToInt(s[ERROR_CODE]);
                 device.LastErrorStatus = (InverterStatus) HexToUint(s[LAST_ERROR]);
                 device.ResetCause = (InverterResetCause)HexToUint(s[RESET_CAUSE]);
                 device.ResetCount = HexToInt(s[RESET_COUNT]);

@@ -34,8 +34,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4.Responses
 
 		internal static DischargerHardwareInfo ParseInverterResponse(DischargerPacket dataPacket)
 		{
-			DischargerHardwareInfo outv = new DischargerHardwareInfo(dataPacket.Data);
-			return outv;
+			return new DischargerHardwareInfo(dataPacket.Data);
 		}
 
 		public Version HardwareVersion => new Version(_native.Hardware[0],

@@ -113,7 +113,7 @@ namespace BelnoRo.Devices.BA750.Channels
         private const int CriticalTemperatureSpacing = 5;
 
         /// <summary>
-        /// Contains the current which is áæåä to be opened to dump voltage after a discharge.
+        /// Contains the current which is sent to empty the discharge conductors after a discharge.
         /// </summary>
         private const double EmptyDischargeConductorsCurrent = 3;
 
@@ -524,7 +524,7 @@ namespace BelnoRo.Devices.BA750.Channels
             }
 
             // Lost packets are only logged while the slot is neither idle nor initializing.
-            if ((InternalSlotState)_channelState == InternalSlotState.Idle
+            if (_channelState == InternalSlotState.Idle
                 || CurrentState == InternalSlotState.Initializing)
             {
                 return;
@@ -588,7 +588,7 @@ namespace BelnoRo.Devices.BA750.Channels
             var state = (ChannelBitmask)ioState;
             
             // A changed IO state outside Idle makes the device check its shadow registers.
-            if ((InternalSlotState)_channelState != InternalSlotState.Idle
+            if (_channelState != InternalSlotState.Idle
                 && state != _lastIoState)
             {
                 this.LogWarning(Source.DeviceManager, Utils.Format(
@@ -971,7 +971,7 @@ namespace BelnoRo.Devices.BA750.Channels
 
             data.FastChange = false;
             data.DischargeCurrent = queue.BatDischargeCurrent;
-            data.Impedance = (double)_setDischargeCurrent > FastSwitchThreshold ? queue.BatImpedance : 0d; 
+            data.Impedance = _setDischargeCurrent > FastSwitchThreshold ? queue.BatImpedance : 0d; 
             data.TimeMS = queue.MilliSecondPassed - _dischargeStartTime;
             data.VBatLoad = queue.BatVoltLoad;
             data.VBatUnLoad = queue.BatVoltUnload;
@@ -1064,8 +1064,7 @@ namespace BelnoRo.Devices.BA750.Channels
         private void CalculateChargeData(
             ChargerData data)
         {
-            // The previous charge current is the baseline, despite the variable name.
-            var lastVBatUnload = _lastSendChargeData != null
+            var lastChargeCurrent = _lastSendChargeData != null
                 ? _lastSendChargeData.ChargeCurrent
                 : 0d;
 
@@ -1082,7 +1081,7 @@ namespace BelnoRo.Devices.BA750.Channels
             Utils.CalculateAhWh(
                 lastTimeMS,
                 data.TimeMS,
-                lastVBatUnload,
+                lastChargeCurrent,
                 data.ChargeCurrent,
                 lastVOut,
                 data.VBat,

@@ -66,11 +66,12 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
         private readonly bool _generateChargeCurrentOutput;
 
         /// <summary>
-        /// Unused; the handlers pass the multipliers 200, 100 and 40 inline.
+        /// Multiples of MilliSecondsPerTick by which one pass of the charge, discharge and idle
+        /// handler advances simulated time.
         /// </summary>
-        private const ulong ChargeTimeMultiplier = 200;
-        private const ulong DischargeTimeMultiplier = 100;
-        private const ulong IdleTimeMultiplier = 40;
+        private const int ChargeTimeMultiplier = 200;
+        private const int DischargeTimeMultiplier = 100;
+        private const int IdleTimeMultiplier = 40;
 
         private DemoChannelState _state;
         private volatile bool _startDischarger;
@@ -475,7 +476,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
             }
 
             // Each idle pass advances simulated time by 10 s (250 ms × 40).
-            Tick(MilliSecondsPerTick * 40);
+            Tick(MilliSecondsPerTick * IdleTimeMultiplier);
         }
 
         private void GenerateIdleData()
@@ -537,7 +538,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
         private void GenerateChargeData()
         {
             // A charge step covers 50 s of simulated time, capped by Tick.
-            int timeMS = Tick(MilliSecondsPerTick * 200);
+            int timeMS = Tick(MilliSecondsPerTick * ChargeTimeMultiplier);
             IChargerData currentData = _charger.GetData();
             UpdateBatteryVoltage(currentData.VBat);
             // With charge data off, idle data is sent instead, and the charge data object is never
@@ -604,7 +605,7 @@ namespace BelnoRo.Devices.DemoAnalyzer.Channels
         {
             // After a current change, the first step covers only 250 ms so the response shows
             // quickly; later steps cover 25 s.
-            int timeMS = Tick(_currentChangeComing ? MilliSecondsPerTick : MilliSecondsPerTick * 100);
+            int timeMS = Tick(_currentChangeComing ? MilliSecondsPerTick : MilliSecondsPerTick * DischargeTimeMultiplier);
 
             IDischargerData dischargeData = _discharger.GetData();
 
