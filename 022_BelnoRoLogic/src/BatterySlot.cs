@@ -82,7 +82,7 @@ namespace BelnoRo.Logic
         /// CablePollIntervalIdle or CablePollIntervalBusy ms, so the real delay depends on which
         /// interval applies.
         /// </summary>
-        private const int AdapterCableFailedDebounceSeconds = 3;
+        private const int AdapterCableFailedDebounceCount = 3;
         private const int BMSReadTimeoutSeconds = 30;
         private const int BMSLogReadTimeoutSeconds = 600;
         private const int BMSReadoutIntervalWhileWaitingFor = 10;
@@ -247,7 +247,7 @@ namespace BelnoRo.Logic
                        "   hsi status:    " + info.HsiStatus + "\r\n" +
                        "   firmware info: " + info.FirmwareInformation);
 
-            AdapterCableFailedDebounce = AdapterCableFailedDebounceSeconds;
+            AdapterCableFailedDebounce = AdapterCableFailedDebounceCount;
             AdapterCableDetected = info.Success;
             if (!AdapterCableDetected)
                 return;
@@ -266,7 +266,7 @@ namespace BelnoRo.Logic
             string msg;
             if (info.Success)
             {
-                AdapterCableFailedDebounce = AdapterCableFailedDebounceSeconds;
+                AdapterCableFailedDebounce = AdapterCableFailedDebounceCount;
             }
             else if (--AdapterCableFailedDebounce < 0)
             {
@@ -285,9 +285,9 @@ namespace BelnoRo.Logic
 
             // If the unlocker's logic state has drifted from the GUI state, it is resent before
             // the periodic logic-state tick.
-            var GUISate = LogicStateFromGuiState;
-            if (GUISate != _unlock.LogicState)
-                LogicStateChange(GUISate);
+            var logicState = LogicStateFromGuiState;
+            if (logicState != _unlock.LogicState)
+                LogicStateChange(logicState);
             LogicStateTick();
         }
 
@@ -1995,7 +1995,7 @@ namespace BelnoRo.Logic
             _results.LogSlotMessage(type, _stateText, time, message);
             // This relies on the enum order: every type from Warning upward flags a warning and
             // resends the GUI state.
-            if ((int) type >= (int) MessageType.Warning)
+            if (type >= MessageType.Warning)
             {
                 _hasWarning = true;
                 this.resendGuiState();
@@ -2535,8 +2535,7 @@ namespace BelnoRo.Logic
 
         private bool EnableChargeBMS()
         {
-            var bmsInterfaceAnswer = LogicStateChange(LogicState.PrepareForCharging);
-            return bmsInterfaceAnswer;
+            return LogicStateChange(LogicState.PrepareForCharging);
         }
 
         public override bool DisableCharger()
@@ -2703,8 +2702,7 @@ namespace BelnoRo.Logic
 
         private bool EnableDischargingBMS()
         {
-            var bmsInterfaceAnswer = LogicStateChange(LogicState.PrepareForDischarge);
-            return bmsInterfaceAnswer;
+            return LogicStateChange(LogicState.PrepareForDischarge);
         }
 
         public override bool DisableDischarger()

@@ -172,9 +172,9 @@ namespace BelnoRo.Logic
             Utils.TryCopyFile(VarPath, BackupVarPath, true);
             try
             {
-                using (var reader = new StreamWriter(VarPath))
+                using (var writer = new StreamWriter(VarPath))
                 {
-                    reader.Write(ToXml());
+                    writer.Write(ToXml());
                 }
                 // The file is opened to all users so another account can rewrite it.
                 Utils.AddFullAccessToEveryone(VarPath);

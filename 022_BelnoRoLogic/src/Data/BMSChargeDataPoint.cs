@@ -26,15 +26,14 @@ namespace BelnoRo.Logic.Data
 		/// </summary>
 		/// <param name="timeMs"></param>
 		/// <param name="vBat"></param>
-		/// <param name="chargeCharge"></param>
+		/// <param name="chargeCurrent"></param>
 		/// <param name="capacityAh"></param>
 		/// <param name="energyWh"></param>
-		internal BMSChargeDataPoint(TimePointType timeMs, NumericType vBat, NumericType chargeCharge, NumericType capacityAh, NumericType energyWh)
+		internal BMSChargeDataPoint(TimePointType timeMs, NumericType vBat, NumericType chargeCurrent, NumericType capacityAh, NumericType energyWh)
 		{
 			TimeMS = timeMs;
 			VBat = vBat;
-			// The constructor parameter named chargeCharge is stored as the charging current.
-			ChargeCurrent = chargeCharge;
+			ChargeCurrent = chargeCurrent;
 			Capacity_Ah = capacityAh;
 			Energy_Wh = energyWh;
 		}

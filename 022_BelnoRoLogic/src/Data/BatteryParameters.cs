@@ -844,8 +844,7 @@ namespace BelnoRo.Logic.Data
 
         private static BatteryParameters LoadProfile(string profileName)
         {
-            string completeFilePath = BuildProfilePath(profileName);
-            return InternalLoad(completeFilePath, true);
+            return InternalLoad(BuildProfilePath(profileName), true);
         }
 
         private static string BuildProfilePath(string profileName)
@@ -922,8 +921,7 @@ namespace BelnoRo.Logic.Data
         {
             // This returns the highest range whose average voltage is still below the given
             // voltage, or null when the voltage is at or below the lowest average.
-            var result = VoltageRanges.LastOrDefault(vr => vr.AverageVoltage < voltage);
-            return result;
+            return VoltageRanges.LastOrDefault(vr => vr.AverageVoltage < voltage);
         }
         #endregion
 

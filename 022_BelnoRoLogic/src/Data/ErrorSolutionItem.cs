@@ -42,8 +42,7 @@ namespace BelnoRo.Logic.Data
 
 		public override bool Equals(object obj)
 		{
-			var obj2 = obj as ErrorSolutionItem;
-			return Equals(obj2);
+			return Equals(obj as ErrorSolutionItem);
 		}
 
 		public bool Equals(ErrorSolutionItem other)

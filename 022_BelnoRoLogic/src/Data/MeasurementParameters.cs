@@ -512,17 +512,17 @@ namespace BelnoRo.Logic.Data
         public void Validate(DeviceRatings ratings, BatteryParameters battery)
         {
             Validate(ratings);
-            // capacity starts at 0, so an empty profile passes the checks below and returns
+            // averageCurrent starts at 0, so an empty profile passes the checks below and returns
             // without error.
-            double capacity = 0, impl, eff;
+            double averageCurrent = 0, maximumCurrent, stepDuration;
             var lastDischargeStep = GetDischargeSteps(battery).LastOrDefault();
-            lastDischargeStep?.GetAverageCurrent(battery, out capacity, out impl, out eff);
+            lastDischargeStep?.GetAverageCurrent(battery, out averageCurrent, out maximumCurrent, out stepDuration);
 
             // The method returns without error when the last step's value is below 70% of the
             // rated capacity, when value times nominal voltage is at most 250, or when the steps
             // are looped. Example: rated 10 and nominal 36 V gives a threshold of 7; a value of 8
             // gives 288, so it throws.
-            if (capacity < battery.RatedCapicity * 0.7 || capacity * battery.NominalVoltage <= 250 ||
+            if (averageCurrent < battery.RatedCapicity * 0.7 || averageCurrent * battery.NominalVoltage <= 250 ||
                 bLoopMeasurmentSteps)
                 return;
 
@@ -1068,19 +1068,19 @@ namespace BelnoRo.Logic.Data
                 if (dischargingSteps == null)
                     throw new ArgumentNullException(@"No discharge steps provided");
 
-                double capacity = 0, avgCurr = 0;
+                double totalDuration = 0, avgCurr = 0;
                 foreach (var step in dischargingSteps)
                 {
-                    // Each step's average is weighted by eff. Example: averages of 2 and 4 with
-                    // weights 1 and 3 give (2+12)/4 = 3.5.
-                    step.GetAverageCurrent(_batteryParameters, out var avg, out var impl, out var eff);
-                    avgCurr += avg*eff;
-                    capacity += eff;
+                    // Each step's average is weighted by its duration. Example: averages of 2 and 4
+                    // with weights 1 and 3 give (2+12)/4 = 3.5.
+                    step.GetAverageCurrent(_batteryParameters, out var avg, out var maximumCurrent, out var stepDuration);
+                    avgCurr += avg*stepDuration;
+                    totalDuration += stepDuration;
                 }
 
                 // With no steps, or with all weights zero, this divides 0 by 0 and returns NaN
                 // rather than throwing.
-                avgCurr /= capacity;
+                avgCurr /= totalDuration;
                 return avgCurr;
             }
         }
@@ -1100,10 +1100,10 @@ namespace BelnoRo.Logic.Data
                 double maxCurrent = 0;
                 foreach (var step in dischargingSteps)
                 {
-                    step.GetAverageCurrent(_batteryParameters, out var avg, out var impl, out var eff);
-                    // This takes the largest impl value over all steps; with no steps it returns
-                    // 0.
-                    maxCurrent = Math.Max(impl, maxCurrent);
+                    step.GetAverageCurrent(_batteryParameters, out var avg, out var stepMaximumCurrent, out var stepDuration);
+                    // This takes the largest maximum current over all steps; with no steps it
+                    // returns 0.
+                    maxCurrent = Math.Max(stepMaximumCurrent, maxCurrent);
                 }
 
                 return maxCurrent;

@@ -71,20 +71,19 @@ namespace BelnoRo.Logic.Devices
 
 	    public override void SimulationMode(bool enabled)
 	    {
-		    // This records whether the value changed, not the old value; it must be read before
-		    // the field is overwritten.
-		    var old = _deviceSimulation != enabled;
+		    // The change must be read before the field is overwritten.
+		    var changed = _deviceSimulation != enabled;
 		    _deviceSimulation = enabled;
 		    _device.SimulationMode(enabled);
-		    OnSimulationModeChanged(old);
+		    OnSimulationModeChanged(changed);
 	    }
 
 	    public override void DebugTrace(bool enabled)
 	    {
-		    var old = _debugTracing != enabled;
+		    var changed = _debugTracing != enabled;
 		    _debugTracing = enabled;
 		    _device.DebugTrace(enabled);
-		    OnDebugTracesChanged(old);
+		    OnDebugTracesChanged(changed);
 		}
 
 	    public override void UpdateTesterFirmware()
@@ -117,11 +116,11 @@ namespace BelnoRo.Logic.Devices
 		    {
 			    // The change test must run before the name is set on the device, or it would
 			    // always read false.
-			    var oldName = _device.Name != value;
+			    var nameChanged = _device.Name != value;
 			    _device.Name = value;
 			    // The name is saved every time it is set, even when unchanged.
 			    SaveDeviceName(value);
-			    OnNameChanged(oldName);
+			    OnNameChanged(nameChanged);
 		    }
 	    }
 

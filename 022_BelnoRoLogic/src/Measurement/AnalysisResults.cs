@@ -1188,7 +1188,7 @@ namespace BelnoRo.Logic.Measurement
                     printers[0].Print(null, _logger, _parameters, this, true, Settings.Current.GetNewSettingsHandler());
                 }
             }
-            else if (!Settings.Current.PrintAfterMeasurement && _parameters.Name.EndsWith("BMS Readout"))
+            else if (!Settings.Current.PrintAfterMeasurement && _parameters.Name.EndsWith(BelnoRo.Logic.Data.MeasurementParameters.BmsReadoutName))
             {
                 // Since PrintAfterMeasurement is off, PrintAfterMeasurement will not generate the PDF for BMS Readouts
                 // So, they have to be manually generated and opened here.

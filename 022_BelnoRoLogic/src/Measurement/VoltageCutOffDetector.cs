@@ -91,7 +91,7 @@ namespace BelnoRo.Logic.Measurement
 
       // The time is recorded only while current is above 0.5 A, so samples taken after the load
       // stops do not push the end time forward.
-      bool good = data.DischargeCurrent > 0.5; // MinAllowedDischargeCurrent
+      bool good = data.DischargeCurrent > MinAllowedDischargeCurrent;
       if (good) _lastProcessTime.Set(data.TimeMS);
     }
 
@@ -144,8 +144,8 @@ namespace BelnoRo.Logic.Measurement
         // must exceed 0.06 V.
         bool v_drop_thresh_passed = _voltageDrop > (_lastVoltageDrop * MaxVoltageDropThreshold);
         bool c_drop_thresh_passed = _currentDrop > MinCurrentDropThreshold;
-        bool last_current_was_greater_then_zero = _lastCurrent > 0.5;
-        return drop && current_drop && v_drop_thresh_passed && c_drop_thresh_passed && last_current_was_greater_then_zero;
+        bool last_current_was_discharging = _lastCurrent > MinAllowedDischargeCurrent;
+        return drop && current_drop && v_drop_thresh_passed && c_drop_thresh_passed && last_current_was_discharging;
       }
     }
 

@@ -407,8 +407,7 @@ namespace BelnoRo.Logic.Preferences
 
         private PluginSettings CreateNewPluginSettings(string guid, string xml)
         {
-            PluginSettings retVal = new PluginSettings { GUID = guid, Xml = xml };
-            return retVal;
+            return new PluginSettings { GUID = guid, Xml = xml };
         }
 
         public void ClearPluginSettings()

@@ -96,8 +96,7 @@ namespace BelnoRo.Logic.Measurement.Results
     {
       try
       {
-        MeasurmentFileInfo caBat = new MeasurmentFileInfo(slotInfo, outputFile);
-        InfoList.Add(caBat);
+        InfoList.Add(new MeasurmentFileInfo(slotInfo, outputFile));
         InfoList.Sort();
         SaveFile();
         return true;
@@ -136,8 +135,8 @@ namespace BelnoRo.Logic.Measurement.Results
 
     public static void RemoveFile(string filePath)
     {
-      MeasurmentFileInfo caBat = InfoList.InfoList.FirstOrDefault(x=>x.FilePath == filePath);
-      InfoList.Remove(caBat);
+      MeasurmentFileInfo fileInfo = InfoList.InfoList.FirstOrDefault(x=>x.FilePath == filePath);
+      InfoList.Remove(fileInfo);
       InfoList.Sort();
       SaveFile();
     }

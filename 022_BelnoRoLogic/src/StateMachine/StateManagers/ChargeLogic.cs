@@ -438,8 +438,7 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
 
 			// All three charge flags are passed as true; vOut is non-zero only for batteries with
 			// an integrated charger.
-			const bool v = true;
-			return Channel.StartCharging( vOut, v, v, v );
+			return Channel.StartCharging( vOut, true, true, true );
 		}
 
 		public virtual bool Disable()

@@ -70,10 +70,10 @@ namespace BelnoRo.Logic.StateMachine.StateManagers
     /// </summary>
     protected double CalculateCapacityPerMS()
     {
-      var hourToMinute = Parameters.ChargerParams.RatedCurrent;
-      var minute = hourToMinute / 60d;
-      var second = minute / 60d;
-      return second / 1000d;
+      var ahPerHour = Parameters.ChargerParams.RatedCurrent;
+      var ahPerMinute = ahPerHour / 60d;
+      var ahPerSecond = ahPerMinute / 60d;
+      return ahPerSecond / 1000d;
     }
 
     public override void Tick(int milliSeconds)
