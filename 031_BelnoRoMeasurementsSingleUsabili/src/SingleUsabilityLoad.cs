@@ -336,8 +336,8 @@ namespace BelnoRo.Measurements.SingleUsabilityLoad
                             double currentDelta = measuredData.DischargeCurrent - _lowCurrent;     // Impedance <--> Large current delta wanted!
                             // The expected voltage without the step is extrapolated from the
                             // baseline using the cruise drift.
-                            double locDeltaV = _lowVoltage + _deltaVT * stateRunTime; // E.g. 3.6[V] + 0.1 * 1 = 3.7 [V]; (ms | V/ms) ==> [V]
-                            double voltageDelta = locDeltaV - measuredData.VBatLoad;
+                            double projectedLoadVoltage = _lowVoltage + _deltaVT * stateRunTime; // E.g. 3.6[V] + 0.1 * 1 = 3.7 [V]; (ms | V/ms) ==> [V]
+                            double voltageDelta = projectedLoadVoltage - measuredData.VBatLoad;
                             // Ohm's law on the step: resistance = voltage drop / current step. The
                             // last sample in the window wins.
                             _impedance = voltageDelta / currentDelta;

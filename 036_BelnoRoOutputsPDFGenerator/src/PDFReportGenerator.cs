@@ -532,12 +532,10 @@ namespace BelnoRo.Outputs.PDFGenerator
             int state = -1; // -1 - unknown, 0 - pre-charge, 1 - discharge, 2 - recharge
             bool first = true;
 
-            // These three names are shifted by one phase: dischargeStartTime holds the pre-charge
-            // start, reChargeStartTime the discharge start and endOfMeasurement the recharge
-            // start. The branches below compare against the start of the next phase.
-            TimeSpan dischargeStartTime = _results.PreChargeStartTime;
-            TimeSpan reChargeStartTime = _results.DischargeStartTime;
-            TimeSpan endOfMeasurement = _results.ReChargeStartTime;
+            // The branches below compare against the start of the next phase.
+            TimeSpan preChargeStartTime = _results.PreChargeStartTime;
+            TimeSpan dischargeStartTime = _results.DischargeStartTime;
+            TimeSpan reChargeStartTime = _results.ReChargeStartTime;
 
             foreach (IMeasurementData data in _measurementDataList)
             {
@@ -556,7 +554,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                     // A sample taken before discharge starts belongs to pre-charge. A sample
                     // exactly at a phase boundary matches neither later branch and is logged as
                     // unknown.
-                    if (measurementTime < reChargeStartTime)
+                    if (measurementTime < dischargeStartTime)
                     {
                         // A grey phase header is written only when the phase changes, with a blank
                         // spacer row in front of it except before the very first sample.
@@ -572,7 +570,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         if (measurementTime < TimeSpan.Zero) measurementTime = TimeSpan.Zero;
                         state = 0;
                     }
-                    else if (measurementTime > reChargeStartTime && measurementTime < endOfMeasurement)
+                    else if (measurementTime > dischargeStartTime && measurementTime < reChargeStartTime)
                     {
                         if (state != 1)
                         {
@@ -583,7 +581,7 @@ namespace BelnoRo.Outputs.PDFGenerator
                         if (measurementTime < TimeSpan.Zero) measurementTime = TimeSpan.Zero;
                         state = 1;
                     }
-                    else if (measurementTime > endOfMeasurement)
+                    else if (measurementTime > reChargeStartTime)
                     {
                         if (state != 2)
                         {

@@ -176,15 +176,15 @@ namespace BelnoRo.Outputs.PDFGenerator
 		{
 			// Fits the image to the page width; if the resulting height would exceed the page, it
 			// fits to the height instead. The image's top edge is pinned to the top of the page.
-			float wR = pageSize.Width / img.Width * img.Height;
-			float wA = pageSize.Width;
-			if (wR > pageSize.Height)
+			float scaledHeight = pageSize.Width / img.Width * img.Height;
+			float scaledWidth = pageSize.Width;
+			if (scaledHeight > pageSize.Height)
 			{
-				wR = pageSize.Height;
-				wA = pageSize.Height / img.Height * img.Width;
+				scaledHeight = pageSize.Height;
+				scaledWidth = pageSize.Height / img.Height * img.Width;
 			}
 
-			HeaderImage.ScaleAbsolute(wA, wR);
+			HeaderImage.ScaleAbsolute(scaledWidth, scaledHeight);
 			HeaderImage.SetAbsolutePosition(pageSize.GetLeft(0.0f), pageSize.GetTop(img.ScaledHeight));
 		}
 

@@ -94,8 +94,7 @@ namespace BelnoRo.Outputs.CustomAppStarter.GUI
 
                     // An empty argument text gives an array holding one empty string, not an empty
                     // array.
-                    var app = new AppSettings { Name = name, ApplicationPath = path, ApplicationArguments = arguments.Split(';') };
-                    return app;
+                    return new AppSettings { Name = name, ApplicationPath = path, ApplicationArguments = arguments.Split(';') };
                 }
                 catch
                 {

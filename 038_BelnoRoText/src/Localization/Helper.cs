@@ -18,10 +18,10 @@ namespace BelnoRo.Text.Localization
         {
             // Only the file name without extension is kept, so "Lib.dll" and a full path both
             // resolve to the assembly name "Lib".
-            string ass = Path.GetFileNameWithoutExtension(path);
+            string assemblyName = Path.GetFileNameWithoutExtension(path);
             // When getEntryAssembly is true the path is ignored entirely and the entry assembly is
             // used.
-            return getEntryAssembly ? Assembly.GetEntryAssembly() : Assembly.Load(ass);
+            return getEntryAssembly ? Assembly.GetEntryAssembly() : Assembly.Load(assemblyName);
         }
     }
 }

@@ -111,8 +111,8 @@ namespace BelnoRo.StorageApi
             {
                 // Each backslash-separated part is opened, or created if missing, in turn; "a\b"
                 // yields folder a, then b inside it.
-                var path1 = path.Split('\\');
-                foreach (var p in path1)
+                var folderNames = path.Split('\\');
+                foreach (var p in folderNames)
                 {
                     try
                     {

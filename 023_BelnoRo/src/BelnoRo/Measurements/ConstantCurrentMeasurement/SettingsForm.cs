@@ -31,25 +31,25 @@ namespace BelnoRo.Measurements.ConstantCurrentMeasurement {
       _tooltip = new ToolTipWrapper(toolTip);
       // The warning threshold is the lower of the device's and the battery's continuous ratings.
       // For example, a device rated 10 A and a battery rated 8 A give 8.
-      nUD_Current.SoftMaximum = (decimal)Math.Min(ratings.ContinuesDischargeCurrent, (double)battery.MaximumContinuesCurrent);
+      nUD_Current.SoftMaximum = (decimal)Math.Min(ratings.ContinuesDischargeCurrent, battery.MaximumContinuesCurrent);
       nUD_Current.SetSoftLimitFormats(_tooltip, null, Strings.ContinuousCurrentToHighForBattery);
       // The hard maximum is the lower of the two peak ratings, so currents between this and the
       // soft maximum are still accepted.
-      nUD_Current.Maximum = (decimal)Math.Min(ratings.DischargeCurrentPeak, (double)battery.MaximumPeakCurrent);
+      nUD_Current.Maximum = (decimal)Math.Min(ratings.DischargeCurrentPeak, battery.MaximumPeakCurrent);
     }
 
     public ConstantCurrentSettings Settings {
       get {
-        var x = new ConstantCurrentSettings {
+        var settings = new ConstantCurrentSettings {
           dSetCurrent = (double)nUD_Current.Value,
           EndVoltage = (double)numEndVoltage.Value
         };
         // If the duration text does not parse, Duration keeps the settings object's initial value.
         if (TimeSpan.TryParse(mTBDuration.Text, out var ts)) {
-          x.Duration = ts;
+          settings.Duration = ts;
         }
 
-        return x;
+        return settings;
       }
       set {
         nUD_Current.SetValueClipped(value.dSetCurrent);

@@ -37,7 +37,7 @@ namespace BelnoRo.Measurements.ConstantPowerMeasurement
             }
             set
             {
-                Duration = TimeSpan.FromMilliseconds((Double)value);
+                Duration = TimeSpan.FromMilliseconds(value);
             }
         }
 

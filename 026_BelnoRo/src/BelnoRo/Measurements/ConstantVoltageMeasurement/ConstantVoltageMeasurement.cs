@@ -246,7 +246,7 @@ namespace BelnoRo.Measurements.ConstantVoltageMeasurement
             }
             set
             {
-                Duration = TimeSpan.FromMilliseconds( (double)value );
+                Duration = TimeSpan.FromMilliseconds( value );
             }
         }
         public double ConstantVoltage { get; set; }

@@ -47,11 +47,11 @@ namespace BelnoRo.Measurements.ConstantVoltageMeasurement
 
             // The continuous limit becomes the soft maximum, which only warns. The peak limit is
             // the hard maximum. Each is the lower of the device and battery ratings.
-            double dischargeCurrentLimit = Math.Min(ratings.ContinuesDischargeCurrent, battery.MaximumContinuesCurrent);
-            double modeCurrentLimit = Math.Min(ratings.DischargeCurrentPeak, battery.MaximumPeakCurrent);
+            double continuousCurrentLimit = Math.Min(ratings.ContinuesDischargeCurrent, battery.MaximumContinuesCurrent);
+            double peakCurrentLimit = Math.Min(ratings.DischargeCurrentPeak, battery.MaximumPeakCurrent);
             numTerminationCurrent.SetSoftLimitFormats(_tooltip, null, Strings.ContinuousCurrentToHighForBattery);
-            numTerminationCurrent.SoftMaximum = (decimal)dischargeCurrentLimit;
-            numTerminationCurrent.Maximum = (decimal)modeCurrentLimit;
+            numTerminationCurrent.SoftMaximum = (decimal)continuousCurrentLimit;
+            numTerminationCurrent.Maximum = (decimal)peakCurrentLimit;
 
             // Battery continuous power, capped by the device and floored at MinimumPower. For
             // example, 12 V × 10 A = 120 W is raised to 250 W. The hard maximum stays at the

@@ -121,8 +121,7 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement
                  var dCurrentDifference = _highloadCurrent - measuredData.DischargeCurrent;
                  // Ohm's law over the step: for example 12.40 V at 5 A and 12.45 V at 2.5 A gives
                  // 0.05 / 2.5 = 0.02 ohm. A current change of zero gives infinity or NaN.
-                 var resistance = dVoltageDifference/dCurrentDifference;
-                 _impedance= resistance;
+                 _impedance= dVoltageDifference/dCurrentDifference;
              }
              return current;
          }

@@ -36,9 +36,9 @@ namespace BelnoRo.Measurements.ImpedanceMeasurement {
       _tooltip = new ToolTipWrapper(toolTip);
       // As in the constant-current step: above the lower continuous rating of device and battery
       // the value is marked, above the lower peak rating it is refused.
-      nUD_Current.SoftMaximum = (decimal)Math.Min(ratings.ContinuesDischargeCurrent, (double)battery.MaximumContinuesCurrent);
+      nUD_Current.SoftMaximum = (decimal)Math.Min(ratings.ContinuesDischargeCurrent, battery.MaximumContinuesCurrent);
       nUD_Current.SetSoftLimitFormats(_tooltip, null, Strings.ContinuousCurrentToHighForBattery);
-      nUD_Current.Maximum = (decimal)Math.Min(ratings.DischargeCurrentPeak, (double)battery.MaximumPeakCurrent);
+      nUD_Current.Maximum = (decimal)Math.Min(ratings.DischargeCurrentPeak, battery.MaximumPeakCurrent);
     }
 
     public ImpedanceSettings Settings {

@@ -24,7 +24,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
 
         /// <summary>
         /// Cycle lengths: 120 s cruise, then 10 s peak, then a 15 s recovery state (see
-        /// RestAccelerationPower).
+        /// RestAccelerationPowerDuration).
         /// </summary>
         private const int CruiseStateDuration = 2 * 60 * 1000; // ms
         private const int PeakPowerStateDuration = 10 * 1000; // ms
@@ -295,7 +295,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
                     return _peakCurrent;
 
                 case 2:
-                    if (stateElapsedTime >= RestAccelerationPower) return NextState(msRunTime, measuredData);
+                    if (stateElapsedTime >= RestAccelerationPowerDuration) return NextState(msRunTime, measuredData);
 
                     return _restAccelerationCurrent;
 
@@ -338,7 +338,7 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
             return GetRequiredCurrent(msRunTime, data);
         }
 
-        private const int RestAccelerationPower = 15 * 1000;  // ms
+        private const int RestAccelerationPowerDuration = 15 * 1000;  // ms
 
         private void SaveImpedance(double impedance)
         {
@@ -442,8 +442,8 @@ namespace BelnoRo.Measurements.SingleDynamicLoad
             maximumCurrent = _peakCurrent;
             // Time-weighted mean over one 145 s cycle: (cruise·120000 + peak·10000 +
             // recovery·15000) / 145000.
-            averageCurrent = _cruiseCurrent * CruiseStateDuration + _peakCurrent * PeakPowerStateDuration + _restAccelerationCurrent * RestAccelerationPower;
-            averageCurrent /= (CruiseStateDuration + PeakPowerStateDuration + RestAccelerationPower);
+            averageCurrent = _cruiseCurrent * CruiseStateDuration + _peakCurrent * PeakPowerStateDuration + _restAccelerationCurrent * RestAccelerationPowerDuration;
+            averageCurrent /= (CruiseStateDuration + PeakPowerStateDuration + RestAccelerationPowerDuration);
         }
 
         public void ScaleDown(double factor)

@@ -140,11 +140,11 @@ namespace BelnoRo.Measurements.SingleWarrantyEvaluation
 
         public bool ParseSettingsXML(string settings)
         {
-            SingleWarrantyEvaluationSettings pm;
+            SingleWarrantyEvaluationSettings parsed;
             // The out value is assigned to _settings even when Deserialize reports failure, so the
             // caller must check the returned flag.
-            bool result = settings.Deserialize(out pm);
-            _settings = pm;
+            bool result = settings.Deserialize(out parsed);
+            _settings = parsed;
             return result;
         }
 
