@@ -131,8 +131,7 @@ namespace DalteVo.Firmware.LibUpdate
             {
                 if (!SelectNextRegister())
                 {
-                    var finished = PollNextRegisterSet(response);
-                    return finished;
+                    return PollNextRegisterSet(response);
                 }
             }
 

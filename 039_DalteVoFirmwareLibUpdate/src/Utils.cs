@@ -36,8 +36,8 @@ namespace DalteVo.Firmware.LibUpdate
             // Sized by the unmanaged (marshalled) size of T, which can differ from its managed
             // size. The buffer is pinned so its address stays fixed while StructureToPtr writes
             // into it.
-            var firmwareBuffer = new byte[Marshal.SizeOf(typeof(T))];
-            var gcHandle = GCHandle.Alloc(firmwareBuffer, GCHandleType.Pinned);
+            var buffer = new byte[Marshal.SizeOf(typeof(T))];
+            var gcHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 
             try
             {
@@ -53,7 +53,7 @@ namespace DalteVo.Firmware.LibUpdate
             }
 
 
-            return firmwareBuffer;
+            return buffer;
         }
 
         /// <summary>

@@ -65,8 +65,8 @@ namespace DalteVo.Firmware.LibUSB
                     if (bl.UseLargeBlockExtension)
                     {
                         // read
-                        var m = new BlStreamPacket(this).RawPacket;
-                        bl.Channel.Write(m);
+                        var request = new BlStreamPacket(this).RawPacket;
+                        bl.Channel.Write(request);
                         var buffer = new byte[512];
                         bl.Channel.Read(ref buffer);
                         var response = new BlStreamPacket(buffer);

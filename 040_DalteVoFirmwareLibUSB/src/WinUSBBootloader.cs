@@ -151,9 +151,9 @@ namespace DalteVo.Firmware.LibUSB
                 // queued wait for ResetCommunication.
                 packetData?.Callback?.Invoke(this, new CommunicationResponse(packetData, FailureCode.DeviceConnectionLost));
             }
-            catch (Exception i)
+            catch (Exception e)
             {
-                ShowException(i);
+                ShowException(e);
                 packetData?.Callback?.Invoke(this, new CommunicationResponse(packetData, FailureCode.DeviceConnectionLost));
             }
         }

@@ -221,7 +221,7 @@ namespace DalteVo.Firmware.LibUpdate.RegisterSets
         /// <summary>
         /// This signature can be used for authentication and places together the relevant data for this
         /// </summary>
-        public byte[] DeviceIdSignature => new byte[0].Concat((byte[])_registerSet.DeviceID.Value).Concat((byte[])_registerSet.HardwareInfo.Value).ToArray(64);
+        public byte[] DeviceIdSignature => new byte[0].Concat(_registerSet.DeviceID.Value).Concat(_registerSet.HardwareInfo.Value).ToArray(64);
 
         /// <summary>
         /// Get all the feature codes in one single operation

@@ -49,11 +49,11 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 
         internal bool Start()
         {
-            var needsread = new GetFirmwareVersions(_bootloader, true, ReceivedFirmwareInformation);
+            var process = new GetFirmwareVersions(_bootloader, true, ReceivedFirmwareInformation);
 
             // The process counts as started only if the first register read was queued; _finished
             // is cleared after that.
-            if (!needsread.Start()) return false;
+            if (!process.Start()) return false;
             _finished = false;
 
             _progressMonitor.StartStep("Retrieving firmware information");

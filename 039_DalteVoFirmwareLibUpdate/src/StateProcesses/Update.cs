@@ -146,8 +146,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 			{
 				_firmwareInformation = (FirmwareInformation)info;
 				_totalProgrammingSize.Set(_firmwareInformation.ApplicationSize);
-				// ReSharper disable once PossibleInvalidOperationException
-				if ((bool)_firmwareInformation.FeatWriteEeprom)
+				if (_firmwareInformation.FeatWriteEeprom)
 				{
 					_totalProgrammingSize.Add(_firmwareInformation.EepromSize);
 				}
@@ -443,7 +442,7 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
 				{
 					// Progress is the erase ticks already done plus the chunks written so far, so
 					// the bar continues from where erasing left it.
-					var progressTicks = (int)((int)_totalProgrammed / (_bootloader.DataRegister.Length - 1))
+					var progressTicks = (int)_totalProgrammed / (_bootloader.DataRegister.Length - 1)
 						+ (int)(_firmwareInformation.ApplicationPages - _firmwareInformation.ApplicationStartPage);
 					_lastUpdateSeconds.Set(currentTicks);
 					_progressMonitor

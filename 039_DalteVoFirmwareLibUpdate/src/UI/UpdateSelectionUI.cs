@@ -173,8 +173,7 @@ namespace DalteVo.Firmware.LibUpdate.UI
                         { "Is Locked", rinfo.FlagLocked }
                     };
                     // Each value is right-aligned in 8 characters, e.g. "    True : Is Locked".
-                    var text = string.Join("\n", flags.Select(kvp => $"{kvp.Value,8} : {kvp.Key}"));
-                    lbShowFlags.Text = text;
+                    lbShowFlags.Text = string.Join("\n", flags.Select(kvp => $"{kvp.Value,8} : {kvp.Key}"));
 
                     btGotoApplication.Enabled = rinfo.FlagValidApplicationCRC && !rinfo.FlagLocked;
                     btReboot.Enabled = !rinfo.FlagLocked;
@@ -227,9 +226,8 @@ namespace DalteVo.Firmware.LibUpdate.UI
                 return;
             }
             UpdateUI(false);
-            var filename = saveFileDialog.FileName;
 
-            Download(filename);
+            Download(saveFileDialog.FileName);
         }
 
         private void Download(string file)

@@ -27,9 +27,9 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
                 {
                     // There is no limit on retries, so a device that never reaches the expected
                     // values is polled forever.
-                    var expc = ExpectedState != AuthState.Ignore && ExpectedState != state.State;
-                    var exps = ExpectedStatus != AuthStatus.Ignore && ExpectedStatus != state.Status;
-                    if (exps || expc)
+                    var stateMismatch = ExpectedState != AuthState.Ignore && ExpectedState != state.State;
+                    var statusMismatch = ExpectedStatus != AuthStatus.Ignore && ExpectedStatus != state.Status;
+                    if (statusMismatch || stateMismatch)
                     {
                         var t = new Thread(() =>
                             {

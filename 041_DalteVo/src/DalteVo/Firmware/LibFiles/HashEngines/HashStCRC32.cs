@@ -67,16 +67,16 @@ namespace DalteVo.Firmware.LibFiles.HashEngines
         /// <returns></returns>
         static private uint CrcSoftwareFunc(uint initialCrc, uint inputData, uint polynome)
         {
-            uint result = (uint)(initialCrc ^ (inputData));
+            uint result = initialCrc ^ inputData;
             for (byte i = 0; i < CRCUpper; ++i)
             {
                 if ((result & MsbMask) != 0)
                 {
-                    result = (uint)(result << CRCShift) ^ polynome;
+                    result = (result << CRCShift) ^ polynome;
                 }
                 else
                 {
-                    result = (uint)(result << CRCShift);
+                    result = result << CRCShift;
                 }
             }
             return result;

@@ -59,15 +59,15 @@ namespace DalteVo.Firmware.LibFiles.Readers
 		}
 
 		/// <summary>
-		/// The second parameter is a length added to SectionEnd, not an end address.
+		/// Grows the section by length when start is exactly SectionEnd.
 		/// </summary>
-		public bool AddLength(long start, int end)
+		public bool AddLength(long start, int length)
 		{
 			if (SectionEnd != start)
 			{
 				return false;
 			}
-			SectionEnd = (uint)(start + end);
+			SectionEnd = (uint)(start + length);
 			return true;
 		}
 

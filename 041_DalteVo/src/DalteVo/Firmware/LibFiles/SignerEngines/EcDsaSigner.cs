@@ -111,12 +111,12 @@ namespace DalteVo.Firmware.LibFiles.SignerEngines
 
         public ECPrivateKeyParameters GetPrivateKey(IProgrammingParameters keys, byte[] customKey)
         {
-            string pbk = keys.PrivateKey;
+            string privateKey = keys.PrivateKey;
             if (customKey != null)
             {
-                pbk = Encoding.ASCII.GetString(customKey);
+                privateKey = Encoding.ASCII.GetString(customKey);
             }
-            using (var tr = new StringReader(pbk))
+            using (var tr = new StringReader(privateKey))
             {
                 PemReader pr = new PemReader(tr);
                 if (pr.ReadObject() is AsymmetricCipherKeyPair keyPair)

@@ -78,8 +78,8 @@ namespace DalteVo.Firmware.LibFiles.Writers
 		public void WriteProductionFile(byte[] data, byte[] installIv, IProgrammingParameters keys, Stream fileStream = null)
 		{
 			byte[] keyData = keys.MasterKey;
-			// Uses 32 as the third cipher argument, where Open uses 79.
-			Xtea xtea = new Xtea(keyData, installIv, 32u);
+			// Uses ProductionCryptoRounds (32) as the cipher's rounds, where Open uses 79.
+			Xtea xtea = new Xtea(keyData, installIv, ProductionCryptoRounds);
 			byte[] encrypted = (from x in Utils.SplitBlocks(data, 32).SelectMany((byte[] x) => xtea.Encode(x))
 				select x).ToArray();
 			// Writes to fileStream, or without one to the stream set by Open.
