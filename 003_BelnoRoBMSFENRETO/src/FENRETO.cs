@@ -627,6 +627,7 @@ namespace BelnoRo.BMS.FENRETO
 
         private void BmsRegisterSetFinished(object sender, ISBSResponse args)
         {
+            var readMode = _readMode.Value;
             bool failed = args == null
                           || !args.Success;
             if (_readMode.Value != null)
@@ -644,8 +645,9 @@ namespace BelnoRo.BMS.FENRETO
                 }
             }
 
-            // Clearing the read mode ends this readout, whether the callback ran or not.
-            _readMode.Set(null);
+            // Clearing the read mode ends this readout, whether the callback ran or not; a read that
+            // the callback started stays.
+            _readMode.CompareSet(null, readMode);
         }
 
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)

@@ -153,6 +153,7 @@ namespace BelnoRo.BMS.Briletec
 
         void BmsRegisterSetFinished(object sender, BmsRegisterReadArgs args)
         {          
+            var readMode = _readMode.Value;
             // A null args counts as failure. In that case the callback gets a null register set
             // and reports no data.
             var errorOccured = args?.Success != true;
@@ -162,8 +163,9 @@ namespace BelnoRo.BMS.Briletec
                 _readMode.Value.DoCallback(args?.Response, args?.Success == true ? _currentRegset : null);
             }
           
-            // Cleared after the callback so each read reports at most once.
-            _readMode.Set(null);
+            // Cleared after the callback so each read reports at most once; a read that the callback
+            // started stays.
+            _readMode.CompareSet(null, readMode);
         }
 
         public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)

@@ -277,6 +277,7 @@ namespace BelnoRo.BMS.EvvaVex
 		/// </summary>
 		private void BmsRegisterSetFinished(object sender, ISBSResponse? args)
 		{
+			var readMode = _readMode.Value;
 			// A null read mode means the request was already cleared, for example by a reset, so
 			// there is no one left to report to.
 			if (_readMode.Value != null)
@@ -293,7 +294,7 @@ namespace BelnoRo.BMS.EvvaVex
 					_readMode.Value.DoCallback(null, args, ResultInformation.Failure((args?.FailureCode ?? FailureCode.InvalidArgument).ToString()));
 				}
 			}
-			_readMode.Set((ReadModeCallback?)null);
+			_readMode.CompareSet(null, readMode);
 		}
 
 		public override Dictionary<string, ValidatableValue> GetResultData(string serializedData, ReadMode displayMode)
