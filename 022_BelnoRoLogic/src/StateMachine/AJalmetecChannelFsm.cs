@@ -447,9 +447,21 @@ namespace BelnoRo.Logic.StateMachine
 
             using (MemoryStream memoryStream = new MemoryStream(data))
             {
-                IFormatter formatter = new BinaryFormatter();
+                // The stored bytes hold a JalmetecFsmContext alone (its state ids are plain
+                // integers), so no other type is built from them.
+                IFormatter formatter = new BinaryFormatter { Binder = new FsmContextBinder() };
                 _fsm = (JalmetecFsmContext)formatter.Deserialize(memoryStream);
                 _fsm.Owner = this;
+            }
+        }
+
+        private sealed class FsmContextBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == typeof(JalmetecFsmContext).FullName)
+                    return typeof(JalmetecFsmContext);
+                throw new SerializationException("Unexpected type in the state machine context: " + typeName);
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Logic;
@@ -128,6 +131,20 @@ namespace BelnoRo.Tests.Logic
             Assert.False(slot.AnalysisResults.Started);
             Assert.False(channel.IsDischarging);
             Assert.False(slot.AllowedCommands.CanStartAnalysis);
+        }
+
+        [Fact]
+        public void AStoredStateMachineContextRestoresTheStateAndBuildsNoOtherType()
+        {
+            var (slot, _) = ConnectReadySlot();
+            var restored = new BatterySlot { StateMachineContext = slot.StateMachineContext };
+            Assert.Equal(slot.StateMachineContext, restored.StateMachineContext);
+
+            using (var other = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(other, new Version(1, 2));
+                Assert.Throws<SerializationException>(() => restored.StateMachineContext = other.ToArray());
+            }
         }
 
         private static (BatterySlot, PlayedChannel) ConnectReadySlot()
