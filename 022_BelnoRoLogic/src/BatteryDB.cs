@@ -57,8 +57,12 @@ namespace BelnoRo.Logic
 						try
 						{
 								_lock.Value.EnterWriteLock();
-								EnableFileWatch(false);
-								_fsWatcher.Dispose();
+								// Before the first Initialize there is no watcher to stop.
+								if (_fsWatcher != null)
+								{
+										EnableFileWatch(false);
+										_fsWatcher.Dispose();
+								}
 								_fsWatcher = null;
 								// Resetting the flag lets the Initialize call below run again.
 								_initialize.Reset();

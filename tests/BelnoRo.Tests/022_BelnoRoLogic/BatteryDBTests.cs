@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using BelnoRo.Logic;
+using BelnoRo.Logic.Data;
+using BelnoRo.Logic.Preferences;
+using Xunit;
+
+namespace BelnoRo.Tests.Logic
+{
+    public class BatteryDBTests
+    {
+        [Fact]
+        public void AProfileFolderChangedBeforeTheFirstLoadIsLoaded()
+        {
+            // the profile store is in use, its folder not loaded yet
+            BatteryDB.GetAll();
+            var settings = Settings.Current;
+            var folder = settings.BatteryParametersFolder;
+            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                new BatteryParameters { ModelName = "Stored 12 V" }.FileSave(true, true);
+                // as saving the preferences raises it
+                GlobalEventManager.Invoke(ActionEvents.SettingsChanged, settings);
+                Assert.Equal("Stored 12 V", Assert.Single(BatteryDB.GetAll()).ModelName);
+            }
+            finally
+            {
+                settings.BatteryParametersFolder = folder;
+            }
+        }
+    }
+}
