@@ -154,9 +154,10 @@ namespace BelnoRo.Logic.Windows
                 // Ref: https://docs.microsoft.com/en-us/dotnet/api/system.security.principal.wellknownsidtype?view=netframework-4.7.2
                 try
                 {
-                    // Set permission for authenticated users, the current user and the administrators
+                    // Authenticated users may connect and send, but not create instances of the pipe:
+                    // an instance of their own would take the messages meant for this server
                     sid = new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null);
-                    ps.SetAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite | PipeAccessRights.CreateNewInstance
+                    ps.SetAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite
                         | PipeAccessRights.ReadPermissions, AccessControlType.Allow));
                 }
                 catch (Exception ex) { Logger.Log(Source.Commands, ex, "Failed to set access rules for for " + ((sid != null) ? sid.Value : "SID:USERS")); }
