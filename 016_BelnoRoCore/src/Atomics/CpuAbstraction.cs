@@ -27,10 +27,10 @@ namespace BelnoRo.Core.Atomics
                 try
                 {
                     using var win32Proc = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
-                    // Sums NumberOfProcessors over every returned Win32_ComputerSystem instance;
+                    // Sums NumberOfLogicalProcessors over every returned Win32_ComputerSystem instance;
                     // int.Parse throws if the property is missing or not numeric.
                     foreach (var item in win32Proc.Get())
-                        nr += int.Parse(item["NumberOfProcessors"].ToString());
+                        nr += int.Parse(item["NumberOfLogicalProcessors"].ToString());
                 }
                 catch (NotImplementedException)
                 {
