@@ -159,13 +159,13 @@ namespace BelnoRo.Core.Logging
             lock (Mutex)
             {
                 _logStream?.WriteLine(logStr);
-            }
-            // Checked after the write, so a file can exceed 1 MiB by one entry before rotating.
-            // Rotation needs a known path, which a desktop log opened by CreateDesktopLog never
-            // sets.
-            if (_logStream?.BaseStream.Position > MaximumLogSize && !String.IsNullOrEmpty(_logFilePath))
-            {
-                NextLogFile();
+                // Checked after the write, so a file can exceed 1 MiB by one entry before rotating.
+                // Rotation needs a known path, which a desktop log opened by CreateDesktopLog never
+                // sets.
+                if (_logStream?.BaseStream.Position > MaximumLogSize && !String.IsNullOrEmpty(_logFilePath))
+                {
+                    NextLogFile();
+                }
             }
         }
 
