@@ -124,13 +124,11 @@ namespace BelnoRo.Core.Performance
 		}
 
 		/// <summary>
-		/// ProcessedInputItems is also incremented in InputDequeue, so an item dequeued and then
-		/// processed is counted twice.
+		/// The item was already counted as processed by InputDequeue.
 		/// </summary>
 		public void InputProcessed()
 		{
 			InputProcessingDuration.Stop();
-			ProcessedInputItems.Increment();
 		}
 		#endregion
 

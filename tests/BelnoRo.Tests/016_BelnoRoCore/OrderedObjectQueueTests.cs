@@ -22,6 +22,17 @@ namespace BelnoRo.Tests.Core
             Assert.Equal(0, queue.Count);
         }
 
+        [Fact]
+        public void EachProcessedFrameIsCountedOnce()
+        {
+            var queue = new OrderedObjectQueue<Frame>(10, byte.MaxValue, (frame, forced) => { });
+
+            foreach (var counter in new[] { 0, 2, 1 })
+                queue.Add(new Frame { OrderCounter = counter });
+
+            Assert.Equal(3, queue.Processed);
+        }
+
         private sealed class Frame : IOrderedObject
         {
             public int OrderCounter { get; set; }
