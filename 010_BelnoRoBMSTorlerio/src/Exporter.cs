@@ -169,25 +169,12 @@ namespace BelnoRo.BMS.Torlerio
 
         private bool DynamicDeserialize(string value)
         {
-            var xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml("<root>" + value + "</root>");
-            var xroot = xmlDoc["root"];
-
-            foreach (XmlElement node in xroot)
+            // Each indexed tag holds one custom set, restored in the order the sets were saved.
+            var sets = ReflectionUtils.GetCustomRegisterSets(_registerSet);
+            var xmls = GetDynamicRegisterSets(value);
+            for (var i = 0; i < sets.Length && i < xmls.Length; i++)
             {
-                // This loop matches elements to this set's own fields just as the fixed path does
-                // and never splits the text by index.
-                var prop = _properties.First(fi => fi.Name == node.Name);
-                var obj = prop.GetValue(_registerSet) as BmsRegister;
-                if (obj == null) continue; // continue when null
-                if (obj is IRegisterSet) // When the register is an IRegisterSet, deserialize the InnerXML
-                {
-                    obj.Deserialize(node.InnerXml);
-                }
-                else // else use the InnerText
-                {
-                    obj.Deserialize(node.InnerText);
-                }
+                DeSerialize(sets[i], xmls[i]);
             }
             return true;
         }

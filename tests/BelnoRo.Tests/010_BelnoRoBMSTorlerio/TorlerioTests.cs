@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using BelnoRo.BMS.Torlerio;
+using BelnoRo.BMS.Torlerio.BmsRegisters;
+using BelnoRo.BMS.Torlerio.RegisterSets;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Plugins;
 using Xunit;
@@ -49,6 +51,29 @@ namespace BelnoRo.Tests.Torlerio
                 new[] { Resource.Voltage, Resource.VoltageData1, Resource.LastChargeTime, Resource.AbsoluteStateOfCharge }.Select(key => result[key].Value));
             Assert.Equal(new[] { Resource.Voltage, Resource.Temperature, Resource.AbsoluteStateOfCharge, Resource.RemainingCapacityAh, Resource.FullChargedCapacityAh, Resource.CycleCount },
                 _plugin.GetResultData(xml, ReadMode.None).Keys);
+        }
+
+        private class CustomSet : ICustomRegisterSet
+        {
+            public UInt16Register CycleCount = new UInt16Register(Registers.CycleCount, ReadMode.All, "Cycles");
+        }
+
+        private class DynamicSet : IDynamicRegisterSet
+        {
+            private ICustomRegisterSet[] _sets = { new CustomSet(), new CustomSet() };
+            internal UInt16Register this[int i] => ((CustomSet)_sets[i]).CycleCount;
+            public string DynamicTagFormat => "Set{0}";
+        }
+
+        [Fact]
+        public void ADynamicSetIsLoadedBackFromItsSavedText()
+        {
+            var saved = new DynamicSet();
+            saved[0].TryParse(new byte[] { 42, 0 });
+            saved[1].TryParse(new byte[] { 7, 0 });
+            var loaded = new DynamicSet();
+            new Exporter(loaded).Deserialize(new Exporter(saved).Serialize());
+            Assert.Equal(new ushort[] { 42, 7 }, new[] { loaded[0].Value, loaded[1].Value });
         }
 
         [Fact]
