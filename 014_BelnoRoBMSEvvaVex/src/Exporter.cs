@@ -131,19 +131,11 @@ namespace BelnoRo.BMS.EvvaVex
 
         private bool DynamicDeserialize(string value)
         {
-            var doc = new XmlDocument();
-            doc.LoadXml("<root>" + value + "</root>");
-            foreach (XmlElement node in doc["root"])
-            {
-                var node1 = node;
-                BmsRegister reg =
-                    _properties.First(fi => fi.Name == node1.Name).GetValue(_registerSet) as BmsRegister;
-                if (reg == null) continue;
-                if (reg is IRegisterSet)
-                    reg.Deserialize(node.InnerXml);
-                else
-                    reg.Deserialize(node.InnerText);
-            }
+            // Each indexed tag holds one custom set, restored in the order the sets were saved.
+            var cregsets = ReflectionUtils.GetCustomRegisterSets(_registerSet);
+            var bodies = GetDynamicRegisterSets(value);
+            for (int i = 0; i < cregsets.Length && i < bodies.Length; ++i)
+                DeSerialize(cregsets[i], bodies[i]);
 
             return true;
         }
