@@ -93,7 +93,7 @@ namespace BelnoRo.BMS.EvvaVex
 					Voltage = RegisterSet.Voltage,
 					Current = RegisterSet.Current,
 					
-					Capacity = true,
+					Capacity = ((EvvaVex)RegisterSet.RemainingCapacity.Parent).Mode.CapacityMode,
 					RemainingCapacity = RegisterSet.RemainingCapacity,
 					Temperature = RegisterSet.Temperature
 				};

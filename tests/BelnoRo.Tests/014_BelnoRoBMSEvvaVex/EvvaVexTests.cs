@@ -78,6 +78,14 @@ namespace BelnoRo.Tests.EvvaVexPlugin
         }
 
         [Fact]
+        public void TrackingOfAPackCountingInEnergyGivesItsRemainingAsEnergy()
+        {
+            _bms.Word(0x03, 0x8000);
+            var data = Wait<BMSTrackingData>(done => _plugin.ReadBMS_TrackingRegs((guid, resp, tracking) => done(tracking)));
+            Assert.False(data.Capacity);
+        }
+
+        [Fact]
         public void FullReadOutGivesTheResultData()
         {
             var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
