@@ -72,5 +72,17 @@ namespace BelnoRo.Tests.FileCopierBackup
             Assert.False(Directory.Exists(In("results", "2020")));
             Assert.True(File.Exists(In("results", "new.csv")));
         }
+
+        [Fact]
+        public void A_move_keeps_a_folder_that_still_holds_an_older_file_and_reports_the_pass_unfinished()
+        {
+            Directory.CreateDirectory(In("results", "2020"));
+            File.WriteAllText(In("results", "2020", "old.csv"), "old");
+            File.SetLastWriteTimeUtc(In("results", "2020", "old.csv"), DateTime.UtcNow.AddDays(-2));
+            File.WriteAllText(In("results", "2020", "new.csv"), "new");
+            Assert.False(new FileMover(In("usb"), In("results"), DateTime.UtcNow.AddDays(-1)).MoveTree());
+            Assert.Equal("new", File.ReadAllText(In("usb", "2020", "new.csv")));
+            Assert.Equal(new[] { In("results", "2020", "old.csv") }, Directory.GetFiles(In("results", "2020")));
+        }
     }
 }

@@ -132,7 +132,14 @@ namespace BelnoRo.Backups.FileCopier
 				// A subfolder is passed to onSuccess only after all of its contents succeeded; in
 				// a move this deletes the emptied source folder.
 				if( CopyAll( nextTargetSubDir, diSourceSubDir, onSuccess ) )
-					onSuccess?.Invoke( diSourceSubDir.FullName );
+					try
+					{
+						onSuccess?.Invoke( diSourceSubDir.FullName );
+					}
+					catch( Exception )
+					{
+						allSucceeded = false;
+					}
 				else
 					allSucceeded = false;
 			}
