@@ -48,6 +48,14 @@ namespace BelnoRo.Tests.CAN_Bat
         }
 
         [Fact]
+        public void AFullReadRightAfterAnIdentificationReadCollectsEveryRegister()
+        {
+            Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
+            var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
+            Assert.Equal("36.500", _plugin.GetResultData(xml, ReadMode.All)[Resource.Voltage].Value);
+        }
+
+        [Fact]
         public void AFailedReadIsReportedWhenTheChannelDoesNotAnswer()
         {
             _bridge.Silent = true;
