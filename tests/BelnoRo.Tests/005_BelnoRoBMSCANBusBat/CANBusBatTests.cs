@@ -45,6 +45,14 @@ namespace BelnoRo.Tests.CANBusBat
             Assert.False(_plugin.GetResultData(xml, ReadMode.BatteryIdentification).ContainsKey(Resource.Voltage));
         }
 
+        [Fact]
+        public void AFullReadCompletesWhileTheFastStatusFrameRepeatsBetweenTheOthers()
+        {
+            _battery.BroadcastIds = new ushort[] { 0x405, 0x404, 0x404, 0x406, 0x404, 0x404, 0x407, 0x404, 0x404, 0x408, 0x404, 0x404, 0x415, 0x404, 0x404, 0x419 };
+            var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
+            Assert.Equal("36.500", _plugin.GetResultData(xml, ReadMode.All)[Resource.Voltage].Value);
+        }
+
         [Theory, InlineData(true), InlineData(false)]
         public void AFailedReadIsReportedWhenTheChannelDoesNotAnswer(bool channelSilent)
         {

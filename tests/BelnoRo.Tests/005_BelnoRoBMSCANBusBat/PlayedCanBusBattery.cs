@@ -26,7 +26,7 @@ namespace BelnoRo.Tests.CANBusBat
     /// </summary>
     internal class PlayedCanBusBattery
     {
-        private static readonly ushort[] BroadcastIds = { 0x404, 0x405, 0x406, 0x407, 0x408, 0x415, 0x419 };
+        internal ushort[] BroadcastIds = { 0x404, 0x405, 0x406, 0x407, 0x408, 0x415, 0x419 };
         internal readonly Dictionary<ushort, byte[]> Broadcasts = new Dictionary<ushort, byte[]>();
         internal readonly Dictionary<ushort, uint> Parameters = new Dictionary<ushort, uint>();
         internal bool Silent, BusSilent;
