@@ -546,13 +546,13 @@ namespace BelnoRo.UI
                     // logged instead of shown.
                     try
                     {
+                        // Runs before the dialog shows, so the slot is prepared before its close
+                        // handler (ScanCompleted) starts the analysis. It also runs when the form
+                        // was disposed and is never shown.
+                        (slot as BatterySlot)?.PrepareForAnalysis();
                         // The start form might have been closed by other means inside its constructor
                         if (!_startForm.IsDisposed)
                             _startForm.ShowDialog(this);
-                        // Runs after ShowDialog returns, when the dialog has closed and its
-                        // FormClosed handler (ScanCompleted) has already run. It also runs when
-                        // the form was disposed and never shown.
-                        (slot as BatterySlot)?.PrepareForAnalysis();
                     }
                     catch (Exception e)
                     {

@@ -290,6 +290,32 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         /// <summary>
+        /// Actions > Start measurement on the stand-in's slot behind the cable: whether the slot
+        /// unlocks the cable while the start dialog is open, before anything starts; the dialog is
+        /// then closed.
+        /// </summary>
+        public bool CableUnlockedWhileTheStartDialogIsOpen()
+        {
+            var slot = SelectCableSlot(out _);
+            var before = SlotMessages(slot).Length;
+            Handler("startMeasurementToolStripMenuItem_Click");
+            var form = Window("BasicMeasurement");
+            try
+            {
+                return WaitFor(() => SlotMessages(slot).Skip(before).Any(m => m.StartsWith("Cable adapter unlock returned")) ? "" : null, "the cable unlock", 30000) != null;
+            }
+            catch (TimeoutException)
+            {
+                return false;
+            }
+            finally
+            {
+                Close(form);
+                SelectSlot();
+            }
+        }
+
+        /// <summary>
         /// Actions > Cable unlock on the stand-in's slot behind the cable, with the slot's own cable
         /// poll (Disable cable poll in the slot's debug controls) off while it is open: the cable's
         /// vendor ID that the form reads, then for Lock and Unlock what the form reports and whether

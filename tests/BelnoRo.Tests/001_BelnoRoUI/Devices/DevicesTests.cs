@@ -89,6 +89,12 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
+        public void TheStartDialogOnTheCableSlotUnlocksTheCableBeforeTheMeasurementStarts()
+        {
+            Assert.True(_run.CableUnlockedWhileTheStartDialogIsOpen());
+        }
+
+        [Fact]
         public void TheCableUnlockFormLocksAndUnlocksTheStandInsCableAdapter()
         {
             var shown = _run.CableUnlockForm();
