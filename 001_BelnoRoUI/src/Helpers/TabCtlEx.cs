@@ -234,15 +234,16 @@ namespace BelnoRo.UI.Helpers
 
 		private void RemoveTab(TabPage tabPage)
 		{
+			var index = TabPages.IndexOf(tabPage);
 			try
 			{
-				((TabPageEx) TabPages[SelectedIndex]).OnClosePressed();
+				((TabPageEx) tabPage).OnClosePressed();
 			}
 			catch (Exception)
 			{
 			}
 
-			OnClose?.Invoke(this, new CloseEventArgs(SelectedIndex));
+			OnClose?.Invoke(this, new CloseEventArgs(index));
 			this.TabPages.Remove(tabPage);
 			// Windows selects and shows the first page once the selected one is removed; Mono keeps
 			// the index, which then names a page that it doesn't show.

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -287,6 +288,29 @@ namespace BelnoRo.Tests.UI.Devices
                 var end = start < 0 ? -1 : messages.FindIndex(start + 1, m => m.Message.StartsWith("Entering state"));
                 return end < 0 ? null : messages.Take(end).Skip(start + 1).LastOrDefault(m => m.Type != MessageType.Debug)?.Message;
             }, "the report of " + item, 240000);
+        }
+
+        /// <summary>
+        /// The tabs of the stand-in's two slots, opened by clicking them (the last one selected); the
+        /// right button pressed on the close button of the other, as a user may: the texts of the tabs
+        /// left and of the selected one.
+        /// </summary>
+        public string[] CloseTabNotSelected()
+        {
+            SelectSlot(StandIn);
+            SelectSlot(CableSlot);
+            var tabs = Field<TabControl>(MainForm, "tabControl");
+            var tab = WaitFor(() => tabs.TabPages.Cast<TabPage>().FirstOrDefault(t => t.Text.TrimEnd() == StandIn && !((Rectangle)t.GetType().GetProperty("CloseButtonLocation", Any).GetValue(t)).IsEmpty), "the close button");
+            var button = (Rectangle)tab.GetType().GetProperty("CloseButtonLocation", Any).GetValue(tab);
+            var click = new MouseEventArgs(MouseButtons.Right, 1, button.X + button.Width / 2, button.Y + button.Height / 2, 0);
+            var left = OnGui(() =>
+            {
+                Call(tabs, "OnMouseMove", click);
+                Call(tabs, "OnMouseDown", click);
+                return tabs.TabPages.Cast<TabPage>().Select(t => t.Text.TrimEnd()).Concat(new[] { tabs.SelectedTab?.Text.TrimEnd() }).ToArray();
+            });
+            SelectSlot();
+            return left;
         }
 
         /// <summary>

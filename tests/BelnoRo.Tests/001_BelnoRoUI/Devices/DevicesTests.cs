@@ -89,6 +89,16 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
+        public void ClosingATabThatIsNotSelectedClosesThatTabAlone()
+        {
+            var left = _run.CloseTabNotSelected();
+
+            Assert.DoesNotContain("DemoBmsAnalyzer A", left);
+            Assert.Equal("DemoBmsAnalyzer B", left.Last());
+            Assert.Contains("DemoBmsAnalyzer B", left.Take(left.Length - 1));
+        }
+
+        [Fact]
         public void TheStartDialogOnTheCableSlotUnlocksTheCableBeforeTheMeasurementStarts()
         {
             Assert.True(_run.CableUnlockedWhileTheStartDialogIsOpen());
