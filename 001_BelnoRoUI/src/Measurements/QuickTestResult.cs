@@ -31,7 +31,7 @@ namespace BelnoRo.UI.Measurements
         private IResultData _result;
         private IBatterySlot _slot;
 
-        private bool _completed = true;
+        private bool _completed;
 
 
         /// <summary>
@@ -58,6 +58,7 @@ namespace BelnoRo.UI.Measurements
             _result = slot.Results;
             _tabPage = tabPage;
             _slot = slot;
+            _completed = !_result.MarkInvalid;
         }
 
         private void GetInternalResistanceData()

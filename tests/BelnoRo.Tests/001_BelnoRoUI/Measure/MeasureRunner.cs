@@ -215,6 +215,22 @@ namespace BelnoRo.Tests.UI.Measure
         }
 
         /// <summary>
+        /// Actions > Quick test with the stored profile; while its result dialog shows, the test is
+        /// marked incomplete, as the slot marks one that ended without a resistance, and the dialog
+        /// is shown once more: the message it then shows (null: none). Both dialogs are closed.
+        /// </summary>
+        public string IncompleteQuickTestMessage(string profile)
+        {
+            StartFromDialog("quickTestToolStripMenuItem1", profile);
+            var result = WaitFor(() => OpenForm("QuickTestResult"), "the quick test's result", 120000);
+            OnGui(() => Slot().AnalysisResults.MarkInvalid = true);
+            Later(() => ((Form)Activator.CreateInstance(result.GetType(), Any, null, new[] { Slot(), Field(result, "_tabPage") }, null)).ShowDialog());
+            var message = Answer("OK", 30000);
+            OnGui(() => Application.OpenForms.Cast<Form>().Where(f => f.GetType() == result.GetType()).ToList().ForEach(f => f.Close()));
+            return message;
+        }
+
+        /// <summary>
         /// Picks the single measurement of the start dialog's test type panel (its radio button),
         /// switches pre-charge and recharge off (Change the measurement process) and clicks Start;
         /// returns the measurement that the slot runs and the state it ends in (bounded).

@@ -171,6 +171,19 @@ namespace BelnoRo.Tests.UI.Measure
         }
 
         [Fact]
+        public void TheResultDialogOfAnIncompleteQuickTestSaysSo()
+        {
+            try
+            {
+                Assert.StartsWith("The quick test failed", _run.IncompleteQuickTestMessage("Demo 24V 10Ah"));
+            }
+            finally
+            {
+                _run.LeaveReady();
+            }
+        }
+
+        [Fact]
         public void ASingleMeasurementPickedInTheStartDialogsTestTypePanelRunsToItsEnd()
         {
             try
