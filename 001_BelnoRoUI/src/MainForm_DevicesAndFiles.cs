@@ -161,13 +161,11 @@ namespace BelnoRo.UI
 			{
 				TryUnhookSelectedSlot();
 				MeasurementSlotListItem slotSelected = _slotSelected;
-				// The tab is opened and the slot hooked only when the selection really moved to
-				// another item; reselecting the same item just refreshes the actions.
+				// The tab is opened only when the selection really moved to another item; the
+				// selected slot is hooked again either way.
 				if (TryGetSelectedMeasurmentSlot(out _slotSelected) && slotSelected != _slotSelected)
-				{
 					OpenAppropriateTabPage();
-					TryHookMeasurementSlot();
-				}
+				TryHookMeasurementSlot();
 				UpdateInterfaceActions();
 			}
 		}
