@@ -204,6 +204,7 @@ namespace BelnoRo.UI.Measurements.BlockingActionUI
             // until identification arrives again.
             UpdateButtons(null, true);
 
+            _dayPassword = null;
             _updatePlugin = true;
             _updateTimer.Stop();
 
