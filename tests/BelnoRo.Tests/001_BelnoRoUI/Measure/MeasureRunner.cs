@@ -226,7 +226,12 @@ namespace BelnoRo.Tests.UI.Measure
             OnGui(() => Slot().AnalysisResults.MarkInvalid = true);
             Later(() => ((Form)Activator.CreateInstance(result.GetType(), Any, null, new[] { Slot(), Field(result, "_tabPage") }, null)).ShowDialog());
             var message = Answer("OK", 30000);
-            OnGui(() => Application.OpenForms.Cast<Form>().Where(f => f.GetType() == result.GetType()).ToList().ForEach(f => f.Close()));
+            // The dialog shown last is closed first, as its modal loop runs inside the other's.
+            foreach (var form in OnGui(() => Application.OpenForms.Cast<Form>().Where(f => f.GetType() == result.GetType()).Reverse().ToList()))
+            {
+                OnGui(() => form.Close());
+                WaitClosed(form);
+            }
             return message;
         }
 
