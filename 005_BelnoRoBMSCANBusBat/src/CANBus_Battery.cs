@@ -124,6 +124,8 @@ namespace BelnoRo.BMS.CANBus_Bat
             // next read start with a firmware version query.
             ReadModeState = CANBus_Battery.EBMSReadMode_State.read_ID_registers;
             _ReadMode.Reset();
+            // A reset always sends discharge mode, whatever an earlier prepare marked as done.
+            _prepareFinished = false;
 
             bool isCommunicating;
             return _LogicStateChanged(LogicState.PrepareForDischarge, out isCommunicating, done) & isCommunicating;
@@ -335,7 +337,7 @@ namespace BelnoRo.BMS.CANBus_Bat
                 case LogicState.PrepareForCharging:
                     // One flag gates both directions. Once a charge or discharge command has
                     // succeeded, PrepareForCharging and PrepareForDischarge return true without sending
-                    // anything, and done is not called.
+                    // anything, and done is not called, until another state or a reset clears it.
                     if (_prepareFinished)
                         return true;
 

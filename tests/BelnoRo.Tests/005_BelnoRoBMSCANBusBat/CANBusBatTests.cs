@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BelnoRo.BMS.CANBus_Bat;
+using BelnoRo.Core.Logic;
 using BelnoRo.Core.Plugins;
 using Xunit;
 using static BelnoRo.Tests.Callback;
@@ -52,6 +53,19 @@ namespace BelnoRo.Tests.CANBusBat
             var xml = Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data)));
             Assert.Equal("36.500", _plugin.GetResultData(xml, ReadMode.All)[Resource.Voltage].Value);
         }
+
+        [Fact]
+        public void AResetAfterTheSwitchToChargeModeSwitchesTheBatteryBackToDischargeMode()
+        {
+            Assert.Equal("SetDischargeMode", NextMode());
+            _plugin.LogicStateChanged(LogicState.Ready);
+            _plugin.LogicStateChanged(LogicState.PrepareForCharging);
+            Assert.Equal("SetChargeMode", NextMode());
+            _plugin.Reset(_battery.Channel, _battery.Slot);
+            Assert.Equal("SetDischargeMode", NextMode());
+        }
+
+        private string NextMode() => _battery.Modes.TryTake(out var mode, 5000) ? mode : null;
 
         [Theory, InlineData(true), InlineData(false)]
         public void AFailedReadIsReportedWhenTheChannelDoesNotAnswer(bool channelSilent)

@@ -22,7 +22,8 @@ namespace BelnoRo.Tests.CANBusBat
     /// the data length, the data, CRC-8 after it): the answer (0x425) to a parameter request (0x424,
     /// written to 0x20) first, else the next status broadcast in turn. The cable's FIFO reset drops
     /// a waiting answer. Silent makes every transfer time out; BusSilent leaves the bus quiet, so
-    /// the converter answers frames of length 0.
+    /// the converter answers frames of length 0. The cable's charge and discharge mode commands
+    /// succeed and land in Modes once answered.
     /// </summary>
     internal class PlayedCanBusBattery
     {
@@ -30,13 +31,14 @@ namespace BelnoRo.Tests.CANBusBat
         internal readonly Dictionary<ushort, byte[]> Broadcasts = new Dictionary<ushort, byte[]>();
         internal readonly Dictionary<ushort, uint> Parameters = new Dictionary<ushort, uint>();
         internal bool Silent, BusSilent;
+        internal readonly BlockingCollection<string> Modes = new BlockingCollection<string>();
         private readonly ConcurrentQueue<byte[]> _answers = new ConcurrentQueue<byte[]>();
         private int _next;
 
         internal PlayedCanBusBattery()
         {
             Channel = Play<IBMSChannel>(Answer);
-            var cable = Play<ICableUnlocker>((method, args) => method == "ResetFifo" ? ResetFifo((EventHandler<CableAdapterEventArgs>)args[0]) : (object)null);
+            var cable = Play<ICableUnlocker>((method, args) => method == "ResetFifo" ? ResetFifo((EventHandler<CableAdapterEventArgs>)args[0]) : method.EndsWith("Mode") ? SetMode(method, (EventHandler<CableAdapterEventArgs>)args[0]) : (object)null);
             Slot = Play<IBatterySlotBase>((method, args) => method == "get_CableUnlocker" ? cable : method == "get_BMSChannel" ? Channel : null);
         }
 
@@ -48,6 +50,16 @@ namespace BelnoRo.Tests.CANBusBat
         {
             while (_answers.TryDequeue(out _)) { }
             Task.Run(() => callback(this, CableAdapterEventArgs.Create(new Response(0, new byte[0], FailureCode.None))));
+            return true;
+        }
+
+        private object SetMode(string mode, EventHandler<CableAdapterEventArgs> callback)
+        {
+            Task.Run(() =>
+            {
+                callback(this, CableAdapterEventArgs.Create(new Response(0, new byte[0], FailureCode.None)));
+                Modes.Add(mode);
+            });
             return true;
         }
 
