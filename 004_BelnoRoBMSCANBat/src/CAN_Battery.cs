@@ -382,11 +382,11 @@ namespace BelnoRo.BMS.CAN_Bat
     EBMSReadMode_State ReadModeState
     {
       get { return _readmodestate; }
-      // Assigning the state already held restores the full retry budget; a real change of state
+      // A real change of state restores the full retry budget; assigning the state already held
       // keeps the current count.
       set
       {
-        if (_readmodestate == value)
+        if (_readmodestate != value)
         {
           _triesLeft = RetryCount;
         }

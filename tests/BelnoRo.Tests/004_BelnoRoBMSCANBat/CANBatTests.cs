@@ -62,5 +62,12 @@ namespace BelnoRo.Tests.CAN_Bat
             Assert.True(Wait<bool>(done => _plugin.ReadBMS((guid, resp, data) => done(resp.Success == false && data == null))));
             Assert.Empty(Wait<object[]>(done => _plugin.GetDynamicData(this, (provider, resp, data) => done(data))));
         }
+
+        [Fact]
+        public void AReadGivesUpWhenTheIdBlockKeepsFailingItsChecksum()
+        {
+            _bridge.IdCrcWrong = true;
+            Assert.Null(Wait<string>(done => _plugin.ReadBMS((guid, resp, data) => done(data))));
+        }
     }
 }

@@ -21,14 +21,15 @@ namespace BelnoRo.Tests.CAN_Bat
     /// ID block, 0x53 holds the bridge registers (command 0, status 1, CAN address 2..7, data 12),
     /// each read or write framed with a CRC over register and bytes. Command 1 starts the slave,
     /// commands 2 and 3 fetch the object at (index, sub-index) from Objects (words high byte
-    /// first, two zero bytes when unset). Silent answers every read with a timeout.
+    /// first, two zero bytes when unset). Silent answers every read with a timeout; IdCrcWrong spoils
+    /// the ID block's checksum.
     /// </summary>
     internal class PlayedCanBridge : IBMSChannel
     {
         private static readonly ChecksumCRC16 Crc = new ChecksumCRC16(0xC86C);
         internal readonly Dictionary<(int, int), byte[]> Objects = new Dictionary<(int, int), byte[]>();
         private readonly byte[] _registers = new byte[300];
-        internal bool Silent;
+        internal bool Silent, IdCrcWrong;
 
         internal void Word(int index, int subIndex, int value) => Objects[(index, subIndex)] = new[] { (byte)(value >> 8), (byte)value };
 
@@ -57,7 +58,7 @@ namespace BelnoRo.Tests.CAN_Bat
         {
             var id = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
             var data = Silent ? new byte[0]
-                : config.Address == 0x50 ? id.Concat(BitConverter.GetBytes(Crc.CalculateStd(id))).ToArray()
+                : config.Address == 0x50 ? id.Concat(BitConverter.GetBytes((ushort)(Crc.CalculateStd(id) ^ (IdCrcWrong ? 1 : 0)))).ToArray()
                 : Framed(regAddress, _registers.Skip(regAddress).Take(length - 2).ToArray());
             Task.Run(() => callback(this, new Reply(regAddress, data)));
             return true;
