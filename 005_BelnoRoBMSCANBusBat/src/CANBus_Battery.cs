@@ -128,7 +128,9 @@ namespace BelnoRo.BMS.CANBus_Bat
             _prepareFinished = false;
 
             bool isCommunicating;
-            return _LogicStateChanged(LogicState.PrepareForDischarge, out isCommunicating, done) & isCommunicating;
+            // True while the discharge command is on its way; its answer releases the channel
+            // through done.
+            return !_LogicStateChanged(LogicState.PrepareForDischarge, out isCommunicating, done) & isCommunicating;
         }
 
         public override BMSChannelConfiguration ChannelConfiguration

@@ -65,6 +65,12 @@ namespace BelnoRo.Tests.CANBusBat
             Assert.Equal("SetDischargeMode", NextMode());
         }
 
+        [Fact]
+        public void AResetReportsTheDischargeCommandOnItsWay()
+        {
+            Assert.True(_plugin.Reset(_battery.Channel, _battery.Slot));
+        }
+
         private string NextMode() => _battery.Modes.TryTake(out var mode, 5000) ? mode : null;
 
         [Theory, InlineData(true), InlineData(false)]
