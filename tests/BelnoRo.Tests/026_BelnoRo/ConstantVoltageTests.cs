@@ -41,6 +41,16 @@ namespace BelnoRo.Tests.ConstantVoltage
             Assert.Equal(61, samples.Length);
         }
 
+        [Fact]
+        public void ABatteryBelowItsVoltageDrawsNoCurrentAndTheStepEndsAfterTwentyChecks()
+        {
+            // at 19 V no current flows, so the loaded voltage equals the unloaded one
+            var samples = Run(new ConstantVoltageSettings { MaxPower = 200, Duration = TimeSpan.FromMinutes(10) }, t => 19);
+
+            Assert.All(samples, voltage => Assert.Equal(19, voltage));
+            Assert.Equal(21, samples.Length);
+        }
+
         /// <summary>
         /// Runs the step until the queue has finished it; gives the loaded voltage of each second.
         /// </summary>

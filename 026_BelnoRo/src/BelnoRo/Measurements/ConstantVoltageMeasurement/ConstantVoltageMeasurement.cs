@@ -129,6 +129,10 @@ namespace BelnoRo.Measurements.ConstantVoltageMeasurement
             // Adds the current that would pull the loaded voltage down to the target; e.g. 1 A, 22
             // V loaded, 20 V target, 0.5 Ohm gives 1 + 2/0.5 = 5 A.
             _nReqAmps = measuredData.DischargeCurrent + (measuredData.VBatLoad - _mySettings.ConstantVoltage) / nResistance;
+            // An undefined resistance (no current and no drop) keeps the present current, as an
+            // infinite one does.
+            if (double.IsNaN(_nReqAmps))
+                _nReqAmps = measuredData.DischargeCurrent;
 
             if (_nReqAmps > nAmps_LimitCurrent)
                 _nReqAmps = nAmps_LimitCurrent;
