@@ -114,7 +114,7 @@ namespace BelnoRo.UI.Helpers
 			// image count is used.
 			var halfOffset = SpecialImageOffset > 0 ? SpecialImageOffset : ImageList?.Images.Count ?? 0;
 			var offset = 0;
-			if ((ImageList != null && ExtendedTabPages[e.Index].ImageIndex >= 0 && ExtendedTabPages[e.Index].ImageIndex < ImageList.Images.Count) || ExtendedTabPages[e.Index].ImageIndex >= halfOffset)
+			if (ImageList != null && ExtendedTabPages[e.Index].ImageIndex >= 0 && ExtendedTabPages[e.Index].ImageIndex < ImageList.Images.Count)
 			{
 				// A non-selected tab whose image index lies below halfOffset uses the image
 				// halfOffset/2 further on. With 8 images, index 1 shows as image 5 when not

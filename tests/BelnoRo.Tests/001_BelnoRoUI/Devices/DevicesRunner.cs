@@ -314,6 +314,25 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         /// <summary>
+        /// A tab strip of the main window's kind with one image, whose page with a close button names
+        /// an image beyond it: whether drawing the tab places the page's close button.
+        /// </summary>
+        public bool TabWithAnImageBeyondItsListIsDrawn() => OnGui(() =>
+        {
+            var tabs = (TabControl)Activator.CreateInstance(typeof(Program).Assembly.GetType("BelnoRo.UI.Helpers.TabCtlEx"), true);
+            var page = (TabPage)Activator.CreateInstance(typeof(Program).Assembly.GetType("BelnoRo.UI.Helpers.TabPageEx"), true);
+            page.GetType().GetProperty("ShowCloseButton").SetValue(page, true);
+            page.ImageIndex = 1;
+            tabs.ImageList = new ImageList();
+            tabs.ImageList.Images.Add(new Bitmap(16, 16));
+            tabs.TabPages.Add(page);
+            using (var bitmap = new Bitmap(240, 30))
+            using (var graphics = Graphics.FromImage(bitmap))
+                Call(tabs, "OnDrawItem", new DrawItemEventArgs(graphics, tabs.Font, new Rectangle(0, 0, 230, 24), 0, DrawItemState.None));
+            return !((Rectangle)page.GetType().GetProperty("CloseButtonLocation", Any).GetValue(page)).IsEmpty;
+        });
+
+        /// <summary>
         /// Actions > Start measurement on the stand-in's slot behind the cable: whether the slot
         /// unlocks the cable while the start dialog is open, before anything starts; the dialog is
         /// then closed.

@@ -99,6 +99,12 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
+        public void ATabWhoseImageLiesBeyondTheImageListIsDrawnWithItsCloseButton()
+        {
+            Assert.True(_run.TabWithAnImageBeyondItsListIsDrawn());
+        }
+
+        [Fact]
         public void TheStartDialogOnTheCableSlotUnlocksTheCableBeforeTheMeasurementStarts()
         {
             Assert.True(_run.CableUnlockedWhileTheStartDialogIsOpen());
