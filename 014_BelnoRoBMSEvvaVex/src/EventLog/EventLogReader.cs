@@ -39,6 +39,7 @@ namespace BelnoRo.BMS.EvvaVex.EventLog
 		private readonly IBatterySlotBase _batterySlot;
 		private IProgressMonitor _progress;
 		private readonly SaveBMSEventLog _callback;
+		private int _retryCount = EvvaVex.MaximumRetryCount;
 
 
 		/// <summary>
@@ -123,15 +124,23 @@ namespace BelnoRo.BMS.EvvaVex.EventLog
 		}
 
 		/// <summary>
-		/// A failed response with a sender is retried in the same state. If the retry cannot be
-		/// started, processing carries on with the response it has.
+		/// A failed response with a sender is retried in the same state until the retries run out;
+		/// then the readout ends as failed. If a retry cannot be started, processing carries on
+		/// with the response it has.
 		/// </summary>
 		private void BlockTransfer(object sender, IBMSResponse response)
 		{
-			if (sender != null && !response.Success && StateProcess())
+			if (sender != null && !response.Success && --_retryCount > 0 && StateProcess())
 			{
 				return;
 			}
+			if (!response.Success && _retryCount <= 0)
+			{
+				_progress?.Done();
+				_callback(Utils.GetAssemblyGuid(), response, new BMSEventLogData(_logLines), ResultInformation.Failure("reading bms event log failed: " + response.FailureCode));
+				return;
+			}
+			_retryCount = EvvaVex.MaximumRetryCount;
 			try
 			{
 				// Only odd-length data is checked. The code treats an even length as carrying no

@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using BelnoRo.BMS.EvvaVex;
+using BelnoRo.Core;
 using BelnoRo.Core.Devices.Channels.BMS;
 using BelnoRo.Core.Logic;
+using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using Xunit;
 using static BelnoRo.Tests.Callback;
@@ -63,6 +65,16 @@ namespace BelnoRo.Tests.EvvaVexPlugin
 
             var log = Wait<BMSEventLogData>(done => _plugin.ReadBMSEventLog((guid, resp, data, result) => done(data)));
             Assert.Equal(new[] { 1 }, log.EventLog.Select(item => item.Index));
+        }
+
+        [Fact]
+        public void AnEventLogReadoutOfABatteryThatNoLongerAnswersEndsAsFailed()
+        {
+            Wait<BMSIdentificationData>(done => _plugin.ReadBMS_BatIdRegs((guid, resp, data) => done(data)));
+            _bms.Silent = true;
+
+            var result = Wait<ResultInformation>(done => _plugin.ReadBMSEventLog((guid, resp, data, info) => done(info)));
+            Assert.Equal(MessageType.Error, result.Type);
         }
 
         [Fact]
