@@ -246,8 +246,8 @@ namespace BelnoRo.Core.Data.Dynamics
 		{
 			return CreateFromDatabaseValues(
 				reader.GetInt32(reader.GetOrdinal(FieldDynamicID)),
-				reader.GetInt32(reader.GetOrdinal(FieldXValue)),
-				reader.GetInt32(reader.GetOrdinal(FieldYValue))
+				reader.GetInt64(reader.GetOrdinal(FieldXValue)),
+				reader.GetInt64(reader.GetOrdinal(FieldYValue))
 				);
 		}
 
@@ -255,7 +255,7 @@ namespace BelnoRo.Core.Data.Dynamics
 		/// Raw values hold the stored integers until ApplyDescription divides them; the description
 		/// must be looked up by descriptionID first.
 		/// </summary>
-		private static IDynamicData CreateFromDatabaseValues(int descriptionID, int xDBValue, int yDBValue)
+		private static IDynamicData CreateFromDatabaseValues(int descriptionID, long xDBValue, long yDBValue)
 		{
 			DynamicData obj = ObjectPool.New<DynamicData>();
 			obj._descriptionID = descriptionID;
