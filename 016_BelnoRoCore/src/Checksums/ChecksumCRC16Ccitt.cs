@@ -55,17 +55,17 @@ namespace BelnoRo.Core.Checksums
         }
 
         /// <summary>
-        /// The init argument is never read; the aggregate always starts at 0, so CalculateStd and
-        /// Calculate give the same result for any init.
+        /// The aggregate starts from init, so a checksum can be seeded or continued; CalculateStd
+        /// starts from 0.
         /// </summary>
         public override ushort Calculate(ushort init, params byte[] data)
         {
-            // An empty array yields 0, the aggregate seed, without any table lookup.
+            // An empty array yields init, the aggregate seed, without any table lookup.
             if (data == null)
                 throw new ArgumentNullException(nameof(data));
 
             // aggregate all bytes, by comparing next with the current
-            return (ushort)data.Aggregate(0, (current, cur) =>
+            return (ushort)data.Aggregate(init, (current, cur) =>
             {
                 // cast for bitmasks below -> safe while data is <= 255
                 ushort crc = (ushort)current;
