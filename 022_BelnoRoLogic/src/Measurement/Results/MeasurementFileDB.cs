@@ -59,7 +59,7 @@ namespace BelnoRo.Logic.Measurement.Results
         using (StreamReader reader = new StreamReader(zipper))
         {
           string text = reader.ReadToEnd();
-          DeserializeFileList(text);
+          DeserializeFileList(text, true);
         }
       }
       catch (Exception ex)
@@ -75,7 +75,7 @@ namespace BelnoRo.Logic.Measurement.Results
       }
     }
 
-    private static void DeserializeFileList(string text)
+    private static void DeserializeFileList(string text, bool rethrow = false)
     {
       try
       {
@@ -89,6 +89,7 @@ namespace BelnoRo.Logic.Measurement.Results
       catch (Exception ex)
       {
         Logger.Log(Source.Database, ex, "MeasurementFileDB deserialize");
+        if (rethrow) throw;
       }
     }
 
