@@ -47,6 +47,7 @@ namespace BelnoRo.Logic.Devices
 			var switchOK = PreHookDevice(device);
 			if (switchOK)
 			{
+				_device = device;
 				for (int i = 0; i < _batterySlots.Length; i++)
 				{
 					if (_batterySlots[i] != null)
@@ -93,8 +94,8 @@ namespace BelnoRo.Logic.Devices
 		}
 
 		/// <summary>
-		/// Subscriptions go straight to the base device and stay with that instance, not the one
-		/// connected later.
+		/// Subscriptions go straight to the base device last hooked; a listener subscribed before a
+		/// reconnect stays with the earlier instance.
 		/// </summary>
 		public event Action<IHardwareData> HardwareDataUpdated
 		{

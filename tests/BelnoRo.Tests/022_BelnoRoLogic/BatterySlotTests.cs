@@ -7,6 +7,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using BelnoRo.Core;
 using BelnoRo.Core.Devices;
 using BelnoRo.Core.Logic;
+using BelnoRo.Core.Logging;
+using BelnoRo.Core.Measurements;
 using BelnoRo.Core.Plugins;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
@@ -145,6 +147,27 @@ namespace BelnoRo.Tests.Logic
                 new BinaryFormatter().Serialize(other, new Version(1, 2));
                 Assert.Throws<SerializationException>(() => restored.StateMachineContext = other.ToArray());
             }
+        }
+
+        [Fact]
+        public void AnAnalyzerPluggedInAgainSendsItsMessagesToTheSlotsDevice()
+        {
+            var (slot, channel) = ConnectReadySlot();
+            var serial = channel.Parent.DeviceInfo.SerialString;
+            slot.IdleEvent(IdleEvents.Disconnected, EventArgs.Empty);
+            typeof(MeasurementSlotManager).GetMethod("MeasurmentDeviceDisconnected", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { channel.Parent });
+            // a device plugged in again comes as a new driver instance
+            var again = new PlayedAnalyzer(serial);
+            typeof(MeasurementSlotManager).GetMethod("MeasurmentDeviceConnected", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { again });
+
+            string seen = null;
+            slot.Device.DeviceLogMessage += message => seen = message;
+            slot.Device.DebugTrace(true);
+            again.Info(Source.DeviceManager, "plugged in again");
+
+            Assert.EndsWith("plugged in again", seen);
         }
 
         private static (BatterySlot, PlayedChannel) ConnectReadySlot()
