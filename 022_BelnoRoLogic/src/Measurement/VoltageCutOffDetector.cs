@@ -108,10 +108,10 @@ namespace BelnoRo.Logic.Measurement
         {
           // The logged cut-off value is _lastVoltage, the voltage before this drop, which is the
           // value ApplyCutOffVoltage stores.
-          _logger.LogDebug(Source.MeasurementData, "Cut-Off-Starting V: {0} A: {1} (Vdrop: {2}, Cdrop: {3}, Cut-Off-Voltage: {4})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop, _lastVoltage);
+          _logger?.LogDebug(Source.MeasurementData, "Cut-Off-Starting V: {0} A: {1} (Vdrop: {2}, Cdrop: {3}, Cut-Off-Voltage: {4})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop, _lastVoltage);
           ApplyCutOffVoltage();
         }
-        else _logger.LogDebug(Source.MeasurementData, "---- Same drop: V: {0} A: {1} (Vdrop: {2}, Cdrop: {3}, Cut-Off-Voltage: {4})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop, _cutOffVoltage);
+        else _logger?.LogDebug(Source.MeasurementData, "---- Same drop: V: {0} A: {1} (Vdrop: {2}, Cdrop: {3}, Cut-Off-Voltage: {4})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop, _cutOffVoltage);
       }
       else
       {
@@ -119,7 +119,7 @@ namespace BelnoRo.Logic.Measurement
         {
           // When current rises, the drop is over. Clearing the flag lets a later drop start a new
           // cut-off.
-          if (_gotCutOffVoltage) _logger.LogDebug(Source.MeasurementData, "---- Drop stopped: Voltage: V: {0} A: {1} (Vdrop: {2}, Cdrop: {3})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop);
+          if (_gotCutOffVoltage) _logger?.LogDebug(Source.MeasurementData, "---- Drop stopped: Voltage: V: {0} A: {1} (Vdrop: {2}, Cdrop: {3})", data.VBatLoad, data.DischargeCurrent, _voltageDrop, _currentDrop);
           _gotCutOffVoltage.Reset();
         }
       }
