@@ -448,12 +448,11 @@ namespace BelnoRo.Logic.Data
         /// Loads the specified file name.
         /// </summary>
         /// <param name="name">The name.</param>
-        public static AnalysisParameters Load(string name)
+        public static MeasurementParameters Load(string name)
         {
             String fileName = System.IO.Path.Combine(Settings.Current.BatteryParametersFolder,
                 name + Settings.Current.BatteryParameterExtension);
 
-            // The result is an AnalysisParameters object, not a MeasurementParameters object.
             return InternalLoad(fileName);
         }
 
@@ -471,10 +470,9 @@ namespace BelnoRo.Logic.Data
         /// </summary>
         /// <param name="parXml">The par XML.</param>
         /// <returns></returns>
-        public static AnalysisParameters FromXml(string parXml)
+        public static MeasurementParameters FromXml(string parXml)
         {
-            // This deserialises a whole analysis, which is the type Load returns.
-            return parXml.Deserialize<AnalysisParameters>();
+            return parXml.Deserialize<MeasurementParameters>();
         }
 
         /// <summary>
@@ -578,9 +576,9 @@ namespace BelnoRo.Logic.Data
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
         /// <returns></returns>
-        private static AnalysisParameters InternalLoad(string fileName)
+        private static MeasurementParameters InternalLoad(string fileName)
         {
-            return fileName.DeserializesFromFile<AnalysisParameters>(System.IO.FileMode.Open);
+            return fileName.DeserializesFromFile<MeasurementParameters>(System.IO.FileMode.Open);
         }
 
         /// <summary>
