@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BelnoRo.Core;
@@ -129,6 +131,31 @@ namespace BelnoRo.Tests.Inverters
             _comm.Inverter.Authenticate(r => result.TrySetResult(r));
             Assert.Same(result.Task, await Task.WhenAny(result.Task, Task.Delay(5000)));
             Assert.Equal(expected, await result.Task);
+        }
+
+        [Fact]
+        public void InverterFirmwareEndingInAShortBlockIsSentFilledUpWithErasedFlash()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, Enumerable.Range(1, 40).Select(i => (byte)i).ToArray());
+            _comm.DischargerFirmwareFileName = file; // a full path stays as it is after the firmware folder
+            var blocks = new List<byte[]>();
+            _comm.Bootload = data =>
+            {
+                if (data[0] == 'D')
+                    blocks.Add(data);
+                return blocks.Count < 2 ? "L" : "G";
+            };
+            try
+            {
+                var bootloader = Activator.CreateInstance(typeof(InverterCommunication).Assembly.GetType("BelnoRo.Devices.Inverters.Bootloaders.V1.Bootloader"), new InverterCommunication(0, 50, _comm));
+                bootloader.GetType().GetMethod("StartProgramming").Invoke(bootloader, new object[] { new Action(() => { }) });
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.Equal(new[] { (byte)'D' }.Concat(Enumerable.Range(33, 8).Select(i => (byte)i)).Concat(Enumerable.Repeat((byte)0xFF, 24)), blocks[1]);
         }
     }
 }

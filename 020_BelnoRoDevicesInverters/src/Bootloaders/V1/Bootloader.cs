@@ -112,9 +112,9 @@ namespace BelnoRo.Devices.Inverters.Bootloaders.V1
             buffer[0] = (byte)'D';
             for (var x = 0; x < ProgramBlockLength; x++)
             {
-                // The read assumes a full block remains. If the file length is not a multiple of
-                // 32, the last block runs past the buffer.
-                buffer[x + 1] = _fileBuffer[_currentOffset + x];
+                // A last block shorter than 32 bytes is filled up with 0xFF, the value of erased
+                // flash.
+                buffer[x + 1] = _currentOffset + x < _fileLength ? _fileBuffer[_currentOffset + x] : (byte)0xFF;
             }
             _currentOffset += ProgramBlockLength;
 
