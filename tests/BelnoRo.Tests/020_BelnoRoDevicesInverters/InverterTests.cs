@@ -134,6 +134,26 @@ namespace BelnoRo.Tests.Inverters
         }
 
         [Fact]
+        public async Task AuthenticationWithoutAVersionReplyFails()
+        {
+            var file = Path.GetTempFileName();
+            _comm.DischargerFirmwareFileName = file; // a full path stays as it is after the firmware folder
+            try
+            {
+                _comm.Inverter = Driver(DischargerVersion.V2);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            var result = new TaskCompletionSource<AuthenticationResult>();
+            _comm.Inverter.Authenticate(r => result.TrySetResult(r));
+            Assert.Same(result.Task, await Task.WhenAny(result.Task, Task.Delay(5000)));
+            Assert.Equal(AuthenticationResult.AuthenticationTimedOut, await result.Task);
+        }
+
+        [Fact]
         public void InverterFirmwareEndingInAShortBlockIsSentFilledUpWithErasedFlash()
         {
             var file = Path.GetTempFileName();

@@ -265,14 +265,14 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 
 			setVersion(sender, version);
 
-			// Checks run in order and only the first failure is reported. Cases without their own
-			// result code still return OK after raising a validation error.
+			// Checks run in order and only the first failure is reported.
 			if (version == null) {
 				if (_comm.Iface.DischargerVersion == DischargerVersion.None) {
 					SendValidationError(Utils.Format(Strings.ACNotConnectedOnInitialize, _comm.Iface.ScannedSerial));
 				} else {
 					SendValidationError(Utils.Format(Strings.InverterCommunicationFailureOnInitialize, _comm.Iface.ScannedSerial));
 				}
+				result = AuthenticationResult.AuthenticationTimedOut;
 			} else if (!IsValidDischargerDevice(version, out result)) {
 					SendValidationError(Utils.Format(Strings.InvalidInverterFirmwareVersion, version.FirmwareVersion, version.CheckSum));
 			} else if (version.InverterType != _comm.Iface.DeviceTypeString) {
@@ -287,6 +287,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V1 {
 					result = AuthenticationResult.InvalidInverterHardwareVersion;
 			} else if (_comm.Iface.DischargerVersion == DischargerVersion.None) {
 				SendValidationError(Utils.Format(Strings.InverterPSUReadoutInvalid, _comm.Iface.ScannedSerial));
+				result = AuthenticationResult.InvalidInverterHardwareVersion;
 			} else {
 				_comm.Iface.LogDebug(Source.Authentication,
 										  "Found valid inverter version:  0x{0:X2} Checksum 0x{1:X4}",

@@ -304,6 +304,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 					SendValidationError(_comm.Iface.DischargerVersion == DischargerVersion.None ?
 						Utils.Format(Strings.ACNotConnectedOnInitialize, _comm.Iface.ScannedSerial) :
 						Utils.Format(Strings.InverterCommunicationFailureOnInitialize, _comm.Iface.ScannedSerial));
+					result = AuthenticationResult.AuthenticationTimedOut;
 				}
 				else if (!IsValidDischargerDevice(version, out result))
 				{
@@ -322,6 +323,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V2
 				else if (_comm.Iface.DischargerVersion == DischargerVersion.None)
 				{
 					SendValidationError(Utils.Format(Strings.InverterPSUReadoutInvalid, _comm.Iface.ScannedSerial));
+					result = AuthenticationResult.InvalidInverterHardwareVersion;
 				}
 				else
 				{

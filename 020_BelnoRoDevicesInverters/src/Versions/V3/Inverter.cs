@@ -633,6 +633,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                         (this._comm.Iface.DischargerVersion == DischargerVersion.None)
                             ? Utils.Format(Strings.ACNotConnectedOnInitialize, this._comm.Iface.ScannedSerial)
                             : Utils.Format(Strings.InverterCommunicationFailureOnInitialize, this._comm.Iface.ScannedSerial));
+                    result = AuthenticationResult.AuthenticationTimedOut;
                 }
                 else if(!this.IsValidDischargerDevice(version, out result)) {
                     this.SendValidationError(Utils.Format(Strings.InvalidInverterFirmwareVersion, version.FirmwareVersion, version.CheckSum));
@@ -647,6 +648,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V3 {
                 }
                 else if(this._comm.Iface.DischargerVersion == DischargerVersion.None) {
                     this.SendValidationError(Utils.Format(Strings.InverterPSUReadoutInvalid, this._comm.Iface.ScannedSerial));
+                    result = AuthenticationResult.InvalidInverterHardwareVersion;
                 }
                 else {
                     this._comm.Iface.LogDebug(Source.InverterCommunication, "Found valid inverter version:  {0} Checksum 0x{1:X4}", version.FirmwareVersion, version.CheckSum);

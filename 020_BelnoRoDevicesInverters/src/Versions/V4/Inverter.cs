@@ -353,6 +353,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				if (version == null)
 				{
 					SendValidationError(_comm.Iface.DischargerVersion == DischargerVersion.Unknown ? Format(Text.Strings.ACNotConnectedOnInitialize, _comm.Iface.ScannedSerial) : Format(Text.Strings.InverterCommunicationFailureOnInitialize, _comm.Iface.ScannedSerial));
+					res = AuthenticationResult.AuthenticationTimedOut;
 				}
 				else if (!IsValidDischargerDevice(version, out res))
 				{
@@ -371,6 +372,7 @@ namespace BelnoRo.Devices.Inverters.Versions.V4
 				else if (_comm.Iface.DischargerVersion == DischargerVersion.Unknown)
 				{
 					SendValidationError(Format(Text.Strings.InverterPSUReadoutInvalid, _comm.Iface.ScannedSerial));
+					res = AuthenticationResult.InvalidInverterHardwareVersion;
 				}
 				else
 				{
