@@ -45,6 +45,17 @@ namespace BelnoRo.Tests.LibFiles
         public void Dispose() => Directory.Delete(_dir, true);
 
         [Fact]
+        public void ANewMasterKeyReplacesTheKeysDerivedFromTheOldOne()
+        {
+            var keys = _config.ProgrammingParameters;
+            new XteaWriter().GenerateKey(keys);
+
+            var derived = new SecureBootloaderParameters { MasterKey = keys.MasterKey };
+            new XteaWriter().LoadKeys(derived);
+            Assert.Equal(new[] { derived.InternalAuthKey, derived.ExternalAuthKey, derived.UnlockKey }, new[] { keys.InternalAuthKey, keys.ExternalAuthKey, keys.UnlockKey });
+        }
+
+        [Fact]
         public void IntelHexImageReadsIntoItsRegionsAndSections()
         {
             var layout = new ImageLayout(_config.BootloaderSourceFile, 0xFFFFFC00u, 0x400u);

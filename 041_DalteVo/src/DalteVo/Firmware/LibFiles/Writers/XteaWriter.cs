@@ -88,10 +88,11 @@ namespace DalteVo.Firmware.LibFiles.Writers
 
 		public override void GenerateKey(SecureBootloaderParameters keys)
 		{
-			// The new 64-byte master key is stored on the parameters before LoadKeys, so the
-			// derived keys come from it.
+			// The new 64-byte master key is stored on the parameters, and the keys derived from the
+			// old one are cleared, before LoadKeys, so the derived keys come from it.
 			byte[] masterKey = (_masterKey = Utils.GenerateRandomDataBlock(64));
 			keys.MasterKey = masterKey;
+			keys.InternalAuthKey = keys.ExternalAuthKey = keys.UnlockKey = new byte[0];
 			LoadKeys(keys);
 		}
 
