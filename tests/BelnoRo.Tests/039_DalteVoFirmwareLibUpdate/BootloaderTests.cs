@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using DalteVo.Firmware.LibFiles.Data;
 using DalteVo.Firmware.LibUpdate;
 using DalteVo.Firmware.LibUpdate.Communication;
+using DalteVo.Firmware.LibUpdate.RegisterTypes;
 using Xunit;
 using static BelnoRo.Tests.Callback;
 
@@ -62,6 +64,38 @@ namespace BelnoRo.Tests.LibUpdate
         {
             var silent = new SilentBootloader(_dir);
             Assert.Equal(UpdateResult.ProgrammingFailure, Run(done => silent.Update(null, done)));
+        }
+
+        [Fact]
+        public void StatusWaitReportsAFailureWhenTheStatusCannotBeReadAgain()
+        {
+            var device = new OnceReadBootloader(_dir);
+            const BindingFlags inside = BindingFlags.NonPublic | BindingFlags.Instance;
+            var library = typeof(Bootloader).Assembly;
+            var register = Activator.CreateInstance(library.GetType("DalteVo.Firmware.LibUpdate.RegisterTypes.AuthenticationControlRegister"), inside, null, new object[] { device }, null);
+            var waiter = Activator.CreateInstance(library.GetType("DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors.StatusWaiter"), inside, null, new[] { register, 10 }, null);
+
+            // the device answers the first read with state Finished, not Calculating, and refuses the next
+            var status = Wait<AuthenticationStatus>(done =>
+            {
+                waiter.GetType().GetMethod("Start", inside).Invoke(waiter, new object[] { new Action<object, ICommunicationResponse, AuthenticationStatus>((o, args, s) => done(s)), AuthState.Calculating, AuthStatus.Ignore });
+                return true;
+            });
+            Assert.Equal(AuthStatus.Failed, status.Status);
+        }
+
+        /// <summary>
+        /// A device that answers the first register read and refuses every later one.
+        /// </summary>
+        private class OnceReadBootloader : PlayedBootloader
+        {
+            private int _reads;
+
+            internal OnceReadBootloader(string firmwareDirectory) : base(firmwareDirectory)
+            {
+            }
+
+            public override bool Read(IRegister reg, Action<object, ICommunicationResponse> callback) => Interlocked.Increment(ref _reads) == 1 && base.Read(reg, callback);
         }
 
         /// <summary>

@@ -5,7 +5,8 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
 {
     /// <summary>
     /// Keeps re-reading the status every interval until the expected state and status are reached,
-    /// then reports once. Ignore skips that check.
+    /// then reports once. Ignore skips that check. Start returns false when the first read cannot
+    /// be sent; a later read that cannot be sent reports the failure status.
     /// </summary>
     class StatusWaiter
     {
@@ -34,7 +35,8 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
                         var t = new Thread(() =>
                             {
                                 Thread.Sleep(_intervalMs);
-                                _controlReg.ReadStatus(_callbackHandler);
+                                if (!_controlReg.ReadStatus(_callbackHandler))
+                                    _callback.InvokeAndClear(o, args, AuthenticationStatus.FailureStatus);
                             })
                         { IsBackground = true, Name = "Interval delay" };
                         t.Start();
@@ -45,14 +47,14 @@ namespace DalteVo.Firmware.LibUpdate.RegisterTypes.AuthProcessors
             };
         }
 
-        internal void Start(System.Action<object, ICommunicationResponse, AuthenticationStatus> callback,
+        internal bool Start(System.Action<object, ICommunicationResponse, AuthenticationStatus> callback,
                                 AuthState expectedState = AuthState.Ignore,
                                 AuthStatus expectedStatus = AuthStatus.Ignore)
         {
             _callback.Set(callback);
             ExpectedState = expectedState;
             ExpectedStatus = expectedStatus;
-            _controlReg.ReadStatus(_callbackHandler);
+            return _controlReg.ReadStatus(_callbackHandler);
         }
 
         public AuthState ExpectedState { get; private set; }
