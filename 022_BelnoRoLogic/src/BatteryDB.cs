@@ -129,8 +129,13 @@ namespace BelnoRo.Logic
 						foreach (string file in files)
 						{
 								// Keeps the path and base name and swaps only the extension.
-								// File.Move throws if a file with the target name already exists.
-								File.Move(file, Utils.Format("{0}{1}", file.Substring(0, file.LastIndexOf('.')), Settings.Current.BatteryParameterExtension));
+								// A legacy file whose target name already exists is left as it
+								// is, as File.Move would throw and the current file is kept.
+								string target = Utils.Format("{0}{1}", file.Substring(0, file.LastIndexOf('.')), Settings.Current.BatteryParameterExtension);
+								if (!File.Exists(target))
+								{
+										File.Move(file, target);
+								}
 						}
 				}
 

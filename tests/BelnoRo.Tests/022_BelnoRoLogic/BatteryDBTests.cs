@@ -29,5 +29,25 @@ namespace BelnoRo.Tests.Logic
                 settings.BatteryParametersFolder = folder;
             }
         }
+
+        [Fact]
+        public void AFolderWithALegacyFileBesideItsCurrentFileIsLoaded()
+        {
+            var settings = Settings.Current;
+            var folder = settings.BatteryParametersFolder;
+            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var profile = new BatteryParameters { ModelName = "Stored 12 V" };
+                profile.FileSave(true, true);
+                File.Copy(profile.FullPath(), Path.ChangeExtension(profile.FullPath(), ".bp"));
+                GlobalEventManager.Invoke(ActionEvents.SettingsChanged, settings);
+                Assert.Equal("Stored 12 V", Assert.Single(BatteryDB.GetAll()).ModelName);
+            }
+            finally
+            {
+                settings.BatteryParametersFolder = folder;
+            }
+        }
     }
 }
