@@ -255,13 +255,13 @@ namespace BelnoRo.Logic
 				{
 						// Waits up to 10 × 10 ms, about 100 ms in all, for the file to have
 						// content. A file caught while empty or mid-write is not loaded. If it is
-						// still empty after that, the change is ignored.
+						// still empty or gone after that, the change is ignored.
 						var retry = 10;
 						do
 						{
 								Thread.Sleep(10);
 								var fi = new FileInfo(e.FullPath);
-								if (fi.Length > 0)
+								if (fi.Exists && fi.Length > 0)
 								{
 										RehashFile(e.FullPath);
 										// The count is read after the write lock is released.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using BelnoRo.Logic;
 using BelnoRo.Logic.Data;
 using BelnoRo.Logic.Preferences;
@@ -48,6 +49,15 @@ namespace BelnoRo.Tests.Logic
             {
                 settings.BatteryParametersFolder = folder;
             }
+        }
+
+        [Fact]
+        public void AChangeToAProfileFileDeletedRightAfterIsIgnored()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Settings.Current.BatteryParameterExtension);
+            // as the folder watch raises it for a file deleted before it is read
+            Assert.Null(Record.Exception(() => typeof(BatteryDB).GetMethod("fsWatcher_Changed", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(file), Path.GetFileName(file)) })));
         }
     }
 }
