@@ -797,9 +797,10 @@ namespace BelnoRo.Logic.Data
         public void FileRename(string newName)
         {
             string curFileName = FullPath();
-            // The new name is set before the existence check, so if the target exists the rename
-            // is refused but this object already carries the new name. The old file is deleted
-            // before the new one is written, so a failed save leaves neither file.
+            string curName = _modelName;
+            // The new name is set before the existence check. If the target exists the rename is
+            // refused and this object takes its old name back. The old file is deleted before the
+            // new one is written, so a failed save leaves neither file.
             _modelName = newName;
             string newFileName = FullPath();
 
@@ -813,6 +814,7 @@ namespace BelnoRo.Logic.Data
 
             if (!mayOverwrite)
             {
+                _modelName = curName;
                 UserInteractions.TrySendMessage(MessageType.Warning, Utils.Format(Strings.BatteryExists, newName), Strings.EntryAlreadyExists, false);
             }
             else

@@ -52,6 +52,26 @@ namespace BelnoRo.Tests.Logic
         }
 
         [Fact]
+        public void AProfileRenamedToAStoredNameKeepsItsOwnName()
+        {
+            var settings = Settings.Current;
+            var folder = settings.BatteryParametersFolder;
+            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                new BatteryParameters { ModelName = "Stored 12 V" }.FileSave(true, true);
+                var profile = new BatteryParameters { ModelName = "Stored 24 V" };
+                profile.FileSave(true, true);
+                profile.FileRename("Stored 12 V");
+                Assert.Equal("Stored 24 V", profile.ModelName);
+            }
+            finally
+            {
+                settings.BatteryParametersFolder = folder;
+            }
+        }
+
+        [Fact]
         public void AChangeToAProfileFileDeletedRightAfterIsIgnored()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Settings.Current.BatteryParameterExtension);
