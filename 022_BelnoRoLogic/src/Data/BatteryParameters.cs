@@ -963,6 +963,7 @@ namespace BelnoRo.Logic.Data
                 (_maximumChargeTemperature == p._maximumChargeTemperature) &&
 
                 (_bmsChipName.Equals(p._bmsChipName)) &&
+                (_bmsChipAddress == p._bmsChipAddress) &&
 
                 (_capacityTolerance == p._capacityTolerance) &&
                 (_impedanceTolerance == p._impedanceTolerance) &&

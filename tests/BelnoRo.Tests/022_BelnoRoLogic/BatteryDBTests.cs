@@ -72,6 +72,14 @@ namespace BelnoRo.Tests.Logic
         }
 
         [Fact]
+        public void AProfileWithOnlyItsBMSAddressChangedDiffersFromTheStoredOne()
+        {
+            var stored = new BatteryParameters { ModelName = "Stored 12 V" };
+            var changed = new BatteryParameters { ModelName = "Stored 12 V", BMSAddress = 0x16 };
+            Assert.False(stored.Equals(changed));
+        }
+
+        [Fact]
         public void AChangeToAProfileFileDeletedRightAfterIsIgnored()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Settings.Current.BatteryParameterExtension);
