@@ -15,60 +15,39 @@ namespace BelnoRo.Tests.Logic
         {
             // the profile store is in use, its folder not loaded yet
             BatteryDB.GetAll();
-            var settings = Settings.Current;
-            var folder = settings.BatteryParametersFolder;
-            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            try
+            InANewProfileFolder(settings =>
             {
                 new BatteryParameters { ModelName = "Stored 12 V" }.FileSave(true, true);
                 // as saving the preferences raises it
                 GlobalEventManager.Invoke(ActionEvents.SettingsChanged, settings);
                 Assert.Equal("Stored 12 V", Assert.Single(BatteryDB.GetAll()).ModelName);
-            }
-            finally
-            {
-                settings.BatteryParametersFolder = folder;
-            }
+            });
         }
 
         [Fact]
         public void AFolderWithALegacyFileBesideItsCurrentFileIsLoaded()
         {
-            var settings = Settings.Current;
-            var folder = settings.BatteryParametersFolder;
-            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            try
+            InANewProfileFolder(settings =>
             {
                 var profile = new BatteryParameters { ModelName = "Stored 12 V" };
                 profile.FileSave(true, true);
                 File.Copy(profile.FullPath(), Path.ChangeExtension(profile.FullPath(), ".bp"));
                 GlobalEventManager.Invoke(ActionEvents.SettingsChanged, settings);
                 Assert.Equal("Stored 12 V", Assert.Single(BatteryDB.GetAll()).ModelName);
-            }
-            finally
-            {
-                settings.BatteryParametersFolder = folder;
-            }
+            });
         }
 
         [Fact]
         public void AProfileRenamedToAStoredNameKeepsItsOwnName()
         {
-            var settings = Settings.Current;
-            var folder = settings.BatteryParametersFolder;
-            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            try
+            InANewProfileFolder(settings =>
             {
                 new BatteryParameters { ModelName = "Stored 12 V" }.FileSave(true, true);
                 var profile = new BatteryParameters { ModelName = "Stored 24 V" };
                 profile.FileSave(true, true);
                 profile.FileRename("Stored 12 V");
                 Assert.Equal("Stored 24 V", profile.ModelName);
-            }
-            finally
-            {
-                settings.BatteryParametersFolder = folder;
-            }
+            });
         }
 
         [Fact]
@@ -86,6 +65,21 @@ namespace BelnoRo.Tests.Logic
             // as the folder watch raises it for a file deleted before it is read
             Assert.Null(Record.Exception(() => typeof(BatteryDB).GetMethod("fsWatcher_Changed", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(file), Path.GetFileName(file)) })));
+        }
+
+        private static void InANewProfileFolder(Action<ApplicationSettings> test)
+        {
+            var settings = Settings.Current;
+            var folder = settings.BatteryParametersFolder;
+            settings.BatteryParametersFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                test(settings);
+            }
+            finally
+            {
+                settings.BatteryParametersFolder = folder;
+            }
         }
     }
 }
