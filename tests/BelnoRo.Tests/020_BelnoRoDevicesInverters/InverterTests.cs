@@ -127,10 +127,15 @@ namespace BelnoRo.Tests.Inverters
             _comm.Answer = command => command == "V" ? $"V01,05,0,0,0,0,{checksum:X4}" : null;
             _comm.Inverter = Driver(DischargerVersion.V1);
 
+            Assert.Equal(expected, await Authenticated());
+        }
+
+        private async Task<AuthenticationResult> Authenticated()
+        {
             var result = new TaskCompletionSource<AuthenticationResult>();
             _comm.Inverter.Authenticate(r => result.TrySetResult(r));
             Assert.Same(result.Task, await Task.WhenAny(result.Task, Task.Delay(5000)));
-            Assert.Equal(expected, await result.Task);
+            return await result.Task;
         }
 
         [Fact]
@@ -147,10 +152,7 @@ namespace BelnoRo.Tests.Inverters
                 File.Delete(file);
             }
 
-            var result = new TaskCompletionSource<AuthenticationResult>();
-            _comm.Inverter.Authenticate(r => result.TrySetResult(r));
-            Assert.Same(result.Task, await Task.WhenAny(result.Task, Task.Delay(5000)));
-            Assert.Equal(AuthenticationResult.AuthenticationTimedOut, await result.Task);
+            Assert.Equal(AuthenticationResult.AuthenticationTimedOut, await Authenticated());
         }
 
         [Fact]
