@@ -46,6 +46,7 @@ namespace BelnoRo.Core.Data
 			MaxValue = bits >= 32 ? uint.MaxValue : ((uint)1 << bits) - 1;
 			Name = name;
 			Type = type;
+			ExpectedCount = NextValue(initialValue);
 		}
 
 		/// <summary>
@@ -66,7 +67,7 @@ namespace BelnoRo.Core.Data
 
 		/// <summary>
 		/// Always records the new value and recomputes the expected one, even when it returns true;
-		/// ExpectedCount starts at 0, not at the initial value.
+		/// ExpectedCount starts at the value that follows the initial one.
 		/// </summary>
 		public bool TryValidate(uint newValue)
 		{
