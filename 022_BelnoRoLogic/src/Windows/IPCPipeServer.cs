@@ -82,6 +82,10 @@ namespace BelnoRo.Logic.Windows
                 // If we did not receive complete message, restart it
                 StartListening();
             }
+            catch (ObjectDisposedException)
+            {
+                // The server was disposed while it waited for a client, so it stops listening.
+            }
         }
 
         void StartReceiving(IPCPipeTransaction trans)
@@ -206,17 +210,18 @@ namespace BelnoRo.Logic.Windows
 
             try
             {
+                // Disposing the stream first ends a wait for a client that never connects, which
+                // EndWaitForConnection would otherwise block on for good.
+                _pipeStream.Dispose();
+
                 // Clean resources
                 try { if (_asyncConnect != null && !_asyncConnect.IsCompleted) { _pipeStream.EndWaitForConnection(_asyncConnect); } }
                 catch (ObjectDisposedException) { }
 
-                // Pending asynchronous operations are ended before the stream is disposed.
-                // ObjectDisposedException is ignored so that disposal still reaches the Dispose
-                // call.
+                // Pending asynchronous operations, ended by the Dispose call above, are collected;
+                // ObjectDisposedException is ignored.
                 try { if (_asyncReceive != null && !_asyncReceive.IsCompleted) { _pipeStream.EndRead(_asyncReceive); } }
                 catch (ObjectDisposedException) { }
-
-                _pipeStream.Dispose();
             }
             catch { } // ignore any exception
         }
