@@ -3931,6 +3931,9 @@ namespace BelnoRo.Logic
             // State recovery runs before the worker starts. _initialized is set last, so LED
             // updates and the guard in Connected only apply to a fully started slot.
             DoStateRecovery();
+            // The constructor's thread leaves as soon as it finds _isRunning false. It is joined
+            // first, so a thread that is still leaving is not kept in place of the worker.
+            if (!_isRunning) _thread?.Join();
             _isRunning.Set(true);
             CreateBackgroundThread();
             _initialized.Set();
