@@ -198,6 +198,7 @@ namespace BelnoRo.UI.Helpers
 			}
 
 			if (bInvalidate) Invalidate();
+			base.OnMouseLeave(e);
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
@@ -210,6 +211,7 @@ namespace BelnoRo.UI.Helpers
 			}
 
 			if (bInvalidate) this.Invalidate();
+			base.OnMouseMove(e);
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)

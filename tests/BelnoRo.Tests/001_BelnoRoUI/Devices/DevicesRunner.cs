@@ -333,6 +333,21 @@ namespace BelnoRo.Tests.UI.Devices
         });
 
         /// <summary>
+        /// A tab strip of the main window's kind, the mouse moved over it and then leaving it: the
+        /// mouse events that its subscribers received.
+        /// </summary>
+        public string[] TabStripMouseEvents() => OnGui(() =>
+        {
+            var tabs = (TabControl)Activator.CreateInstance(typeof(Program).Assembly.GetType("BelnoRo.UI.Helpers.TabCtlEx"), true);
+            var received = new List<string>();
+            tabs.MouseMove += (sender, e) => received.Add("move");
+            tabs.MouseLeave += (sender, e) => received.Add("leave");
+            Call(tabs, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0));
+            Call(tabs, "OnMouseLeave", EventArgs.Empty);
+            return received.ToArray();
+        });
+
+        /// <summary>
         /// Actions > Start measurement on the stand-in's slot behind the cable: whether the slot
         /// unlocks the cable while the start dialog is open, before anything starts; the dialog is
         /// then closed.

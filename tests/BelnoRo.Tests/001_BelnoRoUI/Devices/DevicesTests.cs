@@ -105,6 +105,12 @@ namespace BelnoRo.Tests.UI.Devices
         }
 
         [Fact]
+        public void TheTabStripPassesMouseMovesAndLeavesOnToItsSubscribers()
+        {
+            Assert.Equal(new[] { "move", "leave" }, _run.TabStripMouseEvents());
+        }
+
+        [Fact]
         public void TheStartDialogOnTheCableSlotUnlocksTheCableBeforeTheMeasurementStarts()
         {
             Assert.True(_run.CableUnlockedWhileTheStartDialogIsOpen());
