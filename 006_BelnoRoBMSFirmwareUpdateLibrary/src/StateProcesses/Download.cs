@@ -190,12 +190,12 @@ namespace BelnoRo.BMS.FirmwareUpdateLibrary.StateProcesses
             if (args.Success) {
                 _progressMonitor.FinishedStep();
 
-                // Only the encrypted stream receives the data. The raw file is created and closed
-                // but stays empty.
+                // Both files receive each block as the device hands it out.
                 int read = _bootloader.DataRegister.Value.Length;
 
 
                 _encFile.Write(_bootloader.DataRegister.Value, 0, _bootloader.DataRegister.Value.Length);
+                _rawFile.Write(_bootloader.DataRegister.Value, 0, read);
 
                 _totalDownloaded += _bootloader.DataRegister.Value.Length;
 

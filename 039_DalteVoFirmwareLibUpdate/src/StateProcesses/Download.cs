@@ -185,8 +185,9 @@ namespace DalteVo.Firmware.LibUpdate.StateProcesses
             {
                 _progressMonitor.FinishedStep();
 
-                // Only the .enc file is written; the raw file is created but always closed empty.
+                // Both files receive each block as the device hands it out.
                 _encFile.Write(_bootloader.DataRegister.Value, 0, _bootloader.DataRegister.Value.Length);
+                _rawFile.Write(_bootloader.DataRegister.Value, 0, _bootloader.DataRegister.Value.Length);
                 _totalDownloaded += _bootloader.DataRegister.Value.Length;
                 // The last block may run past ApplicationSize, so the file can be up to one block
                 // longer than the application.

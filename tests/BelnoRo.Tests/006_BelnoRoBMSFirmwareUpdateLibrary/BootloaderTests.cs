@@ -25,6 +25,7 @@ namespace BelnoRo.Tests.BmsFirmwareUpdate
                 var monitor = Fake<IProgressMonitor>.With(new Dictionary<string, object>());
                 Assert.Equal(BMSPrepeareResult.Success, Wait<BMSPrepeareResult>(done => new Bootloader(false).Download(channel, target, monitor, (result, info) => done(result))));
                 Assert.Equal(channel.BatteryBootloader.Application, File.ReadAllBytes(target + ".enc"));
+                Assert.Equal(channel.BatteryBootloader.Application, File.ReadAllBytes(target));
                 Assert.True(channel.BatteryBootloader.Running);
             }
             finally

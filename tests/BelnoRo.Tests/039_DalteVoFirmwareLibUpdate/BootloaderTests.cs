@@ -53,6 +53,15 @@ namespace BelnoRo.Tests.LibUpdate
         }
 
         [Fact]
+        public void DownloadReadsTheApplicationIntoTheRequestedFile()
+        {
+            _image.CopyTo(_device.Flash, PlayedBootloader.StartAddress);
+            var target = Path.Combine(_dir, "read.bin");
+            Assert.Equal(UpdateResult.Success, Run(done => _device.Download(target, null, done)));
+            Assert.Equal(_image, File.ReadAllBytes(target));
+        }
+
+        [Fact]
         public void UpdateFailsWhenTheDeviceRefusesToErase()
         {
             _device.RefusedCommand = 1;
