@@ -139,7 +139,8 @@ namespace BelnoRo.Logic.Windows
             }
             catch (System.IO.IOException)
             {
-                // If we did not receive complete message, restart it
+                // If we did not receive complete message, drop the client and restart it
+                _pipeStream.Disconnect();
                 StartListening();
             }
             catch (Exception ex)
