@@ -143,9 +143,16 @@ namespace BelnoRo.Logic.Windows
                 _pipeStream.Disconnect();
                 StartListening();
             }
+            catch (ObjectDisposedException)
+            {
+                // The server was disposed while it read, so it stops listening.
+            }
             catch (Exception ex)
             {
+                // A failed handler leaves the client without an answer; the next one is served.
                 Logger.Log(Source.Commands, ex, "Failed to read on IPC pipe");
+                _pipeStream.Disconnect();
+                StartListening();
             }
         }
 

@@ -17,13 +17,15 @@ namespace BelnoRo.Tests.Logic
             var server = new IPCPipeServer(name, 4096);
             server.MessageHandlers += message =>
             {
+                if (message == "failing") throw new InvalidOperationException(message);
                 if (message != "") received.Add(message);
             };
 
             Assert.Equal(true, Send(name, "C:\\results\\one.res\n"));
             Assert.Equal("C:\\results\\one.res\n", received.Take());
 
-            // a client that leaves before its answer: the next start is still served
+            // a handler that fails, then a client that leaves before its answer: the next start is still served
+            Assert.Equal(false, Send(name, "failing"));
             using (var leaving = new NamedPipeClientStream(".", name, PipeDirection.InOut))
                 leaving.Connect(2000);
             Assert.Equal(true, Send(name, "C:\\results\\two.res\n"));
